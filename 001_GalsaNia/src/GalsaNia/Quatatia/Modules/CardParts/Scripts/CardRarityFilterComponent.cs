@@ -1,0 +1,14 @@
+using GalsaNia.Quatatia.Modules.Cards;
+using GalsaNia.Quatatia.Modules.Filtering.Scripts;
+using UnityEngine;
+
+namespace GalsaNia.Quatatia.Modules.CardParts.Scripts
+{
+    /// <summary>
+    /// Holds the rarity that this filter toggle stands for, set in the inspector.
+    /// </summary>
+    public class CardRarityFilterComponent : MonoBehaviour
+    {
+        public CardRarity CardRarity;
+    }
+}

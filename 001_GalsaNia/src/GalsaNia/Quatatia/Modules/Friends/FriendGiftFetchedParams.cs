@@ -1,0 +1,9 @@
+namespace GalsaNia.Quatatia.Modules.Friends
+{
+	public class FriendGiftFetchedParams
+	{
+		public FriendGiftFetchedParams () {}
+
+		public int card { get; set; }
+	}
+}

@@ -1,0 +1,11 @@
+using GalsaNia.Quatatia.Modules.Notifications;
+
+namespace GalsaNia.Quatatia.Modules.Friends
+{
+	public class FriendInviteNotificationData : BackendNotificationData
+	{
+		public FriendInviteNotificationData () {}
+
+		public int InviteId { get; set; }
+	}
+}

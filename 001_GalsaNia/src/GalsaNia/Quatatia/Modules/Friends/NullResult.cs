@@ -1,0 +1,10 @@
+namespace GalsaNia.Quatatia.Modules.Friends
+{
+	/// <summary>
+	/// Placeholder result for calls whose reply has no content.
+	/// </summary>
+	public class NullResult
+	{
+		public NullResult () {}
+	}
+}

@@ -1,0 +1,10 @@
+namespace GalsaNia.Quatatia.Modules.Highscores
+{
+    /// <summary>
+    /// Adds PreviousRank for rank changes.
+    /// </summary>
+    public interface IHighscoreProductEntry : IHighscoreBaseEntry
+    {
+        int PreviousRank { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace GalsaNia.Quatatia.Modules.Production
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class VOProduct
+    {
+    }
+}

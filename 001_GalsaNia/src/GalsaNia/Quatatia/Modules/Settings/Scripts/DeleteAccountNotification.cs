@@ -1,0 +1,24 @@
+using GalsaNia.Quatatia.Modules.Notifications;
+
+using UnityEngine.UI;
+
+namespace GalsaNia.Quatatia.Modules.Settings.Scripts
+{
+	/// <summary>
+	/// Popup asking for the password before an account deletion.
+	/// </summary>
+	public class DeleteAccountNotification : AbstractNotification<StandardNotificationData>
+	{
+		public Text Title;
+		public InputField Password;
+
+		protected override void ProcessData(StandardNotificationData data)
+		{
+			this.Title.text = data.Title;
+
+			// Assumes the placeholder is a Text component. Any other graphic makes holder null.
+			var holder = Password.placeholder as Text;
+			Password.text = holder.text;
+		}
+	}
+}

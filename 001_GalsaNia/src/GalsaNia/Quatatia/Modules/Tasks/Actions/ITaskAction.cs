@@ -1,0 +1,7 @@
+namespace GalsaNia.Quatatia.Modules.Tasks.Actions
+{
+    public interface ITaskAction
+    {
+        void Do();
+    }
+}

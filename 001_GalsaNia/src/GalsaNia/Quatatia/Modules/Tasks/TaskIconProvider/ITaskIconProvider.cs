@@ -1,0 +1,7 @@
+namespace GalsaNia.Quatatia.Modules.Tasks.TaskIconProvider
+{
+    public interface ITaskIconProvider
+    {
+        string GetIconName();
+    }
+}

@@ -1,0 +1,6 @@
+namespace GalsaNia.Quatatia.Modules.Tips {
+public interface ITip {
+    string GetName();
+    string GetContent();
+}
+}

@@ -1,0 +1,7 @@
+namespace GalsaNia.Quatatia.Modules.Trade
+{
+    public interface ITradable
+    {
+        int Id { get; set; }
+    }
+}

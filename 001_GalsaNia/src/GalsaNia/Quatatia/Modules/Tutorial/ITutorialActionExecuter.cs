@@ -1,0 +1,5 @@
+namespace GalsaNia.Quatatia.Modules.Tutorial {
+public interface ITutorialActionExecuter {
+    void ExecuteAction(TutorialFulfilledAction action);
+}
+}

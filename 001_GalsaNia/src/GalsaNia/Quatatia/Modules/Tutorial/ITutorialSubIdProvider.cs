@@ -1,0 +1,7 @@
+namespace GalsaNia.Quatatia.Modules.Tutorial
+{
+    public interface ITutorialSubIdProvider
+    {
+        string GetTutorialSubId();
+    }
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+using GalsaNia.Core.Application;
+using GalsaNia.Core.Audio;
+using GalsaNia.Core.Game.Entities.Components.Animator;
+
+namespace GalsaNia.Quatatia.Park {
+    public interface IAnimator {
+        bool IsPlaying(string animationName);
+        /// <summary>
+        /// Loops by default and starts at frame 0.
+        /// </summary>
+        void Play(string animationName, bool loop = true, int startFrame = 0);
+
+        Vector3 Direction {get; set;}
+    }
+}

@@ -1,0 +1,9 @@
+namespace GalsaNia.Quatatia.Payment
+{
+	/// <summary>
+	/// Only the base fields come back when debris cleaning starts.
+	/// </summary>
+	public class StartCleaningDebrisResponse : PaymentResponse
+	{
+	}
+}

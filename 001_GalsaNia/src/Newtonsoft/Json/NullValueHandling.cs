@@ -1,0 +1,10 @@
+namespace Newtonsoft.Json {
+  /// <summary>
+  /// Ignore skips null-valued members when writing JSON.
+  /// </summary>
+  public enum NullValueHandling
+  {
+    Include,
+    Ignore,
+  }
+}

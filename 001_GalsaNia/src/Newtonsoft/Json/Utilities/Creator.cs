@@ -1,0 +1,6 @@
+namespace Newtonsoft.Json.Utilities {
+  /// <summary>
+  /// Parameterless factory returning a T.
+  /// </summary>
+  internal delegate T Creator<T>();
+}

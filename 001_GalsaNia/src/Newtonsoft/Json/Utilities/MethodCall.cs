@@ -1,0 +1,6 @@
+namespace Newtonsoft.Json.Utilities {
+  /// <summary>
+  /// Invokes a method on target with its arguments passed as an object array.
+  /// </summary>
+  internal delegate TResult MethodCall<T, TResult>(T target, params object[] args);
+}
