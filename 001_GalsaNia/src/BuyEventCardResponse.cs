@@ -3,7 +3,6 @@ using System;
 using GalsaNia.Core.CommandSystem;
 using GalsaNia.Core.DataObjects;
 using GalsaNia.Core.UI.ViewModels;
-using GalsaNia.Core.WebServices.RemoteServices;
 using GalsaNia.Quatatia.IAP.Data;
 using GalsaNia.Quatatia.Leagues.Data;
 using GalsaNia.Quatatia.Modules.Cards;

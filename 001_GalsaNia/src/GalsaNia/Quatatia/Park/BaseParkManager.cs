@@ -36,7 +36,6 @@ using GalsaNia.Quatatia.WebServices.DataTransfer;
 using GalsaNia.Quatatia.Modules.Sound;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using GalsaNia.Core.WebServices.RemoteServices;
 using GalsaNia.Quatatia.Park.Factories;
 
 namespace GalsaNia.Quatatia.Park {

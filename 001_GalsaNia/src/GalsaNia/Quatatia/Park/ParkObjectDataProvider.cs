@@ -35,7 +35,6 @@ using GalsaNia.Quatatia.Widgets.Menu.WarningBox.Messages;
 using GalsaNia.Quatatia.Modules.Tutorial;
 using GalsaNia.Quatatia.Modules.Tutorial.Messages;
 using GalsaNia.Quatatia.User;
-using GalsaNia.Core.WebServices.RemoteServices;
 
 namespace GalsaNia.Quatatia.Park {
 	/// <summary>

@@ -25,7 +25,6 @@ using UnityEngine;
 using UnityEngine.Assertions;
 using GalsaNia.Core.Game.Input;
 using System.Collections;
-using GalsaNia.Core.WebServices.RemoteServices;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Core.Game;
 using GalsaNia.Quatatia.Modules.Cards;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GalsaNia.Core.Utils;
-using GalsaNia.Core.WebServices.RemoteServices;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Tasks;
 using Newtonsoft.Json;

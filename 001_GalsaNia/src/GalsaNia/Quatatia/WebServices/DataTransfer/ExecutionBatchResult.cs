@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GalsaNia.Core.WebServices.RemoteServices;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Cards.DataTransfer;
 using GalsaNia.Quatatia.Modules.NPCs;

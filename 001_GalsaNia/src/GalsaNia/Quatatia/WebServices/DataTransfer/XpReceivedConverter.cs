@@ -1,5 +1,4 @@
 using Galsania.Quatatia.Modules.Cards;
-using GalsaNia.Core.WebServices.RemoteServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

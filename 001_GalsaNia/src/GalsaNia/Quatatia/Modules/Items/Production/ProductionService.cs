@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using GalsaNia.Core.WebServices;
 using kime.upgame.gamedata.VO;
 using GalsaNia.Quatatia.Modules.Items.Production.DataTransfer;
-using GalsaNia.Core.WebServices.RemoteServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using GalsaNia.Quatatia.WebServices;

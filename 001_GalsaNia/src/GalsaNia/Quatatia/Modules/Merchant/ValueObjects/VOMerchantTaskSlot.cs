@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GalsaNia.Core.WebServices.RemoteServices;
 using GalsaNia.Quatatia.Park;
 using Newtonsoft.Json;
 
