@@ -5,6 +5,7 @@ using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.UI;
 using GalsaNia.Core.Utils;
+using GalsaNia.Core.WebServices;
 using GalsaNia.Quatatia.Modules.Achievements.DataTransfer;
 using GalsaNia.Quatatia.Modules.Effects;
 using GalsaNia.Quatatia.Modules.Effects.Messages;

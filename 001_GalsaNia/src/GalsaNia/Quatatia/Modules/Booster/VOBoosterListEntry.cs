@@ -1,4 +1,3 @@
-using GalsaNia.Core.WebServices.Serializable;
 using GalsaNia.Quatatia.Modules.Cards;
 using Newtonsoft.Json;
 

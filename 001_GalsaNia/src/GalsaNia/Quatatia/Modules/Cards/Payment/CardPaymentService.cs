@@ -1,7 +1,6 @@
 using System;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.WebServices;
-using GalsaNia.Core.WebServices.JsonRpc;
 using GalsaNia.Quatatia.WebServices;
 
 namespace GalsaNia.Quatatia.Modules.Cards.Payment

@@ -30,6 +30,7 @@ using Upgame.CommonDomain.Util;
 using VoProductConversion = GalsaNia.Quatatia.WebServices.UpJsonCall<System.Collections.Generic.List<kime.upgame.gamedata.VO.VOProductConversion>>;
 using VoProductionSlot = GalsaNia.Quatatia.WebServices.UpJsonCall<System.Collections.Generic.List<kime.upgame.gamedata.VO.VOProductionSlot>>;
 using GalsaNia.Quatatia.Services;
+using GalsaNia.Core.WebServices;
 using Galsania.Quatatia.Modules.StartData;
 
 namespace GalsaNia.Quatatia.Modules.Items.Production
