@@ -1,0 +1,10 @@
+namespace GalsaNia.Quatatia.Input.ContextMenu
+{
+    /// <summary>
+    /// Gives the title shown in an entity's context menu.
+    /// </summary>
+    public interface IContextMenuNameProvider
+    {
+        string GetName();
+    }
+}
