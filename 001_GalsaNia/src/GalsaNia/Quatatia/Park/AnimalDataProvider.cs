@@ -17,7 +17,6 @@ namespace GalsaNia.Quatatia.Park
     using GalsaNia.Quatatia.Modules.Effects.Messages;
     using GalsaNia.Quatatia.Modules.Items.Products;
     using GalsaNia.Quatatia.Modules.Jobs;
-    using GalsaNia.Quatatia.Modules.Moods;
     using GalsaNia.Quatatia.Modules.Notifications;
     using GalsaNia.Quatatia.Modules.Notifications.Messages;
     using GalsaNia.Quatatia.Modules.Statistics;

@@ -1,7 +1,5 @@
 using UnityEngine;
 using GalsaNia.Core.Application;
-using GalsaNia.Core.Audio;
-using GalsaNia.Core.Game.Entities.Components.Animator;
 
 namespace GalsaNia.Quatatia.Park {
     public interface IAnimator {

@@ -1,5 +1,4 @@
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Quatatia.Input.FloodFill;
 using Galsania.Quatatia.WebServices.Batches;
 using GalsaNia.Quatatia.WebServices.DataTransfer;
 

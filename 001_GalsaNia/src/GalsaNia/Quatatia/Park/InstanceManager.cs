@@ -6,7 +6,6 @@ using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Util;
-using GalsaNia.Quatatia.Core.Game;
 using GalsaNia.Quatatia.Games.FarmMobile;
 using GalsaNia.Quatatia.Modules.Friends.Scripts;
 using GalsaNia.Quatatia.Modules.Paths;

@@ -8,8 +8,6 @@ using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Quatatia.WebServices;
 using GalsaNia.Quatatia.WebServices.DataTransfer;
-using GalsaNia.Core.Audio;
-using GalsaNia.Quatatia.WebRequest;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Core.Application;
 using System.Linq;
@@ -19,16 +17,7 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Park.Plants;
 using UnityEngine;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Modules.Social;
-using JsonFx.Json;
-using GalsaNia.Core.Scripting;
-using GalsaNia.Quatatia.Modules.PendingMessages;
-using GalsaNia.Core.Commands;
-using GalsaNia.Quatatia.Modules.CurrencyExchange;
-using GalsaNia.Quatatia.Tiers;
 using Galsania.Quatatia.Modules.StartData;
-using GalsaNia.Quatatia.Park.Animals;
-using GalsaNia.Quatatia.Wizard;
 using GalsaNia.Quatatia.Modules.Notifications;
 namespace GalsaNia.Quatatia.Park
 {

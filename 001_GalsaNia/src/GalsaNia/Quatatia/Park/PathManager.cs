@@ -10,9 +10,6 @@ using System;
 using System.Collections.Generic;
 using GalsaNia.Quatatia.Modules.Paths;
 using GalsaNia.Quatatia.Park.EntityModules;
-using GalsaNia.Quatatia.Modules.Paths.EntityModules;
-using GalsaNia.Assets.Quatatia.Park.Path;
-using GalsaNia.Assets.Quatatia.Park.Statics;
 namespace GalsaNia.Quatatia.Park
 {
 	/// <summary>

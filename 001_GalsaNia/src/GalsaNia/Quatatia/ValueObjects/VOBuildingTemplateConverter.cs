@@ -1,7 +1,6 @@
 using System;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using GalsaNia.Core;
 using GalsaNia.Core.Util;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Helper;

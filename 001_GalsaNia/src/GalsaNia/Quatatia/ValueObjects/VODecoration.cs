@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using GalsaNia.Core;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.EntityModules;
 

@@ -4,12 +4,8 @@ using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.WebServices.DataTransfer;
 using GalsaNia.Quatatia.Modules.Rewards.DataTransfer;
 using GalsaNia.Quatatia.ValueObjects;
-using Galsania.Assets.Quatatia.Modules.Items.Boosters;
 using Galsania.Assets.Quatatia.Modules.Items.Products;
-using Galsania.Assets.Quatatia.Platform.Web.Services.AssetRegistry;
 using Galsania.Quatatia.Modules.Bulldozer;
-using Galsania.Quatatia.Modules.Cards;
-using Galsania.Quatatia.Modules.ECommerce.Markets;
 using Newtonsoft.Json.Linq;
 
 namespace GalsaNia.Quatatia.WebServices

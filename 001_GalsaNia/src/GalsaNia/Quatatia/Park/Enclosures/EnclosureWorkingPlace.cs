@@ -1,34 +1,17 @@
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Core.Game.EventSystem;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia;
 using GalsaNia.Quatatia.Input.ContextMenu;
-using GalsaNia.Quatatia.Input.Scripts.ContextMenuButton;
-using GalsaNia.Quatatia.Modules.Animation;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Employees.Assignment;
-using GalsaNia.Quatatia.Modules.ErrorFeedback;
 using GalsaNia.Quatatia.Modules.Jobs;
-using GalsaNia.Quatatia.Modules.Messages;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Paths;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Tutorials;
-using GalsaNia.Quatatia.UI;
-using GalsaNia.Quatatia.UI.Hud.Notifications.Types;
-using GalsaNia.Quatatia.UI.Modules.MoneyBar;
-using GalsaNia.Quatatia.UI.Windows;
 using UnityEngine;
 using GalsaNia.Core.Service;
 
-using GalsaNia.Quatatia.Ui.Modules;
-using GalsaNia.Quatatia.Modules.Audio;
-using GalsaNia.Quatatia.Cave;
-using GalsaNia.Quatatia.Cave.Messages;
-using GalsaNia.Quatatia.Buildings;
-using GalsaNia.Core.Game.Motion;
-using GalsaNia.Quatatia.DebugTools;
 
 namespace GalsaNia.Quatatia.Park.Enclosures
 {

@@ -3,12 +3,10 @@ using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Input.ContextMenu;
 using GalsaNia.Quatatia.Input.Scripts;
-using GalsaNia.Quatatia.Input.Scripts.ContextMenuButton;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Trade;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Tutorials;
 using UnityEngine;
 
 namespace GalsaNia.Quatatia.Park.EntityModules

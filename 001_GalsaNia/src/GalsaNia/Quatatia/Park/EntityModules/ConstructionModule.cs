@@ -10,7 +10,6 @@ using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Effects;
 using GalsaNia.Quatatia.Modules.Effects.Messages;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.WebServices.Managers;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Quatatia.Park;

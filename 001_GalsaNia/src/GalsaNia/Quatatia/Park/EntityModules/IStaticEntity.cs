@@ -1,8 +1,5 @@
 using GalsaNia.Core.Game;
-using GalsaNia.Core.Game.Components;
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Core.Game.Entities.Components.Renderer;
-using GalsaNia.Quatatia.Input.FloodFill;
 using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Modules.Tutorial;
 using GalsaNia.Quatatia.Park.EntityModules;

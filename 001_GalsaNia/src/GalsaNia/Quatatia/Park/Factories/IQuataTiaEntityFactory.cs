@@ -1,16 +1,10 @@
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Core.IO;
-using GalsaNia.Quatatia.Input.FloodFill;
 using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Modules.Tutorial;
 using GalsaNia.Quatatia.ValueObjects;
 using UnityEngine;
-using GalsaNia.Debug;
 
-using GalsaNia.Core.Game.Entities.Components.Animator;
-using GalsaNia.Quatatia.WebServices.Batches;
-using Galsania.Quatatia.WebServices.DataTransfer.Outgoing;
 
 namespace GalsaNia.Quatatia.Park.Factories
 {

@@ -1,6 +1,5 @@
 using GalsaNia.Core.WebServices;
 using GalsaNia.Quatatia.Park.Plants;
-using GalsaNia.Quatatia.User.Responses;
 using GalsaNia.Quatatia.WebServices;
 using System;
 

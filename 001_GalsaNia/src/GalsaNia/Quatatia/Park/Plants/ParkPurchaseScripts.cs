@@ -3,7 +3,6 @@ using GalsaNia.Quatatia.Modules.Statistics.Messages;
 using GalsaNia.Quatatia.Modules.Effects;
 using GalsaNia.Quatatia.Modules.Effects.Messages;
 using GalsaNia.Quatatia.Modules.Items.Products;
-using GalsaNia.Quatatia.Modules.Items.Products.Actions;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Items.Products.Scripts;
 using GalsaNia.Quatatia.Payment;
@@ -18,7 +17,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using GalsaNia.Core.Pooling;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Messages;
 

@@ -9,7 +9,6 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Input.Messages;
 using GalsaNia.Quatatia.Input.Scripts;
-using GalsaNia.Quatatia.Messages;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Rewards.Messages;
 using GalsaNia.Quatatia.Park;

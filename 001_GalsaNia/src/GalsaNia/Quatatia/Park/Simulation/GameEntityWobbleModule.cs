@@ -1,7 +1,5 @@
 using GalsaNia.Core.Game.Entities;
 using UnityEngine;
-using Assets.Scripts.ViewModels.EntityViewModels;
-using Assets.Scripts.Input;
 
 namespace GalsaNia.Quatatia.Park.Simulation
 {

@@ -1,6 +1,5 @@
 using System;
 using GalsaNia.Quatatia.Modules.Settings;
-using GalsaNia.Quatatia.Services.Loca;
 using Newtonsoft.Json;
 
 namespace GalsaNia.Quatatia.User.DataTransfer

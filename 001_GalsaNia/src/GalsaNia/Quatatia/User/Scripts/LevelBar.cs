@@ -1,4 +1,3 @@
-using GalsaNia.Quatatia.Services.Loca;
 using UnityEngine;
 using UnityEngine.UI;
 

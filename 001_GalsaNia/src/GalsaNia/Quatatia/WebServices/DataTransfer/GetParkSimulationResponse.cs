@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GalsaNia.Quatatia.Modules.Cards;
-using GalsaNia.Quatatia.Modules.Escort.DataTransfer;
 using GalsaNia.Quatatia.Modules.Rewards;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,4 +1,3 @@
-using Galsania.Quatatia.Modules.Cards;
 using GalsaNia.Core.WebServices.RemoteServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
