@@ -27,7 +27,6 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Tutorial;
 using GalsaNia.Quatatia.Modules.Tutorial.Messages;
 using GalsaNia.Quatatia.User;
-using GalsaNia.Core.WebServices.RemoteServices;
 
 namespace GalsaNia.Quatatia.Park {
 	/// <summary>

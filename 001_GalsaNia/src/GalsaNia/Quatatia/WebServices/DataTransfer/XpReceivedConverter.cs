@@ -1,4 +1,3 @@
-using GalsaNia.Core.WebServices.RemoteServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
