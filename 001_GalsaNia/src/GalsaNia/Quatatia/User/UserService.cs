@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using GalsaNia.Core.WebServices;
+using GalsaNia.Quatatia.WebServices;
 using GalsaNia.Quatatia.Modules.Notifications.DataTransfer;
 using GalsaNia.Quatatia.Modules.Rewards.DataTransfer;
 using GalsaNia.Quatatia.Modules.Statistics;

@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using GalsaNia.Core.Game;
+using GalsaNia.Core.Game.Entities;
+using GalsaNia.Core.Game.Entities.Modules;
+using GalsaNia.Core.Messages;
+using Xunit;
+
+namespace GalsaNia.Tests.Game {
+  public class ParkTests {
+    [Fact]
+    public void SpatialChangesOfAnEntityArePublished() {
+      var bus = new MessageBus();
+      var seen = new List<string>();
+      bus.Subscribe<EntityChangedMessage>(m => seen.Add(m.GetType().Name));
+
+      var entity = new GameEntity();
+      entity.Spatial = new SpatialModule(entity);
+      entity.Spatial.Init(0, 0, new CellSet(0, 0, 2, 1));
+      entity.AddModule(new SpatialStatePublisherModule(bus));
+
+      entity.Spatial.MoveTo(Cell.GetCell(3, 4));
+      entity.Spatial.Flip();
+      entity.Spatial.Reset(3, 4, new CellSet(0, 0, 3, 3));
+      entity.CurrentState = GameEntityState.Moved;
+
+      Assert.Equal(new[] { "EntityMovedMessage", "EntityFlippedMessage", "EntityDeformedMessage", "EntityStateChangedMessage" }, seen);
+    }
+  }
+}
