@@ -3,6 +3,8 @@ using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Entities.Modules;
 using GalsaNia.Core.Messages;
+using GalsaNia.Quatatia.Modules.Tutorial;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace GalsaNia.Tests.Game {
@@ -24,6 +26,16 @@ namespace GalsaNia.Tests.Game {
       entity.CurrentState = GameEntityState.Moved;
 
       Assert.Equal(new[] { "EntityMovedMessage", "EntityFlippedMessage", "EntityDeformedMessage", "EntityStateChangedMessage" }, seen);
+    }
+
+    [Fact]
+    public void CreationConverterFillsTheObjectItCreates() {
+      var json = "[{\"type\":\"step\",\"stepID\":\"s1\",\"fullfilled\":true}, null]";
+      var entries = JsonConvert.DeserializeObject<List<ProgressEntry>>(json, new ProgressListConverter());
+
+      Assert.Equal("s1", entries[0].StepId);
+      Assert.True(entries[0].Fulfilled);
+      Assert.Null(entries[1]);
     }
   }
 }
