@@ -5,10 +5,8 @@ using System.Linq;
 using GalsaNia.Quatatia;
 using GalsaNia.Quatatia.Modules;
 using GalsaNia.Quatatia.Modules.Error;
-using GalsaNia.Quatatia.Services.Logger;
 using Alvario.Modules.Core;
 using UnityEngine;
-using Logger = GalsaNia.Quatatia.Services.Logger.Logger;
 
 namespace Alvario.Modules.Notifications
 {
