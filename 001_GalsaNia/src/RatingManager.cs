@@ -1,5 +1,4 @@
 using GalsaNia.Core.Application;
-using GalsaNia.Core.Application.StateMachines;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia;

@@ -9,7 +9,6 @@ namespace GalsaNia.Quatatia.Input
     using GalsaNia.Core.Game;
     using GalsaNia.Core.Game.Entities;
     using GalsaNia.Core.Game.Input;
-    using GalsaNia.Core.Logging;
     using GalsaNia.Core.Messages;
     using GalsaNia.Core.Service;
     using GalsaNia.Core.Util;
@@ -23,7 +22,6 @@ namespace GalsaNia.Quatatia.Input
     using GalsaNia.Quatatia.Modules.Settings;
     using GalsaNia.Quatatia.Park;
     using UnityEngine;
-    using GalsaNia.Core.LoggingNew;
     using Galsania.Quatatia.WebServices.Batches;
 
     #endregion

@@ -3,7 +3,6 @@ namespace GalsaNia.Quatatia.Park
     using GalsaNia.Core.Game;
     using GalsaNia.Core.Game.Entities;
     using GalsaNia.Core.Game.Entities.Modules;
-    using GalsaNia.Core.Logging;
     using GalsaNia.Core.Messages;
     using GalsaNia.Core.Service;
     using GalsaNia.Quatatia;
