@@ -21,7 +21,7 @@ namespace GalsaNia.Tests.Core {
     }
 
     [Fact]
-    public void HandlerLeavingDuringDeliveryStopsTheOthersItRemoves() {
+    public void HandlerRemovingAnotherDuringDeliveryKeepsTheMessageFromIt() {
       var bus = new MessageBus();
       var seen = new List<string>();
       MessageSubscriptionToken second = null;
