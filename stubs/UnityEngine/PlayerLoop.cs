@@ -15,7 +15,7 @@ namespace UnityEngine {
   ///   while (!PlayerLoop.QuitRequested) PlayerLoop.Frame();   // or PlayerLoop.Run()
   ///   PlayerLoop.Quit();                       // OnApplicationQuit, then OnDisable/OnDestroy of every object
   /// </code>
-  /// One frame: Start of new behaviours, Update, due Invokes, coroutines (null, WaitForSeconds, nested), LateUpdate,
+  /// One frame: Start of new behaviours, Update, due Invokes and tweens, coroutines (null, WaitForSeconds, nested), LateUpdate,
   /// coroutines waiting for WaitForEndOfFrame, then the frame's Destroy calls. <see cref="Time"/> advances each frame.
   /// </summary>
   public static class PlayerLoop {
@@ -60,6 +60,7 @@ namespace UnityEngine {
       StartNew();
       foreach (var mb in Running()) mb.SendEngineMessage("Update");
       RunInvokes();
+      LeanTween.Step();
       foreach (var c in Coroutines.ToList()) if (!c.Done && c.Ready(false) && c.Owner) c.Step();
       foreach (var mb in Running()) mb.SendEngineMessage("LateUpdate");
       foreach (var c in Coroutines.ToList()) if (!c.Done && c.Ready(true) && c.Owner) c.Step();
