@@ -54,6 +54,12 @@ namespace UnityEngine.EventSystems {
     public GameObject pointerDrag { get; set; }
   }
 
+  /// <summary>Finds what a pointer hits; the stand-in has no pointer, so it only holds its priorities.</summary>
+  public abstract class BaseRaycaster : UIBehaviour {
+    public virtual int sortOrderPriority { get { return int.MinValue; } }
+    public virtual int renderOrderPriority { get { return int.MinValue; } }
+  }
+
   /// <summary>The UI's event system: holds the selected object.</summary>
   public class EventSystem : UIBehaviour {
     public static EventSystem current { get; set; }

@@ -252,6 +252,21 @@ namespace UnityEngine {
     public Vector3 GetPoint(float distance) { return origin + direction * distance; }
   }
 
+  public struct Plane {
+    public Plane(Vector3 inNormal, Vector3 inPoint) { normal = inNormal.normalized; distance = -Vector3.Dot(normal, inPoint); }
+    public Vector3 normal { get; set; }
+    public float distance { get; set; }
+
+    /// <summary>Distance along the ray to the plane; false if parallel or behind the ray's origin.</summary>
+    public bool Raycast(Ray ray, out float enter) {
+      float a = Vector3.Dot(ray.direction, normal);
+      float num = -Vector3.Dot(ray.origin, normal) - distance;
+      if (Mathf.Approximately(a, 0f)) { enter = 0f; return false; }
+      enter = num / a;
+      return enter > 0f;
+    }
+  }
+
   public static class Mathf {
     public const float PI = (float)Math.PI;
     public const float Deg2Rad = PI / 180f;

@@ -37,6 +37,11 @@ namespace UnityEngine {
     public Mesh mesh { get; set; } = new Mesh();
   }
 
+  public sealed class MeshCollider : Component {
+    public bool enabled { get; set; } = true;
+    public Mesh sharedMesh { get; set; }
+  }
+
   public sealed class BoxCollider : Component {
     public bool enabled { get; set; } = true;
     public Vector3 center { get; set; }

@@ -5,6 +5,8 @@ using System.IO;
 using System.Text.Json;
 
 namespace UnityEngine {
+  public enum LogType { Error, Assert, Warning, Log, Exception }
+
   /// <summary>Log output to the console.</summary>
   public static class Debug {
     public static bool isDebugBuild { get { return false; } }

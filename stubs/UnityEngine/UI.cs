@@ -226,6 +226,9 @@ namespace UnityEngine.UI {
     public Vector2 normalizedPosition { get; set; }
   }
 
+  public class GraphicRaycaster : BaseRaycaster {
+  }
+
   public abstract class LayoutGroup : UIBehaviour {
     public TextAnchor childAlignment { get; set; }
   }
