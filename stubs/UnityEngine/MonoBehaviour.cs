@@ -199,8 +199,10 @@ namespace UnityEngine {
         }
         if (!moved) {
           _stack.Pop();
-          if (_stack.Count == 0) Finish();
-          continue;
+          if (_stack.Count > 0) continue;
+          Finish();
+          foreach (var waiting in PlayerLoop.Coroutines.Where(c => c.Waiting == this).ToList()) waiting.Step();
+          return;
         }
         if (top.Current is IEnumerator nested) { _stack.Push(nested); continue; }
         Waiting = top.Current;

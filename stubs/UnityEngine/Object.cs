@@ -133,7 +133,7 @@ namespace UnityEngine {
     static void CopyFields(Component src, Component dst, Dictionary<Object, Object> map) {
       for (var t = src.GetType(); t != null && t != typeof(Component); t = t.BaseType)
         foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-          if (f.IsNotSerialized || f.IsInitOnly) continue;
+          if (f.IsNotSerialized || f.IsInitOnly || typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType)) continue;
           f.SetValue(dst, Remap(f.GetValue(src), map));
         }
     }

@@ -108,9 +108,7 @@ namespace UnityEngine.UI {
     public ToggleGroup group {
       get { return _group; }
       set {
-        _group?.Toggles.Remove(this);
         _group = value;
-        if (_group != null && !_group.Toggles.Contains(this)) _group.Toggles.Add(this);
         if (_group != null && _isOn) _group.NotifyToggleOn(this);
       }
     }
@@ -125,8 +123,9 @@ namespace UnityEngine.UI {
     }
   }
 
+  /// <summary>Its toggles are the active, enabled toggles whose group it is.</summary>
   public class ToggleGroup : UIBehaviour {
-    internal readonly List<Toggle> Toggles = new List<Toggle>();
+    internal IEnumerable<Toggle> Toggles { get { return FindObjectsOfType<Toggle>().Where(t => t.group == this); } }
 
     public bool allowSwitchOff { get; set; }
 
