@@ -28,9 +28,8 @@ namespace UnityEngine {
   public class Texture2D : Texture {
     public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
     public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) {
-      this.width = width; this.height = height; format = textureFormat;
+      this.width = width; this.height = height;
     }
-    public TextureFormat format { get; }
 
     Color[] _pixels;
     byte[] _image;

@@ -15,7 +15,6 @@ namespace UnityEngine {
     public Transform transform { get { return _gameObject.transform; } }
     public override string name { get { return _gameObject?.name; } set { if (_gameObject != null) _gameObject.name = value; } }
     public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
-    public bool CompareTag(string tag) { return _gameObject.CompareTag(tag); }
 
     public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
     public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
@@ -73,7 +72,6 @@ namespace UnityEngine {
 
     #region Hierarchy
     public Transform parent { get { return _parent; } set { SetParent(value, true); } }
-    public Transform root { get { return _parent == null ? this : _parent.root; } }
     public int childCount { get { return Children.Count; } }
     public Transform GetChild(int index) { return Children[index]; }
     public IEnumerator GetEnumerator() { return Children.ToList().GetEnumerator(); }
@@ -100,18 +98,6 @@ namespace UnityEngine {
     }
 
     public int GetSiblingIndex() { return _parent == null ? 0 : _parent.Children.IndexOf(this); }
-    public void SetSiblingIndex(int index) {
-      if (_parent == null) return;
-      _parent.Children.Remove(this);
-      _parent.Children.Insert(Math.Max(0, Math.Min(index, _parent.Children.Count)), this);
-    }
-    public void SetAsFirstSibling() { SetSiblingIndex(0); }
-    public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-    public bool IsChildOf(Transform parent) {
-      for (var t = this; t != null; t = t._parent) if (t == parent) return true;
-      return false;
-    }
 
     public void DetachChildren() { foreach (var c in Children.ToList()) c.SetParent(null, true); }
 
@@ -156,10 +142,7 @@ namespace UnityEngine {
     }
     public Vector3 lossyScale { get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); } }
     public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-    public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
     public Vector3 forward { get { return rotation * Vector3.forward; } }
-    public Vector3 up { get { return rotation * Vector3.up; } }
-    public Vector3 right { get { return rotation * Vector3.right; } }
 
     public Vector3 TransformPoint(Vector3 p) {
       var local = localPosition + localRotation * Vector3.Scale(localScale, p);
@@ -171,20 +154,12 @@ namespace UnityEngine {
       var v = Quaternion.Inverse(localRotation) * (inParent - localPosition);
       return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
     }
-    public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-    public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
     public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
     public void Translate(Vector3 translation, Space relativeTo) {
-      position += relativeTo == Space.World ? translation : TransformDirection(translation);
+      position += relativeTo == Space.World ? translation : rotation * translation;
     }
     public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-
-    public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) {
-      var q = Quaternion.Euler(eulers);
-      if (relativeTo == Space.Self) localRotation = localRotation * q;
-      else rotation = q * rotation;
-    }
 
     internal Matrix4x4 WorldToLocalMatrix() {
       var s = lossyScale;
@@ -221,23 +196,5 @@ namespace UnityEngine {
       }
     }
 
-    public void SetSizeWithCurrentAnchors(RectTransform.Axis axis, float size) {
-      var parentRect = parent as RectTransform;
-      var parentSize = parentRect == null ? Vector2.zero : parentRect.rect.size;
-      var d = sizeDelta;
-      if (axis == Axis.Horizontal) d.x = size - (anchorMax.x - anchorMin.x) * parentSize.x;
-      else d.y = size - (anchorMax.y - anchorMin.y) * parentSize.y;
-      sizeDelta = d;
-    }
-
-    public void GetWorldCorners(Vector3[] fourCornersArray) {
-      var r = rect;
-      fourCornersArray[0] = TransformPoint(new Vector3(r.xMin, r.yMin));
-      fourCornersArray[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
-      fourCornersArray[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
-      fourCornersArray[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
-    }
-
-    public enum Axis { Horizontal, Vertical }
   }
 }

@@ -50,7 +50,6 @@ namespace UnityEngine.EventSystems {
     public Vector2 delta { get; set; }
     public GameObject pointerEnter { get; set; }
     public GameObject lastPress { get; set; }
-    public GameObject pointerPress { get; set; }
     public GameObject pointerDrag { get; set; }
   }
 

@@ -68,7 +68,7 @@ namespace UnityEngine {
         return transform;
       }
       foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-        foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+        foreach (var t in new[] { req.m_Type0, req.m_Type1 })
           if (t != null && GetComponent(t) == null) AddComponent(t);
       if (typeof(EventSystems.UIBehaviour).IsAssignableFrom(type) || typeof(Canvas).IsAssignableFrom(type)) UseRectTransform();
       var c = (Component)Activator.CreateInstance(type, true);

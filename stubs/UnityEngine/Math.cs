@@ -9,18 +9,12 @@ namespace UnityEngine {
     public Vector2(float x, float y) { this.x = x; this.y = y; }
 
     public static Vector2 zero { get { return new Vector2(0f, 0f); } }
-    public static Vector2 one { get { return new Vector2(1f, 1f); } }
     public static Vector2 up { get { return new Vector2(0f, 1f); } }
     public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
     public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
     public float sqrMagnitude { get { return x * x + y * y; } }
     public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-
-    public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
-    public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
-    public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-    public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
 
     public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
     public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
@@ -55,10 +49,8 @@ namespace UnityEngine {
     public float sqrMagnitude { get { return x * x + y * y + z * z; } }
     public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 
-    public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
     public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
     public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
-    public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
     public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
     public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
     public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
@@ -200,7 +192,6 @@ namespace UnityEngine {
 
     public bool Contains(Vector2 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
     public bool Contains(Vector3 point) { return Contains((Vector2)point); }
-    public bool Overlaps(Rect other) { return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax; }
 
     public static bool operator ==(Rect a, Rect b) { return a.Equals(b); }
     public static bool operator !=(Rect a, Rect b) { return !a.Equals(b); }
@@ -271,23 +262,15 @@ namespace UnityEngine {
     public const float PI = (float)Math.PI;
     public const float Deg2Rad = PI / 180f;
     public const float Rad2Deg = 180f / PI;
-    public const float Infinity = float.PositiveInfinity;
     public const float Epsilon = float.Epsilon;
 
     public static float Abs(float f) { return Math.Abs(f); }
     public static int Abs(int v) { return Math.Abs(v); }
     public static float Min(float a, float b) { return a < b ? a : b; }
-    public static float Min(params float[] values) { float m = values[0]; foreach (var v in values) m = Min(m, v); return m; }
     public static int Min(int a, int b) { return a < b ? a : b; }
-    public static int Min(params int[] values) { int m = values[0]; foreach (var v in values) m = Min(m, v); return m; }
     public static float Max(float a, float b) { return a > b ? a : b; }
-    public static float Max(params float[] values) { float m = values[0]; foreach (var v in values) m = Max(m, v); return m; }
     public static int Max(int a, int b) { return a > b ? a : b; }
-    public static int Max(params int[] values) { int m = values[0]; foreach (var v in values) m = Max(m, v); return m; }
     public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-    public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-    public static float Sin(float f) { return (float)Math.Sin(f); }
-    public static float Cos(float f) { return (float)Math.Cos(f); }
     public static float Floor(float f) { return (float)Math.Floor(f); }
     public static float Ceil(float f) { return (float)Math.Ceiling(f); }
     /// <summary>Rounds halves to even, as Unity does.</summary>
@@ -295,12 +278,10 @@ namespace UnityEngine {
     public static int FloorToInt(float f) { return (int)Math.Floor(f); }
     public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
     public static int RoundToInt(float f) { return (int)Math.Round(f); }
-    public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
     public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
     public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
     public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
     public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-    public static float InverseLerp(float a, float b, float value) { return a != b ? Clamp01((value - a) / (b - a)) : 0f; }
     public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
     public static bool Approximately(float a, float b) {
       return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
@@ -314,9 +295,7 @@ namespace UnityEngine {
 
   /// <summary>Random numbers: Range(int, int) excludes the maximum, Range(float, float) includes it.</summary>
   public static class Random {
-    static System.Random _random = new System.Random();
-
-    public static void InitState(int seed) { _random = new System.Random(seed); }
+    static readonly System.Random _random = new System.Random();
 
     public static int Range(int min, int max) { return max <= min ? min : _random.Next(min, max); }
     public static float Range(float min, float max) { return min + (float)_random.NextDouble() * (max - min); }

@@ -146,7 +146,6 @@ namespace UnityEngine {
 
     public void CancelInvoke() { PlayerLoop.Invokes.RemoveAll(i => i.Owner == this); }
     public void CancelInvoke(string methodName) { PlayerLoop.Invokes.RemoveAll(i => i.Owner == this && i.Method == methodName); }
-    public bool IsInvoking(string methodName) { return PlayerLoop.Invokes.Any(i => i.Owner == this && i.Method == methodName); }
     #endregion
   }
 

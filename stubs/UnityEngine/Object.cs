@@ -13,7 +13,6 @@ namespace UnityEngine {
     internal bool _destroyed;
 
     public virtual string name { get; set; }
-    public HideFlags hideFlags { get; set; }
 
     public int GetInstanceID() { return _id; }
 
@@ -37,16 +36,12 @@ namespace UnityEngine {
       PlayerLoop.QueueDestroy(obj, t);
     }
 
-    public static void DestroyImmediate(Object obj) { DestroyNow(obj); }
-
     internal static void DestroyNow(Object obj) {
       if (!IsAlive(obj)) return;
       if (obj is GameObject go) go.DestroyHierarchy();
       else if (obj is Component c) c.DestroyComponent();
       else obj._destroyed = true;
     }
-
-    public static void DontDestroyOnLoad(Object target) { }
     #endregion
 
     #region Find
@@ -154,9 +149,6 @@ namespace UnityEngine {
     }
     #endregion
   }
-
-  [Flags]
-  public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 
   public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 }

@@ -49,11 +49,11 @@ namespace UnityEngine {
     /// <summary>Runs one frame; the frame's time is the real time passed since the previous frame.</summary>
     public static void Frame() {
       double now = Clock.Elapsed.TotalSeconds;
-      float delta = _lastFrameAt == 0 ? 0.02f : (float)Math.Min(now - _lastFrameAt, Time.maximumDeltaTime);
+      float delta = _lastFrameAt == 0 ? 0.02f : (float)Math.Min(now - _lastFrameAt, 1.0 / 3);
       Frame(delta);
     }
 
-    /// <summary>Runs one frame of the given length in seconds (unscaled).</summary>
+    /// <summary>Runs one frame of the given length in seconds.</summary>
     public static void Frame(float deltaTime) {
       _lastFrameAt = Clock.Elapsed.TotalSeconds;
       Time.Advance(deltaTime);
@@ -125,17 +125,13 @@ namespace UnityEngine {
   public static class Time {
     public static float time { get; private set; }
     public static float deltaTime { get; private set; }
-    public static float unscaledDeltaTime { get; private set; }
     public static float smoothDeltaTime { get; private set; }
-    public static float timeScale { get; set; } = 1f;
-    public static float maximumDeltaTime { get; set; } = 1f / 3f;
     public static int frameCount { get; private set; }
     public static float realtimeSinceStartup { get { return PlayerLoop.RealTime; } }
 
-    internal static void Advance(float unscaledDelta) {
+    internal static void Advance(float delta) {
       frameCount++;
-      unscaledDeltaTime = unscaledDelta;
-      deltaTime = unscaledDelta * timeScale;
+      deltaTime = delta;
       smoothDeltaTime = frameCount == 1 ? deltaTime : smoothDeltaTime + (deltaTime - smoothDeltaTime) * 0.2f;
       time += deltaTime;
     }

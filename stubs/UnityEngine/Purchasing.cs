@@ -16,9 +16,8 @@ namespace UnityEngine.Purchasing {
   }
 
   public class ProductDefinition {
-    public ProductDefinition(string id, ProductType type) { this.id = id; storeSpecificId = id; this.type = type; }
+    public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
     public string id { get; }
-    public string storeSpecificId { get; }
     public ProductType type { get; }
   }
 
@@ -26,17 +25,12 @@ namespace UnityEngine.Purchasing {
   public class ProductMetadata {
     public decimal localizedPrice { get; } = 0m;
     public string isoCurrencyCode { get; } = "";
-    public string localizedPriceString { get { return localizedPrice.ToString("0.00"); } }
-    public string localizedTitle { get; } = "";
-    public string localizedDescription { get; } = "";
   }
 
   public class Product {
     internal Product(ProductDefinition definition) { this.definition = definition; }
     public ProductDefinition definition { get; }
     public ProductMetadata metadata { get; } = new ProductMetadata();
-    public bool availableToPurchase { get { return true; } }
-    public bool hasReceipt { get { return receipt != null; } }
     public string receipt { get; internal set; }
     public string transactionID { get; internal set; }
   }

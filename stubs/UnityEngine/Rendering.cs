@@ -63,7 +63,7 @@ namespace UnityEngine {
     /// <summary>The first enabled camera tagged "MainCamera".</summary>
     public static Camera main {
       get {
-        foreach (var c in FindObjectsOfType<Camera>()) if (c.CompareTag("MainCamera")) return c;
+        foreach (var c in FindObjectsOfType<Camera>()) if (c.gameObject.CompareTag("MainCamera")) return c;
         return null;
       }
     }
@@ -122,7 +122,6 @@ namespace UnityEngine {
   public sealed class CanvasRenderer : Component {
     float _alpha = 1f;
     public void SetAlpha(float alpha) { _alpha = alpha; }
-    public float GetAlpha() { return _alpha; }
   }
 
   /// <summary>Emits nothing: it is alive while playing.</summary>

@@ -13,7 +13,6 @@ namespace UnityEngine {
 
     public static void Log(object message) { Console.WriteLine(message); }
     public static void Log(object message, Object context) { Log(message); }
-    public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
     public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
     public static void LogWarning(object message, Object context) { LogWarning(message); }
     public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
@@ -55,16 +54,11 @@ namespace UnityEngine {
 
     public static bool HasKey(string key) { return Values.ContainsKey(key); }
     public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-    public static void DeleteAll() { Values.Clear(); Save(); }
 
     public static void SetInt(string key, int value) { Values[key] = value; Save(); }
-    public static void SetFloat(string key, float value) { Values[key] = value; Save(); }
     public static void SetString(string key, string value) { Values[key] = value; Save(); }
 
     public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
-    public static float GetFloat(string key, float defaultValue = 0f) {
-      return Values.TryGetValue(key, out var v) ? v is float f ? f : v is int i ? i : defaultValue : defaultValue;
-    }
     public static string GetString(string key, string defaultValue = "") {
       return Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
     }

@@ -13,7 +13,6 @@ namespace UnityEngine.UI {
   public abstract class Graphic : UIBehaviour {
     public virtual Color color { get; set; } = Color.white;
     public virtual Material material { get; set; }
-    public bool raycastTarget { get; set; } = true;
     public RectTransform rectTransform { get { return (RectTransform)transform; } }
     public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
     public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); } }
@@ -53,18 +52,9 @@ namespace UnityEngine.UI {
     }
   }
 
-  public struct Navigation {
-    [Flags]
-    public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
-    public Mode mode { get; set; }
-    public static Navigation defaultNavigation { get { return new Navigation { mode = Mode.Automatic }; } }
-  }
-
   /// <summary>A UI element the user can operate when interactable.</summary>
   public class Selectable : UIBehaviour {
     public bool interactable { get; set; } = true;
-    public Navigation navigation { get; set; } = Navigation.defaultNavigation;
-    public Graphic targetGraphic { get; set; }
 
     /// <summary>Makes this the event system's selected object.</summary>
     public virtual void Select() { EventSystem.current?.SetSelectedGameObject(gameObject); }
@@ -141,37 +131,16 @@ namespace UnityEngine.UI {
     }
 
     public bool AnyTogglesOn() { return Toggles.Any(t => t.isOn); }
-    public IEnumerable<Toggle> ActiveToggles() { return Toggles.Where(t => t.isOn); }
   }
 
-  /// <summary>A text entry field; setting text raises onValueChanged.</summary>
+  /// <summary>A text entry field: holds its text and placeholder.</summary>
   public class InputField : Selectable {
-    public class SubmitEvent : UnityEvent<string> { }
-    public class OnChangeEvent : UnityEvent<string> { }
-
-    string _text = "";
-
-    public Graphic placeholder { get; set; }
-    public Text textComponent { get; set; }
     public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
 
-    public int characterLimit { get; set; }
+    public string text { get; set; } = "";
+    public Graphic placeholder { get; set; }
     /// <summary>Kept; typed characters are not checked (there is no typing).</summary>
     public CharacterValidation characterValidation { get; set; }
-    public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-    public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-
-    public string text {
-      get { return _text; }
-      set {
-        var v = value ?? "";
-        if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
-        if (v == _text) return;
-        _text = v;
-        if (textComponent != null) textComponent.text = v;
-        onValueChanged.Invoke(v);
-      }
-    }
   }
 
   /// <summary>A value between minValue and maxValue (whole numbers if set); a change raises onValueChanged.</summary>
@@ -220,36 +189,26 @@ namespace UnityEngine.UI {
   public class ScrollRect : UIBehaviour {
     public RectTransform content { get; set; }
     public Vector2 velocity { get; set; }
-    public bool horizontal { get; set; } = true;
-    public bool vertical { get; set; } = true;
-    public Vector2 normalizedPosition { get; set; }
   }
 
   public class GraphicRaycaster : BaseRaycaster {
   }
 
+  /// <summary>Lays out its children: nothing is drawn, so nothing is laid out.</summary>
   public abstract class LayoutGroup : UIBehaviour {
-    public TextAnchor childAlignment { get; set; }
   }
 
-  public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup {
-    public float spacing { get; set; }
+  public class HorizontalLayoutGroup : LayoutGroup {
   }
 
-  public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup {
-  }
-
-  public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup {
+  public class VerticalLayoutGroup : LayoutGroup {
   }
 
   public class GridLayoutGroup : LayoutGroup {
-    public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
-    public Vector2 spacing { get; set; }
   }
 
   public class AspectRatioFitter : UIBehaviour {
     public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
     public AspectMode aspectMode { get; set; }
-    public float aspectRatio { get; set; } = 1f;
   }
 }
