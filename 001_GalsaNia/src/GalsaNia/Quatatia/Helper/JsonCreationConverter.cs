@@ -5,9 +5,8 @@ using Newtonsoft.Json.Linq;
 namespace GalsaNia.Quatatia.Helper
 {
     /// <summary>
-    /// Reads a JSON object into an instance that the subclass creates from the object's fields,
-    /// then fills that instance's members from the same object. Writing uses the default
-    /// serialization.
+    /// Reads a JSON object into the instance that Create picks from the object's content, then
+    /// fills that instance from the same object. Writing is left to the serializer's default.
     /// </summary>
     public abstract class JsonCreationConverter<T> : JsonConverter
     {
@@ -23,17 +22,16 @@ namespace GalsaNia.Quatatia.Helper
             get { return false; }
         }
 
-        /// <summary>
-        /// A null token reads as null; a Create result of null is returned without filling.
-        /// </summary>
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
             if (reader.TokenType == JsonToken.Null)
             {
                 return null;
             }
+
             JObject jObject = JObject.Load(reader);
             T target = Create(objectType, jObject);
+            // Create may answer null (no object for this content); then there is nothing to fill.
             if (target != null)
             {
                 serializer.Populate(jObject.CreateReader(), target);

@@ -1,7 +1,7 @@
 namespace GalsaNia.Quatatia.Input.ContextMenu
 {
     /// <summary>
-    /// Gives the title shown in an entity's context menu.
+    /// Gives the name a context menu shows for its entity.
     /// </summary>
     public interface IContextMenuNameProvider
     {
