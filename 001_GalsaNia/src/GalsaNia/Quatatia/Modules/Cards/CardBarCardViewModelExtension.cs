@@ -97,7 +97,7 @@ namespace GalsaNia.Quatatia.Modules.Cards
 
 		private bool _pointerExited = true;
 
-		private SwipeListDragSwitch _switch;
+		private Scripts.SwipeListDragControle _switch;
 
 		private ITutorialManager _tutorial;
 

@@ -3,12 +3,6 @@ using GalsaNia.Quatatia.Payment;
 
 namespace GalsaNia.Quatatia.Modules.Customers
 {
-    public enum CustomerGender
-    {
-        Male,
-        Female
-    }
-
     /// <summary>
     /// Price and xp are read from the slot, so they follow the task the slot holds.
     /// </summary>

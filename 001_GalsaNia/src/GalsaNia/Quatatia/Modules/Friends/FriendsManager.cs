@@ -673,8 +673,7 @@ namespace GalsaNia.Quatatia.Modules.Friends
             if (_friendVisit != null)
             {
                 _friendVisit.OnReturn -= OnFriendVisitReturn;
-                // This line adds the job handler instead of removing it.
-                _friendVisit.OnJobDone += OnFriendJobDone;
+                _friendVisit.OnJobDone -= OnFriendJobDone;
                 _friendVisit = null;
             }
         }

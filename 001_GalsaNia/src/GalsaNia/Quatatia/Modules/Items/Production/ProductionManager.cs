@@ -303,7 +303,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Production
             // pending. The price is computed by the slot from the configured fee option.
             if (slot.CompletionTime != null && slot.CompletionTime.GetRemainingSeconds() > 0 && !slot.WaitForServer)
             {
-                BuyOptionOld selectedOption = _paymentManager.GetBuyOption("finish_production_fee");
+                IPrice selectedOption = _paymentManager.GetBuyOption("finish_production_fee");
                 var request = new BuyFinishProductionRequest(slot.GetAcceleratePrice(selectedOption), slot, _paymentService, string.Empty);
 
                 _paymentManager.ExecuteRequest(request);
