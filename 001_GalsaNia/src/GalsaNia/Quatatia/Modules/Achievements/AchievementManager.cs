@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
-using GalsaNia.Core.UI;
 using GalsaNia.Core.Utils;
 using GalsaNia.Core.WebServices;
 using GalsaNia.Quatatia.Modules.Achievements.DataTransfer;

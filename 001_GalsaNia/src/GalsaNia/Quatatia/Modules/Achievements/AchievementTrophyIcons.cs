@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GalsaNia.Core.Utils;
-using GalsaNia.Quatatia.DataTransfer;
 using UnityEngine;
 
 namespace GalsaNia.Quatatia.Modules.Achievements

@@ -1,9 +1,4 @@
 using System;
-using GalsaNia.Quatatia.Game.Stamina.API;
-using GalsaNia.Quatatia.Game.Energy;
-using GalsaNia.Quatatia.Game.Balance;
-using GalsaNia.Quatatia.Game.Level;
-using GalsaNia.Quatatia.Game.Event.API.Serialization;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Modules.Booster;
 using Newtonsoft.Json;

@@ -1,7 +1,6 @@
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,7 +4,6 @@ using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Notifications.Scripts;
 using GalsaNia.Core.Game.Entities;
-using Assets.Quatatia.Scripts.Park;
 
 namespace GalsaNia.Quatatia.Modules.Customers
 {

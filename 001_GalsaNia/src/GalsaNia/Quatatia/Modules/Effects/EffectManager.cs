@@ -7,25 +7,16 @@ using GalsaNia.Core.Utils;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Messages;
-using GalsaNia.Quatatia.Modules.Areas;
-using GalsaNia.Quatatia.Modules.Decoration;
-using GalsaNia.Quatatia.Modules.Main;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Settings.Messages;
-using GalsaNia.Quatatia.Modules.Shops.Messages;
-using GalsaNia.Quatatia.Modules.Shops;
 using GalsaNia.Quatatia.Modules.Sound;
-using GalsaNia.Quatatia.Modules.Windows.Messages;
 using GalsaNia.Quatatia.Modules.Effects.Interfaces;
 using GalsaNia.Quatatia.Modules.Effects.Messages;
-using GalsaNia.Quatatia.Modules.Buildings;
-using GalsaNia.Quatatia.Modules.Enclosures;
 using GalsaNia.Quatatia.Modules.Cards;
-using GalsaNia.Quatatia.Modules.Comics.Messages;
 using GalsaNia.Quatatia.Modules.Windows.Scripts;
 using GalsaNia.Quatatia.Modules.Pins;
-using GalsaNia.Quatatia.Modules.Animals.Messages;
 using GalsaNia.Quatatia.Modules.Friends.Messages;
+using GalsaNia.Core.Messages;
 
 
 namespace GalsaNia.Quatatia.Modules.Effects

@@ -1,6 +1,5 @@
 using System;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Serialization.Converters;
 using GalsaNia.Core.Messages;
 using UnityEngine;
 using GalsaNia.Quatatia.Modules.Cards;

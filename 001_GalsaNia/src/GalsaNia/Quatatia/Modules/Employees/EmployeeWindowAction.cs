@@ -1,5 +1,4 @@
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Core.Game.Front;
 using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Quatatia.Park;
 using UnityEngine;

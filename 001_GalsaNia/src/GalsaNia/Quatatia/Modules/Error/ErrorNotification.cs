@@ -1,7 +1,4 @@
-using Ionic.Zlib;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Command;
-using GalsaNia.Quatatia.Modules.Menu.Pois;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Services;

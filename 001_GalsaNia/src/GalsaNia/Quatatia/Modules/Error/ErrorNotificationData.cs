@@ -1,12 +1,9 @@
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Command;
-using GalsaNia.Quatatia.Modules.Menu.Pois;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Services;
 using UnityEngine;
 using UnityEngine.UI;
-using Ionic.Zlib;
 
 namespace GalsaNia.Quatatia.Modules.Error
 {

@@ -1,5 +1,4 @@
 using GalsaNia.Quatatia.Modules.Notifications;
-using GalsaNia.Quatatia.Services.Loca;
 using UnityEngine;
 
 namespace GalsaNia.Quatatia.Modules.Error

@@ -1,5 +1,4 @@
 using GalsaNia.Core.Messages;
-using GalsaNia.Core.Utilities.IOC;
 using GalsaNia.Core.WebServices;
 using GalsaNia.Quatatia.Modules.Highscores.DataTransfer;
 using GalsaNia.Quatatia.WebServices;

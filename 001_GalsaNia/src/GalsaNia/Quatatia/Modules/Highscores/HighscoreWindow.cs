@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.Intranda.Auth;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Achievements.Scripts;
 using GalsaNia.Quatatia.Modules.Highscores.DataTransfer;
-using GalsaNia.Quatatia.Modules.Highscores.DataTransfer.Level;
 using GalsaNia.Quatatia.Modules.Highscores.Messages;
 using GalsaNia.Quatatia.Modules.Highscores.Scripts;
 using GalsaNia.Quatatia.Modules.Statistics.Scripts;
@@ -13,6 +11,7 @@ using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.User;
 using UnityEngine;
 using UnityEngine.UI;
+using GalsaNia.Core.Messages;
 
 
 namespace GalsaNia.Quatatia.Modules.Highscores
@@ -195,7 +194,7 @@ namespace GalsaNia.Quatatia.Modules.Highscores
         {
             if (t.isOn)
             {
-                _bus.Publish(new Windows.Messages.Navigate(this, typeof(StatisticsWindow), NavigateAction.Show));
+                _bus.Publish(new Navigate(this, typeof(StatisticsWindow), NavigateAction.Show));
             }
         }
         
@@ -203,7 +202,7 @@ namespace GalsaNia.Quatatia.Modules.Highscores
         {
             if (t.isOn)
             {
-                _bus.Publish(new Windows.Messages.Navigate(this, typeof(AchievementWindow), NavigateAction.Show));
+                _bus.Publish(new Navigate(this, typeof(AchievementWindow), NavigateAction.Show));
             }
         }
 

@@ -1,10 +1,8 @@
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Highscores;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
-using GalsaNia.Quatatia.Modules.Pet.Messages;
 using GalsaNia.Quatatia.Modules.Tutorial;
 using GalsaNia.Quatatia.Modules.Windows;
-using GalsaNia.Quatatia.Modules.Windows.Messages;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -8,7 +8,6 @@ using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Quatatia.Services;
 using Galsania.Quatatia.Modules.Achievements.Messages;
-using GalsaNia.Quatatia.Modules.Navigation.Messages;
 using UnityEngine;
 using UnityEngine.UI;
 

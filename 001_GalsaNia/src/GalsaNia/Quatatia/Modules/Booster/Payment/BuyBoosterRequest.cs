@@ -1,14 +1,11 @@
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Core.WebServices;
 using System;
-using GalsaNia.Quatatia.Modules.Boosters.Scripts;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Modules.Booster.Messages;
 using GalsaNia.Quatatia.Payment.Requests;
 using GalsaNia.Quatatia.Payment.Messages;
-using GalsaNia.Quatatia.Modules.Messaging.Messages;
 using GalsaNia.Quatatia.Modules.Notifications;
-using GalsaNia.Quatatia.Game.Quest.API.Serializable;
 
 namespace GalsaNia.Quatatia.Modules.Booster.Payment
 {

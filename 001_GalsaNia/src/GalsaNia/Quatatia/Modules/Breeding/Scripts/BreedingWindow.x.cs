@@ -8,13 +8,11 @@ using GalsaNia.Quatatia.Modules.Animals.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Scripts;
 using GalsaNia.Quatatia.Modules.Windows;
-using GalsaNia.Quatatia.Modules.Windows.Administration;
 using GalsaNia.Quatatia.Payment.Messages;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.ValueObjects;
-using Galsania.Quatatia.Payment.Products;
 using GalsaNia.Quatatia.Modules.Breeding.Payment;
 
 namespace GalsaNia.Quatatia.Modules.Breeding.Scripts

@@ -1,5 +1,4 @@
 using GalsaNia.Quatatia.Modules.Cards;
-using GalsaNia.Quatatia.Modules.Filtering.Scripts;
 using UnityEngine;
 
 namespace GalsaNia.Quatatia.Modules.CardParts.Scripts

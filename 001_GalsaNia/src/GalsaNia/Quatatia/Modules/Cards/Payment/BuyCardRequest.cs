@@ -1,7 +1,6 @@
 using GalsaNia.Quatatia.Modules.Sound;
 using GalsaNia.Quatatia.Payment.Requests;
 using GalsaNia.Quatatia.WebServices;
-using Stores;
 using UnityEngine;
 using UnityEngine.Purchasing;
 

@@ -3,7 +3,6 @@ using GalsaNia.Quatatia.Modules.Notifications.Scripts;
 using GalsaNia.Quatatia.Modules.Sound;
 using GalsaNia.Quatatia.Modules.Tutorial;
 using GalsaNia.Quatatia.Payment;
-using UniExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 

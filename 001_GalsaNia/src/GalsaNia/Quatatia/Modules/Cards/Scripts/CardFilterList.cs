@@ -1,11 +1,8 @@
-using GalsaNia.Core.Debug;
 using GalsaNia.Quatatia.Modules.Cards.Messages;
 using UnityEngine;
 using GalsaNia.Core.Service;
 using UnityEngine.UI;
 using GalsaNia.Core.Messages;
-using GalsaNia.Quatatia.Windows;
-using GalsaNia.Quatatia.Windows.Messages;
 
 namespace GalsaNia.Quatatia.Modules.Cards.Scripts
 {

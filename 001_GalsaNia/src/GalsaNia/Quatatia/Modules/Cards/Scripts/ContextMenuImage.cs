@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using GalsaNia.Quatatia.Core.Scripts;
-using GalsaNia.Quatatia.Core.Scripts.Types;
-using GalsaNia.Quatatia.Core.Scripts.Utils;
 
 namespace GalsaNia.Quatatia.Modules.Cards.Scripts
 {

@@ -5,9 +5,6 @@ using UnityEngine.UI;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Payment;
-using GalsaNia.Quatatia.UI;
-using GalsaNia.Quatatia.Modules.Audio;
-using GalsaNia.Quatatia.Modules.Objectives.Messages;
 using GalsaNia.Quatatia.Modules.Notifications.Scripts;
 
 namespace GalsaNia.Quatatia.Modules.Cards.Scripts {

@@ -4,12 +4,8 @@ using GalsaNia.Core.Service;
 using UnityEngine;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Modules.Notifications;
-using GalsaNia.Quatatia.Modules.Menu.Pois;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Command;
-using GalsaNia.Core.Game.Commands;
 using GalsaNia.Core.Messages;
-using GalsaNia.Quatatia.Modules.Pois;
 
 namespace GalsaNia.Quatatia.Modules.Employees.Scripts
 {

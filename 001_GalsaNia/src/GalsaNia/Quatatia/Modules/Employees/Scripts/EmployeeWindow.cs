@@ -1,8 +1,6 @@
 using GalsaNia.Core;
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Core.Game.Front;
 using GalsaNia.Core.Game.Input;
-using GalsaNia.Core.Game.Object;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Cards;
@@ -13,11 +11,9 @@ using GalsaNia.Quatatia.Modules.Employees.Payment;
 using GalsaNia.Quatatia.Modules.Employees.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Production;
 using GalsaNia.Quatatia.Modules.Items.Production.Scripts;
-using GalsaNia.Quatatia.Modules.Menu.Pois;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Windows;
-using GalsaNia.Quatatia.Money;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Payment.Messages;
 using GalsaNia.Quatatia.Services;
@@ -26,6 +22,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using GalsaNia.Core.Messages;
 
 namespace GalsaNia.Quatatia.Modules.Employees.Scripts
 {

@@ -1,6 +1,5 @@
 using GalsaNia.Quatatia.CardParts;
 using GalsaNia.Quatatia.Modules.Booster;
-using GalsaNia.Quatatia.Modules.CardSupply;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Friends.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications.Scripts;

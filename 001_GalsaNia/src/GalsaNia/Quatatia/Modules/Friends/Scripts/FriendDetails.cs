@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using GalsaNia.Core.Messaging;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Friends.Messages;
 using GalsaNia.Quatatia.Modules.Settings.Scripts;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using Logger = GalsaNia.Core.Utils.Logger;

@@ -1,12 +1,9 @@
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Localization;
 using GalsaNia.Quatatia.Modules.Friends;
 using GalsaNia.Quatatia.Modules.Friends.Backend;
 using GalsaNia.Quatatia.Modules.Friends.Messages;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Services.Sfs;
 using GalsaNia.Quatatia.User;
-using SimpleJSON;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Localization;
 using UnityEngine.UI;
 using Galsania.Quatatia.Modules.Friends.Scripts;
 using GalsaNia.Quatatia.Modules.Friends;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using GalsaNia.Core.Game;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Park.Overheads;
 using UnityEngine;
 
 namespace GalsaNia.Quatatia.Modules.Items.Production

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GalsaNia.Core.WebServices;
-using kime.upgame.gamedata.VO;
 using GalsaNia.Quatatia.Modules.Items.Production.DataTransfer;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

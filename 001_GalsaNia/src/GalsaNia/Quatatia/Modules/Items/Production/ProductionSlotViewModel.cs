@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Modules.Collections;
-using GalsaNia.Quatatia.Modules.Items.Production.Messages;
 using GalsaNia.Quatatia.Modules.Items.Production.Payment;
 using GalsaNia.Quatatia.Modules.Items.Production.Scripts;
-using GalsaNia.Quatatia.Modules.Reward.VO;
 using GalsaNia.Quatatia.Modules.Tutorial;
 using GalsaNia.Quatatia.Modules.Tutorial.Scripts;
 using GalsaNia.Quatatia.Modules.Upgrades;

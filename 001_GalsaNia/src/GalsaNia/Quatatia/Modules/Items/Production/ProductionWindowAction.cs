@@ -1,5 +1,4 @@
 using GalsaNia.Quatatia.Modules.Windows;
-using GalsaNia.Quatatia.Modules.Modals;
 using GalsaNia.Quatatia.Modules.Tutorial;
 
 namespace GalsaNia.Quatatia.Modules.Items.Production

@@ -1,14 +1,8 @@
 using System;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Helper.Json;
-using GalsaNia.Quatatia.Modules.Items.Load;
-using GalsaNia.Quatatia.Packages;
-using GalsaNia.Quatatia.Packages.Json;
-using GalsaNia.Quatatia.Packages.ModelRestore;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.UI.ViewModels.Binding;
 using Newtonsoft.Json;
 namespace GalsaNia.Quatatia.Modules.Items.Production
 {

@@ -1,7 +1,5 @@
-using GalsaNia.Quatatia.Packages.ModelRestore;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.UI.ViewModels.Binding;
 using Newtonsoft.Json;
 
 namespace GalsaNia.Quatatia.Modules.Items.Production

@@ -1,5 +1,4 @@
 using GalsaNia.Core.WebServices;
-using GalsaNia.Quatatia.Graphics;
 using GalsaNia.Quatatia.WebServices;
 
 using GalsaNia.Quatatia.Modules.Items.Products.DataTransfer;

@@ -1,5 +1,4 @@
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Setup.Assets;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using GalsaNia.Quatatia.Modules.Cards.Scripts;
 using GalsaNia.Quatatia.Park;
-using Quatatia.Modules.Windows.ChooseItem;
 using UnityEngine;
 using UnityEngine.UI;
 

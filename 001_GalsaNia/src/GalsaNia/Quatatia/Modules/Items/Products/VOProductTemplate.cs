@@ -1,6 +1,5 @@
 using GalsaNia.Quatatia.Services;
 using Newtonsoft.Json;
-using GalsaNia.Core.Json;
 using GalsaNia.Quatatia.Payment;
 
 namespace GalsaNia.Quatatia.Modules.Items.Products

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using GalsaNia.Core.Json;
 
 namespace GalsaNia.Quatatia.Modules.Items.Products
 {

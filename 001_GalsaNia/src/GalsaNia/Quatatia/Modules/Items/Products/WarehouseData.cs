@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using GalsaNia.Quatatia.Schema;
-using GalsaNia.Quatatia.Model;
 
 using System.Linq;
 using Newtonsoft.Json;

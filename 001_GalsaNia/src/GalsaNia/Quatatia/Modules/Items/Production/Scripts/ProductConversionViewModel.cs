@@ -2,7 +2,6 @@ using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Items.Products.Scripts;
 using UnityEngine;
-using GalsaNia.UI.ViewModels;
 using GalsaNia.Quatatia.Payment.Scripts;
 
 namespace GalsaNia.Quatatia.Modules.Items.Production.Scripts

@@ -1,8 +1,5 @@
-using GalsaNia.Core.Events;
 using GalsaNia.Scripts.UI;
 using GalsaNia.Quatatia.Input.DragDrop;
-using GalsaNia.Quatatia.Manager.Net.Request;
-using GalsaNia.UI.ViewModels;
 using UnityEngine;
 using UnityEngine.UI;
 

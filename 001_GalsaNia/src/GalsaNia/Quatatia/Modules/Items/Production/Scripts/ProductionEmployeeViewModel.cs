@@ -1,7 +1,6 @@
 using GalsaNia.Quatatia.Modules.Cards.Scripts;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.User;
-using GalsaNia.UI.ViewModels;
 using UnityEngine;
 using UnityEngine.UI;
 

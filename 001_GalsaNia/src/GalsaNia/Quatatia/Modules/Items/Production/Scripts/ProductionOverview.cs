@@ -10,14 +10,13 @@ using GalsaNia.Quatatia.Payment.Messages;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.ValueObjects;
 using GalsaNia.Quatatia.Modules.Cards;
-using GalsaNia.Quatatia.Modules.Missions;
-using GalsaNia.Quatatia.Modules.Missions.Messages;
 using GalsaNia.Quatatia.Modules.Trade;
 using GalsaNia.Quatatia.Park;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using GalsaNia.Core.Messages;
 using IPrice = GalsaNia.Quatatia.Payment.IPrice;
 
 namespace GalsaNia.Quatatia.Modules.Items.Production.Scripts

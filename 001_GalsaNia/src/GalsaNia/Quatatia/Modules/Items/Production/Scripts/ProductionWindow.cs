@@ -1,17 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.Core.Events;
 using GalsaNia.Core.Utils;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.ModulesLobby.Building.Messages;
 using GalsaNia.Quatatia.Modules.Items.Production.Scripts;
 using GalsaNia.Quatatia.Modules.Tutorial.Messages;
 using GalsaNia.Quatatia.Modules.Upgrades.Scripts;
 using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.UI.ViewModels;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -7,7 +7,6 @@ using GalsaNia.Quatatia.Modules.Items.Production.Scripts;
 using GalsaNia.Quatatia.Modules.Trade;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Factories;
-using GalsaNia.Quatatia.Park.Modules;
 using GalsaNia.Quatatia.ValueObjects;
 using System;
 using System.Linq;
