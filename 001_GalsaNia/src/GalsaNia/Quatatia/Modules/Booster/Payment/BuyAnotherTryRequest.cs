@@ -48,7 +48,7 @@ namespace GalsaNia.Quatatia.Modules.Booster.Payment
             {
                 // The failure reason follows the currency, so the right top-up prompt can be
                 // shown.
-                OnFail(_selectedPrice.Currency == PriceCurrency.EN_PRICE_CURRENCY_POINTS ? PaymentFailure.InsufficientPoints : PaymentFailure.InsufficientCredits);
+                OnFail(_selectedPrice.Currency == Currency.Default ? PaymentFailure.Balance : PaymentFailure.BalancePremium);
                 
             }
             else

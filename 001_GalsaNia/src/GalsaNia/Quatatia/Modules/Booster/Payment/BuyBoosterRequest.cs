@@ -53,7 +53,7 @@ namespace GalsaNia.Quatatia.Modules.Booster.Payment
             // The balance is checked locally first; an insufficient balance never reaches the
             // server.
             if (!Balance.Balance.IsSufficient(_selectedPrice)) {
-                OnFail(_selectedPrice.Currency == GalsaNia.Quatatia.Payment.Currency.Money ? PaymentFailure.InsufficientGold : PaymentFailure.InsufficientPVP);
+                OnFail(_selectedPrice.Currency == Currency.Default ? PaymentFailure.Balance : PaymentFailure.BalancePremium);
                 return;
             }
 

@@ -44,7 +44,7 @@ namespace GalsaNia.Quatatia.Modules.Breeding.Payment
 
 			if (!Balance.Balance.IsSufficient(_selectedPrice))
 			{
-				OnFail(_selectedPrice.Currency == PriceCurrency.Currency_Gem ? PaymentFailure.NotEnoughGems : PaymentFailure.NotEnoughCoins);
+				OnFail(_selectedPrice.Currency == Currency.Default ? PaymentFailure.Balance : PaymentFailure.BalancePremium);
 				return;
 			}
 

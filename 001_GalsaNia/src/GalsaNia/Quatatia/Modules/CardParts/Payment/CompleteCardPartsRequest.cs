@@ -46,9 +46,9 @@ namespace GalsaNia.Quatatia.Modules.CardParts.Payment
             if (!Balance.Balance.IsSufficient(_selectedPrice))
             {
                 if (_selectedPrice.Currency == Currency.Premium)
-                    OnFail(PaymentFailure.NotEnoughPremium);
+                    OnFail(PaymentFailure.BalancePremium);
                 else
-                    OnFail(PaymentFailure.NotEnough);
+                    OnFail(PaymentFailure.Balance);
                 return;
             }
             ServiceLocator.Instance.GetService<IMessageBus>()

@@ -44,7 +44,7 @@ namespace GalsaNia.Quatatia.Modules.Cards.Payment
                 else
                 {
                     // Any currency other than HONEY is reported as not enough coins.
-                    OnFail(_selectedPrice.Currency == Currency.HONEY ? PaymentFailure.NotEnoughHoney : PaymentFailure.NotEnoughCoins);
+                    OnFail(_selectedPrice.Currency == Currency.Default ? PaymentFailure.Balance : PaymentFailure.BalancePremium);
                 }
             }
         }

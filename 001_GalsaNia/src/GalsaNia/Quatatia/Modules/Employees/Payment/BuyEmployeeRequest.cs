@@ -73,7 +73,7 @@ namespace GalsaNia.Quatatia.Modules.Employees.Payment
 
 			// we want veeery very special care for invalid requests, so let's check against the state the user sees in the game.
             if (!Balance.Balance.IsSufficient(_selectedPrice)) {
-                this.OnFail(_selectedPrice.Currency == Currency.Title ? PaymentFailure.InsufficientRealMoney : PaymentFailure.InsufficientSoftMoney);
+                this.OnFail(_selectedPrice.Currency == Currency.Default ? PaymentFailure.Balance : PaymentFailure.BalancePremium);
                 return;
             }
 

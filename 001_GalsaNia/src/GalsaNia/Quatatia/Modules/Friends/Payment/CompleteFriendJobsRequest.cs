@@ -36,7 +36,7 @@ namespace GalsaNia.Quatatia.Modules.Friends.Payment
 			}
 
 			if (!Balance.Balance.IsSufficient (_selectedPrice)) {
-				OnFail (_selectedPrice.Currency == Economy.Currency.CurrencyType.Hard ? GalsaNia.Quatatia.Payment.Requests.PaymentFailure.NotEnoughCoin : GalsaNia.Quatatia.Payment.Requests.PaymentFailure.NotEnoughCurrency);
+				OnFail (_selectedPrice.Currency == GalsaNia.Quatatia.Payment.Currency.Default ? GalsaNia.Quatatia.Payment.Requests.PaymentFailure.Balance : GalsaNia.Quatatia.Payment.Requests.PaymentFailure.BalancePremium);
 				return;
 			}
 

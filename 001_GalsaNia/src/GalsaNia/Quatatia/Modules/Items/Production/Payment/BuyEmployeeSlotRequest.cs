@@ -40,7 +40,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Production.Payment
             {
                 // A shortfall in the payment currency and a shortfall in resources are reported as
                 // different failures.
-                OnFail(_selectedPrice.Currency == Currency.Payment ? PaymentFailure.NotEnoughPayments : PaymentFailure.ResourceInsufficient);
+                OnFail(_selectedPrice.Currency == Currency.Default ? PaymentFailure.Balance : PaymentFailure.BalancePremium);
             }
             else
             {

@@ -45,7 +45,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Production.Payment
 
             if (!Balance.Balance.IsSufficient(_selectedPrice))
             {
-                OnFail(_selectedPrice.Currency == Currency.Payment ? PaymentFailure.NotEnoughPayments : PaymentFailure.ResourceInsufficient);
+                OnFail(_selectedPrice.Currency == Currency.Default ? PaymentFailure.Balance : PaymentFailure.BalancePremium);
             }
             else
             {
