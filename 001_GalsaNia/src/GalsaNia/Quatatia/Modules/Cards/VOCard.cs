@@ -92,6 +92,10 @@ namespace GalsaNia.Quatatia.Modules.Cards {
             return GetCardInfos<T>().FirstOrDefault();
         }
 
+        public bool HasCardInfo<T>() where T : ICardInfo {
+            return GetCardInfos<T>().Any();
+        }
+
         public void AddCardInfo( ICardInfo cardInfo ) {
             _cardInfos.Add( cardInfo );
         }
