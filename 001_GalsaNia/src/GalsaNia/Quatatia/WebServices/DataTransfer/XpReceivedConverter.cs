@@ -1,4 +1,3 @@
-using Galsania.Quatatia.Modules.Cards;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
