@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using kime.upgame.gamedata.VO;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Core.Game.Physics;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Utils;
-using GalsaNia.Core.Util;
 using GalsaNia.Quatatia.Modules.Effects;
 using GalsaNia.Quatatia.Modules.Effects.Messages;
 using GalsaNia.Quatatia.Modules.Items.Production.DataTransfer;
@@ -19,16 +16,13 @@ using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Modules.Statistics.Messages;
 using GalsaNia.Quatatia.Modules.Tasks;
-using GalsaNia.Quatatia.Npc;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Payment;
-using GalsaNia.Quatatia.Sound;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using Upgame.CommonDomain.Util;
-using VoProductConversion = GalsaNia.Quatatia.WebServices.UpJsonCall<System.Collections.Generic.List<kime.upgame.gamedata.VO.VOProductConversion>>;
-using VoProductionSlot = GalsaNia.Quatatia.WebServices.UpJsonCall<System.Collections.Generic.List<kime.upgame.gamedata.VO.VOProductionSlot>>;
+using VoProductConversion = GalsaNia.Quatatia.WebServices.UpJsonCall<System.Collections.Generic.List<GalsaNia.Quatatia.Modules.Items.Production.VOProductConversion>>;
+using VoProductionSlot = GalsaNia.Quatatia.WebServices.UpJsonCall<System.Collections.Generic.List<GalsaNia.Quatatia.Modules.Items.Production.VOProductionSlot>>;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Core.WebServices;
 using Galsania.Quatatia.Modules.StartData;
@@ -303,7 +297,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Production
             // pending. The price is computed by the slot from the configured fee option.
             if (slot.CompletionTime != null && slot.CompletionTime.GetRemainingSeconds() > 0 && !slot.WaitForServer)
             {
-                BuyOptionOld selectedOption = _paymentManager.GetBuyOption("finish_production_fee");
+                IPrice selectedOption = _paymentManager.GetBuyOption("finish_production_fee");
                 var request = new BuyFinishProductionRequest(slot.GetAcceleratePrice(selectedOption), slot, _paymentService, string.Empty);
 
                 _paymentManager.ExecuteRequest(request);
