@@ -5,16 +5,11 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia;
 using GalsaNia.Quatatia.Input;
-using GalsaNia.Quatatia.Modules.Buildings.Colony;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Cards.Messages;
-using GalsaNia.Quatatia.Modules.Climate.Messages;
-using GalsaNia.Quatatia.Modules.Core;
-using GalsaNia.Quatatia.Modules.Core.States;
 using GalsaNia.Quatatia.Modules.NPCs;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Tutorial;
-using GalsaNia.Quatatia.Modules.Worlds;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Plants;
 using GalsaNia.Quatatia.Services;
@@ -97,7 +92,7 @@ namespace GalsaNia.Quatatia.Modules.Cards
 
 		private bool _pointerExited = true;
 
-		private SwipeListDragSwitch _switch;
+		private Scripts.SwipeListDragControle _switch;
 
 		private ITutorialManager _tutorial;
 

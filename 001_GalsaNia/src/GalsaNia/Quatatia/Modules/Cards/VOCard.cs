@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Core.Service;
-using GalsaNia.Core.Util;
 using GalsaNia.Quatatia.CardParts;
 using GalsaNia.Quatatia.Modules.Animals;
 using GalsaNia.Quatatia.Modules.Cards.DataTransfer;
 using GalsaNia.Quatatia.Modules.Cards.Messages;
 using GalsaNia.Quatatia.Modules.Plants;
-using GalsaNia.Quatatia.Modules.Terrain;
 using GalsaNia.Quatatia.Modules.Trade;
 using GalsaNia.Quatatia.ValueObjects;
 using GalsaNia.Quatatia.Payment;
@@ -92,6 +90,10 @@ namespace GalsaNia.Quatatia.Modules.Cards {
             // Returns the first match, or the default (null for classes) when the card has no such
             // info.
             return GetCardInfos<T>().FirstOrDefault();
+        }
+
+        public bool HasCardInfo<T>() where T : ICardInfo {
+            return GetCardInfos<T>().Any();
         }
 
         public void AddCardInfo( ICardInfo cardInfo ) {

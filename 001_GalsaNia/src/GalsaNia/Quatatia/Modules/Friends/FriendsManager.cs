@@ -7,7 +7,6 @@ using GalsaNia.Core.Service;
 using GalsaNia.Core.Utils;
 using GalsaNia.Core.WebServices;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Modules.CardFrame;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Cards.Messages;
 using GalsaNia.Quatatia.Modules.Friends.Backend;
@@ -19,7 +18,6 @@ using GalsaNia.Quatatia.Modules.Notifications.DataTransfer;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Notifications.Scripts;
 using GalsaNia.Quatatia.Modules.Statistics;
-using GalsaNia.Quatatia.Modules.StickerPages.Messages;
 using GalsaNia.Quatatia.Modules.Tasks;
 using GalsaNia.Quatatia.Modules.Tasks.Actions;
 using GalsaNia.Quatatia.Modules.Tasks.Messages;
@@ -31,7 +29,6 @@ using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Quatatia.Payment.Messages;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Services.Messages;
 using GalsaNia.Quatatia.User;
 using Galsania.Quatatia.Modules.Friends.Scripts;
 using Galsania.Quatatia.Modules.StartData;
@@ -673,8 +670,7 @@ namespace GalsaNia.Quatatia.Modules.Friends
             if (_friendVisit != null)
             {
                 _friendVisit.OnReturn -= OnFriendVisitReturn;
-                // This line adds the job handler instead of removing it.
-                _friendVisit.OnJobDone += OnFriendJobDone;
+                _friendVisit.OnJobDone -= OnFriendJobDone;
                 _friendVisit = null;
             }
         }

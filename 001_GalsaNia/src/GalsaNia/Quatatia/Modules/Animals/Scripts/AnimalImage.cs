@@ -1,18 +1,14 @@
+using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Park;
-using UnityEngine;
-using UnityEngine.UI;
 
 namespace GalsaNia.Quatatia.Modules.Animals.Scripts
 {
     /// <summary>
-    /// Shows an animal's card image (the male or female one, by the animal's gender). A frame that
-    /// is still loading fills the image when it arrives, unless another animal was set meanwhile.
+    /// Card image of one animal, drawn with the picture of its gender. Null shows no image.
     /// </summary>
-    public class AnimalImage : MonoBehaviour
+    public class AnimalImage : CardImage
     {
-        public Image Image;
-
         private AnimalDataProvider _animalData;
 
         public AnimalDataProvider AnimalData
@@ -21,29 +17,13 @@ namespace GalsaNia.Quatatia.Modules.Animals.Scripts
             set
             {
                 _animalData = value;
-                Refresh();
+                Card = _animalData != null ? ServiceLocator.Instance.GetService<ICardManager>().GetCard(_animalData.CardId) : null;
             }
         }
 
-        private void Refresh()
+        protected override SetAnimationFrame GetCardImage()
         {
-            Image.sprite = null;
-            if (_animalData == null)
-            {
-                return;
-            }
-            var shown = _animalData;
-            SetAnimationFrame frame = CardUtils.GetAnimalImage(shown);
-            if (frame != null)
-            {
-                frame.AddInitializationTarget(sprite =>
-                {
-                    if (_animalData == shown)
-                    {
-                        Image.sprite = sprite;
-                    }
-                });
-            }
+            return CardUtils.GetAnimalImage(_animalData);
         }
     }
 }
