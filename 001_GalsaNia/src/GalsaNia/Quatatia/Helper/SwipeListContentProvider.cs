@@ -189,12 +189,7 @@ namespace GalsaNia.Quatatia.Helper
             {
                 var gridObject = new GameObject("Grid", typeof(RectTransform));
                 gridObject.transform.SetParent(page.transform, false);
-                var layout = gridObject.AddComponent<GridLayoutGroup>();
-                if (LayoutGroup != null)
-                {
-                    layout.cellSize = LayoutGroup.cellSize;
-                    layout.spacing = LayoutGroup.spacing;
-                }
+                gridObject.AddComponent<GridLayoutGroup>();
                 grid = gridObject.transform;
             }
 
