@@ -1,6 +1,7 @@
 using UnityEngine;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
+using GalsaNia.Quatatia.Park;
 
 namespace GalsaNia.Assets.Quatatia.Modules.Breeding.Scripts
 {
