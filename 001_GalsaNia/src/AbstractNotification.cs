@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using GalsaNia.Quatatia;
 using System.Linq;
-using GalsaNia.Quatatia.Graphics;
 
 public abstract class AbstractNotification : AbstractNotification<INotificationData>
 {
@@ -24,7 +23,7 @@ public abstract class AbstractNotification<T> : ViewModelBehavior, INotification
     public LayoutGroup ButtonGroup;
     public GameObject ButtonPrefab;
 
-    protected NotificationDelegate _onClose;
+    protected NotificationButton.NotificationDelegate _onClose;
     protected List<NotificationButton> _buttons;
     protected INotificationData _notificationData;
     public int NotificationId { get; set; }

@@ -1,8 +1,6 @@
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Patterns.Commands;
 using GalsaNia.Quatatia;
-using GalsaNia.Quatatia.Controller;
 using GalsaNia.Quatatia.Modules.Agents;
 using GalsaNia.Quatatia.Services;
 using UnityEngine;

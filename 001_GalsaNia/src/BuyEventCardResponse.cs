@@ -1,21 +1,7 @@
 using System;
 
-using GalsaNia.Core.CommandSystem;
-using GalsaNia.Core.DataObjects;
-using GalsaNia.Core.UI.ViewModels;
-using GalsaNia.Quatatia.IAP.Data;
-using GalsaNia.Quatatia.Leagues.Data;
 using GalsaNia.Quatatia.Modules.Cards;
-using GalsaNia.Quatatia.Modules.Clans;
-using GalsaNia.Quatatia.Modules.Collections;
-using GalsaNia.Quatatia.Modules.DeckBuilding;
-using GalsaNia.Quatatia.Modules.DeckBuilding.Data;
-using GalsaNia.Quatatia.Modules.Events;
-using GalsaNia.Quatatia.Modules.Missions;
-using GalsaNia.Quatatia.Modules.PowerCards.Data;
-using GalsaNia.Quatatia.Modules.PowerCards.Events;
 using GalsaNia.Quatatia.Modules.Tasks;
-using GalsaNia.Quatatia.Modules.Tutorials;
 using Newtonsoft.Json;
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Collections;
 using GalsaNia.Quatatia.Services;
 
 using GalsaNia.Core.Service;
-using UniExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,57 +3,30 @@ using System.Linq;
 using System.Collections.Generic;
 using Assets.Scripts.ViewModels;
 using GalsaNia.Core.Application;
-using GalsaNia.Core.EventSystem;
 using GalsaNia.Core.Game.Input;
-using GalsaNia.Core.IO;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
-using GalsaNia.Core.Web;
-using GalsaNia.Deprecated.Modules.MessageDialog;
-using GalsaNia.Quatatia.Auth.Messages;
-using GalsaNia.Quatatia.Com.Event;
-using GalsaNia.Quatatia.Com.MessageBus;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Input;
 using GalsaNia.Quatatia.Input.Messages;
-using GalsaNia.Quatatia.Message;
-using GalsaNia.Quatatia.Modules.Authentication;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Cards.Messages;
 using GalsaNia.Quatatia.Modules.Cards.Payment;
-using GalsaNia.Quatatia.Modules.Content;
-using GalsaNia.Quatatia.Modules.Event;
-using GalsaNia.Quatatia.Modules.Forum.Scripts;
-using GalsaNia.Quatatia.Modules.Lootbox;
+using GalsaNia.Quatatia.Modules.Cards.Scripts;
 using GalsaNia.Quatatia.Modules.NPCs;
-using GalsaNia.Quatatia.Modules.Placeables.Scripts.Inspectables;
 using GalsaNia.Quatatia.Modules.Plants;
-using GalsaNia.Quatatia.Modules.Setting;
 using GalsaNia.Quatatia.Modules.Sound;
-using GalsaNia.Quatatia.Modules.Store;
-using GalsaNia.Quatatia.Modules.Time;
 using GalsaNia.Quatatia.Modules.Tutorial;
 using GalsaNia.Quatatia.Modules.Tutorial.Messages;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Quatatia.Park.Decorations;
-using GalsaNia.Quatatia.Park.Decorations.Factories;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Park.Plants;
-using GalsaNia.Quatatia.Park.Plants.Messages;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Payment.Messages;
-using GalsaNia.Quatatia.Util;
-using kime.sfs2x.entity;
-using GalsaNia.Quatatia.Tracking;
-using galsania.threading;
-using galsania.vasys.items.messages;
 using UnityEngine;
 using UnityEngine.UI;
-using UniExtensions;
-using UniExtensions.Uni;
 using Time = UnityEngine.Time;
 using BuyCardResponse = GalsaNia.Quatatia.Modules.Cards.Payment.BuyCardResponse;
-using GalsaNia.Quatatia.Modules.Animal.Messages;
 
 /// <summary>
 /// Lists the user's owned cards in a paging swipe list and tracks which slot is selected for
@@ -533,7 +506,7 @@ public class CardBar : ViewModelBehavior
 	private void OnNavigate(Navigate obj)
 	{
 		// Back stops the current placement and switches off the active card toggle.
-		if (obj.Action == NavigateActions.Back)
+		if (obj.Action == NavigateAction.Back)
 		{
 			_inputManager.StopInputMode(InputModeStop.Unspecified);
 			CancelCardPlacement();

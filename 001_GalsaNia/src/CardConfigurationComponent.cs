@@ -3,7 +3,6 @@ using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Cards.Messages;
 using UnityEngine;
 using GalsaNia.Core.Messages;
-using GalsaNia.Core.Debug;
 
 /// <summary>
 /// Builds one card filter from the card types and per-type category arrays set in the inspector.

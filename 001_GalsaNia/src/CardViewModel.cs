@@ -16,8 +16,6 @@ using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.CardParts;
 using GalsaNia.Assets.Quatatia.Modules.Cards.Scripts;
-using GalsaNia.Assets.Quatatia.Modules.Animals;
-using GalsaNia.Quatatia.Main.Scripts;
 using Galsania.Quatatia.Modules.Bulldozer;
 using System;
 using GalsaNia.Quatatia.Rendering;

@@ -1,5 +1,6 @@
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Rewards;
+using GalsaNia.Quatatia.Payment;
 
 public class FirstPaymentItemNotification : AbstractNotification<FirstPaymentItemNotificationData> {
 	

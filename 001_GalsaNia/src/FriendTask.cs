@@ -8,8 +8,6 @@ using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Modules.Effects;
-using GalsaNia.Quatatia.Modules.Analytics;
-using GalsaNia.Quatatia.Modules.Analytics.ExecutionLogs;
 
 /// <summary>
 /// One chore on a friend's park: a pin on Owner named jobType plus depth, which marks the chore

@@ -7,17 +7,14 @@ using GalsaNia.Core.Messages;
 using UnityEngine.UI;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Windows.Scripts;
-using GalsaNia.Quatatia.Modules.Friends.Notifications;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Audio;
 using GalsaNia.Quatatia.Modules.Friends.Messages;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Modules.Friends.Payment;
 using System.Collections.Generic;
 using GalsaNia.Quatatia.Helper;
 using System.Linq;
-using GalsaNia.Quatatia.Modules.Menus.Data;
 
 /// <summary>
 /// Friend park HUD: shows the chores left on the current subject, pays to finish them, moves to the

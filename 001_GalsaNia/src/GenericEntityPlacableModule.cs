@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.Core.Framework;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Entities.Modules;

@@ -6,6 +6,7 @@ using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.User.Messages;
+using GalsaNia.Quatatia.Payment;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

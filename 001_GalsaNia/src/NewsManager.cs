@@ -1,17 +1,15 @@
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Account;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.DataTransfer;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Core.Serialization;
-using GalsaNia.Quatatia.I18n;
 using GalsaNia.Core.Utils;
 using System;
 using UnityEngine;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Windows;
+using GalsaNia.Quatatia.Payment;
 
 /// <summary>
 /// Registers the popup builders for news and advert notifications with the backend notification

@@ -1,4 +1,3 @@
-using GalsaNia.Core.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Notifications;
 
 /// <summary>

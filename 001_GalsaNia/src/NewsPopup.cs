@@ -7,6 +7,7 @@ using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Sound;
 using GalsaNia.Quatatia.Services;
+using GalsaNia.Quatatia.Payment;
 
 /// <summary>
 /// News popup; a missing or failed background falls back to DefaultBackground instead of closing.

@@ -1,34 +1,12 @@
-using GalsaNia.Core.Extensions;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Entities.Modules;
-using GalsaNia.Core.Game.Entities.Spatial;
-using GalsaNia.Core.Game.Events.Barriers;
-using GalsaNia.Core.Game.Events.BarrierUnlocks;
-using GalsaNia.Core.Game.Events.Cleanings;
-using GalsaNia.Core.Game.Events.Clickables;
-using GalsaNia.Core.Game.Events.EventFlags;
-using GalsaNia.Core.Game.Events.Expansions;
-using GalsaNia.Core.Game.Events.ProductDisables;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Util;
-using GalsaNia.Studio.Unity3D;
-using GalsaNia.Quatatia.Core.Game;
-using GalsaNia.Quatatia.Core.Kime;
-using GalsaNia.Quatatia.Core.Park;
-using GalsaNia.Quatatia.Core.Upgrades;
-using GalsaNia.Quatatia.Modules.AutomaticSeed;
-using GalsaNia.Quatatia.Modules.Cleaning;
-using GalsaNia.Quatatia.Modules.Clocks;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Pins;
-using GalsaNia.Quatatia.Modules.ProductFactories;
-using GalsaNia.Quatatia.Modules.ResearchBuilding;
-using GalsaNia.Quatatia.Modules.VisitorRelatedFacilities;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Quatatia.Park.Entities.Ground;
-using GalsaNia.Quatatia.Park.Logic.Components;
 using GalsaNia.Quatatia.Rendering;
 using Galsania.Quatatia.Modules.Upgrades.Scripts;
 using System;
@@ -36,7 +14,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 public class ObjectsRenderComponent : MonoBehaviour, IEnclosureVisualSource
 {

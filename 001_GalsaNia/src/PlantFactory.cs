@@ -18,7 +18,6 @@ using GalsaNia.Quatatia.Park.Payment;
 using GalsaNia.Quatatia.Park.Plants;
 using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Quatatia.Payment;
-using GalsaNia.Quatatia.Utils;
 
 /// <summary>
 /// Builds plant entities and attaches their modules. Services not passed to the constructor are

@@ -1,7 +1,6 @@
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Park;
 using UnityEngine;
-using Assets.Scripts.Park.Entities.Base;
 
 /// <summary>
 /// Provides visual states of this plant by its growth percentage

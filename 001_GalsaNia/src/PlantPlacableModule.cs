@@ -1,4 +1,3 @@
-using Assets.Scripts.Stubs;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 

@@ -1,5 +1,6 @@
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Items.Production;
+using GalsaNia.Quatatia.Modules.Items.Production.Scripts;
 
 /// <summary>
 /// A bus message naming a production slot by its id, together with the product selection attached

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
-using GalsaNia.Core.DataObjects;
 using GalsaNia.Core.Service;
-using GalsaNia.Core.UI.ViewModels;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Notifications;

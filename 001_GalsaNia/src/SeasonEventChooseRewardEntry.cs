@@ -1,7 +1,6 @@
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Rewards;
-using GalsaNia.Quatatia.Modules.SeasonEvent;
 using GalsaNia.Quatatia.Services;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,7 +4,6 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
-using GalsaNia.Quatatia.Modules.SeasonEvent;
 using GalsaNia.Quatatia.Services;
 using UnityEngine;
 using UnityEngine.UI;

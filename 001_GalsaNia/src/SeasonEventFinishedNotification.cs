@@ -5,7 +5,6 @@ using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Scripts;
 using GalsaNia.Quatatia.Modules.Rewards;
-using GalsaNia.Quatatia.Modules.SeasonEvent;
 using GalsaNia.Quatatia.Services;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GalsaNia.Quatatia.Modules.Notifications;
-using GalsaNia.Quatatia.Modules.SeasonEvent;
 
 /// <summary>
 /// Backend payload for the finished-event notice.

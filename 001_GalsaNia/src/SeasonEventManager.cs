@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using GalsaNia.Core.DataTransfer;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Notifications.DataTransfer;
 using GalsaNia.Quatatia.Park.Messages;
@@ -13,7 +12,6 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 using GalsaNia.Core.Application;
-using GalsaNia.Quatatia.Environments;
 using GalsaNia.Quatatia.Modules.Booster;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Notifications;

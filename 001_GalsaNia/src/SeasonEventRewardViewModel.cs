@@ -1,5 +1,4 @@
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Configuration;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Rewards;
 using GalsaNia.Quatatia.Services;

@@ -1,11 +1,8 @@
 using System;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Utils;
-using GalsaNia.Quatatia.Application;
-using GalsaNia.Quatatia.Modules.Logging;
 using GalsaNia.Quatatia.Modules.Settings;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Services.Logging;
 using UnityEngine;
 using GalsaNia.Quatatia.Park;
 using Logger = GalsaNia.Core.Utils.Logger;

@@ -1,4 +1,3 @@
-using GalsaNia.Assets.Scripts.UI;
 using GalsaNia.Core.Game.Input;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;

@@ -1,4 +1,3 @@
-using GalsaNia.Quatatia.Configuration;
 using GalsaNia.Quatatia.Payment;
 using Newtonsoft.Json;
 using UnityEngine;

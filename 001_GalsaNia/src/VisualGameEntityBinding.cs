@@ -8,8 +8,6 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Simulation;
-using GalsaNia.Quatatia.Modules.Spatial;
-using GalsaNia.Quatatia.Messages;
 
 /// <summary>
 /// Ties a GameEntity to its visual object: position, state flags, fading for moved objects, and

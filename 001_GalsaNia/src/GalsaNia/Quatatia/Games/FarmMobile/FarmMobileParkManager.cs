@@ -16,7 +16,7 @@ using GalsaNia.Core.Utils;
 using GalsaNia.Quatatia.Modules.Upgrades;
 using GalsaNia.Quatatia.Park.Messages;
 using Galsania.Quatatia.Modules.Merchant;
-using Galsania.Quatatia.Modules.Windows.Scripts;
+using GalsaNia.Quatatia.Modules.Windows.Scripts;
 using GalsaNia.Quatatia.Park.Simulation;
 using GalsaNia.Quatatia.Modules.Effects;
 using UnityEngine;

@@ -15,7 +15,6 @@ using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Payment;
 using GalsaNia.Core.WebServices;
 using GalsaNia.Core.Resources;
-using GalsaNia.Quatatia.Assets.Quatatia.Park.Debris;
 using GalsaNia.Quatatia.WebServices;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Game.Input;

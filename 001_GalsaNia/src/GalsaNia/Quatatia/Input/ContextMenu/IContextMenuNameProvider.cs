@@ -1,7 +1,7 @@
 namespace GalsaNia.Quatatia.Input.ContextMenu
 {
     /// <summary>
-    /// Gives the name a context menu shows for its entity.
+    /// Gives the title shown in an entity's context menu.
     /// </summary>
     public interface IContextMenuNameProvider
     {
