@@ -1,4 +1,3 @@
-using GalsaNia.Quatatia.Game.Objects;
 using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Core.Game;

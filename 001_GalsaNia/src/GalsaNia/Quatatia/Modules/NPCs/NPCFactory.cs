@@ -17,7 +17,7 @@ namespace GalsaNia.Quatatia.Modules.NPCs
     /// Builds NPC entities from templates, adding the placement, data provider and pin modules to
     /// each one.
     /// </summary>
-    public class NPCFactory : CharacterFactory<VONPC>, IUpGameEntityFactory
+    public class NPCFactory : CharacterFactory<VONPC>, IQuataTiaEntityFactory
     {
         readonly IJobProviderRegistry _jobProviderRegistry;
         readonly ExecutionBatchManager _executionBatchManager;
@@ -141,7 +141,7 @@ namespace GalsaNia.Quatatia.Modules.NPCs
             return CreateEntity(template.skin, _instanceManager.Own.PathNetwork, data as VONPC);
         }
 
-        GameObjectDefinition IUpGameEntityFactory.GetGameObjectDefinition(string id)
+        GameObjectDefinition IQuataTiaEntityFactory.GetGameObjectDefinition(string id)
         {
             return GetGameObjectDefinition(id);
         }

@@ -2,10 +2,8 @@ using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.WebServices;
-using GalsaNia.Quatatia.Account;
 using GalsaNia.Quatatia.Modules.Notifications.DataTransfer;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
-using GalsaNia.Quatatia.Social;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.User.Messages;
 using PromotionRewardResult = GalsaNia.Quatatia.User.PromotionRewardResult;
@@ -14,7 +12,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Core.Utils;
 using Logger = GalsaNia.Core.Utils.Logger;
-using GalsaNia.Quatatia.User.Achievements;
 
 
 namespace GalsaNia.Quatatia.Modules.Notifications

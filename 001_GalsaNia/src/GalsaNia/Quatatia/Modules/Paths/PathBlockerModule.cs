@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Quatatia.Quests.Scripts.Models;
 using UnityEngine;
 
 namespace GalsaNia.Quatatia.Modules.Paths {

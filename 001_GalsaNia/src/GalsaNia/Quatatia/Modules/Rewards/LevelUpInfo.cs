@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using GalsaNia.Quatatia.Rewards;
 using GalsaNia.Quatatia.Modules.Cards;
 
 namespace GalsaNia.Quatatia.Modules.Rewards

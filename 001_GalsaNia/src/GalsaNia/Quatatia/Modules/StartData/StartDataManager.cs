@@ -5,7 +5,6 @@ using GalsaNia.Quatatia.WebServices;
 using GalsaNia.Core.WebServices;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Utils;
-using GalsaNia.Quatatia.Reporting;
 
 namespace Galsania.Quatatia.Modules.StartData
 {

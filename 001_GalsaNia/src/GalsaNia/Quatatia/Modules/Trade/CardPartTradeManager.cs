@@ -8,12 +8,10 @@ using GalsaNia.Quatatia.Services;
 using GalsaNia.Core.WebServices;
 using GalsaNia.Quatatia.Payment.Requests;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Web;
 using Newtonsoft.Json.Linq;
 using GalsaNia.Quatatia.WebServices;
 using GalsaNia.Quatatia.Modules.Trade.Payment;
 using GalsaNia.Quatatia.Modules.Trade.Scripts;
-using GalsaNia.Quatatia.Scripts;
 
 
 using GalsaNia.Quatatia.Modules.Notifications;

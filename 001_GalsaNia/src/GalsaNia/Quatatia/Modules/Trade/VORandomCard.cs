@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Quatatia.Payment;
-using GalsaNia.Common.Ingame;
 using GalsaNia.Quatatia.Services;
 
 namespace GalsaNia.Quatatia.Modules.Trade

@@ -6,7 +6,6 @@ namespace GalsaNia.Quatatia.Modules.Tutorial
     using GalsaNia.Quatatia.Modules.Hints;
     using Galsania.Quatatia.Modules.StartData.Messages;
     using GalsaNia.Quatatia.Modules.StoryTasks;
-    using GalsaNia.Quatatia.Modules.StoryTasks.Managers;
     using GalsaNia.Quatatia.Modules.StoryTasks.Messages;
     using GalsaNia.Quatatia.Modules.Tutorial.Conditions;
     using GalsaNia.Quatatia.Modules.Tutorial.Messages;
@@ -88,7 +87,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial
         /// <value>
         /// The navigator.
         /// </value>
-        public Navigator Navigator { get; set; }
+        public GalsaNia.Quatatia.Navigator Navigator { get; set; }
 
         /// <summary>
         /// Gets the priority num.

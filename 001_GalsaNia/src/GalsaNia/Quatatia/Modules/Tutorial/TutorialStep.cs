@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using GalsaNia.Core.Messages;
 using UnityEngine;
-using GalsaNia.Quatatia.Modules.CookieClicker.UI;
 using GalsaNia.Quatatia.Input.ContextMenu;
 
 namespace GalsaNia.Quatatia.Modules.Tutorial

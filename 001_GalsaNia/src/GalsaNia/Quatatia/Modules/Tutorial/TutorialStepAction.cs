@@ -5,7 +5,6 @@ using GalsaNia.Core.Resources;
 using System.Xml.Serialization;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Input.Messages;
-using GalsaNia.Quatatia.Input.Controller;
 using GalsaNia.Quatatia.Input;
 using UnityEngine;
 using GalsaNia.Quatatia.Park;
@@ -14,7 +13,6 @@ using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game;
 using System.Linq;
-using GalsaNia.Quatatia.Park.Light;
 
 namespace GalsaNia.Quatatia.Modules.Tutorial{
 

@@ -20,12 +20,9 @@ using System.Linq;
 using UnityEngine;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
-using SimpleJson;
 using GalsaNia.Quatatia.Payment.Requests;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Modules.Upgrades.Messages;
-using GalsaNia.Quatatia.Popups.DataTransfer;
-using GalsaNia.Quatatia.Modules.Windows.Commands;
 
 namespace GalsaNia.Quatatia.Modules.Upgrades
 {

@@ -3,12 +3,8 @@ using System.Linq;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Modules.Agents;
-using GalsaNia.Quatatia.Modules.Data;
 using GalsaNia.Quatatia.Modules.Jobs;
 using GalsaNia.Quatatia.Modules.Needs;
-using GalsaNia.Quatatia.Modules.Park;
-using GalsaNia.Quatatia.Modules.Paths.Components;
-using GalsaNia.Quatatia.Modules.Resources.VO;
 using GalsaNia.Quatatia.Park;
 using UnityEngine;
 

@@ -2,13 +2,10 @@ using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Modules.Agents;
 using GalsaNia.Quatatia.Modules.Jobs;
 using GalsaNia.Quatatia.Modules.Paths;
-using GalsaNia.Quatatia.Modules.Paths.Components;
 using GalsaNia.Quatatia.Modules.Tasks;
-using GalsaNia.Quatatia.Modules.Upgrades.Behaviours;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Factories;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Services.GameServices;
 using UnityEngine;
 
 namespace GalsaNia.Quatatia.Modules.Visitors

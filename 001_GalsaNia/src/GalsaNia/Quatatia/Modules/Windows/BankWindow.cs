@@ -7,8 +7,6 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
-using GalsaNia.Quatatia.Payment.AppStore;
-using MKInAppPurchaseManager;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,3 +1,4 @@
+using GalsaNia.Core.Messages;
 using UnityEngine;
 
 namespace GalsaNia.Quatatia.Modules.Windows

@@ -2,9 +2,8 @@ namespace GalsaNia.Quatatia.Modules.Wonder
 {
 	using Core.Game.Entities;
 	using Core.Messages;
-	using Upgame.Input.ContextMenu;
+	using GalsaNia.Quatatia.Input.ContextMenu;
 	using Input.Scripts;
-	using Module;
 	using Modules.Effects;
 	using Park;
 	using Park.EntityModules;

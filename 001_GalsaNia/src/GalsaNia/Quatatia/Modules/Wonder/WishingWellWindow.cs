@@ -2,9 +2,7 @@ namespace GalsaNia.Quatatia.Modules.Wonder
 {
 	using Core.Service;
 	using Helper;
-	using Inventory;
 	using Modules.Windows;
-	using Modules.Windows.Messages;
 	using Payment;
 	using Payment.Messages;
 	using Services;

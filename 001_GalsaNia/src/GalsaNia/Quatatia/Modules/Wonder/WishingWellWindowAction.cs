@@ -1,7 +1,6 @@
 namespace GalsaNia.Quatatia.Modules.Wonder
 {
 	using Modules.Windows;
-	using Modules.Windows.Messages;
 	using Park;
 
 	/// <summary>

@@ -11,7 +11,6 @@ namespace GalsaNia.Quatatia.Modules.Wonder
 	using Payment;
 	using Pins;
 	using System.Collections.Generic;
-	using Upgame.WebServices;
 	using Galsania.Quatatia.WebServices.Batches;
 	using Galsania.Quatatia.WebServices.DataTransfer;
 	using User;

@@ -11,12 +11,9 @@ using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Modules.Upgrades.Payment;
 using GalsaNia.Quatatia.Modules.Upgrades;
-using GalsaNia.Quatatia.Api;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Modules.Notifications.Scripts;
-using GalsaNia.Quatatia.Modules.Birds.Scripts;
 using Galsania.Quatatia.Modules.Merchant.DataTransfer;
-using GalsaNia.Quatatia.Dto;
 
 namespace Galsania.Quatatia.Modules.Merchant.Scripts {
     /// <summary>

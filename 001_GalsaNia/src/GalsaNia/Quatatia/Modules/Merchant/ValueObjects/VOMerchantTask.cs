@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Items.Products;
-using GalsaNia.Quatatia.Dto;
 
 namespace Galsania.Quatatia.Modules.Merchant.ValueObjects
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using GalsaNia.Quatatia.Modules.Notifications;
 
-using GalsaNia.Quatatia.Graphics;
 using GalsaNia.Quatatia.Helper;
 
 namespace GalsaNia.Quatatia.Modules.Notifications.Scripts

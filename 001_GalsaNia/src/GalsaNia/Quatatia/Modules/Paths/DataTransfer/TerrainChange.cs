@@ -1,9 +1,6 @@
 using GalsaNia.Quatatia.CardParts;
-using GalsaNia.Quatatia.Drama;
 using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Quatatia.PayParkEntity;
-using Galsania.Quatatia.Modules.Paths.Behaviours;
 using UnityEngine;
 
 namespace Galsania.Quatatia.Modules.Paths.DataTransfer {

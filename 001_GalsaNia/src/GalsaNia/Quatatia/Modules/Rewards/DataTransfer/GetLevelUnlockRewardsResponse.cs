@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using GalsaNia.Quatatia.Rewards;
 using GalsaNia.Quatatia.Modules.Cards;
 
 namespace GalsaNia.Quatatia.Modules.Rewards.DataTransfer

@@ -10,26 +10,16 @@ using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Factories;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.UI;
-using GalsaNia.Quatatia.Kernel;
-using GalsaNia.Quatatia.LoadingWindow;
 using Newtonsoft.Json;
-using GalsaNia.Quatatia.Logic;
 using GalsaNia.Core;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Modules.Jobs;
-using GalsaNia.Quatatia.Park.Entities;
-using GalsaNia.Quatatia.Park.Util;
-using GalsaNia.Quatatia.Park.VO;
-using GalsaNia.Quatatia.Modules.Achievements.VO;
 using GalsaNia.Quatatia.Modules.Visitors;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Achievements;
-using GalsaNia.Quatatia.Modules.Enclosures;
 using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Modules.Items.Products;
-using GalsaNia.Quatatia.Models;
 using GalsaNia.Quatatia.User;
-using GalsaNia.Quatatia.Modules.PlusOffer;
 
 
 namespace GalsaNia.Quatatia.Modules.Statistics.Scripts

@@ -11,8 +11,6 @@ using GalsaNia.Core.Service;
 using GalsaNia.Core.Sound;
 using GalsaNia.Core.Utils;
 using GalsaNia.Core.DataBinding.BindingTypes;
-using GalsaNia.Quatatia.Common.Scripts;
-using GalsaNia.Quatatia.Modules.StoryTasks.VOs;
 using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Quatatia.Services;
 

@@ -2,11 +2,8 @@ using System;
 using GalsaNia.Core.DataBinding;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Cards.Messages;
-using GalsaNia.Quatatia.Modules.Shop.Scripts;
-using GalsaNia.Quatatia.Modules.StoryTasks.VOs;
 using GalsaNia.Quatatia.Modules.Tasks;
 using GalsaNia.Quatatia.Modules.Tasks.TaskIconProvider;
-using GalsaNia.Quatatia.Modules.Tasks.TaskStateProvider;
 using GalsaNia.Quatatia.Modules.Tutorial;
 using GalsaNia.Quatatia.User;
 using UnityEngine;
@@ -20,11 +17,6 @@ using GalsaNia.Core.Service;
 using GalsaNia.Core.Sound;
 using GalsaNia.Core.Utils;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Modules.Quests.UserInteractions.TaskEvaluators;
-using GalsaNia.Quatatia.Modules.Tasks.TaskData;
-using GalsaNia.Quatatia.Modules.TransitionCurve;
-using GalsaNia.Quatatia.Services.DataProvider;
-using GalsaNia.Quatatia.Services.ModuleInitializerCore;
 using Logger = GalsaNia.Core.Utils.Logger;
 
 namespace GalsaNia.Quatatia.Modules.StoryTasks.Scripts

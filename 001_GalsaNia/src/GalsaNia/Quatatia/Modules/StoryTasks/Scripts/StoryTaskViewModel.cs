@@ -1,18 +1,13 @@
 using System;
 using System.Collections.Generic;
 using GalsaNia.Core.DataBinding;
-using GalsaNia.Quatatia.Common.Scripts;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Rewards;
-using GalsaNia.Quatatia.Modules.StoryTasks.VOs;
 using UnityEngine;
 using UnityEngine.UI;
 using GalsaNia.Core.DataBinding.BindingTypes;
-using GalsaNia.Quatatia.Modules.Quests.UserInteractions.TaskEvaluators;
-using GalsaNia.Quatatia.Modules.Tasks.TaskData;
 using GalsaNia.Quatatia.Modules.Tutorial;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Services.DataProvider;
 using GalsaNia.Quatatia.User;
 
 namespace GalsaNia.Quatatia.Modules.StoryTasks.Scripts

@@ -1,11 +1,10 @@
+using GalsaNia.Core.Messages;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Windows;
-using GalsaNia.Quatatia.Modules.ScreenTextures;
-using GalsaNia.Quatatia.Modules.ScreenTextures.Scripts;
 using GalsaNia.Quatatia.Modules.StoryTasks;
 using GalsaNia.Quatatia.Modules.SystemLog.Scripts;
 using GalsaNia.Quatatia.Modules.Tips.Scripts;

@@ -6,8 +6,7 @@ namespace GalsaNia.Quatatia.Modules.SystemLog.Scripts
     using GalsaNia.Core.Application;
     using GalsaNia.Core.Events;
     using GalsaNia.Core.Messages;
-    using Upgame.Helper;
-    using GalsaNia.Quatatia.Modules.Navigation;
+    using GalsaNia.Quatatia.Helper;
     using GalsaNia.Quatatia.Modules.Settings;
     using GalsaNia.Quatatia.Modules.StoryTasks.Scripts;
     using GalsaNia.Quatatia.Modules.Tips.Scripts;

@@ -2,8 +2,6 @@ namespace GalsaNia.Quatatia.Modules.Tasks.Actions
 {
     using GalsaNia.Core.Events;
     using GalsaNia.Core.Messages;
-    using Navigation;
-    using UniExtensions;
 
     /// <summary>
     /// Task action that publishes a prepared camera-focus message. The same message instance is

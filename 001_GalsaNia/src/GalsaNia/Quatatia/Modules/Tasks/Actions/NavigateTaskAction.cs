@@ -2,7 +2,6 @@ namespace GalsaNia.Quatatia.Modules.Tasks.Actions
 {
     using GalsaNia.Core.Events;
     using GalsaNia.Core.Messages;
-    using Navigation;
 
     /// <summary>
     /// Task action that publishes a prepared navigation message. The same instance is reused on

@@ -1,9 +1,9 @@
+using GalsaNia.Core.Messages;
 using System.Linq;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Quatatia.Modules.Windows.Scripts;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Stage;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -7,7 +7,6 @@ using GalsaNia.Core.DataBinding;
 using GalsaNia.Quatatia.Helper;
 using Card = GalsaNia.Quatatia.Modules.Trade.Scripts.TradeCardViewModel;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Modules.CardParts.Models;
 using GalsaNia.Quatatia.Modules.CardParts.Scripts;
 using GalsaNia.Quatatia.Modules.CardParts;
 using GalsaNia.Quatatia.Modules.Cards;

@@ -1,8 +1,6 @@
 using System.Linq;
 using GalsaNia.Quatatia;
 using UnityEngine;
-using GalsaNia.Quatatia.Modules.Currencies;
-using GalsaNia.Quatatia.Modules.Player.Scripts;
 using GalsaNia.Quatatia.Modules.Cards;
 
 namespace GalsaNia.Quatatia.Modules.Trade.Scripts

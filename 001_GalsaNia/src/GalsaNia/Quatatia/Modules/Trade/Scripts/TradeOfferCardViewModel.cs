@@ -1,7 +1,6 @@
 using UnityEngine.UI;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.CardParts;
-using GalsaNia.Quatatia.CardParts.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications.Scripts;
 
 namespace GalsaNia.Quatatia.Modules.Trade.Scripts

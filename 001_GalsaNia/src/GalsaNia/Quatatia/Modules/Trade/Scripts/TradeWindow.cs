@@ -1,3 +1,4 @@
+using GalsaNia.Core.Messages;
 using System;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.CardParts.Scripts;
@@ -11,7 +12,6 @@ using GalsaNia.Quatatia.Services;
 using UnityEngine;
 using UnityEngine.UI;
 using GalsaNia.Quatatia.Park.Messages;
-using GalsaNia.Quatatia.Trophies;
 using GalsaNia.Quatatia.Payment;
 
 namespace GalsaNia.Quatatia.Modules.Trade.Scripts

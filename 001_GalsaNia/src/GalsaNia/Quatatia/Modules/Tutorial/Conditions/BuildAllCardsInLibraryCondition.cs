@@ -1,7 +1,6 @@
 using System.Linq;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
-using GalsaNia.Common.Ingame.Messages;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Core.Resources;

@@ -1,5 +1,4 @@
 using System.Linq;
-using GalsaNia.Common.Ingame.Messages;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Payment.Messages;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Core.Messages;
-using GalsaNia.Quatatia.Game.Achievements;
-using GalsaNia.Quatatia.Game.Achievements.Conditions;
 
 namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
 {

@@ -1,8 +1,6 @@
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Resources;
-using GalsaNia.Quatatia.Game.Achievements;
-using GalsaNia.Quatatia.Game.Achievements.Conditions;
 using GalsaNia.Quatatia.Input.Messages;
 using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Park;

@@ -2,8 +2,6 @@ using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Resources;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Game.Achievements;
-using GalsaNia.Quatatia.Game.Achievements.Conditions;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Messages;
 using System.Linq;

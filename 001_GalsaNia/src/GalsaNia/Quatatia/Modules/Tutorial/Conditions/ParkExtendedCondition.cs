@@ -1,7 +1,5 @@
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Resources;
-using GalsaNia.Quatatia.Game.Achievements;
-using GalsaNia.Quatatia.Game.Achievements.Conditions;
 using GalsaNia.Quatatia.Park.Messages;
 
 namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions

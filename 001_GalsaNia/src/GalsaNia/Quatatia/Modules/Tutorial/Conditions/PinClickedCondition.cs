@@ -1,13 +1,9 @@
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Resources;
-using GalsaNia.Quatatia.Game.Achievements;
-using GalsaNia.Quatatia.Game.Achievements.Conditions;
-using GalsaNia.Quatatia.Modules.PinService;
 using GalsaNia.Quatatia.Modules.Pins;
 using GalsaNia.Quatatia.Modules.Rewards.Messages;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Quatatia.Sidebar.Messages;
 
 namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
 {

@@ -1,7 +1,5 @@
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Resources;
-using GalsaNia.Quatatia.Game.Achievements;
-using GalsaNia.Quatatia.Game.Achievements.Conditions;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Rewards;
 using GalsaNia.Quatatia.Modules.Rewards.Messages;

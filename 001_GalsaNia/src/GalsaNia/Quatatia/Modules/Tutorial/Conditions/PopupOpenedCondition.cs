@@ -1,11 +1,7 @@
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Resources;
-using GalsaNia.Quatatia.Game.Achievements;
-using GalsaNia.Quatatia.Game.Achievements.Conditions;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Rewards.Messages;
-using GalsaNia.Quatatia.Sidebar.Messages;
-using GalsaNia.UpGrader.View;
 
 namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
 {

@@ -1,7 +1,5 @@
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Resources;
-using GalsaNia.Quatatia.Game.Achievements;
-using GalsaNia.Quatatia.Game.Achievements.Conditions;
 
 namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
 {

@@ -2,12 +2,8 @@ using System.Linq;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Resources;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Game.Achievements;
-using GalsaNia.Quatatia.Game.Achievements.Conditions;
 using GalsaNia.Quatatia.Modules.StoryTasks;
 using GalsaNia.Quatatia.Modules.StoryTasks.Messages;
-using GalsaNia.UpGrader.View.Message;
-using GalsaNia.UpGrader.View.StoryTasks.Messages;
 
 namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
 {

@@ -5,9 +5,6 @@ using System.Collections.Generic;
 
 namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
 {
-    public delegate void ConditionProgressed(object sender, ConditionEventArgs e);
-    public delegate void ConditionFullfilled(object sender, ConditionEventArgs e);
-
     /// <summary>
     /// Base for tutorial conditions. Subscriptions exist only between Activate and fulfilment or
     /// DeActivate, and every token passed to Subscribed is disposed on teardown.

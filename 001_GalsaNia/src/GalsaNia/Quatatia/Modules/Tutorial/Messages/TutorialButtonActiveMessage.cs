@@ -1,7 +1,5 @@
-using GalsaNia.Quatatia.Modules.Gameboard.Scripting;
 using GalsaNia.Quatatia.Modules.Tutorial.Scripts;
 using GalsaNia.Core.Messages;
-using GalsaNia.Quatatia.Modules.HUD.Scripts;
 
 namespace GalsaNia.Quatatia.Modules.Tutorial.Messages
 {

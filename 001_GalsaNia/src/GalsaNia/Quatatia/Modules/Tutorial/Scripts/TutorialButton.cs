@@ -1,4 +1,3 @@
-using GalsaNia.Quatatia.Modules.Common.SmartProperties;
 using UnityEngine;
 using UnityEngine.UI;
 

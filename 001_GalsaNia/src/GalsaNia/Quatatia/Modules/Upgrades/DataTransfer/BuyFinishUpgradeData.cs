@@ -1,4 +1,3 @@
-using GalsaNia.Quatatia.Common;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.User;
 using Newtonsoft.Json;

@@ -7,7 +7,6 @@ using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.Modules.Upgrades.DataTransfer;
 using GalsaNia.Quatatia.Park;
-using GalsaNia.Quatatia.Popups.DataTransfer;
 
 namespace GalsaNia.Quatatia.Modules.Upgrades.Payment
 {

@@ -3,7 +3,6 @@ using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Notifications.Scripts;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.User;
-using kime;
 using UnityEngine;
 using UnityEngine.UI;
 using GalsaNia.Quatatia.Modules.Cards.Scripts;

@@ -1,4 +1,3 @@
-using GalsaNia.Quatatia.Modules.Delivery.Scripts;
 using UnityEngine;
 
 namespace Galsania.Quatatia.Modules.Upgrades.Scripts {

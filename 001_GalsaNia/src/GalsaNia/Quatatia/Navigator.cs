@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using GalsaNia.Core.Messages;
+using GalsaNia.Quatatia.Modules.Navigator.Messages;
+
+namespace GalsaNia.Quatatia
+{
+    /// <summary>
+    /// Follows the Navigate messages to know which windows are open, and tells of each window that
+    /// opens or closes.
+    /// </summary>
+    public class Navigator
+    {
+        private readonly IMessageBus _bus;
+        private readonly HashSet<string> _openWindows = new HashSet<string>();
+
+        public Navigator(IMessageBus bus)
+        {
+            _bus = bus;
+            _bus.Subscribe<Navigate>(OnNavigate);
+        }
+
+        /// <summary>
+        /// Windows are named by their type name, as the tutorial data names them.
+        /// </summary>
+        public bool IsWindowOpen(string windowType)
+        {
+            return windowType != null && _openWindows.Contains(windowType);
+        }
+
+        private void OnNavigate(Navigate msg)
+        {
+            if (msg.WindowType == null)
+            {
+                return;
+            }
+            if (msg.Action == NavigateAction.Show)
+            {
+                if (_openWindows.Add(msg.WindowType.Name))
+                {
+                    _bus.Publish(new WindowOpenedMessage(this, msg.WindowType));
+                }
+            }
+            else if (msg.Action == NavigateAction.Close)
+            {
+                if (_openWindows.Remove(msg.WindowType.Name))
+                {
+                    _bus.Publish(new WindowClosedMessage(this, msg.WindowType));
+                }
+            }
+        }
+    }
+}
