@@ -2,6 +2,7 @@ using Galsania.Quatatia.Modules.Achievements;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Cards.Messages;
+using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Scripts;
 using GalsaNia.Quatatia.Modules.Rewards;
 using GalsaNia.Quatatia.Payment;

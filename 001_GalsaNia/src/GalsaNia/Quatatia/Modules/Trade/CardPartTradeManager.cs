@@ -4,6 +4,7 @@ using GalsaNia.Core.Messages;
 using GalsaNia.Core.Entity;
 using GalsaNia.Quatatia;
 using GalsaNia.Quatatia.Payment;
+using GalsaNia.Quatatia.Payment.Messages;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Core.WebServices;
 using GalsaNia.Quatatia.Payment.Requests;
