@@ -24,9 +24,10 @@ namespace GalsaNia.Quatatia.Modules.NPCs
         /// <summary>
         /// Lets the interface set the inherited id without a public setter on this class.
         /// </summary>
-        void INPC.set_id(int value)
+        int INPC.id
         {
-            id = value;
+            get { return id; }
+            set { id = value; }
         }
     }
 }

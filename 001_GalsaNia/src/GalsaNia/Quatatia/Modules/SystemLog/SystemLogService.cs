@@ -1,7 +1,6 @@
 namespace GalsaNia.Quatatia.Modules.SystemLog
 {
     using DataTransfer;
-    using GalsaNia.Core.Events;
     using GalsaNia.Core.WebServices;
     using GalsaNia.Quatatia.WebServices;
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using GalsaNia.Core;
 using GalsaNia.Core.Messages;
-using GalsaNia.Core.Entity;
 using GalsaNia.Quatatia;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Payment.Messages;

@@ -62,6 +62,11 @@ namespace GalsaNia.Quatatia.Modules.Trade
 			return _cardInfos.OfType<T>();
 		}
 
+		public bool HasCardInfo<T>() where T : ICardInfo
+		{
+			return GetCardInfos<T>().Any();
+		}
+
 		public T GetCardInfo<T>() where T : ICardInfo
 		{
 			return GetCardInfos<T>().FirstOrDefault();

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GalsaNia.Core.Application;
-using GalsaNia.Core.IO;
 
 namespace GalsaNia.Quatatia.Modules.Tutorial {
 using GalsaNia.Quatatia.Modules.Tutorial.Conditions;

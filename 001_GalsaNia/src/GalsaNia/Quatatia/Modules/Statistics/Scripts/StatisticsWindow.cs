@@ -9,7 +9,6 @@ using GalsaNia.Assets.Quatatia.Modules.Statistics.Scripts;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Factories;
 using GalsaNia.Core.Messages;
-using GalsaNia.Core.UI;
 using Newtonsoft.Json;
 using GalsaNia.Core;
 using GalsaNia.Core.Game.Entities;

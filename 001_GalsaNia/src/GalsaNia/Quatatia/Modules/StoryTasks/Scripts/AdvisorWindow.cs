@@ -5,12 +5,9 @@ using System.Linq;
 using GalsaNia.Core.DataBinding;
 using GalsaNia.Quatatia.Helper;
 using UnityEngine;
-using GalsaNia.Core.Maths;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
-using GalsaNia.Core.Sound;
 using GalsaNia.Core.Utils;
-using GalsaNia.Core.DataBinding.BindingTypes;
 using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Quatatia.Services;
 

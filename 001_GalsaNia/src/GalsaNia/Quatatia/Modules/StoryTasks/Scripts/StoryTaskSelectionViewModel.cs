@@ -1,5 +1,4 @@
 using System;
-using GalsaNia.Core.DataBinding.BindingTypes;
 using GalsaNia.Quatatia.Services;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,7 +5,6 @@ using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Rewards;
 using UnityEngine;
 using UnityEngine.UI;
-using GalsaNia.Core.DataBinding.BindingTypes;
 using GalsaNia.Quatatia.Modules.Tutorial;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.User;

@@ -1,6 +1,5 @@
 namespace GalsaNia.Quatatia.Modules.SystemLog.Messages
 {
-    using GalsaNia.Core.Events;
     using GalsaNia.Core.Messages;
 
     /// <summary>

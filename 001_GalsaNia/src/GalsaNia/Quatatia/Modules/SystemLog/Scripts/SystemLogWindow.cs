@@ -4,7 +4,6 @@ namespace GalsaNia.Quatatia.Modules.SystemLog.Scripts
     using System.Linq;
     using System;
     using GalsaNia.Core.Application;
-    using GalsaNia.Core.Events;
     using GalsaNia.Core.Messages;
     using GalsaNia.Quatatia.Helper;
     using GalsaNia.Quatatia.Modules.Settings;

@@ -1,6 +1,5 @@
 namespace GalsaNia.Quatatia.Modules.Tasks.Actions
 {
-    using GalsaNia.Core.Events;
     using GalsaNia.Core.Messages;
 
     /// <summary>

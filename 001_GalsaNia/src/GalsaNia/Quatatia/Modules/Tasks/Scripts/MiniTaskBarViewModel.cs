@@ -4,7 +4,6 @@ using System.Linq;
 using GalsaNia.Core.DataBinding;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
-using GalsaNia.Core.View;
 using GalsaNia.Quatatia.Modules.Tasks.Messages;
 using GalsaNia.Quatatia.Modules.Tutorial.Scripts;
 

@@ -1,6 +1,5 @@
 using GalsaNia.Core.DataBinding;
 using GalsaNia.Core.Service;
-using GalsaNia.Core.View;
 using GalsaNia.Quatatia.Modules.Tutorial;
 using GalsaNia.Quatatia.Modules.Tutorial.Scripts;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using GalsaNia.Quatatia.Modules.Cards;
-using GalsaNia.Core.Extensions;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.CardParts;
 using GalsaNia.Quatatia.Services;

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.Core.Message;
 using GalsaNia.Core.Service;
-using GalsaNia.Core.Services;
 using GalsaNia.Core.Utils;
 using GalsaNia.Scripts.UI;
 using GalsaNia.Quatatia.Modules.Friends.Scripts;
