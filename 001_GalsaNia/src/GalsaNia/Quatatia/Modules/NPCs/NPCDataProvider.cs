@@ -281,6 +281,21 @@ namespace GalsaNia.Quatatia.Modules.NPCs
                 });
         }
 
+        /// <summary>
+        /// Sends the cell the NPC was moved to.
+        /// </summary>
+        public void CommitUpdate(IPlacementInputMode placement = null)
+        {
+            StandardExecutionBatch.AddBatchActionForEntity(this, Owner.Spatial.Cell.X, Owner.Spatial.Cell.Y,
+                new Dictionary<string, object>
+                {
+                    {"action", "updateNpc"},
+                    {"id", _data.id},
+                    {"cell_x", Owner.Spatial.Cell.X},
+                    {"cell_y", Owner.Spatial.Cell.Y},
+                }, placement);
+        }
+
         public void UpdateData(JToken jToken)
         {
             if (jToken == null)

@@ -6,7 +6,6 @@ using GalsaNia.Quatatia.Modules.Notifications.DataTransfer;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.User.Messages;
-using PromotionRewardResult = GalsaNia.Quatatia.User.PromotionRewardResult;
 using Galsania.Quatatia.Modules.StartData;
 using System.Collections.Generic;
 using System.Linq;

@@ -39,6 +39,6 @@ namespace GalsaNia.Quatatia.Modules.Trade
 
 		public bool Minimizeable { get; set; }
 
-		public Payment.IPrice Price { get; set; }
+		public GalsaNia.Quatatia.Payment.IPrice Price { get; set; }
 	}
 }

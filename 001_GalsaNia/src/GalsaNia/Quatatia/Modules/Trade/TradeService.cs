@@ -69,7 +69,7 @@ namespace GalsaNia.Quatatia.Modules.Trade
 	/// Response of getInsertPrice: a price together with the identifier that goes with it.
 	/// </summary>
 	public class GetInserPriceResponse{
-		public Payment.VOPrice Price {get; set; }
+		public GalsaNia.Quatatia.Payment.VOPrice Price {get; set; }
 		public string Identifier {get; set; }
 
 	}

@@ -32,7 +32,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial
         /// <summary>
         /// Always null: completion comes from the children, not from a condition of its own.
         /// </summary>
-        public override Upgame.Modules.Tutorial.Conditions.ICondition Condition
+        public override GalsaNia.Quatatia.Modules.Tutorial.Conditions.ICondition Condition
         {
             get
             {

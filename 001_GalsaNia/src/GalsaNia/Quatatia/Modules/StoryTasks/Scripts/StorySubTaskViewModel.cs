@@ -7,7 +7,6 @@ using GalsaNia.Quatatia.Modules.Tasks.TaskIconProvider;
 using GalsaNia.Quatatia.Modules.Tutorial;
 using GalsaNia.Quatatia.User;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using GalsaNia.Core.Messages;

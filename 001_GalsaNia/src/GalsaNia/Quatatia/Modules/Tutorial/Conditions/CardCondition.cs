@@ -84,7 +84,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
         
         protected override void Init()
         {
-            Subscribed(_bus.Subscribe<PaymentSuccessMessage<Upgame.Modules.Cards.Payment.BuyCardResponse>>(OnCardBought));
+            Subscribed(_bus.Subscribe<PaymentSuccessMessage<GalsaNia.Quatatia.Modules.Cards.Payment.BuyCardResponse>>(OnCardBought));
             
             _cardManager = GalsaNia.Core.Service.ServiceLocator.Instance.GetService<ICardManager>();
             
@@ -108,7 +108,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
             }
         }
         
-        void OnCardBought(PaymentSuccessMessage<Upgame.Modules.Cards.Payment.BuyCardResponse> msg)
+        void OnCardBought(PaymentSuccessMessage<GalsaNia.Quatatia.Modules.Cards.Payment.BuyCardResponse> msg)
         {
             if(msg.Response.NewCard != null)
             {
