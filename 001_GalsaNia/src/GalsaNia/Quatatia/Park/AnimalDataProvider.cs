@@ -3,7 +3,6 @@ namespace GalsaNia.Quatatia.Park
     using GalsaNia.Core.Game;
     using GalsaNia.Core.Game.Entities;
     using GalsaNia.Core.Game.Entities.Modules;
-    using GalsaNia.Core.Logging;
     using GalsaNia.Core.Messages;
     using GalsaNia.Core.Service;
     using GalsaNia.Quatatia;
@@ -17,7 +16,6 @@ namespace GalsaNia.Quatatia.Park
     using GalsaNia.Quatatia.Modules.Effects.Messages;
     using GalsaNia.Quatatia.Modules.Items.Products;
     using GalsaNia.Quatatia.Modules.Jobs;
-    using GalsaNia.Quatatia.Modules.Moods;
     using GalsaNia.Quatatia.Modules.Notifications;
     using GalsaNia.Quatatia.Modules.Notifications.Messages;
     using GalsaNia.Quatatia.Modules.Statistics;
