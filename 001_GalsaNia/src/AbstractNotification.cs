@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using GalsaNia.Quatatia;
 using System.Linq;
-using GalsaNia.Quatatia.Graphics;
 
 public abstract class AbstractNotification : AbstractNotification<INotificationData>
 {

@@ -6,7 +6,6 @@ using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Helper;
-using GalsaNia.Quatatia.Graphics;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
