@@ -3,7 +3,6 @@ using System.Linq;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Modules.Agents;
-using GalsaNia.Quatatia.Modules.Paths;
 
 namespace GalsaNia.Quatatia.Modules.Jobs
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using GalsaNia.Core.WebServices;
 using Galsania.Quatatia.WebServices.Batches;
 using Galsania.Quatatia.WebServices.DataTransfer;
 using GalsaNia.Core.Game;
@@ -301,7 +302,7 @@ namespace GalsaNia.Quatatia.Modules.NPCs
             if (jToken == null)
                 return;
 
-            Converter.PopulateObject(_data, jToken.ToString());
+            RemoteServices.Converter.PopulateObject(_data, jToken.ToString());
         }
 
         #endregion

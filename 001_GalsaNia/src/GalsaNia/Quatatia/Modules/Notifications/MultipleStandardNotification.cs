@@ -3,14 +3,13 @@ using System;
 
 namespace GalsaNia.Quatatia.Modules.Notifications
 {
-    public delegate void NotificationDelegate(INotification notification);
-
     /// <summary>
     /// Wraps a popup button: label or price, click callback, sound, and closing the popup.
     /// </summary>
     public class NotificationButton
     {
         public INotification Notification;
+        public delegate void NotificationDelegate(INotification notification);
 
         private NotificationDelegate _onClick;
         protected UnityEngine.UI.Button _button;

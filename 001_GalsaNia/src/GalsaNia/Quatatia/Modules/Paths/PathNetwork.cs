@@ -256,7 +256,7 @@ namespace GalsaNia.Quatatia.Modules.Paths
         /// Returns null for an empty group. Otherwise every cell of the group is equally likely, at
         /// the cost of scanning all nodes twice.
         /// </summary>
-        public Cell GetRandomCell(int pathGroup)
+        public Cell GetRandomCell(int pathGroup = PathGroups.Paths)
         {
             IEnumerable<KeyValuePair<Cell, NavNode>> nodes =
                 _nodes.Where(n => n.Value.PathGroup == pathGroup);

@@ -27,7 +27,7 @@ namespace GalsaNia.Quatatia.Modules.Rewards
         /// </summary>
         public override void Close()
         {
-            if (Data != null)
+            if (_backendData != null)
             {
                 base.Close();
             }
@@ -41,7 +41,7 @@ namespace GalsaNia.Quatatia.Modules.Rewards
             Config.ContentLabel.text = Loca.Get("level_up_popup_new_cards_msg");
             Config.RewardsLabel.text = Loca.Get("level_up_popup_gratification");
 
-            var cards = Data.LevelRewards.Cards.Cast<ICard>();
+            var cards = _backendData.LevelRewards.Cards.Cast<ICard>();
             var cardsToGrant = cards as ICard[] ?? cards.ToArray();
 
             // Only records the request; the sequence is started in LateInit once the view is set
@@ -53,11 +53,11 @@ namespace GalsaNia.Quatatia.Modules.Rewards
         {
             base.Init();
 
-            if (Data != null)
+            if (_backendData != null)
             {
                 // The extra money and premium amounts are turned into reward entries here, so they
                 // show beside the server's reward list.
-                Config.Init(Data.LevelRewards.Cards.Cast<ICard>(), PrepareRewards(Data), true);
+                Config.Init(_backendData.LevelRewards.Cards.Cast<ICard>(), PrepareRewards(_backendData), true);
             }
         }
 

@@ -23,7 +23,7 @@ namespace GalsaNia.Quatatia.Modules.Rewards
         /// </summary>
         public override void Close()
         {
-            if (Data != null)
+            if (_notificationData != null)
             {
                 Config.CleanUp();
                 base.Close();

@@ -155,7 +155,7 @@ namespace GalsaNia.Quatatia.Modules.Rewards
                 {
                     _productManager.RefreshWarehouse();
                 }
-                else if (reward.Type == RewardType.Default)
+                else if (reward.Type == RewardType.Money)
                 {
                     _balanceProvider.RefreshBalance();
                 }

@@ -148,7 +148,7 @@ namespace GalsaNia.Quatatia.Modules.Rewards
                 labelText = ((IntReward)Reward).Value.FormatNumber();
                 spriteName = "icon_experience_big";
             }
-            else if (Reward.Type == RewardType.Default)
+            else if (Reward.Type == RewardType.Money)
             {
                 labelText = ((IntReward)Reward).Value.FormatNumber();
                 spriteName = "icon_currency_default";

@@ -1,4 +1,5 @@
 using System;
+using GalsaNia.Core.WebServices;
 using System.Collections.Generic;
 using GalsaNia.Core.Utils;
 using GalsaNia.Quatatia.Modules.Cards;
@@ -49,14 +50,14 @@ namespace GalsaNia.Quatatia.Modules.Rewards {
 				reward = new UserTaskReward() {Type = RewardType.UserTask};
 				// Task lists are deserialized from compact JSON text through Converter, not read
 				// from the JToken directly.
-				IEnumerable<VOUserMiniTask> value = Converter.DeserializeObject<IEnumerable<VOUserMiniTask>>(data["value"].ToString(Formatting.None));
+				IEnumerable<VOUserMiniTask> value = RemoteServices.Converter.DeserializeObject<IEnumerable<VOUserMiniTask>>(data["value"].ToString(Formatting.None));
 				(reward as UserTaskReward).Value = value;
 				break;
 			case "randompart":
 				// The "randompart" type fills a whole VOCard from the value object, not just its
 				// id, and reports RewardType.RandomPart.
 				VOCard card = new VOCard();
-				Converter.PopulateObject(card, data["value"].ToString(Formatting.None));
+				RemoteServices.Converter.PopulateObject(card, data["value"].ToString(Formatting.None));
 				reward = new CardReward() {Type = RewardType.RandomPart, Value = card};
 				break;
 			case "money":

@@ -167,7 +167,7 @@ namespace GalsaNia.Quatatia.Modules.Settings
 		{
 			if (success)
 			{
-				_bus.Publish<ShowPopupMessage>(new ShowTextMessage(this, _loca.GetString("popup_delete_account_success_text"), _loca.GetString("popup_delete_account_success_title"), "success", new NotificationButton(_loca.GetString("alert_button_ok"), OnDeleteConfirmed)));
+				_bus.Publish<ShowPopupMessage>(new ShowTextMessage(this, _loca.GetString("popup_delete_account_success_text"), _loca.GetString("popup_delete_account_success_title"), "success", new[] { new NotificationButton(_loca.GetString("alert_button_ok"), OnDeleteConfirmed) }));
 			}
 			else
 			{

@@ -1,4 +1,5 @@
 using System;
+using GalsaNia.Core.WebServices;
 using System.Collections.Generic;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
@@ -193,7 +194,7 @@ namespace GalsaNia.Quatatia.Modules.Trade
             {
                 // Each slot is deserialized from its own compact JSON text so the subclass can
                 // read extra fields from the raw token afterwards.
-                var tradeSlot = Converter.DeserializeObject<VOTradeSlot<TTradable>>(data.ToString(Newtonsoft.Json.Formatting.None));
+                var tradeSlot = RemoteServices.Converter.DeserializeObject<VOTradeSlot<TTradable>>(data.ToString(Newtonsoft.Json.Formatting.None));
                 AppendTradeSlotInfos(data, tradeSlot);
                 if (tradeSlot.Offer != null)
                 {
@@ -225,7 +226,7 @@ namespace GalsaNia.Quatatia.Modules.Trade
             _offers = new List<VOTradeOffer<TTradable>>();
             foreach (JToken offerToken in data)
             {
-                var offer = Converter.DeserializeObject<VOTradeOffer<TTradable>>(offerToken.ToString(Formatting.None));
+                var offer = RemoteServices.Converter.DeserializeObject<VOTradeOffer<TTradable>>(offerToken.ToString(Formatting.None));
                 AppendTradeOfferInfos(offerToken, offer);
                 _offers.Add(offer);
             }

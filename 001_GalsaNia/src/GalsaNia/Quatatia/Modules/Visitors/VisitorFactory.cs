@@ -28,7 +28,7 @@ namespace GalsaNia.Quatatia.Modules.Visitors
         {
             return new AgentModule(new IAgentBehaviour[] {
                 new ParkVisitorBehaviour(_jobProviderRegistry),
-                new StrollBehaviour(pathNetwork, -100,Random.Range(0.6f, 0.8f))});
+                new StrollBehaviour(pathNetwork, -100,Random.Range(0.6f, 0.8f))}, null);
         }
     }
 }

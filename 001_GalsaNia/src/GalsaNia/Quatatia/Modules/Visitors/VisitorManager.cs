@@ -298,10 +298,10 @@ namespace GalsaNia.Quatatia.Modules.Visitors
                 return;
             }
 
-            var visitor = _visitorFactory.CreateEntity(GetGameObjectId(), _instanceManager.Own.PathNetwork);
+            var visitor = _visitorFactory.CreateEntity(GetGameObjectId(), _instanceManager.Own.PathNetwork, null);
             _instanceManager.Own.EntityManager.AddEntity(visitor);
 
-            _visitorFactory.MoveCharacterToRandomPathCell(visitor);
+            _visitorFactory.MoveCharacterToRandomPathCell(visitor, -100);
 
             _visitorEntities.Add(visitor);
 
@@ -375,7 +375,7 @@ namespace GalsaNia.Quatatia.Modules.Visitors
         {
             if (taskType == "visitorsonce" || taskType == "visitorstotal")
             {
-                iTask.IconProvider = new TaskIconProvider.TaskIconImageProvider("visitor_icon");
+                iTask.IconProvider = new Tasks.TaskIconProvider.TaskIconImageProvider("visitor_icon");
             }
         }
 

@@ -138,7 +138,7 @@ namespace GalsaNia.Quatatia.Modules.Windows
 
         public virtual void Close(CloseType closeType = CloseType.Unspecified)
         {
-            Debug.Log("CLOSE");
+            UnityEngine.Debug.Log("CLOSE");
             // AlwaysAnimate forces an animation even when animations are off; NeverAnimate always
             // closes instantly. On the animated path no Navigate message is published here.
             if ((AnimationsEnabled && closeType != CloseType.NeverAnimate) ||

@@ -143,7 +143,7 @@ namespace GalsaNia.Quatatia.Payment.Requests
             string title = Loca.Get("general_error");
             IPrice exchangePrice = null;
             IPrice price = null;
-            NotificationDelegate onButtonClick = null;
+            NotificationButton.NotificationDelegate onButtonClick = null;
             string buttonNameLocaKey = "alert_button_ok";
             ShowPopupMessage popupMessage = null;
 

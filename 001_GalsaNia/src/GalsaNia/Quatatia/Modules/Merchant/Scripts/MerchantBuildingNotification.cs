@@ -48,7 +48,7 @@ namespace Galsania.Quatatia.Modules.Merchant.Scripts {
 
         protected override void ProcessData(MerchantNotificationData data)
         {
-            _data = data;
+            _notificationData = data;
             _merchantData = data;
             Title.text = data.Title;
             // Content text comes with HTML-style breaks, which the UI text component would show
@@ -60,7 +60,7 @@ namespace Galsania.Quatatia.Modules.Merchant.Scripts {
 
         protected override void OnTimerTick()
         {
-            if (_data != null) {
+            if (_notificationData != null) {
                 Refresh();
                 // The countdown stops at zero instead of ticking on a finished cooldown.
                 if (_merchantData.Slot != null && _merchantData.Slot.CooldownExpiresDelta != null

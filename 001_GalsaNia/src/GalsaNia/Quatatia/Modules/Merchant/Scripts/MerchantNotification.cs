@@ -43,7 +43,7 @@ namespace Galsania.Quatatia.Modules.Merchant.Scripts {
 
         protected override void ProcessData(MerchantNotificationData data)
         {
-            _data = data;
+            _notificationData = data;
             _merchantData = data;
             Title.text = data.Title;
 

@@ -63,7 +63,7 @@ namespace GalsaNia.Quatatia.Modules.Trade.Scripts
             vm.TradeSlot = null;
         }
 
-        public void Show(bool slotsSelectable)
+        public void Show(bool slotsSelectable = true)
         {
             _selectionEnabled = slotsSelectable;
             this.gameObject.SetActive(true);

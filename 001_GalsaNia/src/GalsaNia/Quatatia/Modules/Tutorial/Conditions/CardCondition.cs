@@ -132,8 +132,8 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
 		private void OnPlacementStarted(PlacementStartedMessage msg)
 		{
 			// Only card placements count; other placement modes are ignored.
-			if(msg.Placement is Assets.Scripts.ViewModels.CardPlacementInputmode)
-				CheckProgress((msg.Placement as Assets.Scripts.ViewModels.CardPlacementInputmode).Card);
+			if(msg.Placement is global::Assets.Scripts.ViewModels.CardPlacementInputmode)
+				CheckProgress((msg.Placement as global::Assets.Scripts.ViewModels.CardPlacementInputmode).Card);
 		}
 	}
 }

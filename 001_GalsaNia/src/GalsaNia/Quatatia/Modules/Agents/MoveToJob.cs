@@ -1,11 +1,10 @@
 using System;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Quatatia.Modules.Agents;
 using GalsaNia.Quatatia.Park;
 using UnityEngine;
 
-namespace GalsaNia.Quatatia.Modules.Paths
+namespace GalsaNia.Quatatia.Modules.Agents
 {
     /// <summary>
     /// Walks the entity in a straight line to a position, at a speed in cells per second, playing

@@ -1,11 +1,10 @@
 using System;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
-using GalsaNia.Quatatia.Modules.Agents;
 using GalsaNia.Quatatia.Park;
 using UnityEngine;
 
-namespace GalsaNia.Quatatia.Modules.Paths
+namespace GalsaNia.Quatatia.Modules.Agents
 {
     /// <summary>
     /// Plays one animation on the spot, facing a cell, and calls its action once the animation has
