@@ -91,8 +91,8 @@ namespace GalsaNia.Quatatia.Modules.Wonder
 			if (!Balance.Balance.IsSufficient(_selectedPrice))
 			{
 				// The failure kind depends on the currency: the default currency maps to
-				// NotEnoughDc and any other currency maps to NotEnoughRm.
-				OnFail(_selectedPrice.Currency == Currency.Default ? PaymentFailure.NotEnoughDc : PaymentFailure.NotEnoughRm);
+				// Balance and any other currency maps to BalancePremium.
+				OnFail(_selectedPrice.Currency == Currency.Default ? PaymentFailure.Balance : PaymentFailure.BalancePremium);
 				return;
 			}
 

@@ -80,7 +80,7 @@ namespace GalsaNia.Quatatia.Modules.Wonder
 
 			if (!Balance.Balance.IsSufficient(_selectedPrice))
 			{
-				OnFail(_selectedPrice.Currency == Currency.Default ? PaymentFailure.NotEnoughDc : PaymentFailure.NotEnoughRm);
+				OnFail(_selectedPrice.Currency == Currency.Default ? PaymentFailure.Balance : PaymentFailure.BalancePremium);
 				return;
 			}
 

@@ -271,8 +271,8 @@ namespace GalsaNia.Quatatia.Modules.Trade.Scripts
 
 		public void SetCardTypeFilter(CardConfigurationComponent filterComponent)
 		{
-			// An empty type list, or one holding only CT_CloverPart, sets the type filter to null.
-			if (filterComponent.CardTypes.Length == 0 || (filterComponent.CardTypes.Length == 1 && filterComponent.CardTypes[0] == CardType.CT_CloverPart))
+			// An empty type list, or one holding only Part, sets the type filter to null.
+			if (filterComponent.CardTypes.Length == 0 || (filterComponent.CardTypes.Length == 1 && filterComponent.CardTypes[0] == CardType.Part))
 			{
 			    typeFilter = null;
 			}

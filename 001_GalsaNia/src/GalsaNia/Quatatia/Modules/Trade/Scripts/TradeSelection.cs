@@ -237,9 +237,9 @@ namespace GalsaNia.Quatatia.Modules.Trade.Scripts
 
         public void SetCardTypeFilterLeft(CardConfigurationComponent filterComponent)
         {
-            // An empty array or a single CardType.None both mean no type filter (null). For
-            // example, [None] gives null, while [A, B] gives a two-entry list.
-            if (filterComponent.CardTypes.Length == 0 || (filterComponent.CardTypes.Length == 1 && filterComponent.CardTypes[0] == CardType.None))
+            // An empty array or a single CardType.Unknown both mean no type filter (null). For
+            // example, [Unknown] gives null, while [A, B] gives a two-entry list.
+            if (filterComponent.CardTypes.Length == 0 || (filterComponent.CardTypes.Length == 1 && filterComponent.CardTypes[0] == CardType.Unknown))
                 typeFilterLeft = null;
             else
                 typeFilterLeft = new List<CardType>(filterComponent.CardTypes);
@@ -255,7 +255,7 @@ namespace GalsaNia.Quatatia.Modules.Trade.Scripts
         public void SetCardTypeFilterRight(CardConfigurationComponent filterComponent)
         {
             // Same rule as the left side: an empty array or a lone None clears the filter.
-            if (filterComponent.CardTypes.Length == 0 || (filterComponent.CardTypes.Length == 1 && filterComponent.CardTypes[0] == CardType.None))
+            if (filterComponent.CardTypes.Length == 0 || (filterComponent.CardTypes.Length == 1 && filterComponent.CardTypes[0] == CardType.Unknown))
                 typeFilterRight = null;
             else
                 typeFilterRight = new List<CardType>(filterComponent.CardTypes);

@@ -46,7 +46,7 @@ namespace GalsaNia.Quatatia.Modules.Upgrades.Payment
             if (!Balance.Balance.IsSufficient(_selectedPrice))
             {
                 // The failure kind depends on the currency so the UI can offer the right top-up.
-                OnFail(_selectedPrice.Currency == Currency.Default ? PaymentFailure.NotEnoughDefaultCurrency : PaymentFailure.NotEnoughPremiumCurrency);
+                OnFail(_selectedPrice.Currency == Currency.Default ? PaymentFailure.Balance : PaymentFailure.BalancePremium);
                 return;
             }
 

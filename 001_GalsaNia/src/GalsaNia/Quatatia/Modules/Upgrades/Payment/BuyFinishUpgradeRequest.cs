@@ -52,7 +52,7 @@ namespace GalsaNia.Quatatia.Modules.Upgrades.Payment
             else
             {
                 // Any currency other than coins is reported as missing gems.
-                OnFail(_selectedPrice.Currency == Currency.COINS ? PaymentFailure.NOT_ENOUGH_COINS : PaymentFailure.NOT_ENOUGH_GEMS);
+                OnFail(_selectedPrice.Currency == Currency.Default ? PaymentFailure.Balance : PaymentFailure.BalancePremium);
             }
         }
 

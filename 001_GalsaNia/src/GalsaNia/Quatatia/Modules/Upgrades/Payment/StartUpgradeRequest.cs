@@ -55,7 +55,7 @@ namespace GalsaNia.Quatatia.Modules.Upgrades.Payment
             }
             else
             {
-                OnFail(_selectedPrice.Currency == Currency.COINS ? PaymentFailure.NOT_ENOUGH_COINS : PaymentFailure.NOT_ENOUGH_GEMS);
+                OnFail(_selectedPrice.Currency == Currency.Default ? PaymentFailure.Balance : PaymentFailure.BalancePremium);
             }
         }
         protected override void OnPerformPurchaseSuccess(StartUpgradeResponse response)
