@@ -8,23 +8,23 @@ using GalsaNia.Quatatia.Modules.Jobs;
 using Xunit;
 
 namespace GalsaNia.Tests.Game {
+  class Provider : IJobProvider {
+    public readonly List<float> Done = new List<float>();
+    public bool HasJob(JobType jobType) { return jobType == JobType.Gardening; }
+    public void DoJob(JobType jobType, float power) { Done.Add(power); }
+    public Cell GetJobDirection(Cell directionFrom) { return directionFrom; }
+  }
+
+  class Registry : IJobProviderRegistry {
+    public readonly Dictionary<Cell, IJobProvider> At = new Dictionary<Cell, IJobProvider>();
+    public void RegisterJobProviderAt(IJobProvider provider, Cell cell) { At[cell] = provider; }
+    public void DeregisterJobProviderFrom(IJobProvider provider, Cell cell) { At.Remove(cell); }
+    public IEnumerable<IJobProvider> GetJobProvidersAt(Cell cell) { return At.Where(e => e.Key == cell).Select(e => e.Value); }
+    public IEnumerable<Cell> GetCellsWithJobProviders() { return At.Keys; }
+    public KeyValuePair<Cell, IJobProvider> GetNearestJobProvider(Cell cell, JobType jobType) { return At.First(); }
+  }
+
   public class JobsTests {
-    class Provider : IJobProvider {
-      public readonly List<float> Done = new List<float>();
-      public bool HasJob(JobType jobType) { return jobType == JobType.Gardening; }
-      public void DoJob(JobType jobType, float power) { Done.Add(power); }
-      public Cell GetJobDirection(Cell directionFrom) { return directionFrom; }
-    }
-
-    class Registry : IJobProviderRegistry {
-      public readonly Dictionary<Cell, IJobProvider> At = new Dictionary<Cell, IJobProvider>();
-      public void RegisterJobProviderAt(IJobProvider provider, Cell cell) { At[cell] = provider; }
-      public void DeregisterJobProviderFrom(IJobProvider provider, Cell cell) { At.Remove(cell); }
-      public IEnumerable<IJobProvider> GetJobProvidersAt(Cell cell) { return At.Where(e => e.Key == cell).Select(e => e.Value); }
-      public IEnumerable<Cell> GetCellsWithJobProviders() { return At.Keys; }
-      public KeyValuePair<Cell, IJobProvider> GetNearestJobProvider(Cell cell, JobType jobType) { return At.First(); }
-    }
-
     [Fact]
     public void AWorkerDoesTheJobOfferedAtItsCellWithItsPower() {
       var registry = new Registry();
