@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.Core.Debug;
 using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
 using GalsaNia.Core.Messages;
-using GalsaNia.Core.Messages.Interfaces;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Notifications;

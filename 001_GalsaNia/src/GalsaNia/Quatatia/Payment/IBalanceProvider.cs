@@ -1,4 +1,3 @@
-using GalsaNia.Quatatia.WebServices.Observers;
 
 namespace GalsaNia.Quatatia.Payment
 {

@@ -1,4 +1,3 @@
-using Assets.Quatatia.Modules.Notifications.Notifications;
 using Assets.Quatatia.Payment.Notifications;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;

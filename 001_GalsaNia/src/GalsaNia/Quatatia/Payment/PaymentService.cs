@@ -1,3 +1,4 @@
+using GalsaNia.Assets.Quatatia.Park.Debris.Payment;
 using GalsaNia.Core.WebServices;
 using GalsaNia.Quatatia.WebServices;
 using Newtonsoft.Json.Linq;

@@ -46,6 +46,9 @@ namespace GalsaNia.Quatatia.ValueObjects
         [JsonConverter(typeof(DeltaTimeConverter))]
         public DeltaTime product_completion_delta { get; set; }
 
+        [JsonConverter(typeof(DeltaTimeConverter))]
+        public DeltaTime breeding_cooldown_expires_delta { get; set; }
+
         /// <summary>
         /// The seconds left until the product is complete, or null while nothing is produced.
         /// </summary>

@@ -29,6 +29,18 @@ namespace GalsaNia.Quatatia.ValueObjects
 
         public float fillage { get; set; }
 
+        /// <summary>
+        /// How many premium worker slots are bought (0 to 2).
+        /// </summary>
+        public int unlocked_premium { get; set; }
+
+        /// <summary>
+        /// 1 once the upgrade worker slot is unlocked.
+        /// </summary>
+        public int unlocked_upgrade { get; set; }
+
+        public int cur_max_production { get; set; }
+
         [JsonProperty("completion_time_delta")]
         [JsonConverter(typeof(DeltaTimeConverter))]
         public DeltaTime CompletionTime { get; set; }

@@ -47,6 +47,22 @@ namespace GalsaNia.Quatatia.ValueObjects
 
         public int worker_price2_price { get; set; }
 
+        /// <summary>
+        /// The price of the first premium worker slot, built from the worker_price1 fields.
+        /// </summary>
+        public IPrice WorkerPrice1
+        {
+            get { return new VOPrice(worker_price1_id, worker_price1_price, worker_price1_currency, worker_price1_min_level); }
+        }
+
+        /// <summary>
+        /// The price of the second premium worker slot, built from the worker_price2 fields.
+        /// </summary>
+        public IPrice WorkerPrice2
+        {
+            get { return new VOPrice(worker_price2_id, worker_price2_price, worker_price2_currency, worker_price2_min_level); }
+        }
+
         public VOUpgradeTemplate[] PossibleUpgrades { get; set; }
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Galsania.Quatatia.Modules.Animals.Scripts;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Input.ContextMenu;

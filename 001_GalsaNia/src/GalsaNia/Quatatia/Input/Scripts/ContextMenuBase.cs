@@ -15,7 +15,6 @@ using GalsaNia.Quatatia.Modules.Animals.Scripts;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Effects;
 using GalsaNia.Quatatia.Modules.NPCs;
-using GalsaNia.Quatatia.Modules.PetitionSystem.Scripts;
 using GalsaNia.Quatatia.Modules.Trade;
 using GalsaNia.Quatatia.Modules.Tutorial;
 using GalsaNia.Quatatia.Park;

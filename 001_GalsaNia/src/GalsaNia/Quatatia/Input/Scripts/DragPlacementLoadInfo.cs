@@ -1,6 +1,5 @@
 using System.Linq;
 using GalsaNia.Quatatia.Input.Scripts;
-using GalsaNia.Quatatia.Modules.InputDrag;
 using UnityEngine;
 using UnityEngine.UI;
 

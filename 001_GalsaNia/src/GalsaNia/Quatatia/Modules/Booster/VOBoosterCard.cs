@@ -84,7 +84,7 @@ namespace GalsaNia.Quatatia.Modules.Booster
             //CARDPARTS
             if (jObject["redeem_card_id"].Value<int?>().HasValue)
             {
-                var cpi = RemoteServices.Converter.DeserializeObject<CardParts.CardPartInfo>(jObject.ToString());
+                var cpi = RemoteServices.Converter.DeserializeObject<GalsaNia.Quatatia.CardParts.CardPartInfo>(jObject.ToString());
 
                 cpi.RedeemCard = ServiceLocator.Instance.GetService<ICardManager>().GetCard(cpi.redeem_card_id);
 

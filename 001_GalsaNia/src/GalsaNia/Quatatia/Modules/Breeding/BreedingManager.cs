@@ -163,7 +163,7 @@ namespace GalsaNia.Quatatia.Modules.Breeding
         {
             var maxLevel = Math.Max(maleData.Data.current_level, femaleData.Data.current_level);
             var minLevel = Math.Min(maleData.Data.current_level, femaleData.Data.current_level);
-            int chance = (maxLevel - minLevel) * 5 + maleData.Template.breeding_prob;
+            float chance = (maxLevel - minLevel) * 5 + maleData.Template.breeding_prob;
             var addChance = breedingProcess.BonusFodder ? BREEDING_BONUS_FODDER : 0;
 			float barnBonus = (float)barnData.Data.Stage * (float)_gameConstants.GetNumber("breeding_enclosure_object_bonus_per_stage");
             // 100% auf den besten Case
@@ -257,7 +257,7 @@ namespace GalsaNia.Quatatia.Modules.Breeding
 			_breedings = response;
 			IsInitializedSelf = true;
 
-			_bus.Publish(new BreedingChangedMessage(this));
+			_bus.Publish(new BreedingChangedMessage(this, null));
 		}
 
 		private void rollFinishedBreeding_OnError(WebError error)

@@ -9,6 +9,7 @@ using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Input;
 using GalsaNia.Quatatia.Input.ContextMenu;
+using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Modules.Breeding.DataTransfer;
 using GalsaNia.Quatatia.Modules.Breeding.Input;
 using GalsaNia.Quatatia.Modules.Breeding.Notifications;

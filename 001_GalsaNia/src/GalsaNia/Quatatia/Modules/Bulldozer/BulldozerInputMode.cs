@@ -141,7 +141,7 @@ namespace Galsania.Quatatia.Modules.Bulldozer
         protected virtual void ShowPlacementButtons(bool invalid, string info = null)
         {
             var bus = ServiceLocator.Instance.GetService<IMessageBus>();
-            var showType = invalid ? PlacementButtonTypes.CancelOnly : PlacementButtonTypes.Complete;
+            var showType = invalid ? PlacementButtonTypes.Cancel : PlacementButtonTypes.Confirm | PlacementButtonTypes.Cancel;
             bus.Publish(new SetPlacementButtonActiveMessage(this, showType, info));
         }
 

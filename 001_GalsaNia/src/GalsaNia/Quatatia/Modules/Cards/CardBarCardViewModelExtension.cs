@@ -24,7 +24,7 @@ namespace GalsaNia.Quatatia.Modules.Cards
 	/// Used to place cards on surface of a park.
 	/// </summary>
 	[RequireComponent(typeof(CardViewModel))]
-	public class CardBarCardViewModelExtension : GalsaNia.Quatatia.Modules.Core.ViewModelBehavior, IDragHandler, IEndDragHandler, IPointerClickHandler
+	public class CardBarCardViewModelExtension : ViewModelBehavior, IDragHandler, IEndDragHandler, IPointerClickHandler
 	{
 		/// <summary>
 		/// Minimum vertical drag distance, in screen pixels, before a drag on the card counts as a
@@ -162,7 +162,7 @@ namespace GalsaNia.Quatatia.Modules.Cards
 
 		private void SetSelection(bool selected)
 		{
-            Debug.Log("SetSelection");
+            UnityEngine.Debug.Log("SetSelection");
 			// A swipe in the card list must not toggle selection, so the toggle is left alone
 			// while a swipe is in progress.
 			if (!CardBar.CardScrollViewConfig.ContentWrapper.SwipeTriggered)
@@ -266,12 +266,12 @@ namespace GalsaNia.Quatatia.Modules.Cards
 
 		    if (card.type == CardType.Ground)
 		    {
-                return new Assets.Scripts.ViewModels.PathPlacementInputMode(card, null);
+                return new global::Assets.Scripts.ViewModels.PathPlacementInputMode(card, null);
 			}
 
 		    if (card.name.StartsWith("enc") && card.name.EndsWith("attachment"))
 		    {
-                return new Assets.Scripts.ViewModels.EnclosureExtensionPlacementInputMode(card, true);
+                return new global::Assets.Scripts.ViewModels.EnclosureExtensionPlacementInputMode(card, true);
 		    }
 
             if (card.type == CardType.Plant)
@@ -281,15 +281,15 @@ namespace GalsaNia.Quatatia.Modules.Cards
 
             if (card.type == CardType.Terrain)
             {
-                return new Assets.Scripts.ViewModels.TerrainPlacementInputMode(card, null);
+                return new global::Assets.Scripts.ViewModels.TerrainPlacementInputMode(card, null);
             }
 
             if (card.type == CardType.Bulldozer)
 			{
-				return new Galsania.Quatatia.Modules.Bulldozer.BulldozerInputMode(card);
+				return new Galsania.Quatatia.Modules.Bulldozer.BulldozerInputMode(card, false);
 			}
 		
-            return new Assets.Scripts.ViewModels.CardPlacementInputmode(card, _factoryManager, false, false, true, null);
+            return new global::Assets.Scripts.ViewModels.CardPlacementInputmode(card, _factoryManager, false, false, true, null);
 		}
 
 

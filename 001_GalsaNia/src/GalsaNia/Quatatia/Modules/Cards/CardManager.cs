@@ -694,7 +694,7 @@ namespace GalsaNia.Quatatia.Modules.Cards
 				}
 				else {
 					ITask genericBuildingTask = new Task (target, startCount, startProgress);
-					genericBuildingTask.AddTrigger (new BuildTypeTaskTrigger (_bus, cardType, param [2]));
+					genericBuildingTask.AddTrigger (new BuildTypeTaskTrigger (_bus, cardType, (GameEntityType) param [2]));
 					return genericBuildingTask;
 				}
 			}

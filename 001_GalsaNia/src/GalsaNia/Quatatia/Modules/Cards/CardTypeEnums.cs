@@ -38,6 +38,7 @@ namespace GalsaNia.Quatatia.Modules.Cards
 	/// </summary>
 	public enum CardRarity
 	{
+		None = 0,
 		Common = 1,
 		Uncommon = 2,
 		Rare = 3,

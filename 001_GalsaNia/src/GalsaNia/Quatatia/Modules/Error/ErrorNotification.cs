@@ -19,8 +19,8 @@ namespace GalsaNia.Quatatia.Modules.Error
         public bool NoConnectionError;
 
         protected override void ProcessData(ErrorNotificationData data) {
-            _data = data;
-            if (!Debug.isDebugBuild) {
+            _notificationData = data;
+            if (!UnityEngine.Debug.isDebugBuild) {
                 var loca = this._serviceLocator.GetService<ILocalization>();
                 Title.text = loca.GetString("popup_error_generic_title");
                 Content.text = loca.GetString("popup_error_generic_text");

@@ -9,6 +9,7 @@ using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Friends.Scripts;
 using GalsaNia.Quatatia.Modules.Settings.Scripts;
+using GalsaNia.Scripts.UI;
 
 namespace GalsaNia.Quatatia.Modules.Friends
 {

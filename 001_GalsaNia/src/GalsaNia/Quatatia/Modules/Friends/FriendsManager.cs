@@ -531,7 +531,7 @@ namespace GalsaNia.Quatatia.Modules.Friends
             // Requests up to the configured maximum number of friends from offset 0, so the whole
             // list is fetched in one call.
             _service.GetFriends((int)_gameConstants.GetNumber("max_friend_amount"), 0);
-            Debug.Log(_gameConstants.GetNumber("max_friend_amount"));
+            UnityEngine.Debug.Log(_gameConstants.GetNumber("max_friend_amount"));
         }
 
         public void RefreshStars()

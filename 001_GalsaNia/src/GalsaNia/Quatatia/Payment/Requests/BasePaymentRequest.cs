@@ -1,20 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.Core.Helper;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Utils;
 using GalsaNia.Core.WebServices;
-using GalsaNia.Quatatia.Data;
-using GalsaNia.Quatatia.Modules.Config;
+using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Navigation.Messages;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Notifications.Scripts;
 using GalsaNia.Quatatia.Modules.Statistics;
-using GalsaNia.Quatatia.Modules.Tracking;
-using GalsaNia.Quatatia.Modules.Tracking.Messages;
 using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Quatatia.Payment.Messages;
 using GalsaNia.Quatatia.Services;
@@ -263,7 +259,7 @@ namespace GalsaNia.Quatatia.Payment.Requests
 
             response.Request = this;
 
-            if(response.Result == PaymentResult.Success){
+            if(response.Result == PaymentResultIdent.Success){
                 OnPerformPurchaseSuccess(response);
                 Bus.Publish(new PaymentSuccessMessage<TResponse>(this, response));
             } else {
@@ -310,7 +306,7 @@ namespace GalsaNia.Quatatia.Payment.Requests
                 });
         }
 
-        protected void ShowConfirmationPopup(string title, string content, ICard card, NotificationDelegate OnClose = null)
+        protected void ShowConfirmationPopup(string title, string content, ICard card, NotificationButton.NotificationDelegate OnClose = null)
         {
             ShowConfirmationPopup(
                 title:title,
@@ -360,7 +356,7 @@ namespace GalsaNia.Quatatia.Payment.Requests
             Bus.Publish(new ShowPopupMessage(this, config));
         }
 
-        protected virtual void ShowConfirmationPopup(string title, string content, ICard card, NotificationButton[] buttons, NotificationDelegate OnClose = null)
+        protected virtual void ShowConfirmationPopup(string title, string content, ICard card, NotificationButton[] buttons, NotificationButton.NotificationDelegate OnClose = null)
         {
             NotificationConfig config = new NotificationConfig(
                 notificationPrefabType: typeof(StandardNotification),

@@ -1,6 +1,5 @@
 using System;
 using GalsaNia.Core.WebServices;
-using GalsaNia.Quatatia.Data;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.User;
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using GalsaNia.Core.Entities;
 
 namespace Galsania.Assets.Quatatia.Modules.Parallax {
   /// <summary>

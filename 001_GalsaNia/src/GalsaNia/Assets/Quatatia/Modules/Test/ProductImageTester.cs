@@ -1,6 +1,5 @@
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Items.Products;
-using GalsaNia.Quatatia.Stage;
 using UnityEngine;
 
 namespace GalsaNia.Assets.Quatatia.Modules.Test

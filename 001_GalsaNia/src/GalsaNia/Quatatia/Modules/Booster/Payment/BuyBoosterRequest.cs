@@ -37,7 +37,7 @@ namespace GalsaNia.Quatatia.Modules.Booster.Payment
 
             ShowConfirmationPopup(Loca.Get("purchase_booster_title", new[] { "quality", quality }),
                 Loca.Get("purchase_booster_content", new[] { "quality", quality }),
-                _icon, new NotificationButton(Loca.Get("global_button_buy"), OnPopupConfirmation, true, null, string.Empty));
+                _icon, new[] { new NotificationButton(Loca.Get("global_button_buy"), OnPopupConfirmation, true, null, string.Empty) });
 
         }
 

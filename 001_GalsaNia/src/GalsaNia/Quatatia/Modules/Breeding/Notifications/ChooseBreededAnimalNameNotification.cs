@@ -57,7 +57,7 @@ namespace GalsaNia.Quatatia.Modules.Breeding.Notifications
 		{
 			base.LateInit();
 
-			Image.AnimalData = ((ChooseBreededAnimalNameNotificationData)this.Data).AnimalData;
+			Image.AnimalData = ((ChooseBreededAnimalNameNotificationData)this.GetData()).AnimalData;
 		}
 	}
 }

@@ -18,6 +18,7 @@ using GalsaNia.Quatatia.Modules.Trade.Messages;
 using GalsaNia.Quatatia.Modules.Trade.Payment;
 using GalsaNia.Quatatia.Payment.Messages;
 using GalsaNia.Quatatia.Services;
+using GalsaNia.Scripts.UI;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -130,7 +131,7 @@ namespace GalsaNia.Quatatia.Modules.CardParts.Scripts
         {
             // 0 is type treasure
             if (filterComponent.CardTypes.Length == 0
-                || (filterComponent.CardTypes.Length == 1 && filterComponent.CardTypes[0] == CardType.Treasure))
+                || (filterComponent.CardTypes.Length == 1 && filterComponent.CardTypes[0] == CardType.Unknown))
             {
                 this.typeFilter = null;
             }
@@ -156,7 +157,7 @@ namespace GalsaNia.Quatatia.Modules.CardParts.Scripts
             // Default rarity is used here to mean all rarities.
             if (toggle.isOn)
             {
-                this._currentFilter = CardRarity.Default;
+                this._currentFilter = CardRarity.None;
                 this.ShowCards(null);
             }
         }

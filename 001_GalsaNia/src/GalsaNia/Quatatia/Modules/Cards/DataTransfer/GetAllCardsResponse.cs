@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Payment;
+using GalsaNia.Core.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using GalsaNia.Quatatia.Helper;

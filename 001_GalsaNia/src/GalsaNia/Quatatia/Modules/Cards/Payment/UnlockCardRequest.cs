@@ -39,7 +39,7 @@ namespace GalsaNia.Quatatia.Modules.Cards.Payment
                 if (Balance.Balance.IsSufficient(_selectedPrice))
                 {
                     ShowConfirmationPopup(Loca.Get("purchase_unlock_item_title"),
-                        Loca.Get("purchase_unlock_item_content", "level", _selectedPrice.MinLevel.ToString(), "item", _card.Translation), _card, null);
+                        Loca.Get("purchase_unlock_item_content", "level", _selectedPrice.MinLevel.ToString(), "item", _card.Translation), _card);
                 }
                 else
                 {

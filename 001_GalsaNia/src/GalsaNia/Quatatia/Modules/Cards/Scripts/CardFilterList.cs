@@ -3,6 +3,7 @@ using UnityEngine;
 using GalsaNia.Core.Service;
 using UnityEngine.UI;
 using GalsaNia.Core.Messages;
+using GalsaNia.Quatatia.Helper;
 
 namespace GalsaNia.Quatatia.Modules.Cards.Scripts
 {

@@ -16,6 +16,7 @@ using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Payment.Messages;
+using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Services;
 using System;
 using System.Collections.Generic;
@@ -91,7 +92,7 @@ namespace GalsaNia.Quatatia.Modules.Employees.Scripts
         /// Rebuilds the whole slot list; called on init and on each subscribed message.
         /// </summary>
         private void RefreshEmployees() {
-            Debug.Log("RefreshEmployee");
+            UnityEngine.Debug.Log("RefreshEmployee");
             var employees = _employeeManager.GetEmployees().ToList();
             var currentAmount = employees.Count();
             var maxAmount = _employeeManager.MaxSpace;

@@ -216,9 +216,9 @@ namespace GalsaNia.Quatatia.Modules.Items.Production
             if (!constructing)
             {
                 yield return new ContextMenuButtonConfig(ContextMenuButtonConfig.ContextMenuButtonPosition.MiddleLeft,
-                    "icon_open_production", OpenProduction);
+                    "icon_open_production", OpenProduction, true);
                 yield return new ContextMenuButtonConfig(ContextMenuButtonConfig.ContextMenuButtonPosition.BottomLeft,
-                    "icon_information", OpenOverview);
+                    "icon_information", OpenOverview, true);
             }
 	    }
 	}

@@ -5,7 +5,6 @@ using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Plants;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Services.Messages;
 using GalsaNia.Quatatia.ValueObjects;
 using UnityEngine;
 using UnityEngine.UI;
