@@ -10,6 +10,6 @@ namespace GalsaNia.Core.WebServices
         /// Writes the json's values into target. With replace, collections in target are replaced
         /// by the json's; otherwise the json's items are added to them.
         /// </summary>
-        void PopulateObject(object target, string json, bool replace);
+        void PopulateObject(object target, string json, bool replace = false);
     }
 }

@@ -20,7 +20,6 @@ using GalsaNia.Quatatia.Park;
 using Galsania.Quatatia.Modules.StartData;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using UnityEngine.Assertions;
 using GalsaNia.Core.Game.Input;
 using System.Collections;
 using GalsaNia.Quatatia.Park.EntityModules;
@@ -207,7 +206,7 @@ namespace GalsaNia.Quatatia.Modules.Customers
                 slot = new VOCustomerTaskSlot();
                 _taskSlots.Add(slot);
             }
-            Converter.PopulateObject(slot, token.ToString(), true);
+            RemoteServices.Converter.PopulateObject(slot, token.ToString(), true);
             slot.Product = slot.ProductId != null ? _productManager.GetTemplate(slot.ProductId.Value) : null;
             return slot;
         }
@@ -278,7 +277,7 @@ namespace GalsaNia.Quatatia.Modules.Customers
 				}
 
 				_bus.Publish (new UpdateStatActionMessage (this, "sold", response.ProductId, response.SellAmount));
-				_statistics.IncrementStat("customer_tasks_fullfilled");
+				_statistics.IncrementStat("customer_tasks_fullfilled", 1);
 			}
 		}
 

@@ -174,14 +174,14 @@ namespace GalsaNia.Quatatia.Modules.Customers
                 return;
             }
             
-            var cell = _instanceManager.Own.PathNetwork.GetRandomCell(PathCellType.TYPE_OPEN_SPACE);
+            var cell = _instanceManager.Own.PathNetwork.GetRandomCell(Paths.PathNetwork.PathGroups.Paths);
             // No open-space cell means no customer this update; the next update tries again.
             if (cell == null) {
                 return;
             }
             var entity = _customerFactory.CreateEntity(GetGameObjectId(), _instanceManager.Own.PathNetwork, null);
             _instanceManager.Own.EntityManager.AddEntity(entity);
-            _customerFactory.MoveCharacterToRandomPathCell(entity, PathCellType.TYPE_OPEN_SPACE);
+            _customerFactory.MoveCharacterToRandomPathCell(entity, Paths.PathNetwork.PathGroups.Paths);
             _customerEntities.Add(entity);
             // Assigned only after the entity is added and placed, and unassigned before removal,
             // so the manager never holds a customer that is not in the park.

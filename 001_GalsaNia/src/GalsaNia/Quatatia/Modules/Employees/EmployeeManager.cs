@@ -266,7 +266,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
 			if (employee.Entity != null) {
 				employee.Entity.Unassign();
                 // The worker goes to the given cell, or to a random path cell when none is given.
-                employee.Entity.Owner.Spatial.MoveTo(moveToCell != null ? moveToCell : _instanceManager.Own.PathNetwork.GetRandomCell()); 
+                employee.Entity.Owner.Spatial.MoveTo(moveToCell != null ? moveToCell : _instanceManager.Own.PathNetwork.GetRandomCell(Paths.PathNetwork.PathGroups.Paths)); 
 
 			} else {
 				employee.Assignment.DeregisterEmployee(employee);
@@ -356,7 +356,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
 				if (employee.Entity == null && !employee.IsNew) {
 					// A park without path cells cannot place a character. Creation is retried on
 					// the next simulation update.
-					if (_instanceManager.Own.PathNetwork.GetRandomCell() == null)
+					if (_instanceManager.Own.PathNetwork.GetRandomCell(Paths.PathNetwork.PathGroups.Paths) == null)
 					{
 						Logger.Log("No path network", LogLevel.Info);
 						return null;
@@ -375,7 +375,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
 						string gameObjectId = GetGameObjectId(employee.Gender);
 						gameEntity = _workerFactory.CreateEntity(gameObjectId, _instanceManager.Own.PathNetwork, employee);
 						_instanceManager.Current.EntityManager.AddEntity(gameEntity);
-						_workerFactory.MoveCharacterToRandomPathCell(gameEntity);
+						_workerFactory.MoveCharacterToRandomPathCell(gameEntity, Paths.PathNetwork.PathGroups.Paths);
 
 						dataProvider = gameEntity.GetModule<EmployeeDataProvider>();
 						employee.Entity = dataProvider;
@@ -467,7 +467,7 @@ namespace GalsaNia.Quatatia.Modules.Employees
 			// statistics and a trigger for each.
 			if (taskType.Equals("hired"))
 			{
-				task = new CountingTask(target, startCount, startProgress, new StatisticTaskProgress(_statistics, _taskStats["hiredapprentice"].StatField, _taskStats["hiredexpert"].StatField));
+				task = new CountingTask(target, startCount, startProgress, new StatisticTaskProgress(_statistics, new[] { _taskStats["hiredapprentice"].StatField, _taskStats["hiredexpert"].StatField }));
 				task.AddTrigger(new StatisticChangedTrigger(_bus, _taskStats["hiredapprentice"].StatField));
 				task.AddTrigger(new StatisticChangedTrigger(_bus, _taskStats["hiredexpert"].StatField));
 			}

@@ -16,7 +16,7 @@ namespace GalsaNia.Quatatia.Modules.Effects.Messages
 		/// EffectManager turns Position into canvas space and flies Amount with Sprite to the
 		/// resource counter. The callback is stored, but the manager never passes it on.
 		/// </summary>
-		public ShowCollectResourceEffectMessage(object sender, Cell position, int amount, Sprite sprite, OnMoveTargetReached targetReachedCallback)
+		public ShowCollectResourceEffectMessage(object sender, Cell position, int amount, Sprite sprite, OnMoveTargetReached targetReachedCallback = null)
 			: base(sender)
         {
             Position = position;

@@ -48,11 +48,11 @@ namespace GalsaNia.Quatatia.Modules.Employees.Payment
         }
 
         /// <summary>
-        /// Only Title-currency prices ask for confirmation first; other currencies go straight on.
+        /// Only premium-currency prices ask for confirmation first; other currencies go straight on.
         /// The shown days are the rounded duration, e.g. 129600 seconds gives 2.
         /// </summary>
         protected override void OnValidatePriceSuccess() {
-            if (_selectedPrice.Currency == Currency.Title) {
+            if (_selectedPrice.Currency == Currency.Premium) {
                 ShowConfirmationPopup(Loca.Get("purchase_employee_title"),
                     Loca.Get("purchase_employee_content", "employee", Loca.Get("employee_" + _employee.Name), "days", Mathf.RoundToInt(_employee.DurationSeconds / 60f / 60f / 24f) + ""),
                     _employee.Quality == EmployeeQuality.QUALITY_NORMAL ? "apprentice" : "journeyman"

@@ -2,6 +2,7 @@ using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Friends.Messages;
 using GalsaNia.Quatatia.Modules.Friends.Visit;
 using GalsaNia.Quatatia.Modules.Settings.Scripts;
+using GalsaNia.Quatatia.Services;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -341,12 +341,12 @@ namespace GalsaNia.Quatatia.Modules.Items.Production
         private VOProductionSlot UpdateProductionSlot(JToken slot, bool addIfNotExists = true)
         {
             VOProductionSlot updatedSlot = new VOProductionSlot();
-            Converter.PopulateObject(updatedSlot, slot.ToString(Newtonsoft.Json.Formatting.None));
+            RemoteServices.Converter.PopulateObject(updatedSlot, slot.ToString(Newtonsoft.Json.Formatting.None));
             var existingSlot = GetProductionSlot(updatedSlot.Id);
 
             if (existingSlot != null)
             {
-                Converter.PopulateObject(existingSlot, slot.ToString(Newtonsoft.Json.Formatting.None));
+                RemoteServices.Converter.PopulateObject(existingSlot, slot.ToString(Newtonsoft.Json.Formatting.None));
 				// The recipe object is resolved again from its id, because the JSON holds only the
 				// id.
 				existingSlot.ProductConversion = (existingSlot.ProductConversionId == null ) ? null : GetConversion((int)existingSlot.ProductConversionId);

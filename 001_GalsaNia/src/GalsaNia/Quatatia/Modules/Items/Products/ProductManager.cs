@@ -234,7 +234,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Products
         public void ShowWarehouseSpaceExceeded()
         {
             NotificationConfig config = new NotificationConfig(typeof(StandardNotification),
-                new NotificationButton("   " + Loca.Get("popup_warehouse_space_exceeded_button") + "   ", OnWarehousePopupButtonClicked, imageName: "button_ok"),
+                new[] { new NotificationButton("   " + Loca.Get("popup_warehouse_space_exceeded_button") + "   ", OnWarehousePopupButtonClicked, sound: "button_ok") },
                 new StandardNotificationData()
                 {
                     Title = Loca.Get("popup_warehouse_space_exceeded_title"),
@@ -530,7 +530,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Products
             {
                 case COLLECTION_FAILURE_WAREHOUSE_FULL:
                     NotificationConfig config = new NotificationConfig(typeof(StandardNotification),
-                        new NotificationButton("   " + Loca.Get("popup_warehouse_space_exceeded_button") + "   ", OnWarehousePopupButtonClicked, imageName: "button_ok"),
+                        new[] { new NotificationButton("   " + Loca.Get("popup_warehouse_space_exceeded_button") + "   ", OnWarehousePopupButtonClicked, sound: "button_ok") },
                         new StandardNotificationData()
                         {
                             Title = loc.GetString("popup_warehouse_space_exceeded_title"),
@@ -604,7 +604,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Products
                 }
 
                 foundProduct.Count -= response.SellAmount;
-                _balanceProvider.UpdateBalance(new BalanceChange(response.GrantedMoney));
+                _balanceProvider.UpdateBalance(new BalanceChange(response.GrantedMoney, 0));
                 _bus.Publish(new ProductsChangedMessage(this, new Dictionary<IProductTemplate, int>()
                 {
                     {foundProduct.ProductTemplate, response.SellAmount}

@@ -12,6 +12,7 @@ using GalsaNia.Quatatia.ValueObjects;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Trade;
 using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Services;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
