@@ -189,16 +189,7 @@ namespace GalsaNia.Quatatia.Helper
             {
                 var gridObject = new GameObject("Grid", typeof(RectTransform));
                 gridObject.transform.SetParent(page.transform, false);
-<<<<<<< HEAD
                 gridObject.AddComponent<GridLayoutGroup>();
-=======
-                var layout = gridObject.AddComponent<GridLayoutGroup>();
-                if (LayoutGroup != null)
-                {
-                    layout.cellSize = LayoutGroup.cellSize;
-                    layout.spacing = LayoutGroup.spacing;
-                }
->>>>>>> modsA
                 grid = gridObject.transform;
             }
 

@@ -6,7 +6,6 @@ using GalsaNia.Core.Service;
 using GalsaNia.Core.Utils;
 using GalsaNia.Core.WebServices;
 using GalsaNia.Quatatia.Modules.Cards;
-using GalsaNia.Quatatia.Modules.Navigation.Messages;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Notifications.Scripts;
@@ -139,7 +138,7 @@ namespace GalsaNia.Quatatia.Payment.Requests
             string title = Loca.Get("general_error");
             IPrice exchangePrice = null;
             IPrice price = null;
-            NotificationButton.NotificationDelegate onButtonClick = null;
+            NotificationDelegate onButtonClick = null;
             string buttonNameLocaKey = "alert_button_ok";
             ShowPopupMessage popupMessage = null;
 
