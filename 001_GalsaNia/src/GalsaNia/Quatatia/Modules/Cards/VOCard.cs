@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Core.Service;
+using GalsaNia.Core.Util;
 using GalsaNia.Quatatia.CardParts;
 using GalsaNia.Quatatia.Modules.Animals;
 using GalsaNia.Quatatia.Modules.Cards.DataTransfer;
@@ -174,7 +175,7 @@ namespace GalsaNia.Quatatia.Modules.Cards {
             set;
         }
 
-        public Payment.Currency Currency {
+        public GalsaNia.Quatatia.Payment.Currency Currency {
             get;
             set;
         }
@@ -273,7 +274,7 @@ namespace GalsaNia.Quatatia.Modules.Cards {
                 unique = cardData.Value<string>( "unique" ) == "1",
                 in_shop = cardData.Value<string>( "in_shop" ) == "1",
                 in_trade = cardData.Value<string>( "in_trade" ) == "1",
-                Currency = EnumConverter<Payment.Currency>.Convert( cardData.Value<string>( "currency" ), true ),
+                Currency = EnumConverter<GalsaNia.Quatatia.Payment.Currency>.Convert( cardData.Value<string>( "currency" ), true ),
                 price = cardData.Value<int>( "price" ),
                 level = cardData.Value<int>( "level" ),
                 normalized = cardData.Value<int>( "normalized" ),

@@ -1,5 +1,6 @@
 using System;
 using GalsaNia.Quatatia.Modules.Settings;
+using GalsaNia.Quatatia.Services;
 using Newtonsoft.Json;
 
 namespace GalsaNia.Quatatia.User.DataTransfer

@@ -1,0 +1,13 @@
+using System;
+
+namespace GalsaNia.Quatatia.Input.ContextMenu
+{
+    /// <summary>
+    /// Names the menu type to open for an entity; the manager picks the prefab whose name is the
+    /// type's name.
+    /// </summary>
+    public interface IContextMenuProvider
+    {
+        Type GetContextMenu();
+    }
+}
