@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using GalsaNia.Core.WebServices;
 using Galsania.Quatatia.WebServices.Batches;
 using Galsania.Quatatia.WebServices.DataTransfer;
 using GalsaNia.Core.Game;
@@ -281,12 +282,27 @@ namespace GalsaNia.Quatatia.Modules.NPCs
                 });
         }
 
+        /// <summary>
+        /// Sends the cell the NPC was moved to.
+        /// </summary>
+        public void CommitUpdate(IPlacementInputMode placement = null)
+        {
+            StandardExecutionBatch.AddBatchActionForEntity(this, Owner.Spatial.Cell.X, Owner.Spatial.Cell.Y,
+                new Dictionary<string, object>
+                {
+                    {"action", "updateNpc"},
+                    {"id", _data.id},
+                    {"cell_x", Owner.Spatial.Cell.X},
+                    {"cell_y", Owner.Spatial.Cell.Y},
+                }, placement);
+        }
+
         public void UpdateData(JToken jToken)
         {
             if (jToken == null)
                 return;
 
-            Converter.PopulateObject(_data, jToken.ToString());
+            RemoteServices.Converter.PopulateObject(_data, jToken.ToString());
         }
 
         #endregion

@@ -4,7 +4,6 @@ using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Notifications;
-using GalsaNia.Quatatia.Modules.Notifications.AsyncNotification;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.User;
 using UnityEngine;
@@ -24,7 +23,7 @@ namespace GalsaNia.Quatatia.Modules.Rewards
         /// </summary>
         public override void Close()
         {
-            if (Data != null)
+            if (_notificationData != null)
             {
                 Config.CleanUp();
                 base.Close();

@@ -1,19 +1,17 @@
 using System;
 using GalsaNia.Core;
 using GalsaNia.Core.Messages;
-using GalsaNia.Core.Entity;
 using GalsaNia.Quatatia;
 using GalsaNia.Quatatia.Payment;
+using GalsaNia.Quatatia.Payment.Messages;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Core.WebServices;
 using GalsaNia.Quatatia.Payment.Requests;
 using GalsaNia.Core.Service;
-using GalsaNia.Quatatia.Web;
 using Newtonsoft.Json.Linq;
 using GalsaNia.Quatatia.WebServices;
 using GalsaNia.Quatatia.Modules.Trade.Payment;
 using GalsaNia.Quatatia.Modules.Trade.Scripts;
-using GalsaNia.Quatatia.Scripts;
 
 
 using GalsaNia.Quatatia.Modules.Notifications;

@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Quatatia.Payment;
-using GalsaNia.Common.Ingame;
 using GalsaNia.Quatatia.Services;
 
 namespace GalsaNia.Quatatia.Modules.Trade
@@ -61,6 +60,11 @@ namespace GalsaNia.Quatatia.Modules.Trade
 		public IEnumerable<T> GetCardInfos<T>() where T : ICardInfo
 		{
 			return _cardInfos.OfType<T>();
+		}
+
+		public bool HasCardInfo<T>() where T : ICardInfo
+		{
+			return GetCardInfos<T>().Any();
 		}
 
 		public T GetCardInfo<T>() where T : ICardInfo

@@ -4,10 +4,8 @@ namespace GalsaNia.Quatatia.Modules.SystemLog.Scripts
     using System.Linq;
     using System;
     using GalsaNia.Core.Application;
-    using GalsaNia.Core.Events;
     using GalsaNia.Core.Messages;
-    using Upgame.Helper;
-    using GalsaNia.Quatatia.Modules.Navigation;
+    using GalsaNia.Quatatia.Helper;
     using GalsaNia.Quatatia.Modules.Settings;
     using GalsaNia.Quatatia.Modules.StoryTasks.Scripts;
     using GalsaNia.Quatatia.Modules.Tips.Scripts;

@@ -1,5 +1,4 @@
 using System.Linq;
-using GalsaNia.Common.Ingame.Messages;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Payment.Messages;
@@ -85,7 +84,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
         
         protected override void Init()
         {
-            Subscribed(_bus.Subscribe<PaymentSuccessMessage<Upgame.Modules.Cards.Payment.BuyCardResponse>>(OnCardBought));
+            Subscribed(_bus.Subscribe<PaymentSuccessMessage<GalsaNia.Quatatia.Modules.Cards.Payment.BuyCardResponse>>(OnCardBought));
             
             _cardManager = GalsaNia.Core.Service.ServiceLocator.Instance.GetService<ICardManager>();
             
@@ -109,7 +108,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
             }
         }
         
-        void OnCardBought(PaymentSuccessMessage<Upgame.Modules.Cards.Payment.BuyCardResponse> msg)
+        void OnCardBought(PaymentSuccessMessage<GalsaNia.Quatatia.Modules.Cards.Payment.BuyCardResponse> msg)
         {
             if(msg.Response.NewCard != null)
             {
@@ -133,8 +132,8 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
 		private void OnPlacementStarted(PlacementStartedMessage msg)
 		{
 			// Only card placements count; other placement modes are ignored.
-			if(msg.Placement is Assets.Scripts.ViewModels.CardPlacementInputmode)
-				CheckProgress((msg.Placement as Assets.Scripts.ViewModels.CardPlacementInputmode).Card);
+			if(msg.Placement is global::Assets.Scripts.ViewModels.CardPlacementInputmode)
+				CheckProgress((msg.Placement as global::Assets.Scripts.ViewModels.CardPlacementInputmode).Card);
 		}
 	}
 }
