@@ -10,6 +10,7 @@ using GalsaNia.Core.Service;
 using GalsaNia.Core.Utils;
 using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Quatatia.Services;
+using GalsaNia.Scripts.UI;
 
 namespace GalsaNia.Quatatia.Modules.StoryTasks.Scripts
 {

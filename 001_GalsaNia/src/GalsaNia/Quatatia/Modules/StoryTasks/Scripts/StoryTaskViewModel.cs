@@ -8,6 +8,7 @@ using UnityEngine.UI;
 using GalsaNia.Quatatia.Modules.Tutorial;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.User;
+using GalsaNia.Scripts.UI;
 
 namespace GalsaNia.Quatatia.Modules.StoryTasks.Scripts
 {

@@ -9,6 +9,7 @@ using GalsaNia.Quatatia.Modules.Tutorial.Scripts;
 
 using UnityEngine;
 using UnityEngine.UI;
+using GalsaNia.Scripts.UI;
 
 namespace GalsaNia.Quatatia.Modules.Tasks.Scripts
 {

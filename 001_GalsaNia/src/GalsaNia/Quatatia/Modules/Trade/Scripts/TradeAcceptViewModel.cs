@@ -10,6 +10,7 @@ using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.Modules.CardParts.Scripts;
 using GalsaNia.Quatatia.Modules.CardParts;
 using GalsaNia.Quatatia.Modules.Cards;
+using GalsaNia.Scripts.UI;
 
 namespace GalsaNia.Quatatia.Modules.Trade.Scripts
 {

@@ -185,7 +185,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
 				{
 					if (item2.Key is WrappedScrollView)
 					{
-						(item2.Key as WrappedScrollView).Blocked = !item2.Value;
+						(item2.Key as WrappedScrollView).Locked = !item2.Value;
 					}
 					else if (item2.Key.enabled != item2.Value)
 					{
