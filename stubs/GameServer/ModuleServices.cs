@@ -1,0 +1,195 @@
+// A stand-in for the game's server, not the real server: employees ("employees"), breeding
+// ("Breeding"), building upgrades ("Upgrades") and the wonder and wishing well, with their
+// purchases in "Payment".
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public static class ModuleServices
+    {
+        public static void Register(Dispatcher d)
+        {
+            var s = d.State;
+
+            // Employees work at a building, an enclosure or a plant until their contract expires.
+            var staff = (JObject)s.Data["employees"];
+            d.On("employees", "getEmployeeData", a => staff);
+            d.On("employees", "workerAssigned", a =>
+            {
+                var employee = s.Find((JArray)staff["Employees"], (int)a[0], "Id", "employee");
+                foreach (var key in new[] { "building_instance_id", "enclosure_instance_id", "plant_instance_id" }) employee[key] = null;
+                if (a[1].Type != JTokenType.Null)
+                {
+                    string place = ((string)a[2]).ToLowerInvariant();
+                    string list = place.StartsWith("build") ? "building" : place.StartsWith("enclos") ? "enclosure" : "plant";
+                    ParkServices.ParkObject(s, list, (int)a[1]);
+                    employee[list + "_instance_id"] = a[1];
+                }
+                var slots = employee["building_instance_id"].Type == JTokenType.Null ? new JArray()
+                    : new JArray(s.List("productionSlots").Where(each => (int)each["building_instance_id"] == (int)employee["building_instance_id"]));
+                return new JObject { ["employee_id"] = employee["Id"], ["Success"] = true, ["Employee"] = employee, ["production_slots"] = slots, ["buffed_production_slots"] = slots };
+            });
+            PaymentServices.On(d, "buyEmployee", a =>
+            {
+                var template = s.Find((JArray)staff["Templates"], (int)a[0], "Id", "employee template");
+                if (staff["Employees"].Count() >= (int)staff["Space"]) throw new ServerError(Dispatcher.Refused, "no space for an employee");
+                if ((int)template["level"] > (int)s.User["level"]) throw new ServerError(Dispatcher.Refused, "employee " + a[0] + " needs level " + template["level"]);
+                s.Pay((int)template["price"], template["Currency"]);
+                var employee = new JObject
+                {
+                    ["Id"] = s.NextId(),
+                    ["employee_id"] = template["Id"],
+                    ["employee_expires_delta_at"] = State.Now() + (int)((double)template["Duration"] * 86400),
+                    ["building_instance_id"] = null,
+                    ["enclosure_instance_id"] = null,
+                    ["plant_instance_id"] = null,
+                    ["Gender"] = a[1]
+                };
+                ((JArray)staff["Employees"]).Add(employee);
+                return employee;
+            });
+            PaymentServices.On(d, "extendEmployeeContract", a =>
+            {
+                var employee = s.Find((JArray)staff["Employees"], (int)a[0], "Id", "employee");
+                var template = s.Find((JArray)staff["Templates"], (int)employee["employee_id"], "Id", "employee template");
+                s.Pay((int)template["price"], template["Currency"]);
+                employee["employee_expires_delta_at"] = Math.Max(State.Now(), (int)employee["employee_expires_delta_at"]) + (int)((double)template["Duration"] * 86400);
+                return employee;
+            });
+
+            // Breeding: two animals of one enclosure; when the time is up the roll decides.
+            d.On("Breeding", "getBreedings", a => s.List("breedings"));
+            PaymentServices.On(d, "breed", a =>
+            {
+                var male = ParkServices.ParkObject(s, "animal", (int)a[0]);
+                var female = ParkServices.ParkObject(s, "animal", (int)a[1]);
+                if ((string)male["gender"] == (string)female["gender"] || (int)male["animal_id"] != (int)female["animal_id"])
+                {
+                    throw new ServerError(Dispatcher.Refused, "animals " + a[0] + " and " + a[1] + " can't breed");
+                }
+                if (s.List("breedings").Any(each => new[] { (int)each["animal_instance_id1"], (int)each["animal_instance_id2"] }.Intersect(new[] { (int)a[0], (int)a[1] }).Any()))
+                {
+                    throw new ServerError(Dispatcher.Refused, "an animal is breeding");
+                }
+                var template = ParkServices.Template(s, new[] { "animals" }, (int)male["animal_id"]);
+                PaymentServices.PayFor(s, "breed");
+                var breeding = new JObject
+                {
+                    ["Id"] = s.NextId(),
+                    ["enclosure_instance_id"] = male["enclosure_instance_id"],
+                    ["animal_instance_id1"] = a[0],
+                    ["animal_instance_id2"] = a[1],
+                    ["completion_delta_time_at"] = State.Now() + (int)template["breeding_duration"],
+                    ["fodder"] = false,
+                    ["breeding_prob"] = template["breeding_prob"],
+                    ["rolled"] = false,
+                    ["breeded_level"] = 0
+                };
+                s.List("breedings").Add(breeding);
+                return breeding;
+            });
+            PaymentServices.On(d, "buyBreedingFodder", a =>
+            {
+                var breeding = s.Find(s.List("breedings"), (int)a[0], "Id", "breeding");
+                if ((bool)breeding["fodder"]) throw new ServerError(Dispatcher.Refused, "breeding " + a[0] + " has fodder");
+                PaymentServices.PayFor(s, "fodder");
+                breeding["fodder"] = true;
+                return breeding;
+            });
+            // The roll: fodder always succeeds, otherwise a breeding_prob of at least one half.
+            d.On("Breeding", "rollFinishedBreeding", a =>
+            {
+                var breeding = s.Find(s.List("breedings"), (int)a[0], "Id", "breeding");
+                if ((int)breeding["completion_delta_time_at"] > State.Now()) throw new ServerError(Dispatcher.Refused, "breeding " + a[0] + " not finished");
+                bool success = (bool)breeding["fodder"] || (float)breeding["breeding_prob"] >= 0.5f;
+                int level = 0;
+                if (success)
+                {
+                    level = Math.Max((int)ParkServices.ParkObject(s, "animal", (int)breeding["animal_instance_id1"])["current_level"],
+                        (int)ParkServices.ParkObject(s, "animal", (int)breeding["animal_instance_id2"])["current_level"]) + 1;
+                    breeding["rolled"] = true;
+                    breeding["breeded_level"] = level;
+                    s.Count("breeding", 1);
+                }
+                else
+                {
+                    breeding.Remove();
+                }
+                return new JObject { ["breeding_id"] = a[0], ["Success"] = success, ["breeded_level"] = level };
+            });
+
+            // Upgrades of a building, from the prototypes' upgrade list.
+            d.On("Upgrades", "assumeUpgradeFinished", a =>
+            {
+                var upgrade = Upgrade(s, (int)a[0]);
+                bool finished = (bool)upgrade["Finished"] || (int)upgrade["Completion_Delta_Time_at"] <= State.Now();
+                var answer = new JObject { ["upgrade_id"] = a[0], ["finished"] = finished, ["success"] = true, ["completion_delta_time"] = Math.Max(0, (int)upgrade["Completion_Delta_Time_at"] - State.Now()) };
+                if (finished && !(bool)upgrade["Finished"])
+                {
+                    upgrade["Finished"] = true;
+                    answer["granted_xp"] = s.GrantXp((int)UpgradeTemplate(s, (int)upgrade["Upgrade_Id"])["Upgrade_Xp"]);
+                }
+                return answer;
+            });
+            PaymentServices.On(d, "buyUpgrade", a =>
+            {
+                var building = ParkServices.ParkObject(s, "building", (int)a[0]);
+                var template = UpgradeTemplate(s, (int)a[1]);
+                if ((int)template["Building_id"] != (int)building["building_id"]) throw new ServerError(Dispatcher.Refused, "upgrade " + a[1] + " is not for building " + a[0]);
+                if (((JArray)s.Park["Upgrades"]).Any(each => (int)each["Building_Instance_Id"] == (int)a[0] && (int)each["Upgrade_Id"] == (int)a[1])) throw new ServerError(Dispatcher.Refused, "upgrade " + a[1] + " bought");
+                if ((int)template["min_level"] > (int)s.User["level"]) throw new ServerError(Dispatcher.Refused, "upgrade " + a[1] + " needs level " + template["min_level"]);
+                s.Pay((int)template["price"], template["Currency"]);
+                var upgrade = new JObject
+                {
+                    ["Id"] = s.NextId(),
+                    ["Upgrade_Id"] = template["Id"],
+                    ["Completion_Delta_Time_at"] = State.Now() + (int)TimeSpan.Parse((string)template["Upgrade_Duration"]).TotalSeconds,
+                    ["Finished"] = false,
+                    ["Building_Instance_Id"] = a[0]
+                };
+                ((JArray)s.Park["Upgrades"]).Add(upgrade);
+                return upgrade;
+            });
+            PaymentServices.On(d, "finishUpgrade", a =>
+            {
+                var upgrade = Upgrade(s, (int)a[1]);
+                if ((bool)upgrade["Finished"]) throw new ServerError(Dispatcher.Refused, "upgrade " + a[1] + " is finished");
+                PaymentServices.PayFor(s, "finish");
+                upgrade["Finished"] = true;
+                upgrade["Completion_Delta_Time_at"] = State.Now();
+                var template = UpgradeTemplate(s, (int)upgrade["Upgrade_Id"]);
+                return new JObject { ["stage"] = template["Stage"], ["completion_delta_time"] = 0, ["granted_xp"] = s.GrantXp((int)template["Upgrade_Xp"]) };
+            });
+
+            // The wonder is refilled with premium; the wishing well takes a donation for xp.
+            PaymentServices.On(d, "refillWonder", a =>
+            {
+                var wonder = s.Find(s.List("wonders"), (int)a[0], "id", "wonder");
+                PaymentServices.PayFor(s, "refillWonder");
+                wonder["filled"] = true;
+                return wonder;
+            });
+            PaymentServices.On(d, "useWishingWell", a =>
+            {
+                int price = (int)a[0];
+                if (price <= 0) throw new ServerError(Dispatcher.Refused, "nothing donated");
+                s.Pay(price, a[1]);
+                var well = (JObject)s.Data["wishingWell"];
+                well["donated"] = (int)well["donated"] + price;
+                return new JObject { ["granted_xp"] = s.GrantXp(price / (State.IsPremium(a[1]) ? 1 : 100)), ["production_slots"] = new JArray(), ["wishing_well"] = well };
+            });
+        }
+
+        private static JObject Upgrade(State s, int id)
+        {
+            return s.Find((JArray)s.Park["Upgrades"], id, "Id", "upgrade");
+        }
+
+        private static JObject UpgradeTemplate(State s, int id)
+        {
+            return s.Find((JArray)s.Data["prototypes"]["upgrades"], id, "Id", "upgrade prototype");
+        }
+    }
+}

@@ -1,0 +1,556 @@
+// A stand-in for the game's server, not the real server: the "park" service (the park, the
+// prototypes, executeBatch with the park's actions, the simulation, a landmark's recharge).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public static class ParkServices
+    {
+        /// <summary>
+        /// A kind of park object: its list in the park, its prototype list and the key that holds
+        /// the prototype id in an object.
+        /// </summary>
+        public class Kind
+        {
+            public string List, Prototypes, TemplateKey;
+        }
+
+        private static readonly Dictionary<string, Kind> Kinds = new Dictionary<string, Kind>
+        {
+            ["Building"] = new Kind { List = "building", Prototypes = "buildings", TemplateKey = "building_id" },
+            ["Animal"] = new Kind { List = "animal", Prototypes = "animals", TemplateKey = "animal_id" },
+            ["Decoration"] = new Kind { List = "decoration", Prototypes = "decorations", TemplateKey = "decoration_id" },
+            ["Enclosure"] = new Kind { List = "enclosure", Prototypes = "enclosures", TemplateKey = "enclosure_id" },
+            ["EnclosureObject"] = new Kind { List = "enclosure_object", Prototypes = "enclosureObjects", TemplateKey = "enclosure_object_id" },
+            ["Plant"] = new Kind { List = "plant", Prototypes = "plants", TemplateKey = "plant_id" },
+            ["Landmark"] = new Kind { List = "landmark", Prototypes = "landmarks", TemplateKey = "landmark_id" },
+            ["Debris"] = new Kind { List = "debris", Prototypes = "debris", TemplateKey = "debris_id" },
+            ["Npc"] = new Kind { List = "npcs", Prototypes = "npcs", TemplateKey = "npc_id" }
+        };
+
+        public static void Register(Dispatcher d)
+        {
+            var s = d.State;
+
+            d.On("park", "getCompleteParkOfUser", a =>
+            {
+                if ((int)a[0] != s.UserId) return Foreign(s, (int)a[0])["park"];
+                foreach (var building in s.Park["building"].OfType<JObject>())
+                {
+                    Income(s, building);
+                }
+                return s.Park;
+            });
+            d.On("park", "getGamePrototypes", a => s.Data["prototypes"]);
+            d.On("park", "getForeignParkStateByUserId", a => (int)a[0] == s.UserId ? s.Data["parkState"] : Foreign(s, (int)a[0])["parkState"]);
+            d.On("park", "getParkSimulation", a => s.Data["parkSimulation"]);
+            d.On("park", "rechargeLandmark", a =>
+            {
+                var landmark = s.Find((JArray)s.Park["landmark"], (int)a[0], "id", "landmark");
+                var template = Template(s, Kinds["Landmark"], (int)landmark["landmark_id"]);
+                var change = s.Pay((int)template["charge_price"], template["charge_currency"]);
+                landmark["charges_left"] = template["charges"];
+                return new JObject { ["success"] = true, ["landmark"] = landmark, ["balance"] = change };
+            });
+            d.On("park", "executeBatch", a =>
+            {
+                var results = new JArray();
+                foreach (var entry in (JArray)a[0])
+                {
+                    results.Add(Execute(s, entry as JObject));
+                }
+                return new JObject { ["batch"] = results, ["batch_id"] = a[2] };
+            });
+        }
+
+        private static JObject Foreign(State s, int userId)
+        {
+            var friend = s.Find(s.List("friends"), userId, "id", "user");
+            if (friend["park"] == null) throw new ServerError(Dispatcher.UnknownId, "no park of user " + userId);
+            return friend;
+        }
+
+        public static JObject Template(State s, Kind kind, int id)
+        {
+            return s.Find((JArray)s.Data["prototypes"][kind.Prototypes], id, "id", kind.Prototypes + " prototype");
+        }
+
+        private static JObject Template(State s, string kind, int id)
+        {
+            return Template(s, Kinds[kind], id);
+        }
+
+        /// <summary>
+        /// A prototype by the name of its list (e.g. "plants").
+        /// </summary>
+        public static JObject Template(State s, string[] prototypes, int id)
+        {
+            return Template(s, Kinds.Values.First(each => each.Prototypes == prototypes[0]), id);
+        }
+
+        public static JObject ParkObject(State s, string list, int id)
+        {
+            return s.Find((JArray)s.Park[list], id, "id", list);
+        }
+
+        /// <summary>
+        /// A building's income since it was last collected, up to its prototype's max_income.
+        /// </summary>
+        public static void Income(State s, JObject building)
+        {
+            var template = Template(s, "Building", (int)building["building_id"]);
+            if (building["completed"] != null && !(bool)building["completed"]) return;
+            double minutes = (State.Now() - (int)(building["last_collect"] ?? State.Now())) / 60.0;
+            building["money"] = Math.Min((double)template["max_income"], (double)template["income"] * minutes);
+        }
+
+        /// <summary>
+        /// One batch entry, answered in the client's ExecutionBatchResult shape. What the state
+        /// can't do answers success false with a reason.
+        /// </summary>
+        private static JObject Execute(State s, JObject entry)
+        {
+            string action = entry == null ? "" : (string)entry["action"];
+            var result = new JObject { ["action"] = action, ["success"] = true };
+            try
+            {
+                Apply(s, action, entry, result);
+            }
+            catch (ServerError e)
+            {
+                result["success"] = false;
+                result["reason"] = e.Code == Dispatcher.TooLittle ? "balance" : e.Message;
+            }
+            return result;
+        }
+
+        private static void Apply(State s, string action, JObject entry, JObject result)
+        {
+            string kindName;
+            if (Verb(action, "create", out kindName) && kindName != "Plants" && kindName != "BreededAnimal" && kindName != "EnclosureAttachement")
+            {
+                Create(s, Kinds[kindName], entry, result, true);
+                return;
+            }
+            if (Verb(action, "update", out kindName))
+            {
+                var kind = Kinds[kindName];
+                var obj = ParkObject(s, kind.List, (int)entry["id"]);
+                obj["cell_x"] = entry["cell_x"];
+                obj["cell_y"] = entry["cell_y"];
+                obj["flipped"] = entry["flipped"];
+                Enclosed(entry, obj);
+                result["data"] = obj;
+                return;
+            }
+            if (Verb(action, "remove", out kindName) && Kinds.ContainsKey(kindName))
+            {
+                var kind = Kinds[kindName];
+                var obj = ParkObject(s, kind.List, (int)entry["id"]);
+                var template = Template(s, kind, (int)obj[kind.TemplateKey]);
+                obj.Remove();
+                result["data"] = obj;
+                if (kindName == "Debris")
+                {
+                    result["granted_xp"] = s.GrantXp((int)template["clean_xp"]);
+                }
+                else if (template["card_id"] != null)
+                {
+                    // A removed object goes back to the inventory as its card.
+                    result["card"] = s.AddCard((int)template["card_id"], 1);
+                }
+                return;
+            }
+
+            switch (action)
+            {
+                case "sellAnimal":
+                case "sellPlant":
+                {
+                    var kind = Kinds[action == "sellAnimal" ? "Animal" : "Plant"];
+                    var obj = ParkObject(s, kind.List, (int)entry["id"]);
+                    var template = Template(s, kind, (int)obj[kind.TemplateKey]);
+                    obj.Remove();
+                    result["data"] = obj;
+                    result["balance"] = s.Grant((int)(template["sell_price"] ?? 0), 0);
+                    break;
+                }
+                case "createPlants":
+                {
+                    var template = Template(s, "Plant", (int)entry["prototype_id"]);
+                    var plants = new JArray();
+                    foreach (var cell in (JArray)entry["cells"])
+                    {
+                        var one = new JObject
+                        {
+                            ["prototype_id"] = entry["prototype_id"],
+                            ["cell_x"] = cell["CellX"],
+                            ["cell_y"] = cell["CellY"],
+                            ["flipped"] = false
+                        };
+                        var part = new JObject();
+                        Create(s, Kinds["Plant"], one, part, true);
+                        plants.Add(part["data"]);
+                        result["card"] = part["card"];
+                        result["balance"] = part["balance"];
+                    }
+                    result["data"] = plants.FirstOrDefault();
+                    result["objects"] = new JObject { ["plants"] = plants };
+                    break;
+                }
+                case "createBreededAnimal":
+                {
+                    var breeding = s.Find(s.List("breedings"), (int)entry["breeding_id"], "Id", "breeding");
+                    if (!(bool)breeding["rolled"]) throw new ServerError(Dispatcher.Refused, "breeding " + breeding["Id"] + " not rolled");
+                    breeding.Remove();
+                    Create(s, Kinds["Animal"], entry, result, false);
+                    result["data"]["current_level"] = breeding["breeded_level"];
+                    break;
+                }
+                case "harvestPlant":
+                {
+                    var plant = ParkObject(s, "plant", (int)entry["id"]);
+                    var template = Template(s, "Plant", (int)plant["plant_id"]);
+                    Ready(plant, "completion_delta_time_at", "plant");
+                    int product = (int)template["product_id"], amount = (int)template["product_quantity"];
+                    Space(s, amount);
+                    s.AddProduct(product, amount);
+                    plant["productions_left"] = (int)plant["productions_left"] - 1;
+                    if ((int)plant["productions_left"] <= 0)
+                    {
+                        plant.Remove();
+                    }
+                    else
+                    {
+                        plant["completion_delta_time_at"] = State.Now() + (int)template["product_duration"];
+                    }
+                    result["data"] = plant;
+                    result["dropped_resources"] = new JArray(Drop(product, amount, plant));
+                    result["granted_xp"] = s.GrantXp((int)template["harvest_xp"]);
+                    s.Count("plants_harvested", 1);
+                    break;
+                }
+                case "accelerateGrowingForMany":
+                {
+                    int xp = 0;
+                    foreach (var instance in (JArray)entry["instances"])
+                    {
+                        var plant = ParkObject(s, "plant", (int)instance["id"]);
+                        var template = Template(s, "Plant", (int)plant["plant_id"]);
+                        plant["completion_delta_time_at"] = (int)plant["completion_delta_time_at"] - (int)template["water_speedup"];
+                        plant["next_acc_delta_time_at"] = State.Now() + (int)template["water_interval"];
+                        xp += (int)template["water_xp"];
+                    }
+                    result["granted_xp"] = s.GrantXp(xp);
+                    break;
+                }
+                case "handleManyAnimalFood":
+                case "handleManyAnimalCare":
+                {
+                    string need = action == "handleManyAnimalFood" ? "food" : "care";
+                    int xp = 0;
+                    var animals = new JArray();
+                    foreach (var instance in (JArray)entry["instances"])
+                    {
+                        var animal = ParkObject(s, "animal", (int)instance["id"]);
+                        var template = Template(s, "Animal", (int)animal["animal_id"]);
+                        animal["current_" + need] = 100;
+                        xp += (int)Math.Ceiling((double)template["need_" + need + "_xp"]);
+                        animals.Add(animal);
+                    }
+                    result["granted_xp"] = s.GrantXp(xp);
+                    result["objects"] = new JObject { ["animals"] = animals };
+                    break;
+                }
+                case "handleAnimalProducts":
+                {
+                    var animal = ParkObject(s, "animal", (int)entry["id"]);
+                    var template = Template(s, "Animal", (int)animal["animal_id"]);
+                    Ready(animal, "product_completion_delta_at", "animal");
+                    int product = (int)template["product_id"], amount = (int)template["product_quantity"];
+                    Space(s, amount);
+                    s.AddProduct(product, amount);
+                    animal["productions_left"] = Math.Max(0, (int)animal["productions_left"] - 1);
+                    animal["product_completion_delta_at"] = State.Now() + (int)(s.Product(product)["grow_duration"] ?? 60);
+                    result["data"] = animal;
+                    result["dropped_resources"] = new JArray(Drop(product, amount, animal));
+                    break;
+                }
+                case "babyGrown":
+                {
+                    var animal = ParkObject(s, "animal", (int)entry["id"]);
+                    Ready(animal, "adult_date_delta_at", "animal");
+                    animal.Remove("adult_date_delta_at");
+                    animal["productions_left"] = 10;
+                    result["data"] = animal;
+                    break;
+                }
+                case "buildingFinished":
+                {
+                    var building = ParkObject(s, "building", (int)entry["id"]);
+                    var template = Template(s, "Building", (int)building["building_id"]);
+                    Ready(building, "completion_time_delta_at", "building");
+                    building["completed"] = true;
+                    building["last_collect"] = State.Now();
+                    result["data"] = building;
+                    result["granted_xp"] = s.GrantXp((int)(s.Card((int)template["card_id"])["placement_xp"] ?? 0));
+                    break;
+                }
+                case "accelerateBuilding":
+                {
+                    var building = ParkObject(s, "building", (int)entry["id"]);
+                    if (building["acceleration_time_delta_at"] != null && (int)building["acceleration_time_delta_at"] > State.Now())
+                    {
+                        throw new ServerError(Dispatcher.Refused, "building " + building["id"] + " accelerated too soon");
+                    }
+                    building["completion_time_delta_at"] = (int)building["completion_time_delta_at"] - (int)building["acceleration_bonus"];
+                    building["acceleration_time_delta_at"] = State.Now() + (int)building["acceleration_interval"];
+                    result["data"] = building;
+                    break;
+                }
+                case "collectBuilding":
+                {
+                    var building = ParkObject(s, "building", (int)entry["id"]);
+                    Income(s, building);
+                    int money = (int)Math.Floor((double)building["money"]);
+                    building["money"] = 0;
+                    building["last_collect"] = State.Now();
+                    result["data"] = building;
+                    result["balance"] = s.Grant(money, 0);
+                    result["BalanceGain"] = money;
+                    s.Count("money_collected", money);
+                    break;
+                }
+                case "fillEnclosureObject":
+                {
+                    var obj = ParkObject(s, "enclosure_object", (int)entry["enclosure_object_id"]);
+                    result["card"] = s.AddCard((int)entry["card_id"], -1);
+                    obj["charged_until_delta_at"] = State.Now() + 3600;
+                    result["data"] = obj;
+                    break;
+                }
+                case "createEnclosureAttachement":
+                {
+                    var enclosure = ParkObject(s, "enclosure", (int)entry["id"]);
+                    enclosure["attachement_count"] = (int)(enclosure["attachement_count"] ?? 0) + 1;
+                    result["data"] = enclosure;
+                    break;
+                }
+                case "setPath":
+                case "setTerrain":
+                {
+                    var grid = (JObject)s.Park[action == "setPath" ? "path" : "terrain"];
+                    string x = (string)entry["cell_x"], y = (string)entry["cell_y"];
+                    int prototype = (int)entry["prototype_id"];
+                    if (grid[x] == null) grid[x] = new JObject();
+                    if (prototype == 98 || prototype == 99)
+                    {
+                        ((JObject)grid[x]).Remove(y);
+                    }
+                    else
+                    {
+                        s.Find((JArray)s.Data["prototypes"]["attachments"], prototype, "id", "attachment prototype");
+                        grid[x][y] = new JObject { ["prototype_id"] = prototype };
+                    }
+                    break;
+                }
+                case "addNpc":
+                {
+                    var npc = new JObject { ["id"] = s.NextId(), ["npc_id"] = entry["npc_id"] ?? entry["prototype_id"], ["cell_x"] = entry["cell_x"] ?? 0, ["cell_y"] = entry["cell_y"] ?? 0, ["flipped"] = false };
+                    Template(s, "Npc", (int)npc["npc_id"]);
+                    ((JArray)s.Park["npcs"]).Add(npc);
+                    result["npc"] = npc;
+                    result["data"] = npc;
+                    break;
+                }
+                case "useNpc":
+                {
+                    var npc = ParkObject(s, "npcs", (int)entry["id"]);
+                    var template = Template(s, "Npc", (int)npc["npc_id"]);
+                    Ready(npc, "cooldown_expires_delta_at", "npc");
+                    npc["cooldown_expires_delta_at"] = State.Now() + (int)template["cooldown"];
+                    result["npc"] = npc;
+                    result["balance"] = s.Grant((int)(template["reward_money"] ?? 0), 0);
+                    break;
+                }
+                case "collectLandmarkReward":
+                {
+                    var landmark = ParkObject(s, "landmark", (int)entry["id"]);
+                    if (landmark["charges_left"] != null && (int)landmark["charges_left"] <= 0) throw new ServerError(Dispatcher.Refused, "landmark " + landmark["id"] + " has no charges");
+                    if (landmark["charges_left"] != null) landmark["charges_left"] = (int)landmark["charges_left"] - 1;
+                    landmark["reward_delta_time"] = landmark["reward_duration"];
+                    int money = (int)(landmark["reward_money"] ?? 0);
+                    result["data"] = landmark;
+                    result["rewards"] = new JObject { ["balance_gain"] = money, ["balance_premium_gain"] = 0, ["rewards"] = new JArray() };
+                    result["balance"] = s.Grant(money, 0);
+                    break;
+                }
+                case "useBulldozer":
+                {
+                    s.AddCard((int)entry["card_id"], -1);
+                    // Decorations under the bulldozer (3x3 around x, y) go back to the inventory.
+                    var added = new JArray();
+                    int x = (int)entry["x"], y = (int)entry["y"];
+                    foreach (var deco in s.Park["decoration"].OfType<JObject>().Where(each => Math.Abs((int)each["cell_x"] - x) <= 1 && Math.Abs((int)each["cell_y"] - y) <= 1).ToList())
+                    {
+                        int card = (int)Template(s, "Decoration", (int)deco["decoration_id"])["card_id"];
+                        s.AddCard(card, 1);
+                        added.Add(new JObject { ["card_id"] = card, ["added"] = 1 });
+                        deco.Remove();
+                    }
+                    result["cards"] = added;
+                    break;
+                }
+                case "handleDecorations":
+                case "handleWonderProducts":
+                case "removeNpc":
+                {
+                    if (action == "removeNpc")
+                    {
+                        ParkObject(s, "npcs", (int)entry["id"]).Remove();
+                    }
+                    break;
+                }
+                default:
+                    throw new ServerError(Dispatcher.UnknownCall, "unknown action " + action);
+            }
+        }
+
+        private static bool Verb(string action, string verb, out string kind)
+        {
+            kind = null;
+            if (action == null || !action.StartsWith(verb) || action.Length == verb.Length) return false;
+            kind = action.Substring(verb.Length);
+            return Kinds.ContainsKey(kind) || kind == "Plants" || kind == "BreededAnimal" || kind == "EnclosureAttachement";
+        }
+
+        /// <summary>
+        /// Places a new object from its prototype: one card of the inventory, or when there is
+        /// none, the card's price (useCard false: neither, e.g. a bred animal).
+        /// </summary>
+        private static void Create(State s, Kind kind, JObject entry, JObject result, bool useCard)
+        {
+            var template = Template(s, kind, (int)entry["prototype_id"]);
+            var card = s.Card((int)template["card_id"]);
+            if ((int)card["level"] > (int)s.User["level"])
+            {
+                throw new ServerError(Dispatcher.Refused, "card " + card["id"] + " needs level " + card["level"]);
+            }
+            if (card["max_build_amount"] != null && (int)card["max_build_amount"] > 0
+                && s.Park[kind.List].Count(each => (int)each[kind.TemplateKey] == (int)template["id"]) >= (int)card["max_build_amount"])
+            {
+                result["card"] = card;
+                throw new ServerError(Dispatcher.Refused, "maxBuildAmount");
+            }
+            if (useCard)
+            {
+                if (State.Count(card) > 0)
+                {
+                    result["card"] = s.AddCard((int)card["id"], -1);
+                }
+                else
+                {
+                    result["balance"] = s.Pay((int)card["price"], card["currency"]);
+                    result["card"] = card;
+                }
+                result["granted_xp"] = s.GrantXp((int)(card["placement_xp"] ?? 0));
+            }
+            var obj = new JObject
+            {
+                ["id"] = s.NextId(),
+                [kind.TemplateKey] = template["id"],
+                ["cell_x"] = entry["cell_x"],
+                ["cell_y"] = entry["cell_y"],
+                ["flipped"] = entry["flipped"] ?? false
+            };
+            Enclosed(entry, obj);
+            int now = State.Now();
+            switch (kind.List)
+            {
+                case "building":
+                    obj["money"] = 0;
+                    obj["fillage"] = 0;
+                    obj["completed"] = (int)template["build_duration"] <= 0;
+                    obj["completion_time_delta_at"] = now + (int)template["build_duration"];
+                    obj["acceleration_bonus"] = 60;
+                    obj["acceleration_interval"] = 60;
+                    obj["last_collect"] = now;
+                    break;
+                case "animal":
+                    obj["name"] = entry["name"] ?? "";
+                    obj["gender"] = entry["gender"] ?? "male";
+                    obj["current_food"] = 100;
+                    obj["current_care"] = 100;
+                    obj["current_happiness"] = 100;
+                    obj["current_level"] = 1;
+                    obj["productions_left"] = template["max_productions"];
+                    obj["product_completion_delta_at"] = now + 60;
+                    break;
+                case "plant":
+                    obj["productions_left"] = template["max_productions"];
+                    obj["completion_delta_time_at"] = now + (int)template["grow_duration"];
+                    obj["water_interval"] = template["water_interval"];
+                    obj["water_speedup"] = template["water_speedup"];
+                    break;
+                case "enclosure":
+                    obj["attachement_count"] = entry["attachement_count"] ?? 0;
+                    break;
+                case "enclosure_object":
+                    obj["stage"] = 1;
+                    obj["current_bonus"] = template["bonus"];
+                    break;
+                case "landmark":
+                    obj["park_id"] = s.Park["park"]["id"];
+                    obj["charges_left"] = template["charges"];
+                    obj["reward_duration"] = 3600;
+                    break;
+            }
+            ((JArray)s.Park[kind.List]).Add(obj);
+            result["data"] = obj;
+            s.Count(kind.Prototypes + "_placed", 1);
+        }
+
+        /// <summary>
+        /// The enclosure an animal or enclosure object is placed in (enclosure_id of the batch
+        /// entry).
+        /// </summary>
+        private static void Enclosed(JObject entry, JObject obj)
+        {
+            if (entry["enclosure_id"] != null)
+            {
+                obj["enclosure_instance_id"] = entry["enclosure_id"];
+            }
+        }
+
+        /// <summary>
+        /// An object whose time (a "_at" key) hasn't come yet can't be acted on.
+        /// </summary>
+        private static void Ready(JObject obj, string atKey, string what)
+        {
+            if (obj[atKey] != null && (int)obj[atKey] > State.Now())
+            {
+                throw new ServerError(Dispatcher.Refused, what + " " + obj["id"] + " not ready for " + ((int)obj[atKey] - State.Now()) + " s");
+            }
+        }
+
+        /// <summary>
+        /// The warehouse must hold what is added.
+        /// </summary>
+        public static void Space(State s, int amount)
+        {
+            int used = s.UserProducts.Sum(each => (int)each["count"]);
+            if (used + amount > (int)s.Data["warehouse"]["warehouse_space"])
+            {
+                throw new ServerError(Dispatcher.Refused, "warehouse_full");
+            }
+        }
+
+        private static JObject Drop(int product, int amount, JObject at)
+        {
+            return new JObject { ["id"] = product, ["amount"] = amount, ["cell_x"] = at["cell_x"], ["cell_y"] = at["cell_y"] };
+        }
+    }
+}

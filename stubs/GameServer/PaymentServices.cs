@@ -1,0 +1,160 @@
+// A stand-in for the game's server, not the real server: the "Payment" service's frame (every
+// purchase answers the client's PaymentResponse) and the park's purchases. Only in-game currency
+// is spent here; nothing buys with real money, so nothing of that kind is ever granted.
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public static class PaymentServices
+    {
+        /// <summary>
+        /// A purchase: Result Success with the new balance and the handler's answer as Data, or,
+        /// when the state can't meet it, Result Fault with the client's PaymentFailure reason.
+        /// </summary>
+        public static void On(Dispatcher d, string method, Func<JArray, JToken> purchase)
+        {
+            var s = d.State;
+            d.On("Payment", method, a =>
+            {
+                try
+                {
+                    var data = purchase(a);
+                    return new JObject { ["Result"] = "Success", ["Balance"] = s.Balance(), ["Data"] = data, ["error_reason"] = "None" };
+                }
+                catch (ServerError e)
+                {
+                    string reason = e.Code == Dispatcher.TooLittle && e.Message.StartsWith("too little premium") ? "BalancePremium"
+                        : e.Code == Dispatcher.TooLittle && e.Message.StartsWith("too little money") ? "Balance"
+                        : e.Message.Contains("needs level") ? "Level" : "Invalid";
+                    return new JObject { ["Result"] = "Fault", ["Balance"] = s.Balance(), ["Detail"] = e.Message, ["error_reason"] = reason };
+                }
+            });
+        }
+
+        /// <summary>
+        /// The data file's price of a premium action ("prices").
+        /// </summary>
+        public static void PayFor(State s, string what, int times = 1)
+        {
+            var price = s.Data["prices"][what];
+            if (price == null) throw new ServerError(Dispatcher.UnknownId, "no price for " + what);
+            s.Pay(times * (int)price["Price"], price["Currency"]);
+        }
+
+        public static void Register(Dispatcher d)
+        {
+            var s = d.State;
+
+            // Options to buy: the bank's offers are for real money and are only listed; buying
+            // one goes through the app store, never through this stand-in.
+            d.On("Payment", "getBuyOptions", a =>
+            {
+                var options = s.Data["buyOptions"][(string)a[0]];
+                if (options == null) throw new ServerError(Dispatcher.UnknownId, "no buy options " + a[0]);
+                return options;
+            });
+            On(d, "exchangeMoney", a =>
+            {
+                int premium = (int)a[0];
+                if (premium <= 0) throw new ServerError(Dispatcher.Refused, "nothing to exchange");
+                s.Pay(premium, "premium");
+                s.Grant(premium * (int)s.Data["exchangeRate"], 0);
+                return null;
+            });
+            On(d, "expandPark", a =>
+            {
+                var park = (JObject)s.Park["park"];
+                PayFor(s, "expandPark", (int)park["expansions"] + 1);
+                park["expansions"] = (int)park["expansions"] + 1;
+                park["cell_width"] = (int)park["cell_width"] + 8;
+                park["cell_height"] = (int)park["cell_height"] + 8;
+                return new JObject { ["park"] = park };
+            });
+            On(d, "finishBuilding", a =>
+            {
+                var building = ParkServices.ParkObject(s, "building", (int)a[0]);
+                if ((bool)building["completed"]) throw new ServerError(Dispatcher.Refused, "building " + a[0] + " is finished");
+                PayFor(s, "finish");
+                building["completion_time_delta_at"] = State.Now();
+                return building;
+            });
+            On(d, "finishAnimal", a =>
+            {
+                var animal = ParkServices.ParkObject(s, "animal", (int)a[0]);
+                PayFor(s, "finish");
+                animal["adult_date_delta_at"] = State.Now();
+                animal["product_completion_delta_at"] = State.Now();
+                return animal;
+            });
+            On(d, "finishPlant", a => FinishPlant(s, (int)a[0]));
+            On(d, "finishAllPlants", a => new JArray(((JArray)a[0]).Select(id => FinishPlant(s, (int)id))));
+            On(d, "harvestAllPlants", a =>
+            {
+                var dropped = new JArray();
+                var plants = new JArray();
+                int xp = 0;
+                PayFor(s, "harvestAll");
+                foreach (int id in (JArray)a[0])
+                {
+                    var plant = ParkServices.ParkObject(s, "plant", id);
+                    var template = ParkServices.Template(s, new[] { "plants" }, (int)plant["plant_id"]);
+                    if ((int)plant["completion_delta_time_at"] > State.Now()) continue;
+                    int amount = (int)template["product_quantity"];
+                    ParkServices.Space(s, amount);
+                    s.AddProduct((int)template["product_id"], amount);
+                    dropped.Add(new JObject { ["id"] = template["product_id"], ["amount"] = amount, ["cell_x"] = plant["cell_x"], ["cell_y"] = plant["cell_y"] });
+                    plant["productions_left"] = (int)plant["productions_left"] - 1;
+                    bool remove = (int)plant["productions_left"] <= 0;
+                    if (remove) plant.Remove();
+                    else plant["completion_delta_time_at"] = State.Now() + (int)template["product_duration"];
+                    plants.Add(new JObject { ["Id"] = id, ["Data"] = plant, ["Remove"] = remove });
+                    xp += (int)template["harvest_xp"];
+                }
+                return new JObject { ["dropped_resources"] = dropped, ["granted_xp"] = s.GrantXp(xp), ["Plants"] = plants, ["Result"] = "Success" };
+            });
+            On(d, "rechargeEnclosureObject", a =>
+            {
+                var obj = ParkServices.ParkObject(s, "enclosure_object", (int)a[0]);
+                PayFor(s, (int)a[1] == 0 ? "recharge" : "rechargeAlt");
+                obj["charged_until_delta_at"] = State.Now() + 3600;
+                obj["charged_premium"] = (int)a[1];
+                return obj;
+            });
+            On(d, "upgradeEnclosureObject", a =>
+            {
+                var obj = ParkServices.ParkObject(s, "enclosure_object", (int)a[0]);
+                PayFor(s, "upgradeEnclosureObject", (int)obj["stage"]);
+                obj["stage"] = (int)obj["stage"] + 1;
+                obj["current_bonus"] = (int)obj["current_bonus"] + 1;
+                return new JObject { ["Data"] = obj, ["Objects"] = new JObject { ["enclosure_objects"] = new JArray(obj) } };
+            });
+            On(d, "startCleanDebris", a =>
+            {
+                var debris = ParkServices.ParkObject(s, "debris", (int)a[0]);
+                var template = ParkServices.Template(s, new[] { "debris" }, (int)debris["debris_id"]);
+                bool instant = (bool)a[1];
+                if (instant)
+                {
+                    s.Pay((int)template["alt_price"], template["alt_currency"]);
+                    debris["completion_delta_time_at"] = State.Now();
+                }
+                else
+                {
+                    s.Pay((int)template["price"], template["currency"]);
+                    debris["completion_delta_time_at"] = State.Now() + (int)template["clean_duration"];
+                }
+                return debris;
+            });
+        }
+
+        private static JObject FinishPlant(State s, int id)
+        {
+            var plant = ParkServices.ParkObject(s, "plant", id);
+            PayFor(s, "finish");
+            plant["completion_delta_time_at"] = State.Now();
+            return plant;
+        }
+    }
+}
