@@ -210,27 +210,26 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A message to known users goes to the outbox; an unknown recipient is an error.
+        /// A message to known users goes to the outbox, answered as the client's
+        /// CreateMessageResult: 1 sent, 2 unknown recipient, 8 an ignored recipient.
         /// </summary>
-        private static JObject Send(State s, JArray recipients, string title, string text)
+        private static int Send(State s, JArray recipients, string title, string text)
         {
-            var ids = new JArray();
             foreach (var recipient in recipients)
             {
                 string name = (string)recipient;
-                if (!s.List("friends").Concat(s.List("users")).Any(each => (string)each["username"] == name))
-                {
-                    throw new ServerError(Dispatcher.UnknownId, "no user " + name);
-                }
-                int id = s.NextId();
+                if (!s.List("friends").Concat(s.List("users")).Any(each => (string)each["username"] == name)) return 2;
+                if (s.List("ignores").Any(each => (string)each["username"] == name)) return 8;
+            }
+            foreach (var recipient in recipients)
+            {
                 s.List("messages").Add(new JObject
                 {
-                    ["Id"] = id, ["Sender"] = s.User["Username"], ["Receiver"] = name, ["Type"] = 1, ["Created"] = DateTime.UtcNow,
+                    ["Id"] = s.NextId(), ["Sender"] = s.User["Username"], ["Receiver"] = recipient, ["Type"] = 1, ["Created"] = DateTime.UtcNow,
                     ["Title"] = title, ["Data"] = text, ["MessageBox"] = Outbox
                 });
-                ids.Add(id);
             }
-            return new JObject { ["Success"] = true, ["Ids"] = ids };
+            return 1;
         }
     }
 }

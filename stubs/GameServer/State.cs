@@ -10,6 +10,11 @@ namespace GameServer
     {
         public readonly JObject Data;
 
+        /// <summary>
+        /// Set by a login; the start data is only given after one.
+        /// </summary>
+        public bool LoggedIn;
+
         public State(JObject data)
         {
             Data = data;

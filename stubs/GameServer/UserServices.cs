@@ -30,7 +30,7 @@ namespace GameServer
                 {
                     devices.Add(device);
                 }
-                s.Data["loggedIn"] = true;
+                s.LoggedIn = true;
                 return Success;
             });
             d.On("user", "loginWithUserDataAction", a => UserLogin(s, (string)a[0], (string)a[1], true));
@@ -155,7 +155,7 @@ namespace GameServer
         {
             if (login != (string)s.User["login"]) return IdentityNotFound;
             if (password != (string)s.User["password"]) return CredentialInvalid;
-            if (logIn) s.Data["loggedIn"] = true;
+            if (logIn) s.LoggedIn = true;
             return Success;
         }
 
@@ -188,7 +188,7 @@ namespace GameServer
         private static JObject StartData(Dispatcher d)
         {
             var s = d.State;
-            if (s.Data["loggedIn"] == null) throw new ServerError(Dispatcher.Refused, "not logged in");
+            if (!s.LoggedIn) throw new ServerError(Dispatcher.Refused, "not logged in");
             return new JObject
             {
                 ["Achievements_getUserAchievementsAndProgress"] = d.Invoke("Achievements", "getUserAchievementsAndProgress"),
