@@ -160,7 +160,7 @@ namespace GalsaNia.Quatatia.Modules.Rewards
             }
             else if (Reward.Type == RewardType.Product)
             {
-                productSprite = ((ProductReward)Reward).ProductId.GetProductImageSprite();
+                productSprite = ProductUtils.GetProductImageSprite(((ProductReward)Reward).ProductId);
             }
 
             // When no branch set a label, Amount is shown as "Nx" if above zero; otherwise no
