@@ -22,6 +22,11 @@ public class Bootstrap : MonoBehaviour
     /// </summary>
     public bool DebugAccess { get; set; }
 
+    /// <summary>
+    /// The language the game asks the server for where the platform gives none (editor, desktop).
+    /// </summary>
+    public SystemLanguage FakeDeviceLanguage = SystemLanguage.English;
+
     public event EventHandler OnResumeGame;
 
     private void Awake()

@@ -1180,7 +1180,7 @@ namespace GalsaNia.Quatatia.Park
             this._defaultSound = template.game_object_type;
             float hourCap = _gameConstants.GetNumber("finish_animal_hour_cap");
             float priceCap = _gameConstants.GetNumber("finish_animal_hour_cap_increase");
-            float hourPrice = this.data.adult_date_delta == null ? 0 : (float)Math.Ceiling(this.data.adult_date_delta.GetRemainingSeconds() / 60 / 60);
+            float hourPrice = this.data.adult_date_delta == null ? 0 : (float)Math.Ceiling(this.data.adult_date_delta.GetRemainingSeconds() / 60f / 60f);
             var buyOption = this._paymentManager.GetBuyOption("finish_animal_fee");
             // Price is the base fee plus priceCap for each started block of hourCap remaining
             // hours. With 10 hours left, a cap of 4, an increase of 2 and a base price of 5, the

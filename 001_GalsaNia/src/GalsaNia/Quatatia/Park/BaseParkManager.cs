@@ -442,7 +442,7 @@ namespace GalsaNia.Quatatia.Park {
                     bool isKnownEntity = false;
                     int id = objectToken.Value<int>("id");
 
-                    foreach (var entity in _entityManager.GetEntitiesOfType(type)) {
+                    foreach (var entity in _entityManager.GetEntitiesOfType((GameEntityType)type)) {
                         var dataProvider = entity.GetModule<ParkObjectDataProvider>();
                         
                         if (dataProvider.Id == id) {
@@ -457,7 +457,7 @@ namespace GalsaNia.Quatatia.Park {
                         // type are skipped.
                         if (type == GameEntityTypeZoo.PLANTS) {
                             VOPlant plant = new VOPlant();
-                            Converter.PopulateObject(plant, objectToken.ToString(Formatting.None), false);
+                            RemoteServices.Converter.PopulateObject(plant, objectToken.ToString(Formatting.None), false);
                             GameEntity gameEntity = factoryManager.CreateEntity(plant);
 
                             _entityManager.AddEntity(gameEntity);

@@ -212,7 +212,7 @@ namespace GalsaNia.Quatatia.Park {
         /// </summary>
         public virtual void UpdateData(JToken jToken) {
             if (jToken == null) return;
-            Converter.PopulateObject(_data, jToken.ToString(Formatting.None), true);
+            RemoteServices.Converter.PopulateObject(_data, jToken.ToString(Formatting.None), true);
         }
 
 		protected void ShowSmoke() {

@@ -1,5 +1,6 @@
 namespace GalsaNia.Quatatia.ValueObjects
 {
+    using GalsaNia.Quatatia.Payment;
     using Newtonsoft.Json;
     using System;
 
@@ -48,5 +49,51 @@ namespace GalsaNia.Quatatia.ValueObjects
         public int breeding_duration { get; set; }
 
         public int sell_price { get; set; }
+
+        /// <summary>
+        /// The most happiness the animal can have.
+        /// </summary>
+        [JsonProperty("max_happiness")]
+        public float MaxHappiness { get; set; }
+
+        public int? charge_price_id { get; set; }
+
+        public int charge_price { get; set; }
+
+        public Currency charge_currency { get; set; }
+
+        public int charge_min_level { get; set; }
+
+        public int? alt_charge_price_id { get; set; }
+
+        public int alt_charge_price { get; set; }
+
+        public Currency alt_charge_currency { get; set; }
+
+        public int alt_charge_min_level { get; set; }
+
+        /// <summary>
+        /// What refilling the enclosure object of this animal costs; null while charge_price_id is unset.
+        /// </summary>
+        [JsonIgnore]
+        public IPrice ChargePrice
+        {
+            get
+            {
+                return charge_price_id.HasValue ? new VOPrice(charge_price_id.Value, charge_price, charge_currency, charge_min_level, 0, string.Empty) : null;
+            }
+        }
+
+        /// <summary>
+        /// The other price offered for the refill; null while alt_charge_price_id is unset.
+        /// </summary>
+        [JsonIgnore]
+        public IPrice AltChargePrice
+        {
+            get
+            {
+                return alt_charge_price_id.HasValue ? new VOPrice(alt_charge_price_id.Value, alt_charge_price, alt_charge_currency, alt_charge_min_level, 0, string.Empty) : null;
+            }
+        }
     }
 }

@@ -13,7 +13,7 @@ namespace GalsaNia.Quatatia.Input.ContextMenu
         public enum BaseButtonType { None, Remove, Move, Flip, Sell}
 
         public ContextMenuButtonConfig(ContextMenuButtonPosition position, string icon,
-            ContextMenuButton.ContextMenuButtonClicked clickDelegate, bool enabled, string toolTip = "", bool closeOnClick = true, float progress = -1, ContextMenuButton.ContextMenuButtonClicked clickWhileDisabledDelegate = null)
+            ContextMenuButton.ContextMenuButtonClicked clickDelegate, bool enabled = true, string tooltip = "", bool closeOnClick = true, float progress = -1, ContextMenuButton.ContextMenuButtonClicked tooltipOnClick = null)
         {
             Position = position;
             Icon = icon;
@@ -21,15 +21,15 @@ namespace GalsaNia.Quatatia.Input.ContextMenu
             Enabled = enabled;
             CloseOnClick = closeOnClick;
             Progress = progress;
-            ToolTip = toolTip;
-            ClickWhileDisabledDelegate = clickWhileDisabledDelegate;
+            ToolTip = tooltip;
+            ClickWhileDisabledDelegate = tooltipOnClick;
         }
 
         /// <summary>
         /// Leaves ClickDelegate null, so the base function type is what identifies the action.
         /// </summary>
         public ContextMenuButtonConfig(ContextMenuButtonPosition position, string icon,
-            BaseButtonType baseButtonFunction, bool enabled, string toolTip = "", bool closeOnClick = true, float progress = -1, ContextMenuButton.ContextMenuButtonClicked clickWhileDisabledDelegate = null)
+            BaseButtonType baseButtonFunction, bool enabled = true, string tooltip = "", bool closeOnClick = true, float progress = -1, ContextMenuButton.ContextMenuButtonClicked tooltipOnClick = null)
         {
             Position = position;
             Icon = icon;
@@ -37,8 +37,8 @@ namespace GalsaNia.Quatatia.Input.ContextMenu
             Enabled = enabled;
             CloseOnClick = closeOnClick;
             Progress = progress;
-            ToolTip = toolTip;
-            ClickWhileDisabledDelegate = clickWhileDisabledDelegate;
+            ToolTip = tooltip;
+            ClickWhileDisabledDelegate = tooltipOnClick;
         }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace GalsaNia.Quatatia.Park.Factories
             _gameObjectDefinitions = new System.Collections.Generic.Dictionary<string, GameObjectDefinition>();
         }
 
-        public GameEntity CreateEntity(string id, PathNetwork pathNetwork, TData data)
+        public GameEntity CreateEntity(string id, PathNetwork pathNetwork, TData data = default(TData))
         {
             var entity = new GameEntity();
 
@@ -73,7 +73,7 @@ namespace GalsaNia.Quatatia.Park.Factories
            _gameObjectDefinitions[id] = def;
         }
 
-        public void MoveCharacterToRandomPathCell(GameEntity character, int pathGroup)
+        public void MoveCharacterToRandomPathCell(GameEntity character, int pathGroup = PathNetwork.PathGroups.Paths)
         {
             // Throws if no instance owns the character's entity manager. Nothing is moved when the
             // path group has no cell.

@@ -49,13 +49,13 @@ namespace GalsaNia.Quatatia.Park.Payment
 
             if (!Balance.Balance.IsSufficient(_selectedPrice))
             {
-                if (_selectedPrice.Currency == Currency.Soft)
+                if (_selectedPrice.Currency == Currency.Premium)
                 {
-                    OnFail(PaymentFailure.Expensive_Premium);
+                    OnFail(PaymentFailure.BalancePremium);
                 }
                 else
                 {
-                    OnFail(PaymentFailure.Expensive_Money);
+                    OnFail(PaymentFailure.Balance);
                 }
                 return;
             }

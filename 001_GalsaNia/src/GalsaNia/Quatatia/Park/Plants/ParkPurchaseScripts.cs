@@ -74,7 +74,7 @@ namespace GalsaNia.Quatatia.Park.Plants
 			// server call.
 			if (!Balance.Balance.IsSufficient(_selectedPrice))
 			{
-				OnFail(_selectedPrice.Currency == Currency.Premium ? PaymentFailure.InsufficientPremium : PaymentFailure.InsufficientHardCurrency);
+				OnFail(_selectedPrice.Currency == Currency.Premium ? PaymentFailure.BalancePremium : PaymentFailure.Balance);
 			}
 			else
 			{
@@ -139,7 +139,7 @@ namespace GalsaNia.Quatatia.Park.Plants
 
 			if (!Balance.Balance.IsSufficient(_selectedPrice))
 			{
-				OnFail(_selectedPrice.Currency == Currency.Premium ? PaymentFailure.InsufficientPremium : PaymentFailure.InsufficientHardCurrency);
+				OnFail(_selectedPrice.Currency == Currency.Premium ? PaymentFailure.BalancePremium : PaymentFailure.Balance);
 			}
 			else
 			{
@@ -240,7 +240,7 @@ namespace GalsaNia.Quatatia.Park.Plants
 
 			if (!Balance.Balance.IsSufficient(_selectedPrice))
 			{
-				OnFail(_selectedPrice.Currency == Currency.Premium ? PaymentFailure.InsufficientPremium : PaymentFailure.InsufficientHardCurrency);
+				OnFail(_selectedPrice.Currency == Currency.Premium ? PaymentFailure.BalancePremium : PaymentFailure.Balance);
 			}
 			else
 			{

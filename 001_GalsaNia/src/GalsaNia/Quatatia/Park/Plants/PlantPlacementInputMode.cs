@@ -255,7 +255,7 @@ namespace GalsaNia.Quatatia.Park.Plants
 				// Multi-drag is offered only outside multi mode, with more than one card, and
 				// while the drag has not hit its card limit.
 				bus.Publish<SetPlacementButtonActiveMessage>(new SetPlacementButtonActiveMessage(this, MultiStart != null ? 
-					PlacementButtonTypes.Cancel : (this._card.Count > 1 && !_moveLock ? PlacementButtonTypes.CancelMultiDrag : PlacementButtonTypes.Cancel), null));
+					PlacementButtonTypes.Cancel : (this._card.Count > 1 && !_moveLock ? PlacementButtonTypes.Cancel | PlacementButtonTypes.MassPlacement : PlacementButtonTypes.Cancel), null));
 			}
 		}
 

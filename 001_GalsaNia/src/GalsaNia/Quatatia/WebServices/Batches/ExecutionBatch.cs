@@ -50,7 +50,7 @@ namespace Galsania.Quatatia.WebServices.Batches
 		}
 
 		public void AddEntityToMultiBatchAction(IExecutionBatchTarget target,
-		                                        string action, int id, Dictionary<string, object> data)
+		                                        string action, int id, Dictionary<string, object> data = null)
 		{
 			if (_queuedBatch == null)
 				InitQueuedBatch();

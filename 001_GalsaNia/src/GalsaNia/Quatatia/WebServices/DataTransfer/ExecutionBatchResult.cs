@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using GalsaNia.Core.WebServices;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Cards.DataTransfer;
 using GalsaNia.Quatatia.Modules.NPCs;
@@ -32,7 +33,7 @@ namespace Galsania.Quatatia.WebServices.DataTransfer
 		[JsonProperty("card")]
 		public JToken UnparsedCard { set {
 				if (value.ToString() != "[]") {
-					ResultCard = Converter.DeserializeObject<VOCard>( value.ToString() );
+					ResultCard = RemoteServices.Converter.DeserializeObject<VOCard>( value.ToString() );
 				}
 			} }
 
@@ -50,11 +51,11 @@ namespace Galsania.Quatatia.WebServices.DataTransfer
 					{
 						// For useBulldozer the same key carries added-amount records instead of
 						// full cards.
-						addedCards = Converter.DeserializeObject<List<VOCardAmountAdded>>(value.ToString());
+						addedCards = RemoteServices.Converter.DeserializeObject<List<VOCardAmountAdded>>(value.ToString());
 					}
 					else
 					{
-						resultCards  = Converter.DeserializeObject<List<VOCard>>(value.ToString());
+						resultCards  = RemoteServices.Converter.DeserializeObject<List<VOCard>>(value.ToString());
 					}
 				}
 			} 
