@@ -148,7 +148,7 @@ namespace GalsaNia.Quatatia.Modules.Rewards
                 labelText = ((IntReward)Reward).Value.FormatNumber();
                 spriteName = "icon_experience_big";
             }
-            else if (Reward.Type == RewardType.Default)
+            else if (Reward.Type == RewardType.Money)
             {
                 labelText = ((IntReward)Reward).Value.FormatNumber();
                 spriteName = "icon_currency_default";
@@ -160,7 +160,7 @@ namespace GalsaNia.Quatatia.Modules.Rewards
             }
             else if (Reward.Type == RewardType.Product)
             {
-                productSprite = ((ProductReward)Reward).ProductId.GetProductImageSprite();
+                productSprite = ProductUtils.GetProductImageSprite(((ProductReward)Reward).ProductId);
             }
 
             // When no branch set a label, Amount is shown as "Nx" if above zero; otherwise no

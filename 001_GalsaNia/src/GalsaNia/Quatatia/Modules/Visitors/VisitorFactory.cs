@@ -2,13 +2,10 @@ using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Modules.Agents;
 using GalsaNia.Quatatia.Modules.Jobs;
 using GalsaNia.Quatatia.Modules.Paths;
-using GalsaNia.Quatatia.Modules.Paths.Components;
 using GalsaNia.Quatatia.Modules.Tasks;
-using GalsaNia.Quatatia.Modules.Upgrades.Behaviours;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Factories;
 using GalsaNia.Quatatia.Services;
-using GalsaNia.Quatatia.Services.GameServices;
 using UnityEngine;
 
 namespace GalsaNia.Quatatia.Modules.Visitors
@@ -31,7 +28,7 @@ namespace GalsaNia.Quatatia.Modules.Visitors
         {
             return new AgentModule(new IAgentBehaviour[] {
                 new ParkVisitorBehaviour(_jobProviderRegistry),
-                new StrollBehaviour(pathNetwork, -100,Random.Range(0.6f, 0.8f))});
+                new StrollBehaviour(pathNetwork, -100,Random.Range(0.6f, 0.8f))}, null);
         }
     }
 }

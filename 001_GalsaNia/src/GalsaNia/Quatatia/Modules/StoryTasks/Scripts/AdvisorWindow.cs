@@ -5,16 +5,12 @@ using System.Linq;
 using GalsaNia.Core.DataBinding;
 using GalsaNia.Quatatia.Helper;
 using UnityEngine;
-using GalsaNia.Core.Maths;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
-using GalsaNia.Core.Sound;
 using GalsaNia.Core.Utils;
-using GalsaNia.Core.DataBinding.BindingTypes;
-using GalsaNia.Quatatia.Common.Scripts;
-using GalsaNia.Quatatia.Modules.StoryTasks.VOs;
 using GalsaNia.Quatatia.Modules.Windows;
 using GalsaNia.Quatatia.Services;
+using GalsaNia.Scripts.UI;
 
 namespace GalsaNia.Quatatia.Modules.StoryTasks.Scripts
 {

@@ -4,12 +4,12 @@ using System.Linq;
 using GalsaNia.Core.DataBinding;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
-using GalsaNia.Core.View;
 using GalsaNia.Quatatia.Modules.Tasks.Messages;
 using GalsaNia.Quatatia.Modules.Tutorial.Scripts;
 
 using UnityEngine;
 using UnityEngine.UI;
+using GalsaNia.Scripts.UI;
 
 namespace GalsaNia.Quatatia.Modules.Tasks.Scripts
 {

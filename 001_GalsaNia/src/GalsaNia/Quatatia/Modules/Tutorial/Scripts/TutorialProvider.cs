@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GalsaNia.Core.Message;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Utils;
 using GalsaNia.Scripts.UI;
@@ -186,7 +185,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
 				{
 					if (item2.Key is WrappedScrollView)
 					{
-						(item2.Key as WrappedScrollView).Blocked = !item2.Value;
+						(item2.Key as WrappedScrollView).Locked = !item2.Value;
 					}
 					else if (item2.Key.enabled != item2.Value)
 					{
