@@ -23,7 +23,7 @@ public abstract class AbstractNotification<T> : ViewModelBehavior, INotification
     public LayoutGroup ButtonGroup;
     public GameObject ButtonPrefab;
 
-    protected NotificationButton.NotificationDelegate _onClose;
+    protected NotificationDelegate _onClose;
     protected List<NotificationButton> _buttons;
     protected INotificationData _notificationData;
     public int NotificationId { get; set; }

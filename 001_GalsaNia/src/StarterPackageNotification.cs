@@ -84,7 +84,7 @@ public class StarterPackageNotificationData : GalsaNia.Quatatia.Modules.Notifica
     public string Content { get; set; }
     public GalsaNia.Quatatia.Modules.Notifications.PopupPriority Priority { get; set; }
     public bool ShowInForeignPark { get; set; }
-    public NotificationButton.NotificationDelegate ClickDelegate { get; set; }
+    public NotificationDelegate ClickDelegate { get; set; }
     /// <summary>
     /// Always true, so this pop-up may appear while another window is open.
     /// </summary>

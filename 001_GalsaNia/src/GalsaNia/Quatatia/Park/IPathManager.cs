@@ -65,7 +65,7 @@ public interface IPathManager {
     /// <summary>
     /// Commits the changes of the given cells to the main GameObject.
     /// </summary>
-    void CommitTerrainChanges(IEnumerable<Cell> cells, IPlacementInputMode placement, bool free = false);
+    void CommitTerrainChanges(IEnumerable<Cell> cells, IPlacementInputMode placement = null, bool free = false);
 
     /// <summary>
     /// Resizes the underlying cell arrays to the new extends.

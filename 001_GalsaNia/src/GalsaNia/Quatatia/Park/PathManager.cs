@@ -476,7 +476,7 @@ namespace GalsaNia.Quatatia.Park
 			}
 		}
 
-        public void CommitTerrainChanges(IEnumerable<Cell> cells, IPlacementInputMode placement, bool free = false)
+        public void CommitTerrainChanges(IEnumerable<Cell> cells, IPlacementInputMode placement = null, bool free = false)
         {            
 			foreach (Cell cell in cells) {
 				if (cell.X % 2 == 0 && cell.Y % 2 == 0) {

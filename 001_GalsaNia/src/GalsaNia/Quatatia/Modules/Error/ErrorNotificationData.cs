@@ -16,7 +16,7 @@ namespace GalsaNia.Quatatia.Modules.Error
         public string Content { get; set; }
         public PopupPriority Priority { get; set; }
         public bool ShowInForeignPark { get; set; }
-        public NotificationButton.NotificationDelegate OnClose { get; set; }
+        public NotificationDelegate OnClose { get; set; }
         public bool Minimizeable { get; set; }
         public bool NoConnectionError { get; set; }
     }

@@ -160,7 +160,7 @@ namespace GalsaNia.Quatatia.Modules.Notifications {
     public float FixedImageAspect { get; set; }
     public List<PopupDisplayData> AdditionalData { get; set; }
     public bool Minimizeable { get; set; }
-    public NotificationButton.NotificationDelegate OnClose { get; set; }
+    public NotificationDelegate OnClose { get; set; }
     public bool DoNotAnimateOnClose { get; set; }
     public bool ShowUpgradeIcon { get; set; }
 

@@ -305,7 +305,7 @@ namespace GalsaNia.Quatatia.Payment.Requests
                 });
         }
 
-        protected void ShowConfirmationPopup(string title, string content, ICard card, NotificationButton.NotificationDelegate OnClose = null)
+        protected void ShowConfirmationPopup(string title, string content, ICard card, NotificationDelegate OnClose = null)
         {
             ShowConfirmationPopup(
                 title:title,
@@ -355,7 +355,7 @@ namespace GalsaNia.Quatatia.Payment.Requests
             Bus.Publish(new ShowPopupMessage(this, config));
         }
 
-        protected virtual void ShowConfirmationPopup(string title, string content, ICard card, NotificationButton[] buttons, NotificationButton.NotificationDelegate OnClose = null)
+        protected virtual void ShowConfirmationPopup(string title, string content, ICard card, NotificationButton[] buttons, NotificationDelegate OnClose = null)
         {
             NotificationConfig config = new NotificationConfig(
                 notificationPrefabType: typeof(StandardNotification),

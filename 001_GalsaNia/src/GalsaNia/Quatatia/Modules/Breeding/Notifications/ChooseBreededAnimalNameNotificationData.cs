@@ -24,7 +24,7 @@ namespace GalsaNia.Quatatia.Modules.Breeding.Notifications
 		public PopupPriority Priority { get; set; }
 		public bool ShowInForeignPark { get; set; }
         public AnimalDataProvider AnimalData { get; set; }
-        public NotificationButton.NotificationDelegate OnClose  { get; set; }
+        public NotificationDelegate OnClose  { get; set; }
 		public bool Minimizeable{ get; set;}
     }
 }
