@@ -13,8 +13,7 @@ namespace GalsaNia.Core.Service {
   /// once per implementation type, a per-request service on every resolve, and an alias resolves
   /// to its target's registration. Registering a type again overrides the earlier registration
   /// for GetService; both stay in GetServices. A type registered only as an implementation
-  /// resolves to that registration. A created service that is an IUpdatable is handed the
-  /// registered IUpdater.
+  /// resolves to that registration.
   /// </summary>
   public class ServiceManager : IServiceLocator {
     #region Nested Types
@@ -44,6 +43,14 @@ namespace GalsaNia.Core.Service {
 
     public void RegisterPerRequest<TInterface, TImplementation>() where TImplementation : TInterface {
       Add(typeof(TInterface), new Registration { Implementation = typeof(TImplementation) });
+    }
+
+    /// <summary>
+    /// An object made outside the locator (such as the start component) served as a singleton.
+    /// </summary>
+    public void RegisterInstance<TInterface>(TInterface instance) {
+      _singletons[instance.GetType()] = instance;
+      Add(typeof(TInterface), new Registration { Implementation = instance.GetType(), Singleton = true });
     }
 
     /// <summary>
@@ -115,10 +122,6 @@ namespace GalsaNia.Core.Service {
       }
       if (registration.Singleton) {
         _singletons[type] = instance;
-      }
-      var updatable = instance as IUpdatable;
-      if (updatable != null && !(instance is IUpdater) && CanResolve(typeof(IUpdater))) {
-        updatable.SetUpdater(GetService<IUpdater>());
       }
       return instance;
     }

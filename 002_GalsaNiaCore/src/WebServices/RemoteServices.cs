@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
+using GalsaNia.Core.Application;
 using Newtonsoft.Json.Linq;
 
 namespace GalsaNia.Core.WebServices
@@ -14,7 +15,7 @@ namespace GalsaNia.Core.WebServices
     /// that have come back, then sends all messages queued since in one request (one request at a
     /// time, so the server sees them in queue order). The wire format is in the README.
     /// </summary>
-    public class RemoteServices : IRemoteServices
+    public class RemoteServices : IRemoteServices, IUpdatable
     {
         private static readonly HttpClient Http = new HttpClient();
 
@@ -43,6 +44,11 @@ namespace GalsaNia.Core.WebServices
         public void QueueMessage(IWebCall call, WebMessage message)
         {
             _queued.Add(new Pending { Call = call, Message = message });
+        }
+
+        public void SetUpdater(IUpdater updater)
+        {
+            updater.AddUpdatable(this);
         }
 
         /// <summary>

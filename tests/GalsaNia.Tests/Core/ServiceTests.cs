@@ -62,6 +62,7 @@ namespace GalsaNia.Tests.Core {
       locator.RegisterSingleton<Ticker, Ticker>();
       var ticker = locator.GetService<Ticker>();
       var updater = locator.GetService<IUpdater>();
+      ticker.SetUpdater(updater);
       updater.Update(0.5f);
       updater.Update(0.25f);
       updater.Update(1f);
