@@ -131,6 +131,8 @@ namespace UnityEngine.UI {
     }
 
     public bool AnyTogglesOn() { return Toggles.Any(t => t.isOn); }
+
+    public IEnumerable<Toggle> ActiveToggles() { return Toggles.Where(t => t.isOn); }
   }
 
   /// <summary>A text entry field: holds its text and placeholder.</summary>

@@ -39,6 +39,7 @@ namespace GalsaNia.Tests.Core {
       var log = new List<string>();
       var input = new InputManager();
       input.DefaultInputMode = new DefaultMode(log);
+      input.OnInputModeChanged += (sender, e) => log.Add("changed to " + ((InputManager)sender).GetCurrentInputMode().GetType().Name);
       input.StopInputMode(InputModeStop.None);
       var hold = new HoldMode(log);
       input.StartInputMode(hold);
@@ -51,8 +52,9 @@ namespace GalsaNia.Tests.Core {
       input.InjectUp(cell);
       input.InjectClicked(cell);
       Assert.Same(input.DefaultInputMode, input.GetCurrentInputMode());
-      Assert.Equal(new[] { "default start", "default cancel", "hold start", "hold down True", "hold cell True",
-        "hold cell False", "hold down False", "hold cancel", "default start", "default click" }, log);
+      Assert.Equal(new[] { "default start", "changed to DefaultMode", "default cancel", "hold start", "changed to HoldMode",
+        "hold down True", "hold cell True", "hold cell False", "hold down False", "hold cancel", "default start",
+        "changed to DefaultMode", "default click" }, log);
     }
 
     [Fact]

@@ -1,13 +1,17 @@
+using System;
 using GalsaNia.Core.Game.Entities;
 
 namespace GalsaNia.Core.Game.Input {
   /// <summary>
   /// One mode is active at a time. Starting a mode cancels the active one first; stopping the
   /// active mode commits or cancels it and makes the default mode active again, as does a mode
-  /// that commits or cancels itself. Input goes to the active mode only.
+  /// that commits or cancels itself. Input goes to the active mode only. Each switch of the active
+  /// mode raises OnInputModeChanged, with the manager as sender.
   /// </summary>
   public class InputManager : IInputManager {
     private IInputMode _current;
+
+    public event EventHandler OnInputModeChanged;
 
     public IInputMode DefaultInputMode { get; set; }
 
@@ -42,6 +46,7 @@ namespace GalsaNia.Core.Game.Input {
       if (_current == inputMode && inputMode != null) {
         inputMode.Start();
       }
+      ModeChanged();
     }
 
     public void StopInputMode(InputModeStop stop) {
@@ -60,6 +65,7 @@ namespace GalsaNia.Core.Game.Input {
       if (_current == DefaultInputMode && _current != null) {
         _current.Start();
       }
+      ModeChanged();
     }
 
     /// <summary>
@@ -109,6 +115,13 @@ namespace GalsaNia.Core.Game.Input {
       _current = DefaultInputMode;
       if (_current != null) {
         _current.Start();
+      }
+      ModeChanged();
+    }
+
+    private void ModeChanged() {
+      if (OnInputModeChanged != null) {
+        OnInputModeChanged(this, EventArgs.Empty);
       }
     }
   }

@@ -10,6 +10,7 @@ using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.DataTransfer;
 using GalsaNia.Quatatia.Modules.Rewards;
 using GalsaNia.Quatatia.Park.Messages;
+using GalsaNia.Quatatia.Payment.Notifications;
 using GalsaNia.Quatatia.Payment.Requests;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.User;

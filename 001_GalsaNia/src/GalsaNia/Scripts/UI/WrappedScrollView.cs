@@ -43,6 +43,11 @@ namespace GalsaNia.Scripts.UI
         private Vector2 _dragStart;
 
         /// <summary>
+        /// Seconds the current drag has lasted.
+        /// </summary>
+        protected float _dragDeltaTime;
+
+        /// <summary>
         /// While locked, drags move nothing.
         /// </summary>
         public bool Locked { get; set; }
@@ -142,6 +147,7 @@ namespace GalsaNia.Scripts.UI
             }
             _dragging = true;
             _dragStart = eventData.position;
+            _dragDeltaTime = 0;
         }
 
         public void OnDrag(PointerEventData eventData)
@@ -152,6 +158,7 @@ namespace GalsaNia.Scripts.UI
             }
             Vector2 delta = m_Horizontal ? new Vector2(eventData.delta.x, 0) : new Vector2(0, eventData.delta.y);
             MoveChildren(delta);
+            _dragDeltaTime += Time.deltaTime;
             velocity = Time.deltaTime > 0 ? delta / Time.deltaTime : Vector2.zero;
             if (Mathf.Abs(DragDistance(eventData)) > SwipeThreshold)
             {

@@ -19,13 +19,15 @@ namespace GalsaNia.Quatatia.Modules.Notifications
         private bool _active;
         private Payment.IPrice _price;
         private bool _clicked;
+        private bool _destroySelf;
 
         private string _sound;
         private GalsaNia.Quatatia.Modules.Sound.ISoundManager _soundManager;
         private UnityEngine.Events.UnityAction _clickAction;
 
-        public NotificationButton(string label, NotificationDelegate handler = null, bool active = true, Payment.IPrice price = null, string sound = "")
+        public NotificationButton(string label, NotificationDelegate handler = null, bool active = true, Payment.IPrice price = null, string sound = "", bool destroySelf = true)
         {
+            _destroySelf = destroySelf;
             this._onClick = handler;
             this._label = label;
             this._active = active;
@@ -38,14 +40,17 @@ namespace GalsaNia.Quatatia.Modules.Notifications
 
         /// <summary>
         /// _clicked makes extra clicks do nothing; the callback and Close run at most once per
-        /// button.
+        /// button. A button made with destroySelf false leaves its popup open.
         /// </summary>
         public void OnUIButtonClicked(UnityEngine.GameObject go)
         {
             if (!_clicked)
             {
                 OnClickHandler();
-                Notification.Close();
+                if (_destroySelf)
+                {
+                    Notification.Close();
+                }
                 _clicked = true;
 
                 // An empty sound name means no sound, which is the constructor default.
@@ -128,11 +133,16 @@ namespace GalsaNia.Quatatia.Modules.Notifications
         public System.Collections.Generic.IEnumerable<NotificationButton> Buttons;
         public INotificationData Data;
 
-        public NotificationConfig(System.Type type, System.Collections.Generic.IEnumerable<NotificationButton> buttons, INotificationData data)
+        public NotificationConfig(System.Type notificationPrefabType, System.Collections.Generic.IEnumerable<NotificationButton> buttons, INotificationData notificationData)
         {
-            Type = type;
+            Type = notificationPrefabType;
             Buttons = buttons;
-            Data = data;
+            Data = notificationData;
+        }
+
+        public NotificationConfig(System.Type notificationPrefabType, NotificationButton button, INotificationData notificationData)
+            : this(notificationPrefabType, new[] { button }, notificationData)
+        {
         }
     }
 }

@@ -1,4 +1,5 @@
 using Assets.Quatatia.Payment;
+using GalsaNia.Assets.Quatatia.Payment;
 using GalsaNia.Core.Service;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
@@ -86,13 +87,13 @@ namespace GalsaNia.Quatatia.Payment.Requests {
             }
 
             if (!Balance.Balance.IsSufficient(_selectedPrice)) {
-                // A shortfall in soft currency is reported as Expensive_Premium, and any other
-                // currency as Expensive_Money.
-                if (_selectedPrice.Currency == Currency.Soft) {
-                    OnFail(PaymentFailure.Expensive_Premium);
+                // A shortfall in soft currency is reported as Balance, and any other currency as
+                // BalancePremium.
+                if (_selectedPrice.Currency == Currency.Default) {
+                    OnFail(PaymentFailure.Balance);
                 }
                 else {
-                    OnFail(PaymentFailure.Expensive_Money);
+                    OnFail(PaymentFailure.BalancePremium);
                 }
                 return;
             }

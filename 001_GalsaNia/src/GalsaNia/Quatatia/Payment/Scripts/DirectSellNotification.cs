@@ -52,7 +52,7 @@ namespace GalsaNia.Quatatia.Payment.Scripts
 
                 // A tree whose productions are used up gets the "cycle ended" text. Both amount
                 // placeholders get max_productions, so it reads as e.g. "5 of 5".
-                if (provider.Template.plant_type == (int)PlantType.TREE && provider.Data.productions_left == 0)
+                if (PlantType.TREE == provider.Template.plant_type && provider.Data.productions_left == 0)
                 {
                     message = Loca.Get("popup_sell_plant_cylcle_ended_text",
                         "name", provider.GetName(),

@@ -64,7 +64,7 @@ namespace GalsaNia.Assets.Quatatia.Park.Debris.Payment
 					// reset.
 					this._instant = false;
 					this._data.IsRemoving = false;
-				}, current.Currency != Currency.Free || DebrisDataProvider.CurrentRemoving == null, current, string.Empty));
+				}, current.Currency != Currency.Default || DebrisDataProvider.CurrentRemoving == null, current, string.Empty));
 			}
 			PaymentNotificationData paymentNotificationData = new PaymentNotificationData
 			{

@@ -1,6 +1,7 @@
 using UnityEngine.EventSystems;
 using GalsaNia.Scripts.UI;
 using GalsaNia.Quatatia.Modules.Items.Production;
+using GalsaNia.Quatatia.Modules.Items.Production.Scripts;
 
 namespace GalsaNia.Assets.Quatatia.Modules.Items.Production.Scripts
 {
