@@ -284,10 +284,10 @@ namespace GalsaNia.Quatatia.Payment
                 _bus.Publish(new UserCardsUpdateRequired(this));
                 return new NotificationConfig(
                     typeof (PaymentSuccessfulNotificationWithCards),
-                    new NotificationButton(
+                    new[] { new NotificationButton(
                         "   " + _loca.GetString("alert_button_ok") + "   ",
                         null, true, null, string.Empty
-                    )
+                    ) }
                     , new PaymentSuccessfulNotificationWithCardsData()
                     {
                         Cards = cardsObtained,
@@ -302,10 +302,10 @@ namespace GalsaNia.Quatatia.Payment
             
             return new NotificationConfig(
                 typeof (PaymentSuccessfulNotificationWithoutCards),
-                new NotificationButton(
+                new[] { new NotificationButton(
                     "   " + _loca.GetString("alert_button_ok") + "   ",
                     null, true, null, string.Empty
-                )
+                ) }
                 , new PaymentSuccessfulNotificationWithoutCardsData()
                 {
                     Title = _loca.GetString("payment_successful_popup_title"),
@@ -326,10 +326,10 @@ namespace GalsaNia.Quatatia.Payment
 
             return new NotificationConfig(
                 typeof(StarterPackagePurchasedNotification),
-                new NotificationButton(
+                new[] { new NotificationButton(
                     "   " + _loca.GetString("alert_button_ok") + "   ",
                     null, true, null, string.Empty
-                )
+                ) }
                 , data
                 );
         }

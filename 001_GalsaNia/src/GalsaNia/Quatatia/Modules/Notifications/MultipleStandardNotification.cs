@@ -139,10 +139,5 @@ namespace GalsaNia.Quatatia.Modules.Notifications
             Buttons = buttons;
             Data = notificationData;
         }
-
-        public NotificationConfig(System.Type notificationPrefabType, NotificationButton button, INotificationData notificationData)
-            : this(notificationPrefabType, new[] { button }, notificationData)
-        {
-        }
     }
 }
