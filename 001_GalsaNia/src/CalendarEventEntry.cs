@@ -70,7 +70,7 @@ public class CalendarEventEntry : MonoBehaviour {
 
 		Color color;
 		try {
-			if (EntryData.CurrentState == VOCalendarEntry.State.Expired) {
+			if (EntryData.CurrentState == VOCalendarEntry.State.OpenableForPremium) {
 				ColorUtility.TryParseHtmlString(Loca.Get("calendar_event_" + baseCalendar.Calendar.Skin + "_expired_text_color"),
 					out color);
 			}

@@ -80,7 +80,7 @@ public class CalendarEventPopup : AbstractNotification<StandardNotificationData>
 		// Default doors open at once. Premium doors first show a price confirmation.
 		if(selectedEntry.EntryData.CurrentState == VOCalendarEntry.State.Default) {
 			OnOpenConfirmed();
-		} else if(selectedEntry.EntryData.CurrentState == VOCalendarEntry.State.Premium) {
+		} else if(selectedEntry.EntryData.CurrentState == VOCalendarEntry.State.OpenableForPremium) {
 			PriceDisplay.Price = this.selectedEntry.EntryData.OpenPrice;
 			String entryKey = "calendar_event_entry_" + Calendar.Name + "_" + this.selectedEntry.EntryData.Name;
 			ConfirmPopupText.text = Loca.Get("calendar_event_purchase_premium_later_text")
@@ -118,7 +118,7 @@ public class CalendarEventPopup : AbstractNotification<StandardNotificationData>
 
 	private void CheckInactiveDoors() {
 		// Filler doors are hidden only once no real door is still ready or closed.
-		int unopenedCount = entries.Count(each => (!each.Inactive && each.EntryData != null && (each.EntryData.CurrentOpenState == VOCalendarEntry.OpenState.Ready || each.EntryData.CurrentOpenState == VOCalendarEntry.OpenState.Closed)));
+		int unopenedCount = entries.Count(each => (!each.Inactive && each.EntryData != null && (each.EntryData.CurrentOpenState == VOCalendarEntry.OpenState.Openable || each.EntryData.CurrentOpenState == VOCalendarEntry.OpenState.Closed)));
 		if(unopenedCount > 0) {
 			return;
 		}

@@ -417,7 +417,7 @@ public class CardBar : ViewModelBehavior
 					CurrentFilterIcon.sprite = _standardFilterSprite;
 				}
 			}
-			else if (_currentFilter != null && _currentFilter.CardType == CardType.None)
+			else if (_currentFilter != null && _currentFilter.CardType == CardType.Unknown)
 			{
 				CurrentFilterIcon.sprite = _standardFilterSprite;
 			}

@@ -307,7 +307,7 @@ public class CardViewModel : ViewModelBehavior {
                 this.SetAnimatorUI.Card = _card;
             }
             else if(_card.type == CardType.Plant
-                && (_card.category != (int)CategoryPlants.Flower && _card.category != (int)CategoryPlants.Fruit)
+                && (_card.category != (int)CardPlantCategory.Flower && _card.category != (int)CardPlantCategory.Fruits)
                 || (_card.name == "strawberry" || _card.name == "grape"))
             {
                 this.SetAnimatorUI.gameObject.SetActive(false);

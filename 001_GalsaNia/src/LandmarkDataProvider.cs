@@ -240,7 +240,7 @@ public class LandmarkDataProvider : ParkObjectDataProvider<VOLandmarkTemplate, V
 			{
 				// The recharge button is enabled only when charges are exactly zero. Null, meaning
 				// unlimited, keeps it disabled.
-				yield return new ContextMenuButtonConfig(ContextMenuButtonConfig.ContextMenuButtonPosition.Left,
+				yield return new ContextMenuButtonConfig(ContextMenuButtonConfig.ContextMenuButtonPosition.MiddleLeft,
 					"icon_currency_normal",
 					OnCollectLandmark, data.Charges == 0 && !(data.Charges == null), "tt_context_menu_deco_flip");
 			}
@@ -301,7 +301,7 @@ public class LandmarkDataProvider : ParkObjectDataProvider<VOLandmarkTemplate, V
 	private void OnRecharge(INotification notification)
 	{
 		// Any currency string other than "premium" is charged as normal currency.
-		var currency = template.ChargeCurrency == "premium" ? Currency.Premium : Currency.Normal;
+		var currency = template.ChargeCurrency == "premium" ? Currency.Premium : Currency.Default;
 
 		if (ServiceLocator.Instance.GetService<IBalanceProvider>().Balance.IsSufficientCheckWithPopup(currency, template.ChargePrice))
 		{
@@ -351,7 +351,7 @@ public class LandmarkDataProvider : ParkObjectDataProvider<VOLandmarkTemplate, V
 						Amount = int.Parse(rewards[rewardKey].ToString()),
 						GameCell = position
 					});
-					ServiceLocator.Instance.GetService<IBalanceProvider>().UpdateBalance(new BalanceChange(int.Parse(rewards[rewardKey].ToString())));
+					ServiceLocator.Instance.GetService<IBalanceProvider>().UpdateBalance(new BalanceChange(int.Parse(rewards[rewardKey].ToString()), 0));
 					break;
 
 				case "Card":
@@ -362,7 +362,7 @@ public class LandmarkDataProvider : ParkObjectDataProvider<VOLandmarkTemplate, V
 					_bus.Publish(
 						new ShowScrollingMessageMessage(this, "+1 " + card.Translation, Color.white, position,
 							new Vector2(0, 60), 1.8f, 3.0f));
-					ServiceLocator.Instance.GetService<ICardManager>().AddCard(card);
+					ServiceLocator.Instance.GetService<ICardManager>().AddCard(card, 1);
 					break;
 
 				case "randomcard":
@@ -371,7 +371,7 @@ public class LandmarkDataProvider : ParkObjectDataProvider<VOLandmarkTemplate, V
 					_bus.Publish(
 						new ShowScrollingMessageMessage(this, "+1 " + randomCard.Translation, Color.white, position,
 							new Vector2(0, 60), 1.8f, 3.0f));
-					ServiceLocator.Instance.GetService<ICardManager>().AddCard(randomCard);
+					ServiceLocator.Instance.GetService<ICardManager>().AddCard(randomCard, 1);
 					break;
 
 				case "seasonal":
@@ -399,7 +399,7 @@ public class LandmarkDataProvider : ParkObjectDataProvider<VOLandmarkTemplate, V
 
 		ServiceLocator.Instance.GetService<IMessageBus>().Publish(new ShowPopupMessage(this, new NotificationConfig(
 		typeof(StandardNotification),
-		new NotificationButton(Loca.Get("alert_button_recharge"), OnRecharge),
+		new[] { new NotificationButton(Loca.Get("alert_button_recharge"), OnRecharge) },
 		new StandardNotificationData
 		{
 			Title = Loca.Get("title_recharge_landmark").Replace("%%name%%", Loca.Get(card.name + "_name")),

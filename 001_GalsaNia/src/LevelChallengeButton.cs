@@ -22,7 +22,7 @@ public class LevelChallengeButton : MonoBehaviour {
 	{
 		ServiceLocator.Instance.GetService<IMessageBus>().Publish(new ShowPopupMessage(this, new NotificationConfig(
 			typeof(LevelChallengePopup),
-			new NotificationButton("   " + Loca.Get("alert_button_ok") + "   ", null),
+			new[] { new NotificationButton("   " + Loca.Get("alert_button_ok") + "   ", null) },
 			new StandardNotificationData()
 		  )));
 	}

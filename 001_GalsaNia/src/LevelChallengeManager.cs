@@ -90,7 +90,7 @@ public class LevelChallengeManager : InitializableService
             openPopup = false;
 	        ServiceLocator.Instance.GetService<IMessageBus>().Publish(new ShowPopupMessage(this, new NotificationConfig(
 		        typeof (LevelChallengePopup),
-		        new NotificationButton("   " + Loca.Get("alert_button_ok") + "   ", null),
+		        new[] { new NotificationButton("   " + Loca.Get("alert_button_ok") + "   ", null) },
 		        new StandardNotificationData()
 	        )));
         }
@@ -113,7 +113,7 @@ public class LevelChallengeManager : InitializableService
 		ServiceLocator.Instance.GetService<IPaymentManager>().RefreshBalance();
 
 		NotificationConfig c = new NotificationConfig(typeof (LevelChallengeSuccessPopup),
-			new NotificationButton(Loca.Get("alert_button_ok"), null),
+			new[] { new NotificationButton(Loca.Get("alert_button_ok"), null) },
 			new StandardNotificationData
 			{
 				Content = notification.Params["challengeId"].ToString()

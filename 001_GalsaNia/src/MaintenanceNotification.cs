@@ -11,7 +11,7 @@ public class MaintenanceNotification : AbstractNotification<ErrorNotificationDat
 
     protected override void ProcessData(ErrorNotificationData data)
     {
-        _data = data;
+        _notificationData = data;
         TextLabel.text = data.Content;
         // Replaces any earlier close callback with the one supplied in the data.
         _onClose = data.OnClose;

@@ -215,7 +215,7 @@ public class PlantDataProvider : ParkObjectDataProvider<VOPlantTemplate, VOPlant
 
 	private bool MaySell {
 		get {
-			return Template.plant_type == (int)PlantType.TREE;
+			return (PlantType)Template.plant_type == PlantType.TREE;
 		}
 	}
 

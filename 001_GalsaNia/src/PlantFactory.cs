@@ -53,7 +53,7 @@ public class PlantFactory : GenericFactory<VOPlantTemplate, VOPlant> {
 		base.AddModules(entity, template, data, gameObjectDefinition);
 		entity.AddModule(template);
 		entity.AddModule(data);
-		entity.AddModule(new GameEntityWobbleModule(EntityEffectValues.DECORATION_WOBBLE_MAGNITUDE));
+		entity.AddModule(new GameEntityWobbleModule(EntityEffectValues.DECORATION_WOBBLE_MAGNITUDE, 0.1f));
 		entity.AddModule(new PlantPlacableModule(entity));
 
 		// The same PinModule instance is given to the data provider. The provider's HidePin calls

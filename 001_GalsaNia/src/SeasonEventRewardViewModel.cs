@@ -44,7 +44,7 @@ public class SeasonEventRewardViewModel : MonoBehaviour
 				break;
 			case RewardType.Card:
 				var card = ServiceLocator.Instance.GetService<ICardManager>().GetCard(reward.Value);
-				var animationFrame = CardUtils.GetCardAnimationFrame(CardUtils.GetSearchNameForCard(card));                
+				var animationFrame = CardUtils.GetCardAnimationFrame(CardUtils.GetSearchNameForCard(card, false));                
 				Icon.sprite = animationFrame.Sprite;
                 // Native size is taken without aspect lock, then each side is capped at 171 by 169
                 // so large card art fits the slot.

@@ -1,3 +1,4 @@
+using GalsaNia.Scripts.UI;
 using GalsaNia.Core.Game.Input;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;

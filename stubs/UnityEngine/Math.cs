@@ -223,6 +223,23 @@ namespace UnityEngine {
       return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
     }
 
+    /// <summary>Whether the ray (from its origin onwards) passes through the box (slab test).</summary>
+    public bool IntersectRay(Ray ray) {
+      float[] o = { ray.origin.x, ray.origin.y, ray.origin.z }, d = { ray.direction.x, ray.direction.y, ray.direction.z };
+      float[] lo = { min.x, min.y, min.z }, hi = { max.x, max.y, max.z };
+      float near = 0f, far = float.PositiveInfinity;
+      for (int i = 0; i < 3; i++) {
+        if (d[i] == 0f) {
+          if (o[i] < lo[i] || o[i] > hi[i]) return false;
+          continue;
+        }
+        float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
+        near = Math.Max(near, Math.Min(t1, t2));
+        far = Math.Min(far, Math.Max(t1, t2));
+      }
+      return near <= far;
+    }
+
     public void Encapsulate(Vector3 point) {
       Vector3 lo = Vector3.Min(min, point), hi = Vector3.Max(max, point);
       center = (lo + hi) * 0.5f;

@@ -9,5 +9,10 @@ namespace GalsaNia.Quatatia.Input.ContextMenu
     public interface IContextMenuProvider
     {
         Type GetContextMenu();
+
+        /// <summary>
+        /// True while the entity is busy (e.g. being removed): selecting it then opens no menu.
+        /// </summary>
+        bool AvoidContextMenuWhenHandled { get; }
     }
 }

@@ -71,7 +71,16 @@ namespace GalsaNia.Quatatia.Modules.Cards
 		Fruits = 1 << 2,
 		Wood = 1 << 3,
 		Herbal = 1 << 4,
-		Fiber = 1 << 5
+		Fiber = 1 << 5,
+		Flower = 1 << 6
+	}
+
+	/// <summary>
+	/// Category bits that cards of several types share: Event marks the season event's cards.
+	/// </summary>
+	public static class CardGroup
+	{
+		public const int Event = 1 << 8;
 	}
 
 	[Flags]
