@@ -215,7 +215,7 @@ public class PlantDataProvider : ParkObjectDataProvider<VOPlantTemplate, VOPlant
 
 	private bool MaySell {
 		get {
-			return (PlantType)Template.plant_type == PlantType.TREE;
+			return PlantType.TREE == Template.plant_type;
 		}
 	}
 

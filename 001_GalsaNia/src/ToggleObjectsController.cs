@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// </summary>
 public class ToggleObjectsController : MonoBehaviour
 {
-    public GameObject[] Objects;
+    public GameObject[] Objects = new GameObject[0];
 
     private void Awake()
     {
