@@ -1,12 +1,27 @@
 using System;
+using System.Collections;
+using GalsaNia.Core.Application;
+using GalsaNia.Core.Messages;
+using GalsaNia.Core.Resources;
+using GalsaNia.Core.Service;
+using GalsaNia.Core.Util;
+using GalsaNia.Core.WebServices;
+using Galsania.Quatatia.Modules.StartData.Messages;
+using GalsaNia.Quatatia.Games.FarmMobile;
+using GalsaNia.Quatatia.Modules.Sound;
+using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Payment;
+using GalsaNia.Quatatia.Park.Messages;
+using GalsaNia.Quatatia.User;
 using UnityEngine;
 
 /// <summary>
-/// The start component that the first scene holds. For now it carries what the game's classes ask
-/// of it: the running instance, the content server's address, the game version, the debug right of
-/// the user, a restart, and the event raised when the app comes back from the background.
+/// The start component that the first scene holds: it builds the services, logs in, initializes
+/// the services once the start data has come, and ticks them each frame. It also carries what the game's classes ask of it: the running instance,
+/// the content server's address, the game version, the debug right of the user, a restart, and
+/// the event raised when the app comes back from the background.
 /// </summary>
-public class Bootstrap : MonoBehaviour
+public class Bootstrap : MonoBehaviour, ICoroutineStarter
 {
     public static Bootstrap Instance { get; private set; }
 
@@ -29,25 +44,95 @@ public class Bootstrap : MonoBehaviour
 
     public event EventHandler OnResumeGame;
 
+    private ServiceManager _locator;
+    private IUpdater _updater;
+    private MessageSubscriptionToken _startDataToken;
+
     private void Awake()
     {
         Instance = this;
     }
 
+    /// <summary>
+    /// Builds the services from the game's configuration, loads the manifest, hands the updater to
+    /// the services that are ticked, and logs in.
+    /// </summary>
+    private void Start()
+    {
+        var config = new FarmMobileServiceConfig();
+        config.LoadConfig(Resources.Load<TextAsset>("config").text);
+        CDNUrl = config.GetValue("cdn");
+
+        _locator = new ServiceManager();
+        ServiceLocator.Instance = _locator;
+        config.ConfigureServiceLocator(_locator);
+        _locator.RegisterInstance<IConfig>(config);
+        _locator.RegisterInstance<ICoroutineStarter>(this);
+        _locator.GetService<IRemoteServices>().Endpoint = config.GetValue("endpoint");
+
+        var resources = (ResourceManager)_locator.GetService<IResourceManager>();
+        resources.DataLoader = definition => Resources.Load(definition.path);
+        config.RegisterManifestLoaders(_locator);
+        var manifest = _locator.GetService<IGraphSerializerFactory>().CreateSerializer("manifest", Resources.Load<TextAsset>("manifest").text);
+        _locator.GetService<IManifestLoader>().Load(manifest);
+
+        _updater = _locator.GetService<IUpdater>();
+        ((IUpdatable)_locator.GetService<IRemoteServices>()).SetUpdater(_updater);
+        _locator.GetService<ParkSimulator>().SetUpdater(_updater);
+        _locator.GetService<ExecutionBatchManager>().SetUpdater(_updater);
+        ((IUpdatable)_locator.GetService<ISoundManager>()).SetUpdater(_updater);
+
+        // The scene holds the payment controller beside the start component.
+        gameObject.AddComponent<PaymentController>();
+        _startDataToken = _locator.GetService<IMessageBus>().Subscribe<StartDataMessage>(OnStartData);
+        _locator.GetService<IUserManager>().Login(config.GetValue("deviceId"), config.GetValue("language"));
+    }
+
+    /// <summary>
+    /// The services read the start data as they initialize, so they are initialized once the
+    /// login has brought it.
+    /// </summary>
+    private void OnStartData(StartDataMessage message)
+    {
+        _startDataToken.Dispose();
+        _locator.GetService<IInitializer>().Initialize();
+    }
+
+    private void Update()
+    {
+        if (_updater != null)
+        {
+            _updater.Update(Time.deltaTime);
+        }
+    }
+
     private void OnApplicationPause(bool paused)
     {
-        if (!paused && OnResumeGame != null)
+        var bus = _locator.GetService<IMessageBus>();
+        if (paused)
+        {
+            bus.Publish(new GamePausedMessage(this));
+            return;
+        }
+        bus.Publish(new GameResumedMessage(this));
+        if (OnResumeGame != null)
         {
             OnResumeGame(this, EventArgs.Empty);
         }
     }
 
     /// <summary>
-    /// Starts the game anew: this start object goes, a new one takes its place.
+    /// Tears every service down, then starts the game anew with a new start object.
     /// </summary>
     public void RestartGame()
     {
+        _locator.GetService<IMessageBus>().Publish(new DeInitializeApplicationMessage(this));
         Destroy(gameObject);
         new GameObject(gameObject.name).AddComponent<Bootstrap>();
+    }
+
+    void ICoroutineStarter.StartCoroutine(IEnumerator routine)
+    {
+        StartCoroutine(routine);
     }
 }

@@ -8,6 +8,7 @@ namespace GalsaNia.Quatatia.Park
     /// Countdown measured against a shared, manually refreshed clock rather than the live system
     /// time.
     /// </summary>
+    [Newtonsoft.Json.JsonConverter(typeof(DeltaTimeConverter))]
     public class DeltaTime
     {
         private bool _expired;
