@@ -82,7 +82,8 @@ public class Bootstrap : MonoBehaviour, ICoroutineStarter
         _locator.GetService<ExecutionBatchManager>().SetUpdater(_updater);
         ((IUpdatable)_locator.GetService<ISoundManager>()).SetUpdater(_updater);
 
-        // The scene holds the payment controller beside the start component.
+        // The scene holds the cache and the payment controller beside the start component.
+        gameObject.AddComponent<DBCache>();
         gameObject.AddComponent<PaymentController>();
         _startDataToken = _locator.GetService<IMessageBus>().Subscribe<StartDataMessage>(OnStartData);
         _locator.GetService<IUserManager>().Login(config.GetValue("deviceId"), config.GetValue("language"));

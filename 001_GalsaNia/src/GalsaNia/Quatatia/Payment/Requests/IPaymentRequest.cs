@@ -31,32 +31,12 @@ namespace GalsaNia.Quatatia.Payment.Requests
 /// Setters let the caller inject the level, balance and bus providers before calling Execute, which
 /// fills Response.
 /// </summary>
-public interface IPaymentRequest<TResponse>
+public interface IPaymentRequest<TResponse> : IPaymentRequest
    where TResponse:PaymentResponse
    {
-      GalsaNia.Quatatia.User.IUserLevelProvider UserLevel
-      {
-         get;
-         set;
-      }
-
-      IBalanceProvider Balance
-      {
-         get;
-         set;
-      }
-
-      Core.Messages.IMessageBus Bus
-      {
-         get;
-         set;
-      }
-
       TResponse Response
       {
          get;
       }
-
-      void Execute();
    }
 }

@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using GalsaNia.Core.Messages;
+using GalsaNia.Core.Service;
+using UnityEngine;
+
+namespace GalsaNia.Tests.Game {
+  /// <summary>
+  /// Runs the game as the player program does: the server stand-in on a free port of 127.0.0.1
+  /// (with its own copy of the data file, changed by the test where it must), the game's manifest
+  /// and a config pointing at that port, and Bootstrap on the frame loop.
+  /// </summary>
+  public sealed class GameRun : IDisposable {
+    public readonly string Folder = Path.Combine(Path.GetTempPath(), "galsania-" + Guid.NewGuid().ToString("N"));
+    public readonly string DataFile;
+
+    public GameRun(Func<string, string> changeData = null) {
+      Directory.CreateDirectory(Path.Combine(Folder, "Resources"));
+      DataFile = Path.Combine(Folder, "data.json");
+      var data = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json"));
+      File.WriteAllText(DataFile, changeData == null ? data : changeData(data));
+      var port = FreePort();
+      var server = new Thread(() => global::GameServer.Program.Main(new[] { port.ToString(), DataFile })) { IsBackground = true };
+      server.Start();
+      File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources", "manifest.xml"), Path.Combine(Folder, "Resources", "manifest.xml"));
+      var config = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "config.xml")).Replace(":8480/", ":" + port + "/");
+      File.WriteAllText(Path.Combine(Folder, "Resources", "config.xml"), config);
+      Resources.Folder = Path.Combine(Folder, "Resources");
+      Environment.SetEnvironmentVariable("UNITY_DATA_DIR", Folder);
+      WaitForServer(port);
+    }
+
+    public IMessageBus Bus {
+      get { return ServiceLocator.Instance.GetService<IMessageBus>(); }
+    }
+
+    public T Service<T>() {
+      return ServiceLocator.Instance.GetService<T>();
+    }
+
+    public void Start() {
+      PlayerLoop.Load(typeof(Bootstrap));
+    }
+
+    /// <summary>
+    /// Runs frames of a second of game time each until the condition holds or the given seconds of
+    /// real time have passed.
+    /// </summary>
+    public bool RunUntil(Func<bool> condition, double seconds = 10) {
+      var end = DateTime.UtcNow.AddSeconds(seconds);
+      while (!condition()) {
+        if (DateTime.UtcNow > end) return false;
+        PlayerLoop.Frame(1f);
+        Thread.Sleep(10);
+      }
+      return true;
+    }
+
+    public void Dispose() {
+      PlayerLoop.Quit();
+    }
+
+    private static int FreePort() {
+      var listener = new TcpListener(IPAddress.Loopback, 0);
+      listener.Start();
+      var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+      listener.Stop();
+      return port;
+    }
+
+    private static void WaitForServer(int port) {
+      for (int i = 0; i < 100; i++) {
+        try {
+          using (new TcpClient("127.0.0.1", port)) return;
+        } catch (SocketException) {
+          Thread.Sleep(50);
+        }
+      }
+    }
+  }
+}
