@@ -478,6 +478,9 @@ namespace GameServer
                     obj["acceleration_bonus"] = 60;
                     obj["acceleration_interval"] = 60;
                     obj["last_collect"] = now;
+                    obj["unlocked_premium"] = 0;
+                    obj["unlocked_upgrade"] = 0;
+                    obj["cur_max_production"] = (string)template["building_type"] == "production" ? 3 : 0;
                     break;
                 case "animal":
                     obj["name"] = entry["name"] ?? "";

@@ -1,6 +1,7 @@
 // A stand-in for the game's server, not the real server: the "Payment" service's frame (every
 // purchase answers the client's PaymentResponse) and the park's purchases. Only in-game currency
-// is spent here; nothing buys with real money, so nothing of that kind is ever granted.
+// is spent here. Real money is never taken: a store purchase is booked only on the receipt of the
+// client's billing stand-in, which a test alone makes the store hand out; any other is refused.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -55,6 +56,13 @@ namespace GameServer
                 if (options == null) throw new ServerError(Dispatcher.UnknownId, "no buy options " + a[0]);
                 return options;
             });
+            // The app store's products (real money): the data file's "paymentConfigs".
+            d.On("Payment", "getPaymentConfigs", a => new JArray(s.List("paymentConfigs").Select(each => new JObject
+            {
+                ["identifier"] = each["identifier"],
+                ["is_product_package"] = each["is_product_package"]
+            })));
+            d.On("Payment", "verifyPurchase", a => VerifyPurchase(s, a));
             On(d, "exchangeMoney", a =>
             {
                 int premium = (int)a[0];
@@ -117,7 +125,19 @@ namespace GameServer
             On(d, "rechargeEnclosureObject", a =>
             {
                 var obj = ParkServices.ParkObject(s, "enclosure_object", (int)a[0]);
-                PayFor(s, (int)a[1] == 0 ? "recharge" : "rechargeAlt");
+                // Priced as the client shows it: the charge price of the first animal in the
+                // enclosure (0), its alternative price (1), or the charge price times the
+                // constant enclosure_refill_xp_multiplier_2 (2).
+                var animal = s.Park["animal"].FirstOrDefault(each => (int?)each["enclosure_instance_id"] == (int)obj["enclosure_instance_id"]);
+                if (animal == null) throw new ServerError(Dispatcher.Refused, "no animal to refill for");
+                var template = ParkServices.Template(s, new[] { "animals" }, (int)animal["animal_id"]);
+                int state = (int)a[1];
+                if (state == 1) s.Pay((int)template["alt_charge_price"], template["alt_charge_currency"]);
+                else
+                {
+                    var factor = state == 2 ? s.Data["constants"]["enclosure_refill_xp_multiplier_2"] : null;
+                    s.Pay((int)Math.Ceiling((int)template["charge_price"] * (factor == null ? 1 : double.Parse((string)factor[0], System.Globalization.CultureInfo.InvariantCulture))), template["charge_currency"]);
+                }
                 obj["charged_until_delta_at"] = State.Now() + 3600;
                 obj["charged_premium"] = (int)a[1];
                 return obj;
@@ -147,6 +167,32 @@ namespace GameServer
                 }
                 return debris;
             });
+        }
+
+        /// <summary>
+        /// A store purchase to book: only the player's own, of a product the data file offers, on
+        /// a receipt of the client's billing stand-in ("TestStore") whose transaction is not yet
+        /// booked. Any other receipt (a real store's, none, a repeated one) is refused: the stand-in
+        /// can't check a payment, so it takes none.
+        /// </summary>
+        private static JObject VerifyPurchase(State s, JArray a)
+        {
+            var config = s.List("paymentConfigs").FirstOrDefault(each => (string)each["identifier"] == (string)a[1]);
+            JObject receipt = null;
+            try { receipt = a[2].Type == JTokenType.String ? JObject.Parse((string)a[2]) : null; } catch (Newtonsoft.Json.JsonException) { }
+            string transaction = receipt == null ? null : (string)receipt["TransactionID"];
+            string refused = (int)a[0] != (int)s.User["Id"] ? "not this player's purchase"
+                : config == null ? "no product " + a[1]
+                : receipt == null || (string)receipt["Store"] != "TestStore" || string.IsNullOrEmpty(transaction) ? "receipt not verified"
+                : s.List("bookedTransactions").Any(each => (string)each == transaction) ? "transaction " + transaction + " already booked"
+                : null;
+            if (refused != null)
+            {
+                return new JObject { ["Result"] = "Fault", ["Balance"] = s.Balance(), ["Detail"] = refused, ["error_reason"] = "Invalid" };
+            }
+            s.List("bookedTransactions").Add(transaction);
+            s.Grant((int)config["money"], (int)config["premium"]);
+            return new JObject { ["Result"] = "Success", ["Balance"] = s.Balance(), ["error_reason"] = "None" };
         }
 
         private static JObject FinishPlant(State s, int id)

@@ -152,7 +152,7 @@ namespace GameServer
             });
 
             // Merchants want several products at once and come back after a cooldown.
-            d.On("MerchantTasks", "getMerchantTaskSlots", a => s.List("merchantSlots"));
+            d.On("MerchantTasks", "getMerchantTaskSlots", a => new JArray(s.List("merchantSlots").Select(each => Slot((JObject)each))));
             d.On("MerchantTasks", "generateMerchantTask", a =>
             {
                 var slot = Merchant(s, (int)a[0]);
@@ -162,7 +162,7 @@ namespace GameServer
                 slot["occupied"] = true;
                 slot["expires_delta_at"] = State.Now() + 3600;
                 slot.Remove("cooldown_expires_delta_at");
-                return new JObject { ["Success"] = true, ["slot_id"] = slot["id"], ["Slot"] = slot };
+                return new JObject { ["Success"] = true, ["slot_id"] = slot["id"], ["Slot"] = Slot(slot) };
             });
             d.On("MerchantTasks", "fulfillMerchantTask", a =>
             {
@@ -186,13 +186,13 @@ namespace GameServer
                 }
                 s.Grant(money, 0);
                 Cooldown(slot);
-                return new JObject { ["Success"] = true, ["slot_id"] = slot["id"], ["Slot"] = slot, ["granted_xp"] = s.GrantXp(xp), ["granted_money"] = money, ["products_sold"] = sold };
+                return new JObject { ["Success"] = true, ["slot_id"] = slot["id"], ["Slot"] = Slot(slot), ["granted_xp"] = s.GrantXp(xp), ["granted_money"] = money, ["products_sold"] = sold };
             });
             d.On("MerchantTasks", "declineTaskInSlot", a =>
             {
                 var slot = Merchant(s, (int)a[0]);
                 Cooldown(slot);
-                return new JObject { ["Success"] = true, ["Slot"] = slot };
+                return new JObject { ["Success"] = true, ["Slot"] = Slot(slot) };
             });
             PaymentServices.On(d, "accelerateMerchantCooldown", a =>
             {
@@ -200,7 +200,7 @@ namespace GameServer
                 if (slot["cooldown_expires_delta_at"] == null) throw new ServerError(Dispatcher.Refused, "merchant slot " + a[0] + " is not cooling down");
                 PaymentServices.PayFor(s, "accelerateMerchant");
                 slot.Remove("cooldown_expires_delta_at");
-                return slot;
+                return Slot(slot);
             });
         }
 
@@ -214,6 +214,20 @@ namespace GameServer
         private static JObject Merchant(State s, int id)
         {
             return s.Find(s.List("merchantSlots"), id, "id", "merchant slot");
+        }
+
+        /// <summary>
+        /// A merchant slot as answered: a time it doesn't run is null, so that the client, which
+        /// lays the answer over its slot, drops its old one.
+        /// </summary>
+        private static JObject Slot(JObject slot)
+        {
+            var answer = (JObject)slot.DeepClone();
+            foreach (var key in new[] { "cooldown_expires_delta", "expires_delta" })
+            {
+                if (answer[key + "_at"] == null) answer[key] = null;
+            }
+            return answer;
         }
 
         private static void Cooldown(JObject slot)
