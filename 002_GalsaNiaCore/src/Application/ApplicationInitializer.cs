@@ -9,7 +9,7 @@ namespace GalsaNia.Core.Application {
   /// PriorityNum; a service whose dependencies are not initialized yet starts once they are.
   /// Each service that becomes initialized is announced with an InitializedMessage (an
   /// InitializableService announces itself). AllInitializedMessage follows once every service
-  /// has started; services that finish loading later announce themselves after it. A
+  /// is initialized. A
   /// DeInitializeApplicationMessage tears the services down in reverse order.
   /// </summary>
   public class ApplicationInitializer : IInitializer {
@@ -57,15 +57,10 @@ namespace GalsaNia.Core.Application {
       foreach (var service in _services.Where(each => !(each is InitializableService) && each.IsInitialized && _announced.Add(each)).ToList()) {
         _bus.Publish(new InitializedMessage(this, service));
       }
-      if (!_allInitialized && _services.All(Started)) {
+      if (!_allInitialized && _services.All(each => each.IsInitialized)) {
         _allInitialized = true;
         _bus.Publish(new AllInitializedMessage(this));
       }
-    }
-
-    private static bool Started(IInitializable service) {
-      var initializableService = service as InitializableService;
-      return initializableService == null || initializableService.HasInitializedSelf;
     }
 
     private void OnDeInitializeApplication(DeInitializeApplicationMessage message) {

@@ -62,10 +62,6 @@ namespace GalsaNia.Core.Application {
       get { return _isInitializedSelf && DependenciesInitialized; }
     }
 
-    internal bool HasInitializedSelf {
-      get { return _selfInitialized; }
-    }
-
     private bool DependenciesInitialized {
       get { return Dependencies.All(each => each == null || each.IsInitialized); }
     }
