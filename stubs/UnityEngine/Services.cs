@@ -26,10 +26,12 @@ namespace UnityEngine {
 
   /// <summary>
   /// Player preferences, kept in the JSON file PlayerPrefs.json in <see cref="Folder"/>: the folder named by the
-  /// environment variable UNITY_DATA_DIR, else the working directory. Each change is written at once.
+  /// environment variable UNITY_DATA_DIR, else the working directory; read again when that folder changes. Each
+  /// change is written at once.
   /// </summary>
   public static class PlayerPrefs {
     static Dictionary<string, object> _values;
+    static string _loadedFrom;
 
     public static string Folder {
       get {
@@ -42,7 +44,8 @@ namespace UnityEngine {
 
     static Dictionary<string, object> Values {
       get {
-        if (_values != null) return _values;
+        if (_values != null && _loadedFrom == FilePath) return _values;
+        _loadedFrom = FilePath;
         _values = new Dictionary<string, object>();
         if (File.Exists(FilePath))
           foreach (var p in JsonDocument.Parse(File.ReadAllText(FilePath)).RootElement.EnumerateObject())

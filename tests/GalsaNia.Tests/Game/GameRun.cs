@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using UnityEngine;
@@ -59,7 +60,11 @@ namespace GalsaNia.Tests.Game {
       return true;
     }
 
+    /// <summary>
+    /// Tears the services down as a restart does, so the next run in this process starts afresh.
+    /// </summary>
     public void Dispose() {
+      Bus.Publish(new DeInitializeApplicationMessage(this));
       PlayerLoop.Quit();
     }
 
