@@ -22,9 +22,9 @@ internal class GenericEntityPlacableModule : ISpatialStateListener, IPlacableMod
 
     private void RenewInvalidCellsAndReasons()
     {
-        // Only a placed entity gets its cached cells and reasons rebuilt; otherwise the previous
-        // results are kept and returned unchanged.
-        if (_entity.CurrentState != GameEntityState.Placed) return;
+        // Only an entity being placed or moved gets its cached cells and reasons rebuilt; one
+        // standing in the park keeps the previous results.
+        if (_entity.CurrentState == GameEntityState.Placed) return;
 
         _reasons.Clear();
         _invalidCells.Clear();

@@ -1,0 +1,96 @@
+using System.Linq;
+using Assets.Scripts.ViewModels;
+using GalsaNia.Core.Game;
+using GalsaNia.Core.Game.Entities;
+using GalsaNia.Core.Game.Input;
+using GalsaNia.Quatatia.Modules.Cards;
+using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Park.Messages;
+using GalsaNia.Quatatia.Services;
+using GalsaNia.Quatatia.WebServices;
+using GalsaNia.Quatatia.WebServices.DataTransfer;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace GalsaNia.Tests.Game.Jobs {
+  public class ParkJobTests {
+    /// <summary>
+    /// Starts the game until the park is handled, with the park view the scene holds (its event
+    /// system, camera and input component).
+    /// </summary>
+    private static GameRun StartPark() {
+      var game = new GameRun();
+      game.Start();
+      var parkHandled = false;
+      game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
+      Assert.True(game.RunUntil(() => parkHandled));
+      EventSystem.current = new GameObject("EventSystem").AddComponent<EventSystem>();
+      var view = new GameObject("Park");
+      view.AddComponent<ParkInputComponent>().MainCamera = new GameObject("Camera").AddComponent<Camera>();
+      return game;
+    }
+
+    private static IEntityManager Park(GameRun game) {
+      return game.Service<IInstanceManager>().Own.EntityManager;
+    }
+
+    /// <summary>
+    /// The park as the server now holds it, read through the game's own park service.
+    /// </summary>
+    private static GetCompleteParkOfUserResponse ServerPark(GameRun game) {
+      GetCompleteParkOfUserResponse park = null;
+      var userId = game.Service<IInstanceManager>().Own.ParkManager.ParkData.user_id;
+      game.Service<ParkService>().getCompleteParkOfUser.Call(answer => park = answer, null, userId);
+      Assert.True(game.RunUntil(() => park != null));
+      return park;
+    }
+
+    /// <summary>
+    /// Starts the card's placement mode as the card bar does, points at the cell and presses the
+    /// placement's confirm button.
+    /// </summary>
+    private static CardPlacementInputmode Place(GameRun game, ICard card, Cell cell) {
+      var input = game.Service<IInputManager>();
+      var mode = new CardPlacementInputmode(card, game.Service<IFactoryManager>(), false);
+      input.StartInputMode(mode);
+      game.RunUntil(() => false, 0.1);
+      input.InjectCurrentCell(cell);
+      input.StopInputMode(InputModeStop.Confirm);
+      return mode;
+    }
+
+    [Fact]
+    public void ADecorationCardIsPlacedOnAFreeCell() {
+      using (var game = StartPark()) {
+        var cards = game.Service<ICardManager>();
+
+        var mode = Place(game, cards.GetCard(103), Cell.GetCell(64, 56));
+
+        Assert.True(game.RunUntil(() => !mode.WaitingForServerConfirmation));
+        var placed = mode.Entity.GetModule<DecorationDataProvider>();
+        Assert.True(placed.IsServerKnown);
+        Assert.Same(mode.Entity, Park(game).GetEntitiesOfType(GameEntityTypeZoo.DECORATIONS).Single(e => e.GetModule<DecorationDataProvider>().Id == placed.Id));
+        Assert.Equal(1, cards.GetCard(103).Count);
+        var server = ServerPark(game).decoration.Single(d => d.id == placed.Id);
+        Assert.Equal(64, server.cell_x);
+        Assert.Equal(56, server.cell_y);
+      }
+    }
+
+    [Fact]
+    public void ABlockedCellRefusesThePlacement() {
+      using (var game = StartPark()) {
+        var cards = game.Service<ICardManager>();
+
+        var mode = Place(game, cards.GetCard(103), Cell.GetCell(60, 50));
+
+        game.RunUntil(() => false, 0.5);
+        Assert.False(mode.WaitingForServerConfirmation);
+        Assert.DoesNotContain(mode.Entity, Park(game).GetEntities());
+        Assert.Equal(2, cards.GetCard(103).Count);
+        Assert.Single(ServerPark(game).decoration);
+      }
+    }
+  }
+}
