@@ -187,8 +187,8 @@ namespace GameServer
                         var one = new JObject
                         {
                             ["prototype_id"] = entry["prototype_id"],
-                            ["cell_x"] = cell["CellX"],
-                            ["cell_y"] = cell["CellY"],
+                            ["cell_x"] = cell["cellX"],
+                            ["cell_y"] = cell["cellY"],
                             ["flipped"] = false
                         };
                         var part = new JObject();

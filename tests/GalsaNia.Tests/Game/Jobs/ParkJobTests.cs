@@ -5,6 +5,7 @@ using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Park.Plants;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.WebServices;
@@ -52,7 +53,8 @@ namespace GalsaNia.Tests.Game.Jobs {
     /// </summary>
     private static CardPlacementInputmode Place(GameRun game, ICard card, Cell cell) {
       var input = game.Service<IInputManager>();
-      var mode = new CardPlacementInputmode(card, game.Service<IFactoryManager>(), false);
+      var factories = game.Service<IFactoryManager>();
+      var mode = card.type == CardType.Plant ? new PlantPlacementInputMode(card, factories, false) : new CardPlacementInputmode(card, factories, false);
       input.StartInputMode(mode);
       game.RunUntil(() => false, 0.1);
       input.InjectCurrentCell(cell);
@@ -90,6 +92,24 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.DoesNotContain(mode.Entity, Park(game).GetEntities());
         Assert.Equal(2, cards.GetCard(103).Count);
         Assert.Single(ServerPark(game).decoration);
+      }
+    }
+
+    [Fact]
+    public void APlantCardIsPlantedOnAFreeCell() {
+      using (var game = StartPark()) {
+        var cards = game.Service<ICardManager>();
+
+        var mode = Place(game, cards.GetCard(107), Cell.GetCell(56, 64));
+
+        Assert.True(game.RunUntil(() => !mode.WaitingForServerConfirmation));
+        var placed = mode.Entity.GetModule<PlantDataProvider>();
+        Assert.True(placed.IsServerKnown);
+        Assert.Contains(mode.Entity, Park(game).GetEntitiesOfType(GameEntityTypeZoo.PLANTS));
+        Assert.Equal(4, cards.GetCard(107).Count);
+        var server = ServerPark(game).plant.Single(p => p.id == placed.Id);
+        Assert.Equal(56, server.cell_x);
+        Assert.Equal(64, server.cell_y);
       }
     }
   }
