@@ -4,6 +4,7 @@ using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
 using GalsaNia.Quatatia.Modules.Cards;
+using GalsaNia.Quatatia.Input;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Plants;
 using GalsaNia.Quatatia.Park.Messages;
@@ -110,6 +111,32 @@ namespace GalsaNia.Tests.Game.Jobs {
         var server = ServerPark(game).plant.Single(p => p.id == placed.Id);
         Assert.Equal(56, server.cell_x);
         Assert.Equal(64, server.cell_y);
+      }
+    }
+
+    private static GameEntity Entity<T>(GameRun game, int id) where T : ParkObjectDataProvider {
+      return Park(game).GetEntities().Single(e => e.HasModule<T>() && e.GetModule<T>().Id == id);
+    }
+
+    [Fact]
+    public void AMovedObjectStandsAtItsNewCell() {
+      using (var game = StartPark()) {
+        var input = game.Service<IInputManager>();
+        var decoration = Entity<DecorationDataProvider>(game, 51);
+
+        // The context menu's move button.
+        var mode = new MoveEntityInputMode(decoration, false, null, false, 1, false);
+        input.StartInputMode(mode);
+        game.RunUntil(() => false, 0.1);
+        input.InjectCurrentCell(Cell.GetCell(64, 52));
+        input.StopInputMode(InputModeStop.Confirm);
+
+        Assert.True(game.RunUntil(() => !mode.WaitingForServerConfirmation));
+        Assert.Equal(Cell.GetCell(64, 52), decoration.Spatial.Cell);
+        Assert.Equal(GameEntityState.Default, decoration.CurrentState);
+        var server = ServerPark(game).decoration.Single(d => d.id == 51);
+        Assert.Equal(64, server.cell_x);
+        Assert.Equal(52, server.cell_y);
       }
     }
   }
