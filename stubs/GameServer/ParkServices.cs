@@ -390,7 +390,7 @@ namespace GameServer
                 }
                 case "useBulldozer":
                 {
-                    s.AddCard((int)entry["card_id"], -1);
+                    result["card"] = s.AddCard((int)entry["card_id"], -1);
                     // Decorations under the bulldozer (3x3 around x, y) go back to the inventory.
                     var added = new JArray();
                     int x = (int)entry["x"], y = (int)entry["y"];

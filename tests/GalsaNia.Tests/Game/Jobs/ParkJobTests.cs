@@ -5,6 +5,8 @@ using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Input;
+using GalsaNia.Quatatia.Input.ContextMenu;
+using Galsania.Quatatia.Modules.Bulldozer;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Plants;
 using GalsaNia.Quatatia.Park.Messages;
@@ -19,7 +21,7 @@ namespace GalsaNia.Tests.Game.Jobs {
   public class ParkJobTests {
     /// <summary>
     /// Starts the game until the park is handled, with the park view the scene holds (its event
-    /// system, camera and input component).
+    /// system, main camera looking down on the park, and input component).
     /// </summary>
     private static GameRun StartPark() {
       var game = new GameRun();
@@ -29,7 +31,10 @@ namespace GalsaNia.Tests.Game.Jobs {
       Assert.True(game.RunUntil(() => parkHandled));
       EventSystem.current = new GameObject("EventSystem").AddComponent<EventSystem>();
       var view = new GameObject("Park");
-      view.AddComponent<ParkInputComponent>().MainCamera = new GameObject("Camera").AddComponent<Camera>();
+      var camera = new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+      camera.transform.position = new Vector3(60, 10, -60);
+      camera.transform.rotation = Quaternion.Euler(90, 0, 0);
+      view.AddComponent<ParkInputComponent>().MainCamera = camera;
       return game;
     }
 
@@ -137,6 +142,40 @@ namespace GalsaNia.Tests.Game.Jobs {
         var server = ServerPark(game).decoration.Single(d => d.id == 51);
         Assert.Equal(64, server.cell_x);
         Assert.Equal(52, server.cell_y);
+      }
+    }
+
+    [Fact]
+    public void ADecorationPutAwayGoesBackToTheInventory() {
+      using (var game = StartPark()) {
+        var cards = game.Service<ICardManager>();
+        var decoration = Entity<DecorationDataProvider>(game, 51);
+
+        decoration.GetModule<IContextMenuButtonProvider>().GetButtons().Single(b => b.Icon == "einlagern").ClickDelegate(null);
+
+        Assert.True(game.RunUntil(() => !Park(game).GetEntities().Contains(decoration)));
+        Assert.Equal(3, cards.GetCard(103).Count);
+        Assert.Empty(ServerPark(game).decoration);
+      }
+    }
+
+    [Fact]
+    public void TheBulldozerClearsTheDecorationsUnderIt() {
+      using (var game = StartPark()) {
+        var cards = game.Service<ICardManager>();
+        var input = game.Service<IInputManager>();
+        var decoration = Entity<DecorationDataProvider>(game, 51);
+
+        var mode = new BulldozerInputMode(cards.GetCard(110), false);
+        input.StartInputMode(mode);
+        input.InjectUp(Cell.GetCell(60, 50));
+        input.StopInputMode(InputModeStop.Confirm);
+
+        Assert.True(game.RunUntil(() => !mode.WaitingForServerConfirmation));
+        Assert.DoesNotContain(decoration, Park(game).GetEntities());
+        Assert.Equal(0, cards.GetCard(110).Count);
+        Assert.Equal(3, cards.GetCard(103).Count);
+        Assert.Empty(ServerPark(game).decoration);
       }
     }
   }
