@@ -240,8 +240,9 @@ namespace GameServer
                     {
                         var plant = ParkObject(s, "plant", (int)instance["id"]);
                         var template = Template(s, "Plant", (int)plant["plant_id"]);
-                        plant["completion_delta_time_at"] = (int)plant["completion_delta_time_at"] - (int)template["water_speedup"];
-                        plant["next_acc_delta_time_at"] = State.Now() + (int)template["water_interval"];
+                        // The prototype gives the speed-up and the interval in minutes.
+                        plant["completion_delta_time_at"] = (int)plant["completion_delta_time_at"] - (int)template["water_speedup"] * 60;
+                        plant["next_acc_delta_time_at"] = State.Now() + (int)template["water_interval"] * 60;
                         xp += (int)template["water_xp"];
                     }
                     result["granted_xp"] = s.GrantXp(xp);

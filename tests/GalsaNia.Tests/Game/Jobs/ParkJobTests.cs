@@ -7,7 +7,11 @@ using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Input;
 using GalsaNia.Quatatia.Input.ContextMenu;
 using Galsania.Quatatia.Modules.Bulldozer;
+using GalsaNia.Assets.Quatatia.Park.Debris;
 using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Park.EntityModules;
+using GalsaNia.Quatatia.Payment;
+using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.Park.Plants;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Services;
@@ -23,8 +27,8 @@ namespace GalsaNia.Tests.Game.Jobs {
     /// Starts the game until the park is handled, with the park view the scene holds (its event
     /// system, main camera looking down on the park, and input component).
     /// </summary>
-    private static GameRun StartPark() {
-      var game = new GameRun();
+    private static GameRun StartPark(System.Func<string, string> changeData = null) {
+      var game = new GameRun(changeData);
       game.Start();
       var parkHandled = false;
       game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
@@ -176,6 +180,65 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.Equal(0, cards.GetCard(110).Count);
         Assert.Equal(3, cards.GetCard(103).Count);
         Assert.Empty(ServerPark(game).decoration);
+      }
+    }
+
+    /// <summary>
+    /// Waits for the entity's pin and clicks it, as the pin's button does.
+    /// </summary>
+    private static void ClickPin(GameRun game, GameEntity entity, string pin) {
+      var pins = entity.GetModule<PinModule>();
+      Assert.True(game.RunUntil(() => pins.VisiblePins.Any(p => p.PinType == pin)));
+      pins.PinClicked(pin);
+    }
+
+    [Fact]
+    public void WateringAGrowingPlantShortensItsGrowth() {
+      using (var game = StartPark()) {
+        var plant = Entity<PlantDataProvider>(game, 62).GetModule<PlantDataProvider>();
+        var before = plant.Data.completion_delta_time.GetRemainingSeconds();
+
+        ClickPin(game, plant.Owner, PlantDataProvider.PinWater);
+
+        var speedup = plant.Template.water_speedup * 60;
+        Assert.InRange(plant.Data.completion_delta_time.GetRemainingSeconds(), before - speedup - 5, before - speedup);
+        Assert.False(plant.Data.next_acc_delta_time.Expired);
+        Assert.True(game.RunUntil(() => plant.Owner.GetModule<PinModule>().VisiblePins.All(p => p.PinType != PlantDataProvider.PinWater) && ServerPark(game).plant.Single(p => p.id == 62).completion_delta_time.GetRemainingSeconds() < before - 5));
+        var server = ServerPark(game).plant.Single(p => p.id == 62);
+        Assert.InRange(server.completion_delta_time.GetRemainingSeconds(), before - speedup - 5, before - speedup + 5);
+      }
+    }
+
+    [Fact]
+    public void FinishedDebrisIsClearedForItsXp() {
+      using (var game = StartPark(data => data.Replace("\"debris_id\": 1,", "\"debris_id\": 1, \"completion_delta_time_at\": 1700000000,"))) {
+        var level = game.Service<IUserLevelProvider>();
+        var debris = Entity<DebrisDataProvider>(game, 71);
+        var xp = level.Level.Xp;
+
+        ClickPin(game, debris, "remove_debris");
+
+        Assert.True(game.RunUntil(() => !Park(game).GetEntities().Contains(debris)));
+        Assert.Equal(xp + 5, level.Level.Xp);
+        Assert.Empty(ServerPark(game).debris);
+      }
+    }
+
+    [Fact]
+    public void ALandmarksRewardIsCollected() {
+      using (var game = StartPark()) {
+        var balance = game.Service<IBalanceProvider>();
+        var landmark = Entity<LandmarkDataProvider>(game, 81);
+        var collect = landmark.GetModule<IContextMenuButtonProvider>().GetButtons().Single(b => b.Icon == "pin_icon_star");
+        Assert.True(collect.Enabled);
+
+        collect.ClickDelegate(null);
+
+        Assert.True(game.RunUntil(() => balance.Balance.GetBalance(Currency.Default) != 5000));
+        game.RunUntil(() => false, 1);
+        Assert.Equal(5050, balance.Balance.GetBalance(Currency.Default));
+        Assert.Equal(2, landmark.GetModule<LandmarkDataProvider>().Data.Charges);
+        Assert.Equal(2, ServerPark(game).landmark.Single().Charges);
       }
     }
   }
