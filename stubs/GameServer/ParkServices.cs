@@ -187,8 +187,8 @@ namespace GameServer
                         var one = new JObject
                         {
                             ["prototype_id"] = entry["prototype_id"],
-                            ["cell_x"] = cell["CellX"],
-                            ["cell_y"] = cell["CellY"],
+                            ["cell_x"] = cell["cellX"],
+                            ["cell_y"] = cell["cellY"],
                             ["flipped"] = false
                         };
                         var part = new JObject();
@@ -240,8 +240,9 @@ namespace GameServer
                     {
                         var plant = ParkObject(s, "plant", (int)instance["id"]);
                         var template = Template(s, "Plant", (int)plant["plant_id"]);
-                        plant["completion_delta_time_at"] = (int)plant["completion_delta_time_at"] - (int)template["water_speedup"];
-                        plant["next_acc_delta_time_at"] = State.Now() + (int)template["water_interval"];
+                        // The prototype gives the speed-up and the interval in minutes.
+                        plant["completion_delta_time_at"] = (int)plant["completion_delta_time_at"] - (int)template["water_speedup"] * 60;
+                        plant["next_acc_delta_time_at"] = State.Now() + (int)template["water_interval"] * 60;
                         xp += (int)template["water_xp"];
                     }
                     result["granted_xp"] = s.GrantXp(xp);
@@ -390,7 +391,7 @@ namespace GameServer
                 }
                 case "useBulldozer":
                 {
-                    s.AddCard((int)entry["card_id"], -1);
+                    result["card"] = s.AddCard((int)entry["card_id"], -1);
                     // Decorations under the bulldozer (3x3 around x, y) go back to the inventory.
                     var added = new JArray();
                     int x = (int)entry["x"], y = (int)entry["y"];
