@@ -83,7 +83,9 @@ namespace GameServer
                     answer["reveals_left"] = open["reveals_left"];
                     answer["cards_left"] = open["cards"].Count(each => !(bool)each["Revealed"]);
                     answer["Names"] = open["cards"];
-                    answer["Cards"] = new JArray(open["cards"].Where(each => (bool)each["Revealed"]).Select(each => BoosterCard(s, (int)each["id"], (int)open["BoosterId"])));
+                    // Every slot, in slot order; an unrevealed one shows no card.
+                    answer["Cards"] = new JArray(open["cards"].Select(each => (bool)each["Revealed"] ? BoosterCard(s, (int)each["id"], (int)open["BoosterId"])
+                        : new JObject { ["id"] = 0, ["Revealed"] = false, ["booster_id"] = open["BoosterId"], ["redeem_card_id"] = null }));
                 }
                 return answer;
             });
@@ -94,7 +96,7 @@ namespace GameServer
                 var answers = new JArray();
                 while ((int)open["reveals_left"] > 0 && open["cards"].Any(each => !(bool)each["Revealed"]))
                 {
-                    int slot = open["cards"].Select((each, i) => new { each, i }).First(x => !(bool)x.each["Revealed"]).i;
+                    int slot = open["cards"].Select((each, i) => new { each, i }).First(x => !(bool)x.each["Revealed"]).i + 1;
                     answers.Add(Reveal(s, booster, (int)a[0], slot));
                 }
                 return answers;
@@ -239,26 +241,29 @@ namespace GameServer
         {
             var card = (JObject)s.Card(cardId).DeepClone();
             card["Revealed"] = true;
-            card["BoosterId"] = boosterId;
+            card["booster_id"] = boosterId;
             if (card["redeem_card_id"] == null) card["redeem_card_id"] = null;
             return card;
         }
 
+        /// <summary>
+        /// Reveals the card in a slot; slots count from 1, as the booster window numbers them.
+        /// </summary>
         private static JObject Reveal(State s, JObject booster, int boosterId, int slot)
         {
             var open = OpenBooster(booster, boosterId);
             var cards = (JArray)open["cards"];
             var answer = new JObject { ["nr"] = slot, ["price"] = booster["revealPrice"] };
-            if (slot < 0 || slot >= cards.Count) throw new ServerError(Dispatcher.UnknownId, "no booster slot " + slot);
+            if (slot < 1 || slot > cards.Count) throw new ServerError(Dispatcher.UnknownId, "no booster slot " + slot);
             if ((int)open["reveals_left"] <= 0)
             {
                 answer["Error"] = "no_reveals_left";
             }
-            else if (!(bool)cards[slot]["Revealed"])
+            else if (!(bool)cards[slot - 1]["Revealed"])
             {
-                cards[slot]["Revealed"] = true;
+                cards[slot - 1]["Revealed"] = true;
                 open["reveals_left"] = (int)open["reveals_left"] - 1;
-                answer["Card"] = BoosterCard(s, (int)cards[slot]["id"], boosterId);
+                answer["Card"] = BoosterCard(s, (int)cards[slot - 1]["id"], boosterId);
             }
             answer["reveals_left"] = open["reveals_left"];
             answer["cards_left"] = cards.Count(each => !(bool)each["Revealed"]);

@@ -16,7 +16,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     const int Kiosk = 102;
     const int Statue = 114;
 
-    static GameRun Started(System.Func<string, string> changeData = null) {
+    internal static GameRun Started(System.Func<string, string> changeData = null) {
       var game = new GameRun(changeData);
       game.Start();
       var parkHandled = false;
@@ -31,7 +31,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     }
 
     /// <summary>Asks the server again for the cards and the balance, as the game does on a refresh.</summary>
-    static void Reload(GameRun game) {
+    internal static void Reload(GameRun game) {
       var received = false;
       var balance = false;
       game.Bus.Subscribe<UserCardsReceivedMessage>(m => received = true);
