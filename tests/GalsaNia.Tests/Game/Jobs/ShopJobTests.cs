@@ -30,6 +30,23 @@ namespace GalsaNia.Tests.Game.Jobs {
       game.Service<IPaymentManager>().ExecuteRequest(new BuyCardRequest(card, amount, game.Service<CardPaymentService>()));
     }
 
+    /// <summary>The player's click on a popup's first button (the popup itself is a screen, not built here).</summary>
+    internal static void Confirm(ShowPopupMessage popup) {
+      var button = popup.Buttons.First();
+      button.Notification = new Shown();
+      button.OnUIButtonClicked(null);
+    }
+
+    class Shown : INotification {
+      public PopupManager Manager { get; set; }
+      public void SetData(INotificationData data) { }
+      public INotificationData GetData() { return null; }
+      public void Close() { }
+      public void Open() { }
+      public void Minimize() { }
+      public void AddButtons(IEnumerable<NotificationButton> buttons) { }
+    }
+
     /// <summary>Asks the server again for the cards and the balance, as the game does on a refresh.</summary>
     internal static void Reload(GameRun game) {
       var received = false;
