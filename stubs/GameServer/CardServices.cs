@@ -139,11 +139,14 @@ namespace GameServer
                 int missing = (int)part["parts"] - State.Count(part);
                 if (missing > 0)
                 {
-                    s.Pay(missing * (int)part["price"], part["currency"]);
+                    // Priced as the client shows it: premium, the part's normalized price for each
+                    // missing part over the constant benefit_factor, rounded up.
+                    double factor = double.Parse((string)s.Data["constants"]["benefit_factor"][0], System.Globalization.CultureInfo.InvariantCulture);
+                    s.Pay((int)System.Math.Ceiling((int)part["normalized"] * missing / factor), "premium");
                     s.AddCard((int)a[0], missing);
                 }
                 s.AddCard((int)a[0], -(int)part["parts"]);
-                return new JObject { ["new_card"] = s.AddCard((int)part["redeem_card_id"], 1), ["part_card_id"] = a[0], ["new_part_count"] = part["count"] };
+                return new JObject { ["new_card"] = s.AddCard((int)part["redeem_card_id"], 1), ["part_card_id"] = a[0], ["new_count"] = part["count"] };
             });
 
             // Trade offers: own offers sit in trade slots, the others' in "offers".

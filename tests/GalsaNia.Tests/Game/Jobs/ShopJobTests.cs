@@ -33,14 +33,15 @@ namespace GalsaNia.Tests.Game.Jobs {
     /// <summary>The player's click on a popup's first button (the popup itself is a screen, not built here).</summary>
     internal static void Confirm(ShowPopupMessage popup) {
       var button = popup.Buttons.First();
-      button.Notification = new Shown();
+      button.Notification = new Shown { Data = popup.Data };
       button.OnUIButtonClicked(null);
     }
 
     class Shown : INotification {
+      public INotificationData Data;
       public PopupManager Manager { get; set; }
-      public void SetData(INotificationData data) { }
-      public INotificationData GetData() { return null; }
+      public void SetData(INotificationData data) { Data = data; }
+      public INotificationData GetData() { return Data; }
       public void Close() { }
       public void Open() { }
       public void Minimize() { }
