@@ -42,8 +42,12 @@ namespace GameServer
             PaymentServices.On(d, "unlockCard", a =>
             {
                 var card = s.Card((int)a[0]);
+                // Priced as the client shows it: the base price plus
+                // max(ceil((card level - player level) / level cap) * linear increase, 1) ^ exponential increase.
                 var price = s.Data["unlockCardPrice"];
-                s.Pay((int)price["Price"], price["Currency"]);
+                double levelCap = Constant(s, "unlock_shop_card_level_cap"), linear = Constant(s, "unlock_shop_card_level_cap_linear_increase");
+                double steps = System.Math.Ceiling(((int)card["level"] - (int)s.User["level"]) / levelCap);
+                s.Pay((int)((int)price["Price"] + System.Math.Pow(System.Math.Max(steps * linear, 1), Constant(s, "unlock_shop_card_level_cap_exponential_increase"))), price["Currency"]);
                 card["man_unlocked"] = true;
                 return new JObject { ["Card"] = card };
             });
@@ -200,9 +204,17 @@ namespace GameServer
             });
         }
 
+        /// <summary>
+        /// A card above the player's level is refused unless the player has unlocked it.
+        /// </summary>
         public static void Level(State s, JObject card)
         {
-            if ((int)card["level"] > (int)s.User["level"]) throw new ServerError(Dispatcher.Refused, "card " + card["id"] + " needs level " + card["level"]);
+            if ((int)card["level"] > (int)s.User["level"] && card["man_unlocked"] == null) throw new ServerError(Dispatcher.Refused, "card " + card["id"] + " needs level " + card["level"]);
+        }
+
+        private static double Constant(State s, string key)
+        {
+            return double.Parse((string)s.Data["constants"][key][0], System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>

@@ -15,6 +15,7 @@ namespace GalsaNia.Tests.Game.Jobs {
   public class ShopJobTests {
     const int Kiosk = 102;
     const int Statue = 114;
+    const int Pig = 113;
 
     internal static GameRun Started(System.Func<string, string> changeData = null) {
       var game = new GameRun(changeData);
@@ -104,6 +105,36 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.Equal(0, cards.GetCard(Statue).Count);
         Assert.Equal(300, wallet.Balance.GetBalance(Currency.Default));
         Assert.Equal(5, wallet.Balance.GetBalance(Currency.Premium));
+      }
+    }
+
+    [Fact]
+    public void UnlockingACardAboveThePlayersLevelLetsItBeBought() {
+      using (var game = Started()) {
+        var cards = game.Service<ICardManager>();
+        var wallet = game.Service<IBalanceProvider>();
+        var pig = cards.GetCard(Pig);
+        ShowPopupMessage confirmation = null;
+        var unlocked = false;
+        var bought = false;
+        game.Bus.Subscribe<ShowPopupMessage>(m => confirmation = m);
+        game.Bus.Subscribe<PaymentSuccessMessage<UnlockCardResponse>>(m => unlocked = true);
+        game.Bus.Subscribe<PaymentSuccessMessage<BuyCardResponse>>(m => bought = true);
+
+        var price = cards.CalcUnlockPriceForCard(pig);
+        game.Service<IPaymentManager>().ExecuteRequest(new UnlockCardRequest(pig, price, game.Service<CardPaymentService>()));
+        ShopJobTests.Confirm(confirmation);
+        Assert.True(game.RunUntil(() => unlocked));
+        Assert.True(pig.ManuallyUnlocked);
+        Assert.Equal(100 - price.Price, wallet.Balance.GetBalance(Currency.Premium));
+        Buy(game, pig, 1);
+
+        Assert.True(game.RunUntil(() => bought));
+        Reload(game);
+        Assert.True(cards.GetCard(Pig).ManuallyUnlocked);
+        Assert.Equal(1, cards.GetCard(Pig).Count);
+        Assert.Equal(100 - price.Price, wallet.Balance.GetBalance(Currency.Premium));
+        Assert.Equal(5000 - 350, wallet.Balance.GetBalance(Currency.Default));
       }
     }
   }
