@@ -42,8 +42,12 @@ namespace GameServer
             PaymentServices.On(d, "unlockCard", a =>
             {
                 var card = s.Card((int)a[0]);
+                // Priced as the client shows it: the base price plus
+                // max(ceil((card level - player level) / level cap) * linear increase, 1) ^ exponential increase.
                 var price = s.Data["unlockCardPrice"];
-                s.Pay((int)price["Price"], price["Currency"]);
+                double levelCap = Constant(s, "unlock_shop_card_level_cap"), linear = Constant(s, "unlock_shop_card_level_cap_linear_increase");
+                double steps = System.Math.Ceiling(((int)card["level"] - (int)s.User["level"]) / levelCap);
+                s.Pay((int)((int)price["Price"] + System.Math.Pow(System.Math.Max(steps * linear, 1), Constant(s, "unlock_shop_card_level_cap_exponential_increase"))), price["Currency"]);
                 card["man_unlocked"] = true;
                 return new JObject { ["Card"] = card };
             });
@@ -83,7 +87,9 @@ namespace GameServer
                     answer["reveals_left"] = open["reveals_left"];
                     answer["cards_left"] = open["cards"].Count(each => !(bool)each["Revealed"]);
                     answer["Names"] = open["cards"];
-                    answer["Cards"] = new JArray(open["cards"].Where(each => (bool)each["Revealed"]).Select(each => BoosterCard(s, (int)each["id"], (int)open["BoosterId"])));
+                    // Every slot, in slot order; an unrevealed one shows no card.
+                    answer["Cards"] = new JArray(open["cards"].Select(each => (bool)each["Revealed"] ? BoosterCard(s, (int)each["id"], (int)open["BoosterId"])
+                        : new JObject { ["id"] = 0, ["Revealed"] = false, ["booster_id"] = open["BoosterId"], ["redeem_card_id"] = null }));
                 }
                 return answer;
             });
@@ -94,7 +100,7 @@ namespace GameServer
                 var answers = new JArray();
                 while ((int)open["reveals_left"] > 0 && open["cards"].Any(each => !(bool)each["Revealed"]))
                 {
-                    int slot = open["cards"].Select((each, i) => new { each, i }).First(x => !(bool)x.each["Revealed"]).i;
+                    int slot = open["cards"].Select((each, i) => new { each, i }).First(x => !(bool)x.each["Revealed"]).i + 1;
                     answers.Add(Reveal(s, booster, (int)a[0], slot));
                 }
                 return answers;
@@ -137,11 +143,14 @@ namespace GameServer
                 int missing = (int)part["parts"] - State.Count(part);
                 if (missing > 0)
                 {
-                    s.Pay(missing * (int)part["price"], part["currency"]);
+                    // Priced as the client shows it: premium, the part's normalized price for each
+                    // missing part over the constant benefit_factor, rounded up.
+                    double factor = double.Parse((string)s.Data["constants"]["benefit_factor"][0], System.Globalization.CultureInfo.InvariantCulture);
+                    s.Pay((int)System.Math.Ceiling((int)part["normalized"] * missing / factor), "premium");
                     s.AddCard((int)a[0], missing);
                 }
                 s.AddCard((int)a[0], -(int)part["parts"]);
-                return new JObject { ["new_card"] = s.AddCard((int)part["redeem_card_id"], 1), ["part_card_id"] = a[0], ["new_part_count"] = part["count"] };
+                return new JObject { ["new_card"] = s.AddCard((int)part["redeem_card_id"], 1), ["part_card_id"] = a[0], ["new_count"] = part["count"] };
             });
 
             // Trade offers: own offers sit in trade slots, the others' in "offers".
@@ -195,9 +204,17 @@ namespace GameServer
             });
         }
 
+        /// <summary>
+        /// A card above the player's level is refused unless the player has unlocked it.
+        /// </summary>
         public static void Level(State s, JObject card)
         {
-            if ((int)card["level"] > (int)s.User["level"]) throw new ServerError(Dispatcher.Refused, "card " + card["id"] + " needs level " + card["level"]);
+            if ((int)card["level"] > (int)s.User["level"] && card["man_unlocked"] == null) throw new ServerError(Dispatcher.Refused, "card " + card["id"] + " needs level " + card["level"]);
+        }
+
+        private static double Constant(State s, string key)
+        {
+            return double.Parse((string)s.Data["constants"][key][0], System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -239,26 +256,29 @@ namespace GameServer
         {
             var card = (JObject)s.Card(cardId).DeepClone();
             card["Revealed"] = true;
-            card["BoosterId"] = boosterId;
+            card["booster_id"] = boosterId;
             if (card["redeem_card_id"] == null) card["redeem_card_id"] = null;
             return card;
         }
 
+        /// <summary>
+        /// Reveals the card in a slot; slots count from 1, as the booster window numbers them.
+        /// </summary>
         private static JObject Reveal(State s, JObject booster, int boosterId, int slot)
         {
             var open = OpenBooster(booster, boosterId);
             var cards = (JArray)open["cards"];
             var answer = new JObject { ["nr"] = slot, ["price"] = booster["revealPrice"] };
-            if (slot < 0 || slot >= cards.Count) throw new ServerError(Dispatcher.UnknownId, "no booster slot " + slot);
+            if (slot < 1 || slot > cards.Count) throw new ServerError(Dispatcher.UnknownId, "no booster slot " + slot);
             if ((int)open["reveals_left"] <= 0)
             {
                 answer["Error"] = "no_reveals_left";
             }
-            else if (!(bool)cards[slot]["Revealed"])
+            else if (!(bool)cards[slot - 1]["Revealed"])
             {
-                cards[slot]["Revealed"] = true;
+                cards[slot - 1]["Revealed"] = true;
                 open["reveals_left"] = (int)open["reveals_left"] - 1;
-                answer["Card"] = BoosterCard(s, (int)cards[slot]["id"], boosterId);
+                answer["Card"] = BoosterCard(s, (int)cards[slot - 1]["id"], boosterId);
             }
             answer["reveals_left"] = open["reveals_left"];
             answer["cards_left"] = cards.Count(each => !(bool)each["Revealed"]);
