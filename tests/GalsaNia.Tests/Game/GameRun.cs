@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
 using GalsaNia.Core.Service;
 using UnityEngine;
@@ -59,7 +60,12 @@ namespace GalsaNia.Tests.Game {
       return true;
     }
 
+    /// <summary>
+    /// Tears the services down as the game's restart does (the game's statics outlive a run in
+    /// this process, unlike in the player's), then ends the frame loop.
+    /// </summary>
     public void Dispose() {
+      if (ServiceLocator.Instance != null) Bus.Publish(new DeInitializeApplicationMessage(this));
       PlayerLoop.Quit();
     }
 
