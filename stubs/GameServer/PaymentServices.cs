@@ -52,7 +52,8 @@ namespace GameServer
             // one goes through the app store, never through this stand-in.
             d.On("Payment", "getBuyOptions", a =>
             {
-                var options = s.Data["buyOptions"][(string)a[0]];
+                // No option asked (the client's null): every option.
+                var options = a.Count == 0 || a[0].Type == JTokenType.Null ? new JArray(((JObject)s.Data["buyOptions"]).Values().SelectMany(each => each)) : s.Data["buyOptions"][(string)a[0]];
                 if (options == null) throw new ServerError(Dispatcher.UnknownId, "no buy options " + a[0]);
                 return options;
             });

@@ -199,7 +199,7 @@ namespace GameServer
                 ["Friends_getUnreadMessageCount"] = d.Invoke("friends", "getUnreadMessageCount"),
                 ["Park_getForeignParkState"] = d.Invoke("park", "getForeignParkStateByUserId", s.UserId),
                 ["Park_getCompleteParkOfUser"] = d.Invoke("park", "getCompleteParkOfUser", s.UserId),
-                ["Payment_getBuyOptions"] = d.Invoke("Payment", "getBuyOptions", "bank"),
+                ["Payment_getBuyOptions"] = d.Invoke("Payment", "getBuyOptions", (object)null),
                 ["Shop_getLibraryCards"] = d.Invoke("Shop", "getLibraryCards"),
                 ["Shop_getUnlockCardPrice"] = d.Invoke("Shop", "getUnlockCardPrice"),
                 ["Trade_getCardParts"] = d.Invoke("trade", "getCardParts"),

@@ -3,9 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Modules.Items.Production;
+using GalsaNia.Quatatia.Modules.Items.Production.DataTransfer;
 using GalsaNia.Quatatia.Modules.Items.Products;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
+using GalsaNia.Quatatia.Payment;
+using GalsaNia.Quatatia.Payment.Messages;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Messages;
 using Xunit;
@@ -79,6 +82,84 @@ namespace GalsaNia.Tests.Game.Jobs {
         game.Bus.Subscribe<ProductsChangedMessage>(m => refreshed = true);
         Assert.True(game.RunUntil(() => refreshed));
         Assert.Equal(new[] { 6, 2, 2 }, new[] { Wheat, Milk, Bread }.Select(products.GetProductCount));
+      }
+    }
+    [Fact]
+    public void ProductionTakesNoMoreThanTheWarehouseHoldsAndStartsNothingWithoutIt() {
+      using (var game = Started(Instant)) {
+        var production = game.Service<IProductionManager>();
+        var products = game.Service<IProductManager>();
+        var bakery = Building(game, 11);
+        var slot = bakery.GetModule<ProductionEntityModule>().ProductionSlots.First(each => each.MayProduce);
+        var bread = production.GetProductConversionsForBuilding(1).Single();
+        var started = 0;
+        var collected = false;
+        game.Bus.Subscribe<ProductionStartedMessage>(m => started++);
+        game.Bus.Subscribe<ProductionCollectedMessage>(m => collected = true);
+
+        production.StartProduction(slot, bread, 5);
+        Assert.True(game.RunUntil(() => started == 1));
+        Assert.Equal(4, slot.Quantity);
+        Assert.Equal(0, products.GetProductCount(Milk));
+        production.CollectProducts(slot, bakery.GetModule<BuildingDataProvider>());
+        Assert.True(game.RunUntil(() => collected));
+
+        production.StartProduction(slot, bread, 1);
+        game.RunUntil(() => started > 1, 2);
+        Assert.Equal(1, started);
+        Assert.Null(slot.ProductConversion);
+        Assert.Equal(new[] { 2, 0, 4 }, new[] { Wheat, Milk, Bread }.Select(products.GetProductCount));
+      }
+    }
+
+    [Fact]
+    public void AProductionIsFinishedForPremiumAndCollected() {
+      using (var game = Started()) {
+        var production = game.Service<IProductionManager>();
+        var balance = game.Service<IBalanceProvider>();
+        var bakery = Building(game, 11);
+        var slot = bakery.GetModule<ProductionEntityModule>().ProductionSlots.First(each => each.MayProduce);
+        var started = false;
+        var collected = false;
+        BuyFinishProductionResponse paid = null;
+        ShowPopupMessage confirm = null;
+        game.Bus.Subscribe<ProductionStartedMessage>(m => started = true);
+        game.Bus.Subscribe<ProductionCollectedMessage>(m => collected = true);
+        game.Bus.Subscribe<PaymentSuccessMessage<BuyFinishProductionResponse>>(m => paid = m.Response);
+        game.Bus.Subscribe<ShowPopupMessage>(m => confirm = m);
+        production.StartProduction(slot, production.GetProductConversionsForBuilding(1).Single(), 1);
+        Assert.True(game.RunUntil(() => started));
+
+        production.AccelerateProduction(slot);
+        TappedPopup.Tap(confirm);
+        Assert.True(game.RunUntil(() => paid != null));
+        Assert.Equal(95, balance.Balance.GetBalance(Currency.Premium));
+        production.CollectProducts(slot, bakery.GetModule<BuildingDataProvider>());
+        Assert.True(game.RunUntil(() => collected));
+        Assert.Equal(1, game.Service<IProductManager>().GetProductCount(Bread));
+      }
+    }
+
+    [Fact]
+    public void WithTooLittlePremiumAProductionIsNotFinished() {
+      using (var game = Started(data => data.Replace("\"balance_premium\": 100", "\"balance_premium\": 4"))) {
+        var production = game.Service<IProductionManager>();
+        var slot = Building(game, 11).GetModule<ProductionEntityModule>().ProductionSlots.First(each => each.MayProduce);
+        var started = false;
+        var failed = false;
+        ShowPopupMessage popup = null;
+        game.Bus.Subscribe<ProductionStartedMessage>(m => started = true);
+        game.Bus.Subscribe<PaymentFailMessage<BuyFinishProductionResponse>>(m => failed = true);
+        game.Bus.Subscribe<ShowPopupMessage>(m => popup = m);
+        production.StartProduction(slot, production.GetProductConversionsForBuilding(1).Single(), 1);
+        Assert.True(game.RunUntil(() => started));
+
+        production.AccelerateProduction(slot);
+        TappedPopup.Tap(popup);
+        Assert.True(failed);
+        Assert.Equal("purchase_error_balance_premium_title", popup.Data.Title);
+        Assert.Equal(4, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Premium));
+        Assert.True(slot.CompletionTime.GetRemainingSeconds() > 0);
       }
     }
   }
