@@ -8,6 +8,7 @@ using GalsaNia.Core.Util;
 using GalsaNia.Core.WebServices;
 using Galsania.Quatatia.Modules.StartData.Messages;
 using GalsaNia.Quatatia.Games.FarmMobile;
+using GalsaNia.Quatatia.Modules.Customers;
 using GalsaNia.Quatatia.Modules.Sound;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Payment;
@@ -81,6 +82,8 @@ public class Bootstrap : MonoBehaviour, ICoroutineStarter
         _locator.GetService<ParkSimulator>().SetUpdater(_updater);
         _locator.GetService<ExecutionBatchManager>().SetUpdater(_updater);
         ((IUpdatable)_locator.GetService<ISoundManager>()).SetUpdater(_updater);
+        // The park's customers come and go with the simulation once their simulator exists.
+        _locator.GetService<CustomerSimulator>();
 
         // The scene holds the cache and the payment controller beside the start component.
         gameObject.AddComponent<DBCache>();

@@ -121,7 +121,7 @@ namespace GameServer
             d.On("CustomerTasks", "getCustomerTaskSlots", a => s.List("customerSlots"));
             d.On("CustomerTasks", "fulfillTaskInSlot", a =>
             {
-                var slot = s.Find(s.List("customerSlots"), (int)a[0], "Id", "customer slot");
+                var slot = s.Find(s.List("customerSlots"), (int)a[0], "id", "customer slot");
                 if (slot["product_id"].Type == JTokenType.Null) throw new ServerError(Dispatcher.Refused, "customer slot " + a[0] + " has no task");
                 int product = (int)slot["product_id"], target = (int)slot["Target"];
                 s.AddProduct(product, -target);
@@ -135,7 +135,7 @@ namespace GameServer
                     ["Success"] = true,
                     ["Balance"] = change,
                     ["granted_xp"] = xp,
-                    ["slot_id"] = slot["Id"],
+                    ["slot_id"] = slot["id"],
                     ["Slot"] = slot,
                     ["product_id"] = product,
                     ["sell_amount"] = target,
@@ -144,7 +144,7 @@ namespace GameServer
             });
             d.On("CustomerTasks", "declineTaskInSlot", a =>
             {
-                var slot = s.Find(s.List("customerSlots"), (int)a[0], "Id", "customer slot");
+                var slot = s.Find(s.List("customerSlots"), (int)a[0], "id", "customer slot");
                 if (!(bool)slot["Declinable"]) throw new ServerError(Dispatcher.Refused, "customer slot " + a[0] + " can't be declined");
                 slot["product_id"] = null;
                 slot["Target"] = null;

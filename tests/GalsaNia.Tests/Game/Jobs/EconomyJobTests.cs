@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Core.Game.Entities;
+using GalsaNia.Quatatia.Modules.Customers;
 using GalsaNia.Quatatia.Modules.Items.Production;
 using GalsaNia.Quatatia.Modules.Items.Production.DataTransfer;
 using GalsaNia.Quatatia.Modules.Items.Products;
@@ -160,6 +161,45 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.Equal("purchase_error_balance_premium_title", popup.Data.Title);
         Assert.Equal(4, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Premium));
         Assert.True(slot.CompletionTime.GetRemainingSeconds() > 0);
+      }
+    }
+    static CustomerModule CustomerWithTask(GameRun game) {
+      CustomerModule customer = null;
+      Assert.True(game.RunUntil(() => (customer = game.Service<IInstanceManager>().Own.EntityManager.GetEntities()
+        .Select(each => each.GetModule<CustomerModule>()).FirstOrDefault(each => each != null && each.Slot != null && each.Slot.HasTask())) != null, 20));
+      return customer;
+    }
+
+    [Fact]
+    public void ACustomerBuysTheProductsOfItsTask() {
+      using (var game = Started()) {
+        var customer = CustomerWithTask(game);
+        var slot = customer.Slot;
+        var popup = (ShowPopupMessage)null;
+        game.Bus.Subscribe<ShowPopupMessage>(m => popup = m);
+        Assert.Equal(new[] { 1, 3 }, new[] { slot.Product.Id, slot.Target.Value });
+
+        customer.CommitPinAction("customer_task");
+        TappedPopup.Tap(popup, 0);
+        Assert.True(game.RunUntil(() => !slot.HasTask()));
+        Assert.Equal(7, game.Service<IProductManager>().GetProductCount(Wheat));
+        Assert.Equal(5015, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
+      }
+    }
+
+    [Fact]
+    public void ACustomersTaskIsDeclinedWithoutSelling() {
+      using (var game = Started()) {
+        var customer = CustomerWithTask(game);
+        var slot = customer.Slot;
+        var popup = (ShowPopupMessage)null;
+        game.Bus.Subscribe<ShowPopupMessage>(m => popup = m);
+
+        customer.CommitPinAction("customer_task");
+        TappedPopup.Tap(popup, 1);
+        Assert.True(game.RunUntil(() => !slot.HasTask()));
+        Assert.Equal(10, game.Service<IProductManager>().GetProductCount(Wheat));
+        Assert.Equal(5000, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
       }
     }
   }
