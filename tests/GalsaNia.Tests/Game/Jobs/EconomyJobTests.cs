@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using GalsaNia.Core.Game.Entities;
+using Galsania.Quatatia.Modules.Merchant;
+using Galsania.Quatatia.Modules.Merchant.ValueObjects;
 using GalsaNia.Quatatia.Modules.Customers;
 using GalsaNia.Quatatia.Modules.Items.Production;
 using GalsaNia.Quatatia.Modules.Items.Production.DataTransfer;
@@ -198,6 +201,55 @@ namespace GalsaNia.Tests.Game.Jobs {
         customer.CommitPinAction("customer_task");
         TappedPopup.Tap(popup, 1);
         Assert.True(game.RunUntil(() => !slot.HasTask()));
+        Assert.Equal(10, game.Service<IProductManager>().GetProductCount(Wheat));
+        Assert.Equal(5000, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
+      }
+    }
+    static VOMerchantTaskSlot MerchantWithTask(GameRun game) {
+      var merchants = game.Service<IMerchantTaskManager>();
+      Assert.True(game.RunUntil(() => merchants.GetActiveTaskCount() == 1));
+      return merchants.GetActiveTasks().Single();
+    }
+
+    [Fact]
+    public void AMerchantsTaskIsAcceptedForTwiceTheProductsPrice() {
+      using (var game = Started()) {
+        var merchants = game.Service<IMerchantTaskManager>();
+        var products = game.Service<IProductManager>();
+        var slot = MerchantWithTask(game);
+        Assert.Equal(new[] { Wheat, Milk }, slot.Tasks.Select(each => each.ProductId));
+
+        merchants.AcceptMerchantTask(slot);
+        Assert.True(game.RunUntil(() => merchants.GetActiveTaskCount() == 0));
+        Assert.Equal(new[] { 8, 3 }, new[] { Wheat, Milk }.Select(products.GetProductCount));
+        Assert.Equal(5044, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
+        Assert.Single(merchants.GetInactiveTasks());
+      }
+    }
+
+    [Fact]
+    public void AMerchantsTaskIsDeclinedAndTheMerchantCoolsDown() {
+      using (var game = Started()) {
+        var merchants = game.Service<IMerchantTaskManager>();
+        var slot = MerchantWithTask(game);
+
+        merchants.DeclineMerchantTask(slot);
+        Assert.True(game.RunUntil(() => merchants.GetInactiveTasks().Count == 1));
+        Assert.Equal(0, merchants.GetActiveTaskCount());
+        Assert.Equal(new[] { 10, 4 }, new[] { Wheat, Milk }.Select(game.Service<IProductManager>().GetProductCount));
+        Assert.Equal(5000, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
+      }
+    }
+
+    [Fact]
+    public void AMerchantsTaskWithoutTheProductsSellsNothing() {
+      using (var game = Started(data => Regex.Replace(data, "(\"id\": 2,\\s*\"count\": )4", "${1}0"))) {
+        var merchants = game.Service<IMerchantTaskManager>();
+        var slot = MerchantWithTask(game);
+
+        merchants.AcceptMerchantTask(slot);
+        game.RunUntil(() => merchants.GetActiveTaskCount() == 0, 2);
+        Assert.Equal(1, merchants.GetActiveTaskCount());
         Assert.Equal(10, game.Service<IProductManager>().GetProductCount(Wheat));
         Assert.Equal(5000, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
       }
