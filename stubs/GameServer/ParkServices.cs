@@ -257,8 +257,9 @@ namespace GameServer
                     {
                         var animal = ParkObject(s, "animal", (int)instance["id"]);
                         var template = Template(s, "Animal", (int)animal["animal_id"]);
+                        // As the client grants it: the need's xp for each point restored.
+                        xp += (int)Math.Ceiling((double)template["need_" + need + "_xp"] * (100 - (double)animal["current_" + need]));
                         animal["current_" + need] = 100;
-                        xp += (int)Math.Ceiling((double)template["need_" + need + "_xp"]);
                         animals.Add(animal);
                     }
                     result["granted_xp"] = s.GrantXp(xp);

@@ -204,8 +204,31 @@ namespace GameServer
                 ["current_level_xp"] = new JObject { ["Level"] = level, ["xp_needed"] = LevelXp(level) },
                 ["next_level_xp"] = new JObject { ["Level"] = level + 1, ["xp_needed"] = LevelXp(level + 1) },
                 ["money_granted"] = 0,
-                ["premium_granted"] = 0
+                ["premium_granted"] = 0,
+                ["story_tasks"] = NewStoryTasks(oldLevel, level)
             };
+        }
+
+        /// <summary>
+        /// The story tasks whose Level a level-up reaches, each with its new user sub tasks (the
+        /// client's NewUserStoryTask).
+        /// </summary>
+        private JArray NewStoryTasks(int oldLevel, int level)
+        {
+            var story = (JObject)Data["storyTasks"];
+            var added = new JArray();
+            foreach (var task in story["story_tasks"].Where(each => (int)each["Level"] > oldLevel && (int)each["Level"] <= level))
+            {
+                var subTasks = new JArray();
+                foreach (var sub in story["story_sub_tasks"].Where(each => (int)each["story_task_id"] == (int)task["Id"]))
+                {
+                    var userSub = new JObject { ["id"] = NextId(), ["user_id"] = UserId, ["story_sub_task_id"] = sub["Id"], ["count"] = 0, ["read"] = 0, ["completed"] = null };
+                    ((JArray)story["user_sub_tasks"]).Add(userSub);
+                    subTasks.Add(userSub);
+                }
+                added.Add(new JObject { ["story_task_id"] = task["Id"], ["sub_tasks"] = subTasks });
+            }
+            return added;
         }
 
         /// <summary>

@@ -1,0 +1,101 @@
+using System.Linq;
+using System.Collections.Generic;
+using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Modules.Notifications.Messages;
+using GalsaNia.Quatatia.Modules.Statistics;
+using GalsaNia.Quatatia.Payment;
+using GalsaNia.Quatatia.Payment.Messages;
+using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Park.Messages;
+using GalsaNia.Quatatia.User;
+using Xunit;
+
+namespace GalsaNia.Tests.Game.Jobs {
+  /// <summary>
+  /// The popup the player sees: a click on one of its buttons closes it.
+  /// </summary>
+  public class Popup : INotification {
+    public PopupManager Manager { get; set; }
+    public void SetData(INotificationData data) { }
+    public INotificationData GetData() { return null; }
+    public void Close() { }
+    public void Open() { }
+    public void Minimize() { }
+    public void AddButtons(IEnumerable<NotificationButton> buttons) { }
+
+    public static void Click(ShowPopupMessage popup, int button) {
+      var clicked = popup.Buttons.ElementAt(button);
+      clicked.Notification = new Popup();
+      clicked.OnUIButtonClicked(null);
+    }
+  }
+
+  public class AnimalJobTests {
+    private static GameRun Started(GameRun game) {
+      var parkHandled = false;
+      game.Start();
+      game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
+      Assert.True(game.RunUntil(() => parkHandled));
+      return game;
+    }
+
+    private static T One<T>(GameRun game, GalsaNia.Core.Game.Entities.GameEntityType type) {
+      return game.Service<IInstanceManager>().Own.EntityManager.GetEntitiesOfType(type).First().GetModule<T>();
+    }
+
+    private static float Stat(GameRun game, string name) {
+      var statistics = game.Service<IStatistics>();
+      return statistics.HasStat(name) ? statistics.GetStatValue(name) : 0;
+    }
+
+    [Fact]
+    public void FeedingFromTheTroughFeedsEveryHungryAnimalForXpScaledByTheFoodRestored() {
+      using (var game = Started(new GameRun(data => data.Replace("\"current_food\": 50", "\"current_food\": 20")))) {
+        var fed = Stat(game, AnimalDataProvider.STAT_FEED);
+
+        One<EnclosureObjectDataProvider>(game, GameEntityTypeZoo.ENCLOSURE_OBJECTS).CommitPinAction(EnclosureObjectDataProvider.PIN_FEED_ALL);
+
+        Assert.True(game.RunUntil(() => Stat(game, AnimalDataProvider.STAT_FEED) == fed + 2));
+        var animals = game.Service<IInstanceManager>().Own.EntityManager.GetEntitiesOfType(GameEntityTypeZoo.ANIMALS).Select(each => each.GetModule<AnimalDataProvider>());
+        Assert.All(animals, animal => Assert.Equal(100, animal.Data.current_food));
+        // 350 xp before; each animal gives need_food_xp 2 for each of the 80 points restored.
+        Assert.Equal(350 + 2 * 160, game.Service<IUserLevelProvider>().Level.Xp);
+      }
+    }
+
+    [Fact]
+    public void RechargingTheTroughAtItsNormalPriceChargesItAndTakesTheAnimalsChargePrice() {
+      using (var game = Started(new GameRun())) {
+        var popups = new List<ShowPopupMessage>();
+        game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+        var trough = One<EnclosureObjectDataProvider>(game, GameEntityTypeZoo.ENCLOSURE_OBJECTS);
+        Assert.False(trough.Charged);
+
+        trough.CommitPinAction(EnclosureObjectDataProvider.PIN_REFILL);
+        Popup.Click(popups.Single(), 1);
+
+        Assert.True(game.RunUntil(() => trough.Charged));
+        Assert.Equal(5000 - 50, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
+        Assert.Equal(1, Stat(game, "charged_food"));
+      }
+    }
+
+    [Fact]
+    public void ARechargeThePlayerCantAffordIsRefusedAndLeavesTheTroughEmpty() {
+      using (var game = Started(new GameRun(data => data.Replace("\"balance\": 5000", "\"balance\": 40")))) {
+        var popups = new List<ShowPopupMessage>();
+        var failed = false;
+        game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+        game.Bus.Subscribe<PaymentFailMessage<RechargeEnclosureObjectResponse>>(m => failed = true);
+        var trough = One<EnclosureObjectDataProvider>(game, GameEntityTypeZoo.ENCLOSURE_OBJECTS);
+
+        trough.CommitPinAction(EnclosureObjectDataProvider.PIN_REFILL);
+        Popup.Click(popups.Single(), 1);
+
+        Assert.True(failed);
+        Assert.False(game.RunUntil(() => trough.Charged, 3));
+        Assert.Equal(40, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
+      }
+    }
+  }
+}
