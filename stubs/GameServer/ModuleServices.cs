@@ -74,14 +74,15 @@ namespace GameServer
                     throw new ServerError(Dispatcher.Refused, "an animal is breeding");
                 }
                 var template = ParkServices.Template(s, new[] { "animals" }, (int)male["animal_id"]);
-                PaymentServices.PayFor(s, "breed");
+                s.Pay(BreedingPrice(s, male, female, template), "default");
                 var breeding = new JObject
                 {
                     ["Id"] = s.NextId(),
                     ["enclosure_instance_id"] = male["enclosure_instance_id"],
                     ["animal_instance_id1"] = a[0],
                     ["animal_instance_id2"] = a[1],
-                    ["completion_delta_time_at"] = State.Now() + (int)template["breeding_duration"],
+                    // breeding_duration is in minutes, as the breeding window shows it.
+                    ["completion_delta_time_at"] = State.Now() + (int)template["breeding_duration"] * 60,
                     ["fodder"] = false,
                     ["breeding_prob"] = template["breeding_prob"],
                     ["rolled"] = false,
@@ -180,6 +181,28 @@ namespace GameServer
                 well["donated"] = (int)well["donated"] + price;
                 return new JObject { ["granted_xp"] = s.GrantXp(price / (State.IsPremium(a[1]) ? 1 : 100)), ["production_slots"] = new JArray(), ["wishing_well"] = well };
             });
+        }
+
+        /// <summary>
+        /// The price the client shows (BreedingManager.CalculateBreedingPrice): the animal card's
+        /// price plus the sell bonus of the lower parent's level, weighted by the chance (in percent:
+        /// level difference times 5, breeding_prob, the barn's stage bonus) to breed a level higher.
+        /// </summary>
+        private static int BreedingPrice(State s, JObject male, JObject female, JObject template)
+        {
+            var card = s.Card((int)template["card_id"]);
+            double price = (int)card["price"] * (State.IsPremium(card["currency"]) ? Constant(s, "benefit_factor") : 1);
+            int max = Math.Max((int)male["current_level"], (int)female["current_level"]), min = Math.Min((int)male["current_level"], (int)female["current_level"]);
+            var barn = s.Park["enclosure_object"].FirstOrDefault(each => (int?)each["enclosure_instance_id"] == (int?)male["enclosure_instance_id"]
+                && (string)ParkServices.Template(s, new[] { "enclosureObjects" }, (int)each["enclosure_object_id"])["enclosure_object_type"] == "barn");
+            double chance = min + max == 20 ? 100 : (max - min) * 5 + (double)template["breeding_prob"] + (barn == null ? 0 : (int)barn["stage"] * Constant(s, "breeding_enclosure_object_bonus_per_stage"));
+            double factor = Constant(s, "animal_sell_price_factor_for_level");
+            return (int)(price + price * (min - 1) * factor * (1 - chance / 100) + price * min * factor * chance / 100);
+        }
+
+        private static double Constant(State s, string name)
+        {
+            return double.Parse((string)s.Data["constants"][name][0], System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private static JObject Upgrade(State s, int id)
