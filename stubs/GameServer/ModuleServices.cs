@@ -45,7 +45,8 @@ namespace GameServer
                     ["building_instance_id"] = null,
                     ["enclosure_instance_id"] = null,
                     ["plant_instance_id"] = null,
-                    ["Gender"] = a[1]
+                    // With no gender asked for, the server picks one.
+                    ["Gender"] = a[1].Type == JTokenType.Null ? (staff["Employees"].Count() % 2 == 0 ? "male" : "female") : a[1]
                 };
                 ((JArray)staff["Employees"]).Add(employee);
                 return employee;
