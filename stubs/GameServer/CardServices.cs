@@ -168,6 +168,7 @@ namespace GameServer
                 int offered = (int)a[0];
                 var slot = trade["slots"].OfType<JObject>().FirstOrDefault(each => (string)each["Type"] == (string)a[2] && each["trade_offer_id"] == null);
                 if (slot == null) throw new ServerError(Dispatcher.Refused, "no free " + a[2] + " trade slot");
+                PayInsertPrice(s, trade, offered);
                 var lost = s.AddCard(offered, -1);
                 slot["trade_offer_id"] = s.NextId();
                 slot["offer_card"] = new JObject { ["card_id"] = offered };
@@ -181,6 +182,7 @@ namespace GameServer
                 var offer = s.Find((JArray)trade["offers"], (int)a[0], "Id", "offer");
                 int gained = (int)offer["offer_id"];
                 int given = offer["request_id"] != null && offer["request_id"].Type != JTokenType.Null ? (int)offer["request_id"] : (int)a[2];
+                PayInsertPrice(s, trade, given);
                 var lost = s.AddCard(given, -1);
                 offer.Remove();
                 return new JObject { ["traded"] = true, ["lost_card"] = lost, ["gained_card"] = s.AddCard(gained, 1) };
@@ -193,6 +195,16 @@ namespace GameServer
                 slot.Remove("occupied_delta_at");
                 return slot;
             });
+        }
+
+        /// <summary>
+        /// Inserting or accepting an offer costs the insert price the client confirms with the player;
+        /// nothing is paid for a card the player doesn't hold.
+        /// </summary>
+        private static void PayInsertPrice(State s, JObject trade, int cardId)
+        {
+            if (State.Count(s.Card(cardId)) < 1) throw new ServerError(Dispatcher.TooLittle, "no card " + cardId + " to trade");
+            s.Pay((int)trade["insertPrice"]["Price"]["Price"], trade["insertPrice"]["Price"]["Currency"]);
         }
 
         public static void Level(State s, JObject card)
