@@ -1,0 +1,95 @@
+using System.Collections.Generic;
+using System.Linq;
+using GalsaNia.Quatatia.Modules.StoryTasks;
+using GalsaNia.Quatatia.Modules.StoryTasks.Messages;
+using GalsaNia.Quatatia.Modules.Tasks;
+using GalsaNia.Quatatia.Modules.Tasks.Messages;
+using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Park.EntityModules;
+using GalsaNia.Quatatia.Park.Messages;
+using GalsaNia.Quatatia.User;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace GalsaNia.Tests.Game.Jobs {
+  public class TaskJobTests {
+    private static GameRun Started(GameRun game) {
+      var parkHandled = false;
+      game.Start();
+      game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
+      Assert.True(game.RunUntil(() => parkHandled));
+      return game;
+    }
+
+    /// <summary>
+    /// The player taps the harvest pin of the ripe wheat field (61).
+    /// </summary>
+    private static void HarvestTheRipeField(GameRun game) {
+      var field = game.Service<IInstanceManager>().Own.EntityManager.GetEntitiesOfType(GameEntityTypeZoo.PLANTS)
+        .Single(each => each.GetModule<PlantDataProvider>().Data.id == 61);
+      field.GetModule<PinModule>().PinClicked(PlantDataProvider.PinHarvest);
+    }
+
+    [Fact]
+    public void HarvestingCompletesTheFirstStoryTaskAndItsXpIsGranted() {
+      using (var game = Started(new GameRun())) {
+        var story = game.Service<IStoryTaskManager>();
+        var done = new List<StorySubTaskDoneMessage>();
+        game.Bus.Subscribe<StorySubTaskDoneMessage>(done.Add);
+        Assert.False(story.IsStoryTaskDone(1));
+
+        HarvestTheRipeField(game);
+
+        Assert.True(game.RunUntil(() => done.Any()));
+        Assert.True(story.IsStoryTaskDone(1));
+        // 350 xp, the harvest's 3 and the story task's 20.
+        Assert.True(game.RunUntil(() => game.Service<IUserLevelProvider>().Level.Xp == 350 + 3 + 20));
+      }
+    }
+
+    private static void CollectTheBakery(GameRun game) {
+      var bakery = game.Service<IInstanceManager>().Own.EntityManager.GetEntitiesOfType(GameEntityTypeZoo.BUILDINGS)
+        .Single(each => each.GetModule<BuildingDataProvider>().Data.id == 11);
+      bakery.GetModule<PinModule>().PinClicked(BuildingDataProvider.MONEY_PIN);
+    }
+
+    [Fact]
+    public void CollectingTheBakerysIncomeCompletesTheMoneyTaskForItsXpAndBringsTheNextTask() {
+      // The task counts collections: one here.
+      using (var game = Started(new GameRun(data => data.Replace("\"collectmoney:100\"", "\"collectmoney:1\"")))) {
+        var tasks = game.Service<IMiniTaskManager>();
+        var done = new List<MiniTaskDoneMessage>();
+        game.Bus.Subscribe<MiniTaskDoneMessage>(done.Add);
+        Assert.Equal(new[] { 1, 2 }, tasks.GetUserTasks().Select(each => each.TaskTemplate.Id).OrderBy(id => id));
+
+        CollectTheBakery(game);
+
+        Assert.True(game.RunUntil(() => done.Any()));
+        Assert.Equal(1, done.Single().Task.TaskTemplate.Id);
+        Assert.Equal(new[] { 2, 3, 4 }, tasks.GetUserTasks().Select(each => each.TaskTemplate.Id).OrderBy(id => id));
+        Assert.Equal(350 + 10, game.Service<IUserLevelProvider>().Level.Xp);
+      }
+    }
+
+    [Fact]
+    public void ATaskTheServerDoesntFindDoneStaysWithoutXp() {
+      // One collection fulfils the task in the game, but ten minutes of income fall short of the
+      // server's condition of 100 money collected.
+      using (var game = Started(new GameRun(data => {
+        var json = JObject.Parse(data.Replace("\"collectmoney:100\"", "\"collectmoney:1\""));
+        json["park"]["building"].Single(each => (int)each["id"] == 11)["last_collect"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 600;
+        return json.ToString();
+      }))) {
+        var tasks = game.Service<IMiniTaskManager>();
+        var done = false;
+        game.Bus.Subscribe<MiniTaskDoneMessage>(m => done = true);
+
+        CollectTheBakery(game);
+
+        Assert.False(game.RunUntil(() => done, 4));
+        Assert.Contains(1, tasks.GetUserTasks().Select(each => each.TaskTemplate.Id));
+        Assert.Equal(350, game.Service<IUserLevelProvider>().Level.Xp);
+      }
+    }
+  }
+}
