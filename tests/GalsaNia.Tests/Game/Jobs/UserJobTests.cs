@@ -1,0 +1,56 @@
+using GalsaNia.Quatatia.Modules.Settings;
+using GalsaNia.Quatatia.Park.Messages;
+using GalsaNia.Quatatia.User;
+using GalsaNia.Quatatia.User.DataTransfer;
+using GalsaNia.Quatatia.User.Messages;
+using Xunit;
+
+namespace GalsaNia.Tests.Game.Jobs {
+  public class UserJobTests {
+    private static GameRun Started(GameRun game) {
+      var parkHandled = false;
+      game.Start();
+      game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
+      Assert.True(game.RunUntil(() => parkHandled));
+      return game;
+    }
+
+    /// <summary>
+    /// What the change name popup's submit button does (TutorialProvider.OnChangeNameSubmit).
+    /// </summary>
+    private static ChangeUserNameResponse ChangeName(GameRun game, string name) {
+      ChangeUserNameResponse answer = null;
+      game.Bus.Subscribe<UserNameChangedMessage>(m => answer = m.Response);
+      ((UserManager)game.Service<IUserManager>()).ChangeUserName(name);
+      Assert.True(game.RunUntil(() => answer != null));
+      return answer;
+    }
+
+    [Fact]
+    public void AFreeNameBecomesThePlayersName() {
+      using (var game = Started(new GameRun())) {
+        Assert.True(ChangeName(game, "Farmer Joe").Success);
+
+        Assert.Equal("Farmer Joe", game.Service<IUserManager>().User.Username);
+        Assert.True(game.Service<ISettingsManager>().Settings.UsernameValidated);
+        // The server keeps it: the same name again is refused as the name the player has.
+        Assert.Equal(ChangeUserNameResponse.CHANGE_NAME_STATE_SAME_NAME, ChangeName(game, "Farmer Joe").State);
+      }
+    }
+
+    [Fact]
+    public void AFriendsNameIsRefusedAndThePlayerKeepsTheirs() {
+      using (var game = Started(new GameRun())) {
+        var answer = ChangeName(game, "Anna");
+
+        Assert.False(answer.Success);
+        Assert.Equal(ChangeUserNameResponse.CHANGE_NAME_STATE_USER_EXISTS, answer.State);
+        // Unvalidated, the game shows its placeholder and asks for a name again.
+        Assert.NotEqual("Anna", game.Service<IUserManager>().User.Username);
+        Assert.False(game.Service<ISettingsManager>().Settings.UsernameValidated);
+        Assert.False(game.Service<ISettingsManager>().Settings.FriendFeatureEnabled);
+        Assert.Equal(ChangeUserNameResponse.CHANGE_NAME_STATE_SAME_NAME, ChangeName(game, "Farmer").State);
+      }
+    }
+  }
+}
