@@ -1,3 +1,6 @@
+using System.Linq;
+using GalsaNia.Quatatia.Modules.Highscores;
+using GalsaNia.Quatatia.Modules.Highscores.Messages;
 using GalsaNia.Quatatia.Modules.Settings;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.User;
@@ -50,6 +53,23 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.False(game.Service<ISettingsManager>().Settings.UsernameValidated);
         Assert.False(game.Service<ISettingsManager>().Settings.FriendFeatureEnabled);
         Assert.Equal(ChangeUserNameResponse.CHANGE_NAME_STATE_SAME_NAME, ChangeName(game, "Farmer").State);
+      }
+    }
+
+    [Fact]
+    public void TheLevelHighscoreRanksThePlayerAmongTheFriendsByXp() {
+      using (var game = Started(new GameRun())) {
+        var highscores = game.Service<IHighscoreManager>();
+        var retrieved = false;
+        game.Bus.Subscribe<HighscoreRetrievedMessage>(m => retrieved |= m.HighscoreType == HighscoreType.Level);
+
+        highscores.RetrieveHighscore(false);
+
+        Assert.True(game.RunUntil(() => retrieved));
+        var entries = highscores.GetHighScoreResult<VOHighscoreLevelEntry>(HighscoreType.Level).entries;
+        Assert.Equal(new[] { "Anna", "Farmer", "Ben" }, entries.OrderBy(each => each.Rank).Select(each => each.UserName));
+        var player = entries.Single(each => each.UserName == "Farmer");
+        Assert.Equal(new[] { 2, 350, 3 }, new[] { player.Rank, player.Score, player.Level });
       }
     }
   }
