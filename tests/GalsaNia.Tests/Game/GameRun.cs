@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Threading;
 using GalsaNia.Core.Application;
@@ -77,13 +79,14 @@ namespace GalsaNia.Tests.Game {
       return port;
     }
 
+    /// <summary>
+    /// Waits for the server's listening socket without connecting to it: a connection that comes
+    /// while the runtime's HttpListener is still starting crashes the process.
+    /// </summary>
     private static void WaitForServer(int port) {
       for (int i = 0; i < 100; i++) {
-        try {
-          using (new TcpClient("127.0.0.1", port)) return;
-        } catch (SocketException) {
-          Thread.Sleep(50);
-        }
+        Thread.Sleep(50);
+        if (IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(each => each.Port == port)) return;
       }
     }
   }
