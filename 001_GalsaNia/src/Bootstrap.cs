@@ -6,10 +6,12 @@ using GalsaNia.Core.Resources;
 using GalsaNia.Core.Service;
 using GalsaNia.Core.Util;
 using GalsaNia.Core.WebServices;
+using Galsania.Quatatia.Modules.Merchant;
 using Galsania.Quatatia.Modules.StartData.Messages;
 using GalsaNia.Quatatia.Games.FarmMobile;
 using GalsaNia.Quatatia.Modules.Customers;
 using GalsaNia.Quatatia.Modules.Sound;
+using GalsaNia.Quatatia.Modules.Visitors;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Park.Messages;
@@ -82,8 +84,11 @@ public class Bootstrap : MonoBehaviour, ICoroutineStarter
         _locator.GetService<ParkSimulator>().SetUpdater(_updater);
         _locator.GetService<ExecutionBatchManager>().SetUpdater(_updater);
         ((IUpdatable)_locator.GetService<ISoundManager>()).SetUpdater(_updater);
-        // The park's customers come and go with the simulation once their simulator exists.
+        // The park's visitors, customers and merchant come and go with the simulation once their
+        // simulators exist.
+        _locator.GetService<VisitorManager>();
         _locator.GetService<CustomerSimulator>();
+        _locator.GetService<MerchantSimulator>();
 
         // The scene holds the cache and the payment controller beside the start component.
         gameObject.AddComponent<DBCache>();
