@@ -227,7 +227,7 @@ namespace GameServer
                     {
                         plant["completion_delta_time_at"] = State.Now() + (int)template["product_duration"];
                     }
-                    result["data"] = plant;
+                    // No plant data in the answer: the client counts the harvest down itself (PlantDataProvider.ActionDone).
                     result["dropped_resources"] = new JArray(Drop(product, amount, plant));
                     result["granted_xp"] = s.GrantXp((int)template["harvest_xp"]);
                     s.Count("plants_harvested", 1);

@@ -210,6 +210,24 @@ namespace GalsaNia.Tests.Game.Jobs {
     }
 
     [Fact]
+    public void AGrownPlantIsHarvestedIntoTheWarehouse() {
+      using (var game = StartPark()) {
+        var products = game.Service<GalsaNia.Quatatia.Modules.Items.Products.IProductManager>();
+        var plant = Entity<PlantDataProvider>(game, 61).GetModule<PlantDataProvider>();
+        var wheat = products.GetProductCount(1);
+
+        ClickPin(game, plant.Owner, PlantDataProvider.PinHarvest);
+
+        Assert.True(game.RunUntil(() => plant.Data.productions_left == 2));
+        Assert.Equal(wheat + 2, products.GetProductCount(1));
+        Assert.Equal(2, ServerPark(game).plant.Single(p => p.id == 61).productions_left);
+        products.RefreshWarehouse();
+        game.RunUntil(() => false, 1);
+        Assert.Equal(wheat + 2, products.GetProductCount(1));
+      }
+    }
+
+    [Fact]
     public void FinishedDebrisIsClearedForItsXp() {
       using (var game = StartPark(data => data.Replace("\"debris_id\": 1,", "\"debris_id\": 1, \"completion_delta_time_at\": 1700000000,"))) {
         var level = game.Service<IUserLevelProvider>();
