@@ -96,7 +96,7 @@ namespace GameServer
                     ["was_finished"] = each["Finished"].Type != JTokenType.Null,
                     ["achievement_done"] = each["Finished"].Type != JTokenType.Null,
                     ["Error"] = false,
-                    ["Progress"] = s.Progress((string)achievement["condition"])
+                    ["Progress"] = Done(s, (string)achievement["condition"])
                 };
             })));
             d.On("Achievements", "evaluateUserAchievement", a =>
@@ -104,7 +104,7 @@ namespace GameServer
                 var userAchievement = s.Find(s.List("userAchievements"), (int)a[0], "Id", "user achievement");
                 var achievement = s.Find(s.List("achievements"), (int)userAchievement["achievement_id"], "Id", "achievement");
                 float progress = s.Progress((string)achievement["condition"]);
-                var answer = new JObject { ["user_achievement_id"] = userAchievement["Id"], ["achievement_done"] = progress >= 1, ["Error"] = false, ["progress"] = (int)(progress * 100) };
+                var answer = new JObject { ["user_achievement_id"] = userAchievement["Id"], ["achievement_done"] = progress >= 1, ["Error"] = false, ["progress"] = (int)Done(s, (string)achievement["condition"]) };
                 if (progress >= 1 && userAchievement["Finished"].Type == JTokenType.Null)
                 {
                     userAchievement["Finished"] = System.DateTime.UtcNow;
@@ -181,6 +181,15 @@ namespace GameServer
                 return new JObject { ["Loca"] = new JObject(table.Properties().Skip((int)a[1]).Take((int)a[0])) };
             });
             d.On("util", "getLocalization", a => new JObject { ["hash"] = "stand-in", ["value"] = s.Data["localization"]["en"].ToString() });
+        }
+
+        /// <summary>
+        /// How much of a condition "statistic:target" is done, as a count: the client's achievement
+        /// task counts placements, not a fraction.
+        /// </summary>
+        private static float Done(State s, string condition)
+        {
+            return (float)System.Math.Round(s.Progress(condition) * float.Parse(condition.Split(':')[1], System.Globalization.CultureInfo.InvariantCulture));
         }
 
         private static JObject UserTask(State s, JObject userTask)

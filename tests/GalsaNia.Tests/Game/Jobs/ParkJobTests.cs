@@ -27,7 +27,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     /// Starts the game until the park is handled, with the park view the scene holds (its event
     /// system, main camera looking down on the park, and input component).
     /// </summary>
-    private static GameRun StartPark(System.Func<string, string> changeData = null) {
+    internal static GameRun StartPark(System.Func<string, string> changeData = null) {
       var game = new GameRun(changeData);
       game.Start();
       var parkHandled = false;
@@ -61,7 +61,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     /// Starts the card's placement mode as the card bar does, points at the cell and presses the
     /// placement's confirm button.
     /// </summary>
-    private static CardPlacementInputmode Place(GameRun game, ICard card, Cell cell) {
+    internal static CardPlacementInputmode Place(GameRun game, ICard card, Cell cell) {
       var input = game.Service<IInputManager>();
       var factories = game.Service<IFactoryManager>();
       var mode = card.type == CardType.Plant ? new PlantPlacementInputMode(card, factories, false) : new CardPlacementInputmode(card, factories, false);
