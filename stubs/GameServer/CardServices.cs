@@ -21,7 +21,10 @@ namespace GameServer
             d.On("Shop", "sellCard", a =>
             {
                 var card = s.AddCard((int)a[0], -(int)a[1]);
-                s.Grant((int)a[1] * (int)card["price"] / 2, 0);
+                // Paid as the sell popup shows it (SellCardNotification): the sell price (benefit times
+                // sell_price_factor) for each sold card over the stack size.
+                int benefit = State.IsPremium(card["currency"]) ? (int)((int)card["price"] * Constant(s, "benefit_factor")) : (int)card["price"];
+                s.Grant((int)(benefit * Constant(s, "sell_price_factor")) * (int)a[1] / (int)card["stack_size"], 0);
                 return new JObject { ["Card"] = card, ["Success"] = true };
             });
             d.On("Shop", "releaseCard", a =>
