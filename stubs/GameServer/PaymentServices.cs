@@ -164,7 +164,7 @@ namespace GameServer
                 else
                 {
                     s.Pay((int)template["price"], template["currency"]);
-                    debris["completion_delta_time_at"] = State.Now() + (int)template["clean_duration"];
+                    debris["completion_delta_time_at"] = State.Now() + (int)template["clean_duration"] * 60;
                 }
                 return debris;
             });

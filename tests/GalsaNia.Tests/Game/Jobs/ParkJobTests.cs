@@ -242,6 +242,48 @@ namespace GalsaNia.Tests.Game.Jobs {
       }
     }
 
+    /// <summary>
+    /// Clicks the debris' context menu button and taps the popup's coin price.
+    /// </summary>
+    private static void StartCleaning(GameRun game, DebrisDataProvider debris) {
+      GalsaNia.Quatatia.Modules.Notifications.Messages.ShowPopupMessage popup = null;
+      game.Bus.Subscribe<GalsaNia.Quatatia.Modules.Notifications.Messages.ShowPopupMessage>(m => { if (m.Sender is GalsaNia.Assets.Quatatia.Park.Debris.Payment.StartCleaningDebrisRequest) popup = m; });
+      debris.GetButtons().Single(b => b.Icon == "icon_remove_debris").ClickDelegate(null);
+      Assert.True(game.RunUntil(() => popup != null));
+      TappedPopup.Tap(popup, 0);
+    }
+
+    [Fact]
+    public void DebrisCleaningStartsForItsPriceAndRunsItsMinutes() {
+      using (var game = StartPark()) {
+        var balance = game.Service<IBalanceProvider>();
+        var debris = Entity<DebrisDataProvider>(game, 71).GetModule<DebrisDataProvider>();
+
+        StartCleaning(game, debris);
+
+        // The stone cleans for 30 minutes, for 20 coins.
+        Assert.True(game.RunUntil(() => debris.CompletionTime != null));
+        Assert.Equal(4980, balance.Balance.GetBalance(Currency.Default));
+        Assert.InRange(debris.CompletionTime.GetRemainingSeconds(), 1790, 1800);
+        Assert.False(debris.Finished);
+        Assert.InRange(ServerPark(game).debris.Single().completion_delta_time.GetRemainingSeconds(), 1790, 1800);
+      }
+    }
+
+    [Fact]
+    public void DebrisCleaningIsNotStartedWithTooLittleMoney() {
+      using (var game = StartPark(data => data.Replace("\"balance\": 5000,", "\"balance\": 10,"))) {
+        var debris = Entity<DebrisDataProvider>(game, 71).GetModule<DebrisDataProvider>();
+
+        StartCleaning(game, debris);
+
+        game.RunUntil(() => false, 1);
+        Assert.Null(debris.CompletionTime);
+        Assert.Equal(10, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
+        Assert.Null(ServerPark(game).debris.Single().completion_delta_time);
+      }
+    }
+
     [Fact]
     public void ALandmarksRewardIsCollected() {
       using (var game = StartPark()) {
