@@ -228,6 +228,22 @@ namespace GalsaNia.Tests.Game.Jobs {
     }
 
     [Fact]
+    public void AFullWarehouseTakesNoHarvest() {
+      using (var game = StartPark(data => data.Replace("\"warehouse_space\": 100,", "\"warehouse_space\": 14,"))) {
+        var products = game.Service<GalsaNia.Quatatia.Modules.Items.Products.IProductManager>();
+        var plant = Entity<PlantDataProvider>(game, 61).GetModule<PlantDataProvider>();
+
+        ClickPin(game, plant.Owner, PlantDataProvider.PinHarvest);
+
+        game.RunUntil(() => false, 1);
+        Assert.Equal(3, plant.Data.productions_left);
+        Assert.Equal(10, products.GetProductCount(1));
+        Assert.Contains(plant.Owner.GetModule<PinModule>().VisiblePins, p => p.PinType == PlantDataProvider.PinHarvest);
+        Assert.Equal(3, ServerPark(game).plant.Single(p => p.id == 61).productions_left);
+      }
+    }
+
+    [Fact]
     public void FinishedDebrisIsClearedForItsXp() {
       using (var game = StartPark(data => data.Replace("\"debris_id\": 1,", "\"debris_id\": 1, \"completion_delta_time_at\": 1700000000,"))) {
         var level = game.Service<IUserLevelProvider>();
