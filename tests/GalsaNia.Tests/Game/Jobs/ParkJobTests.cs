@@ -27,7 +27,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     /// Starts the game until the park is handled, with the park view the scene holds (its event
     /// system, main camera looking down on the park, and input component).
     /// </summary>
-    private static GameRun StartPark(System.Func<string, string> changeData = null) {
+    internal static GameRun StartPark(System.Func<string, string> changeData = null) {
       var game = new GameRun(changeData);
       game.Start();
       var parkHandled = false;
@@ -61,7 +61,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     /// Starts the card's placement mode as the card bar does, points at the cell and presses the
     /// placement's confirm button.
     /// </summary>
-    private static CardPlacementInputmode Place(GameRun game, ICard card, Cell cell) {
+    internal static CardPlacementInputmode Place(GameRun game, ICard card, Cell cell) {
       var input = game.Service<IInputManager>();
       var factories = game.Service<IFactoryManager>();
       var mode = card.type == CardType.Plant ? new PlantPlacementInputMode(card, factories, false) : new CardPlacementInputmode(card, factories, false);
@@ -210,6 +210,40 @@ namespace GalsaNia.Tests.Game.Jobs {
     }
 
     [Fact]
+    public void AGrownPlantIsHarvestedIntoTheWarehouse() {
+      using (var game = StartPark()) {
+        var products = game.Service<GalsaNia.Quatatia.Modules.Items.Products.IProductManager>();
+        var plant = Entity<PlantDataProvider>(game, 61).GetModule<PlantDataProvider>();
+        var wheat = products.GetProductCount(1);
+
+        ClickPin(game, plant.Owner, PlantDataProvider.PinHarvest);
+
+        Assert.True(game.RunUntil(() => plant.Data.productions_left == 2));
+        Assert.Equal(wheat + 2, products.GetProductCount(1));
+        Assert.Equal(2, ServerPark(game).plant.Single(p => p.id == 61).productions_left);
+        products.RefreshWarehouse();
+        game.RunUntil(() => false, 1);
+        Assert.Equal(wheat + 2, products.GetProductCount(1));
+      }
+    }
+
+    [Fact]
+    public void AFullWarehouseTakesNoHarvest() {
+      using (var game = StartPark(data => data.Replace("\"warehouse_space\": 100,", "\"warehouse_space\": 14,"))) {
+        var products = game.Service<GalsaNia.Quatatia.Modules.Items.Products.IProductManager>();
+        var plant = Entity<PlantDataProvider>(game, 61).GetModule<PlantDataProvider>();
+
+        ClickPin(game, plant.Owner, PlantDataProvider.PinHarvest);
+
+        game.RunUntil(() => false, 1);
+        Assert.Equal(3, plant.Data.productions_left);
+        Assert.Equal(10, products.GetProductCount(1));
+        Assert.Contains(plant.Owner.GetModule<PinModule>().VisiblePins, p => p.PinType == PlantDataProvider.PinHarvest);
+        Assert.Equal(3, ServerPark(game).plant.Single(p => p.id == 61).productions_left);
+      }
+    }
+
+    [Fact]
     public void FinishedDebrisIsClearedForItsXp() {
       using (var game = StartPark(data => data.Replace("\"debris_id\": 1,", "\"debris_id\": 1, \"completion_delta_time_at\": 1700000000,"))) {
         var level = game.Service<IUserLevelProvider>();
@@ -221,6 +255,48 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.True(game.RunUntil(() => !Park(game).GetEntities().Contains(debris)));
         Assert.Equal(xp + 5, level.Level.Xp);
         Assert.Empty(ServerPark(game).debris);
+      }
+    }
+
+    /// <summary>
+    /// Clicks the debris' context menu button and taps the popup's coin price.
+    /// </summary>
+    private static void StartCleaning(GameRun game, DebrisDataProvider debris) {
+      GalsaNia.Quatatia.Modules.Notifications.Messages.ShowPopupMessage popup = null;
+      game.Bus.Subscribe<GalsaNia.Quatatia.Modules.Notifications.Messages.ShowPopupMessage>(m => { if (m.Sender is GalsaNia.Assets.Quatatia.Park.Debris.Payment.StartCleaningDebrisRequest) popup = m; });
+      debris.GetButtons().Single(b => b.Icon == "icon_remove_debris").ClickDelegate(null);
+      Assert.True(game.RunUntil(() => popup != null));
+      TappedPopup.Tap(popup, 0);
+    }
+
+    [Fact]
+    public void DebrisCleaningStartsForItsPriceAndRunsItsMinutes() {
+      using (var game = StartPark()) {
+        var balance = game.Service<IBalanceProvider>();
+        var debris = Entity<DebrisDataProvider>(game, 71).GetModule<DebrisDataProvider>();
+
+        StartCleaning(game, debris);
+
+        // The stone cleans for 30 minutes, for 20 coins.
+        Assert.True(game.RunUntil(() => debris.CompletionTime != null));
+        Assert.Equal(4980, balance.Balance.GetBalance(Currency.Default));
+        Assert.InRange(debris.CompletionTime.GetRemainingSeconds(), 1790, 1800);
+        Assert.False(debris.Finished);
+        Assert.InRange(ServerPark(game).debris.Single().completion_delta_time.GetRemainingSeconds(), 1790, 1800);
+      }
+    }
+
+    [Fact]
+    public void DebrisCleaningIsNotStartedWithTooLittleMoney() {
+      using (var game = StartPark(data => data.Replace("\"balance\": 5000,", "\"balance\": 10,"))) {
+        var debris = Entity<DebrisDataProvider>(game, 71).GetModule<DebrisDataProvider>();
+
+        StartCleaning(game, debris);
+
+        game.RunUntil(() => false, 1);
+        Assert.Null(debris.CompletionTime);
+        Assert.Equal(10, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
+        Assert.Null(ServerPark(game).debris.Single().completion_delta_time);
       }
     }
 
