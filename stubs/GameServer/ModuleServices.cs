@@ -130,7 +130,7 @@ namespace GameServer
                 var answer = new JObject { ["upgrade_id"] = a[0], ["finished"] = finished, ["success"] = true, ["completion_delta_time"] = Math.Max(0, (int)upgrade["Completion_Delta_Time_at"] - State.Now()) };
                 if (finished && !(bool)upgrade["Finished"])
                 {
-                    upgrade["Finished"] = true;
+                    Finish(s, upgrade);
                     answer["granted_xp"] = s.GrantXp((int)UpgradeTemplate(s, (int)upgrade["Upgrade_Id"])["Upgrade_Xp"]);
                 }
                 return answer;
@@ -159,7 +159,7 @@ namespace GameServer
                 var upgrade = Upgrade(s, (int)a[1]);
                 if ((bool)upgrade["Finished"]) throw new ServerError(Dispatcher.Refused, "upgrade " + a[1] + " is finished");
                 PaymentServices.PayFor(s, "finish");
-                upgrade["Finished"] = true;
+                Finish(s, upgrade);
                 upgrade["Completion_Delta_Time_at"] = State.Now();
                 var template = UpgradeTemplate(s, (int)upgrade["Upgrade_Id"]);
                 return new JObject { ["stage"] = template["Stage"], ["completion_delta_time"] = 0, ["granted_xp"] = s.GrantXp((int)template["Upgrade_Xp"]) };
@@ -209,6 +209,18 @@ namespace GameServer
         private static JObject Upgrade(State s, int id)
         {
             return s.Find((JArray)s.Park["Upgrades"], id, "Id", "upgrade");
+        }
+
+        /// <summary>
+        /// A finished slot upgrade opens the building's first locked upgrade slot (the client's
+        /// SlotUpgradeApplier).
+        /// </summary>
+        private static void Finish(State s, JObject upgrade)
+        {
+            upgrade["Finished"] = true;
+            if ((string)UpgradeTemplate(s, (int)upgrade["Upgrade_Id"])["Type"] != "Slot") return;
+            var slot = s.List("productionSlots").FirstOrDefault(each => (int)each["building_instance_id"] == (int)upgrade["Building_Instance_Id"] && (int)each["Type"] == 1 && (bool)each["Locked"]);
+            if (slot != null) slot["Locked"] = false;
         }
 
         private static JObject UpgradeTemplate(State s, int id)
