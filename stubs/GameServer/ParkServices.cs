@@ -46,7 +46,11 @@ namespace GameServer
             });
             d.On("park", "getGamePrototypes", a => s.Data["prototypes"]);
             d.On("park", "getForeignParkStateByUserId", a => (int)a[0] == s.UserId ? s.Data["parkState"] : Foreign(s, (int)a[0])["parkState"]);
-            d.On("park", "getParkSimulation", a => s.Data["parkSimulation"]);
+            d.On("park", "getParkSimulation", a =>
+            {
+                SellFromShelves(s);
+                return s.Data["parkSimulation"];
+            });
             d.On("park", "rechargeLandmark", a =>
             {
                 var landmark = s.Find((JArray)s.Park["landmark"], (int)a[0], "id", "landmark");
@@ -104,7 +108,25 @@ namespace GameServer
             var template = Template(s, "Building", (int)building["building_id"]);
             if (building["completed"] != null && !(bool)building["completed"]) return;
             double minutes = (State.Now() - (int)(building["last_collect"] ?? State.Now())) / 60.0;
-            building["money"] = Math.Min((double)template["max_income"], (double)template["income"] * minutes);
+            building["money"] = Math.Min((double)template["max_income"], (double)template["income"] * minutes) + (int)(building["sold"] ?? 0);
+        }
+
+        /// <summary>
+        /// A simulation step sells from each stocked market shelf as the client's
+        /// MarketEntityModule does; the profit goes to the building's cash box ("sold").
+        /// </summary>
+        private static void SellFromShelves(State s)
+        {
+            double rate = (double)s.Data["parkSimulation"]["sold_products_per_market_shelf"];
+            foreach (var shelf in s.List("marketShelves").OfType<JObject>().Where(each => each["product_id"].Type != JTokenType.Null && (int)each["stock"] > 0))
+            {
+                double amount = rate * (double)shelf["sell_amount_factor"] + (double)shelf["sold_fraction"];
+                int stock = (int)shelf["stock"], sold = Math.Min(stock, (int)Math.Floor(amount));
+                shelf["sold_fraction"] = sold >= stock ? 0 : amount - Math.Floor(amount);
+                shelf["stock"] = stock - sold;
+                var building = ParkObject(s, "building", (int)shelf["building_instance_id"]);
+                building["sold"] = (int)(building["sold"] ?? 0) + (int)Math.Ceiling((double)s.Product((int)shelf["product_id"])["sell_normalized"] * (double)shelf["price_factor"]) * sold;
+            }
         }
 
         /// <summary>
@@ -319,6 +341,7 @@ namespace GameServer
                     Income(s, building);
                     int money = (int)Math.Floor((double)building["money"]);
                     building["money"] = 0;
+                    building["sold"] = 0;
                     building["last_collect"] = State.Now();
                     result["data"] = building;
                     result["balance"] = s.Grant(money, 0);
