@@ -177,10 +177,18 @@ namespace GameServer
             {
                 int price = (int)a[0];
                 if (price <= 0) throw new ServerError(Dispatcher.Refused, "nothing donated");
-                s.Pay(price, a[1]);
-                var well = (JObject)s.Data["wishingWell"];
-                well["donated"] = (int)well["donated"] + price;
-                return new JObject { ["granted_xp"] = s.GrantXp(price / (State.IsPremium(a[1]) ? 1 : 100)), ["production_slots"] = new JArray(), ["wishing_well"] = well };
+                // The client names the donation type, not the well, and pays in coins
+                // (WishingWellWindow): xp is the amount times the xp factor, the cooldown the
+                // amount times the cooldown factor in minutes.
+                var well = s.Park["decoration"].OfType<JObject>().FirstOrDefault(each => (string)ParkServices.Template(s, new[] { "decorations" }, (int)each["decoration_id"])["decoration_type"] == "wishingwell");
+                if (well == null) throw new ServerError(Dispatcher.Refused, "no wishing well");
+                if ((int?)well["cooldown_expires_delta_at"] > State.Now()) throw new ServerError(Dispatcher.Refused, "wishing well cooling down");
+                s.Pay(price, "default");
+                well["cooldown_expires_delta_at"] = State.Now() + (int)Math.Floor(price * Constant(s, "wishing_well_cooldown_factor")) * 60;
+                var donations = (JObject)s.Data["wishingWell"];
+                donations["donated"] = (int)donations["donated"] + price;
+                int xp = (string)a[1] == "xp" ? (int)Math.Floor(price * Constant(s, "wishing_well_xp_factor")) : 0;
+                return new JObject { ["granted_xp"] = s.GrantXp(xp), ["production_slots"] = new JArray(), ["wishing_well"] = well };
             });
         }
 
