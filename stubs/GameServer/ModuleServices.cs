@@ -130,7 +130,7 @@ namespace GameServer
                 var answer = new JObject { ["upgrade_id"] = a[0], ["finished"] = finished, ["success"] = true, ["completion_delta_time"] = Math.Max(0, (int)upgrade["Completion_Delta_Time_at"] - State.Now()) };
                 if (finished && !(bool)upgrade["Finished"])
                 {
-                    upgrade["Finished"] = true;
+                    Finish(s, upgrade);
                     answer["granted_xp"] = s.GrantXp((int)UpgradeTemplate(s, (int)upgrade["Upgrade_Id"])["Upgrade_Xp"]);
                 }
                 return answer;
@@ -159,7 +159,7 @@ namespace GameServer
                 var upgrade = Upgrade(s, (int)a[1]);
                 if ((bool)upgrade["Finished"]) throw new ServerError(Dispatcher.Refused, "upgrade " + a[1] + " is finished");
                 PaymentServices.PayFor(s, "finish");
-                upgrade["Finished"] = true;
+                Finish(s, upgrade);
                 upgrade["Completion_Delta_Time_at"] = State.Now();
                 var template = UpgradeTemplate(s, (int)upgrade["Upgrade_Id"]);
                 return new JObject { ["stage"] = template["Stage"], ["completion_delta_time"] = 0, ["granted_xp"] = s.GrantXp((int)template["Upgrade_Xp"]) };
@@ -177,10 +177,18 @@ namespace GameServer
             {
                 int price = (int)a[0];
                 if (price <= 0) throw new ServerError(Dispatcher.Refused, "nothing donated");
-                s.Pay(price, a[1]);
-                var well = (JObject)s.Data["wishingWell"];
-                well["donated"] = (int)well["donated"] + price;
-                return new JObject { ["granted_xp"] = s.GrantXp(price / (State.IsPremium(a[1]) ? 1 : 100)), ["production_slots"] = new JArray(), ["wishing_well"] = well };
+                // The client names the donation type, not the well, and pays in coins
+                // (WishingWellWindow): xp is the amount times the xp factor, the cooldown the
+                // amount times the cooldown factor in minutes.
+                var well = s.Park["decoration"].OfType<JObject>().FirstOrDefault(each => (string)ParkServices.Template(s, new[] { "decorations" }, (int)each["decoration_id"])["decoration_type"] == "wishingwell");
+                if (well == null) throw new ServerError(Dispatcher.Refused, "no wishing well");
+                if ((int?)well["cooldown_expires_delta_at"] > State.Now()) throw new ServerError(Dispatcher.Refused, "wishing well cooling down");
+                s.Pay(price, "default");
+                well["cooldown_expires_delta_at"] = State.Now() + (int)Math.Floor(price * Constant(s, "wishing_well_cooldown_factor")) * 60;
+                var donations = (JObject)s.Data["wishingWell"];
+                donations["donated"] = (int)donations["donated"] + price;
+                int xp = (string)a[1] == "xp" ? (int)Math.Floor(price * Constant(s, "wishing_well_xp_factor")) : 0;
+                return new JObject { ["granted_xp"] = s.GrantXp(xp), ["production_slots"] = new JArray(), ["wishing_well"] = well };
             });
         }
 
@@ -209,6 +217,18 @@ namespace GameServer
         private static JObject Upgrade(State s, int id)
         {
             return s.Find((JArray)s.Park["Upgrades"], id, "Id", "upgrade");
+        }
+
+        /// <summary>
+        /// A finished slot upgrade opens the building's first locked upgrade slot (the client's
+        /// SlotUpgradeApplier).
+        /// </summary>
+        private static void Finish(State s, JObject upgrade)
+        {
+            upgrade["Finished"] = true;
+            if ((string)UpgradeTemplate(s, (int)upgrade["Upgrade_Id"])["Type"] != "Slot") return;
+            var slot = s.List("productionSlots").FirstOrDefault(each => (int)each["building_instance_id"] == (int)upgrade["Building_Instance_Id"] && (int)each["Type"] == 1 && (bool)each["Locked"]);
+            if (slot != null) slot["Locked"] = false;
         }
 
         private static JObject UpgradeTemplate(State s, int id)
