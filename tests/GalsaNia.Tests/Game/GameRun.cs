@@ -49,6 +49,17 @@ namespace GalsaNia.Tests.Game {
     }
 
     /// <summary>
+    /// Starts the game and runs it until the player's park has arrived.
+    /// </summary>
+    public static GameRun Started(GameRun game) {
+      var parkHandled = false;
+      game.Start();
+      game.Bus.Subscribe<GalsaNia.Quatatia.Park.Messages.CompleteParkHandledMessage>(m => parkHandled = true);
+      Xunit.Assert.True(game.RunUntil(() => parkHandled));
+      return game;
+    }
+
+    /// <summary>
     /// Runs frames of a second of game time each until the condition holds or the given seconds of
     /// real time have passed.
     /// </summary>

@@ -32,14 +32,6 @@ namespace GalsaNia.Tests.Game.Jobs {
   }
 
   public class AnimalJobTests {
-    private static GameRun Started(GameRun game) {
-      var parkHandled = false;
-      game.Start();
-      game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
-      Assert.True(game.RunUntil(() => parkHandled));
-      return game;
-    }
-
     private static IEnumerable<T> All<T>(GameRun game, GalsaNia.Core.Game.Entities.GameEntityType type) {
       return game.Service<IInstanceManager>().Own.EntityManager.GetEntitiesOfType(type).Select(each => each.GetModule<T>());
     }
@@ -59,7 +51,7 @@ namespace GalsaNia.Tests.Game.Jobs {
 
     [Fact]
     public void FeedingFromTheTroughFeedsEveryHungryAnimalForXpScaledByTheFoodRestored() {
-      using (var game = Started(new GameRun(data => data.Replace("\"current_food\": 50", "\"current_food\": 20")))) {
+      using (var game = GameRun.Started(new GameRun(data => data.Replace("\"current_food\": 50", "\"current_food\": 20")))) {
         var fed = Stat(game, AnimalDataProvider.STAT_FEED);
 
         Object(game, EnclosureObjectType.FEEDING).CommitPinAction(EnclosureObjectDataProvider.PIN_FEED_ALL);
@@ -74,7 +66,7 @@ namespace GalsaNia.Tests.Game.Jobs {
 
     [Fact]
     public void RechargingTheTroughAtItsNormalPriceChargesItAndTakesTheAnimalsChargePrice() {
-      using (var game = Started(new GameRun())) {
+      using (var game = GameRun.Started(new GameRun())) {
         var popups = new List<ShowPopupMessage>();
         game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
         var trough = Object(game, EnclosureObjectType.FEEDING);
@@ -91,7 +83,7 @@ namespace GalsaNia.Tests.Game.Jobs {
 
     [Fact]
     public void ARechargeThePlayerCantAffordIsRefusedAndLeavesTheTroughEmpty() {
-      using (var game = Started(new GameRun(data => data.Replace("\"balance\": 5000", "\"balance\": 40")))) {
+      using (var game = GameRun.Started(new GameRun(data => data.Replace("\"balance\": 5000", "\"balance\": 40")))) {
         var popups = new List<ShowPopupMessage>();
         var failed = false;
         game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
@@ -109,7 +101,7 @@ namespace GalsaNia.Tests.Game.Jobs {
 
     [Fact]
     public void BreedingTheCoupleOfTheBarnTakesThePriceShownAndRunsTheTemplatesBreedingTime() {
-      using (var game = Started(new GameRun())) {
+      using (var game = GameRun.Started(new GameRun())) {
         var popups = new List<ShowPopupMessage>();
         game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
         var breeding = game.Service<IBreedingManager>();

@@ -10,11 +10,7 @@ namespace GalsaNia.Tests.Game.Jobs {
   public class CardSaleJobTests {
     // Wheat seed cards (107): 5 held, price 10 a stack, here of 5 cards.
     static GameRun Started() {
-      var game = new GameRun(data => Regex.Replace(data, "(\"id\": 107,[^}]*\"stack_size\": )99", "${1}5"));
-      game.Start();
-      var parkHandled = false;
-      game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
-      Assert.True(game.RunUntil(() => parkHandled));
+      var game = GameRun.Started(new GameRun(data => Regex.Replace(data, "(\"id\": 107,[^}]*\"stack_size\": )99", "${1}5")));
       return game;
     }
 

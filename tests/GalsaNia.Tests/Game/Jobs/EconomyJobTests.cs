@@ -42,11 +42,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     const int Wheat = 1, Milk = 2, Bread = 3;
 
     static GameRun Started(Func<string, string> changeData = null) {
-      var game = new GameRun(changeData);
-      game.Start();
-      var parkHandled = false;
-      game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
-      Assert.True(game.RunUntil(() => parkHandled));
+      var game = GameRun.Started(new GameRun(changeData));
       return game;
     }
 

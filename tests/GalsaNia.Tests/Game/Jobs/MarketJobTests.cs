@@ -16,10 +16,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     const int Wheat = 1;
 
     static GameEntity Kiosk(GameRun game) {
-      game.Start();
-      var parkHandled = false;
-      game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
-      Assert.True(game.RunUntil(() => parkHandled));
+      GameRun.Started(game);
       return game.Service<IInstanceManager>().Own.EntityManager.GetEntitiesOfType(GameEntityTypeZoo.BUILDINGS)
         .Single(each => each.GetModule<BuildingDataProvider>().Id == 12);
     }

@@ -28,11 +28,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     /// system, main camera looking down on the park, and input component).
     /// </summary>
     internal static GameRun StartPark(System.Func<string, string> changeData = null) {
-      var game = new GameRun(changeData);
-      game.Start();
-      var parkHandled = false;
-      game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
-      Assert.True(game.RunUntil(() => parkHandled));
+      var game = GameRun.Started(new GameRun(changeData));
       EventSystem.current = new GameObject("EventSystem").AddComponent<EventSystem>();
       var view = new GameObject("Park");
       var camera = new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();

@@ -18,11 +18,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     const int Pig = 113;
 
     internal static GameRun Started(System.Func<string, string> changeData = null) {
-      var game = new GameRun(changeData);
-      game.Start();
-      var parkHandled = false;
-      game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
-      Assert.True(game.RunUntil(() => parkHandled));
+      var game = GameRun.Started(new GameRun(changeData));
       return game;
     }
 

@@ -10,14 +10,6 @@ using Xunit;
 
 namespace GalsaNia.Tests.Game.Jobs {
   public class SocialJobTests {
-    private static GameRun Started(GameRun game) {
-      var parkHandled = false;
-      game.Start();
-      game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
-      Assert.True(game.RunUntil(() => parkHandled));
-      return game;
-    }
-
     /// <summary>
     /// The friends the friends window lists.
     /// </summary>
@@ -31,7 +23,7 @@ namespace GalsaNia.Tests.Game.Jobs {
 
     [Fact]
     public void VisitingAFriendShowsTheirParkAndGoingBackShowsTheOwnAgain() {
-      using (var game = Started(new GameRun())) {
+      using (var game = GameRun.Started(new GameRun())) {
         var instances = game.Service<IInstanceManager>();
         var friends = game.Service<IFriendsManager>();
         var anna = Friends(game).Single(each => each.Name == "Anna");
@@ -51,7 +43,7 @@ namespace GalsaNia.Tests.Game.Jobs {
 
     [Fact]
     public void TheTenthJobDoneInAFriendsParkIsBookedWithTheFriendForXp() {
-      using (var game = Started(new GameRun(data => data.Replace("\"jobs_open\": 3", "\"jobs_open\": 10")))) {
+      using (var game = GameRun.Started(new GameRun(data => data.Replace("\"jobs_open\": 3", "\"jobs_open\": 10")))) {
         var instances = game.Service<IInstanceManager>();
         var friends = game.Service<IFriendsManager>();
         var anna = Friends(game).Single(each => each.Name == "Anna");

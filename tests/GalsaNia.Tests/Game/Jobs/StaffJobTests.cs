@@ -9,14 +9,6 @@ using Xunit;
 
 namespace GalsaNia.Tests.Game.Jobs {
   public class StaffJobTests {
-    private static GameRun Started(GameRun game) {
-      var parkHandled = false;
-      game.Start();
-      game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
-      Assert.True(game.RunUntil(() => parkHandled));
-      return game;
-    }
-
     /// <summary>
     /// What the hire popup's apprentice button does (EmployeeWindow.OnHireEmployeeNormal).
     /// </summary>
@@ -27,7 +19,7 @@ namespace GalsaNia.Tests.Game.Jobs {
 
     [Fact]
     public void HiringAnApprenticeAddsAnEmployeeForItsPriceAndContract() {
-      using (var game = Started(new GameRun())) {
+      using (var game = GameRun.Started(new GameRun())) {
         var employees = game.Service<IEmployeeManager>();
         Assert.Empty(employees.GetEmployees());
 
@@ -45,7 +37,7 @@ namespace GalsaNia.Tests.Game.Jobs {
 
     [Fact]
     public void AnApprenticeThePlayerCantAffordIsNotHired() {
-      using (var game = Started(new GameRun(data => data.Replace("\"balance\": 5000", "\"balance\": 399")))) {
+      using (var game = GameRun.Started(new GameRun(data => data.Replace("\"balance\": 5000", "\"balance\": 399")))) {
         var failed = false;
         game.Bus.Subscribe<PaymentFailMessage<BuyEmployeeResponse>>(m => failed = true);
 

@@ -13,14 +13,6 @@ using Xunit;
 
 namespace GalsaNia.Tests.Game.Jobs {
   public class TaskJobTests {
-    private static GameRun Started(GameRun game) {
-      var parkHandled = false;
-      game.Start();
-      game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
-      Assert.True(game.RunUntil(() => parkHandled));
-      return game;
-    }
-
     /// <summary>
     /// The player taps the harvest pin of the ripe wheat field (61).
     /// </summary>
@@ -32,7 +24,7 @@ namespace GalsaNia.Tests.Game.Jobs {
 
     [Fact]
     public void HarvestingCompletesTheFirstStoryTaskAndItsXpIsGranted() {
-      using (var game = Started(new GameRun())) {
+      using (var game = GameRun.Started(new GameRun())) {
         var story = game.Service<IStoryTaskManager>();
         var done = new List<StorySubTaskDoneMessage>();
         game.Bus.Subscribe<StorySubTaskDoneMessage>(done.Add);
@@ -56,7 +48,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     [Fact]
     public void CollectingTheBakerysIncomeCompletesTheMoneyTaskForItsXpAndBringsTheNextTask() {
       // The task counts collections: one here.
-      using (var game = Started(new GameRun(data => data.Replace("\"collectmoney:100\"", "\"collectmoney:1\"")))) {
+      using (var game = GameRun.Started(new GameRun(data => data.Replace("\"collectmoney:100\"", "\"collectmoney:1\"")))) {
         var tasks = game.Service<IMiniTaskManager>();
         var done = new List<MiniTaskDoneMessage>();
         game.Bus.Subscribe<MiniTaskDoneMessage>(done.Add);
@@ -75,7 +67,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     public void ATaskTheServerDoesntFindDoneStaysWithoutXp() {
       // One collection fulfils the task in the game, but ten minutes of income fall short of the
       // server's condition of 100 money collected.
-      using (var game = Started(new GameRun(data => {
+      using (var game = GameRun.Started(new GameRun(data => {
         var json = JObject.Parse(data.Replace("\"collectmoney:100\"", "\"collectmoney:1\""));
         json["park"]["building"].Single(each => (int)each["id"] == 11)["last_collect"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 600;
         return json.ToString();

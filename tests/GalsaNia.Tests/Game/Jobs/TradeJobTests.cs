@@ -13,14 +13,6 @@ using Xunit;
 
 namespace GalsaNia.Tests.Game.Jobs {
   public class TradeJobTests {
-    private static GameRun Started(GameRun game) {
-      var parkHandled = false;
-      game.Start();
-      game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
-      Assert.True(game.RunUntil(() => parkHandled));
-      return game;
-    }
-
     /// <summary>
     /// Opens the trade window's offers overview: the offers and the insert price.
     /// </summary>
@@ -36,7 +28,7 @@ namespace GalsaNia.Tests.Game.Jobs {
 
     [Fact]
     public void AcceptingAFriendsCardPartOfferSwapsTheCardsForTheInsertPrice() {
-      using (var game = Started(new GameRun())) {
+      using (var game = GameRun.Started(new GameRun())) {
         var trade = game.Service<ITradeManager<ICard>>();
         var cards = game.Service<ICardManager>();
         var popups = new List<ShowPopupMessage>();
@@ -59,7 +51,7 @@ namespace GalsaNia.Tests.Game.Jobs {
 
     [Fact]
     public void AnOfferForACardThePlayerDoesntHoldIsRefusedAndCostsNothing() {
-      using (var game = Started(new GameRun(data => {
+      using (var game = GameRun.Started(new GameRun(data => {
         var json = JObject.Parse(data);
         json["cards"].Single(each => (int)each["id"] == 103)["count"] = 0;
         return json.ToString();

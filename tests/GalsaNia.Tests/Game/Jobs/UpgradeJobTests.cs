@@ -20,11 +20,7 @@ namespace GalsaNia.Tests.Game.Jobs {
   public class UpgradeJobTests {
     // The bakery (building 11) has one upgrade: a production slot for 300 coins, two minutes.
     static GameRun Started(Func<string, string> changeData = null) {
-      var game = new GameRun(changeData);
-      game.Start();
-      var parkHandled = false;
-      game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
-      Assert.True(game.RunUntil(() => parkHandled));
+      var game = GameRun.Started(new GameRun(changeData));
       return game;
     }
 

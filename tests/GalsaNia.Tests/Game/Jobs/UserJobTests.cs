@@ -10,14 +10,6 @@ using Xunit;
 
 namespace GalsaNia.Tests.Game.Jobs {
   public class UserJobTests {
-    private static GameRun Started(GameRun game) {
-      var parkHandled = false;
-      game.Start();
-      game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
-      Assert.True(game.RunUntil(() => parkHandled));
-      return game;
-    }
-
     /// <summary>
     /// What the change name popup's submit button does (TutorialProvider.OnChangeNameSubmit).
     /// </summary>
@@ -31,7 +23,7 @@ namespace GalsaNia.Tests.Game.Jobs {
 
     [Fact]
     public void AFreeNameBecomesThePlayersName() {
-      using (var game = Started(new GameRun())) {
+      using (var game = GameRun.Started(new GameRun())) {
         Assert.True(ChangeName(game, "Farmer Joe").Success);
 
         Assert.Equal("Farmer Joe", game.Service<IUserManager>().User.Username);
@@ -43,7 +35,7 @@ namespace GalsaNia.Tests.Game.Jobs {
 
     [Fact]
     public void AFriendsNameIsRefusedAndThePlayerKeepsTheirs() {
-      using (var game = Started(new GameRun())) {
+      using (var game = GameRun.Started(new GameRun())) {
         var answer = ChangeName(game, "Anna");
 
         Assert.False(answer.Success);
@@ -58,7 +50,7 @@ namespace GalsaNia.Tests.Game.Jobs {
 
     [Fact]
     public void TheLevelHighscoreRanksThePlayerAmongTheFriendsByXp() {
-      using (var game = Started(new GameRun())) {
+      using (var game = GameRun.Started(new GameRun())) {
         var highscores = game.Service<IHighscoreManager>();
         var retrieved = false;
         game.Bus.Subscribe<HighscoreRetrievedMessage>(m => retrieved |= m.HighscoreType == HighscoreType.Level);

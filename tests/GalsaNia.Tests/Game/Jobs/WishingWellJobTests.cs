@@ -18,11 +18,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     /// Starts the game with the park's decoration 51 a wishing well (prototype 3).
     /// </summary>
     static GameRun Started(out DecorationDataProvider well) {
-      var game = new GameRun(data => Regex.Replace(data, "(\"id\": 51,\\s*\"decoration_id\": )1", "${1}3"));
-      game.Start();
-      var parkHandled = false;
-      game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
-      Assert.True(game.RunUntil(() => parkHandled));
+      var game = GameRun.Started(new GameRun(data => Regex.Replace(data, "(\"id\": 51,\\s*\"decoration_id\": )1", "${1}3")));
       well = game.Service<IInstanceManager>().Own.EntityManager.GetEntities()
         .Single(each => each.HasModule<WishingWellModule>()).GetModule<DecorationDataProvider>();
       return game;
