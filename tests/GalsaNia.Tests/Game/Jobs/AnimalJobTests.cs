@@ -12,25 +12,6 @@ using GalsaNia.Quatatia.User;
 using Xunit;
 
 namespace GalsaNia.Tests.Game.Jobs {
-  /// <summary>
-  /// The popup the player sees: a click on one of its buttons closes it.
-  /// </summary>
-  public class Popup : INotification {
-    public PopupManager Manager { get; set; }
-    public void SetData(INotificationData data) { }
-    public INotificationData GetData() { return null; }
-    public void Close() { }
-    public void Open() { }
-    public void Minimize() { }
-    public void AddButtons(IEnumerable<NotificationButton> buttons) { }
-
-    public static void Click(ShowPopupMessage popup, int button) {
-      var clicked = popup.Buttons.ElementAt(button);
-      clicked.Notification = new Popup();
-      clicked.OnUIButtonClicked(null);
-    }
-  }
-
   public class AnimalJobTests {
     private static IEnumerable<T> All<T>(GameRun game, GalsaNia.Core.Game.Entities.GameEntityType type) {
       return game.Service<IInstanceManager>().Own.EntityManager.GetEntitiesOfType(type).Select(each => each.GetModule<T>());

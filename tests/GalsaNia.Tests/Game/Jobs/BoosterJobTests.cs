@@ -59,7 +59,7 @@ namespace GalsaNia.Tests.Game.Jobs {
 
         var silver = offer.Prices.Single(p => p.Quality == BoosterQuality.Silver);
         game.Service<IPaymentManager>().ExecuteRequest(new BuyBoosterRequest(silver, game.Service<BoosterPaymentService>(), string.Empty));
-        ShopJobTests.Confirm(confirmation);
+        Popup.Click(confirmation);
 
         Assert.True(game.RunUntil(() => count == 2));
         Assert.Equal(100 - 5, wallet.Balance.GetBalance(Currency.Premium));
@@ -87,7 +87,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.True(game.RunUntil(() => revealed.Count == 4));
 
         game.Service<IPaymentManager>().ExecuteRequest(new BuyAnotherTryRequest(open.BoosterId, open.RevealPrice, 7, game.Service<BoosterPaymentService>()));
-        ShopJobTests.Confirm(confirmation);
+        Popup.Click(confirmation);
 
         Assert.True(game.RunUntil(() => revealed.Count == 5));
         Assert.Equal(7, revealed.Last());

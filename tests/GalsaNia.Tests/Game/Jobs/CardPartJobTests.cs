@@ -31,7 +31,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         game.Bus.Subscribe<CardRedeemedMessage>(m => redeemed = m.Card);
 
         game.Service<ICardPartManager>().RedeemCard(CowPart);
-        ShopJobTests.Confirm(confirmation);
+        Popup.Click(confirmation);
 
         Assert.True(game.RunUntil(() => redeemed != null));
         Assert.Equal(CowPart, redeemed.Id);
@@ -55,7 +55,7 @@ namespace GalsaNia.Tests.Game.Jobs {
 
         game.Service<ICardPartManager>().CompleteCard(cards.GetCard(CowPart));
         var price = ((StandardNotificationData)confirmation.Data).Price;
-        ShopJobTests.Confirm(confirmation);
+        Popup.Click(confirmation);
 
         Assert.True(game.RunUntil(() => completed));
         Assert.Equal(Currency.Premium, price.Currency);
@@ -81,7 +81,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         game.Bus.Subscribe<CardPartPurchaseFailedMessage>(m => partsFailed = true);
 
         game.Service<ICardPartManager>().CompleteCard(cards.GetCard(CowPart));
-        ShopJobTests.Confirm(confirmation);
+        Popup.Click(confirmation);
 
         Assert.Equal(1, failed);
         Assert.True(partsFailed);

@@ -18,25 +18,6 @@ using GalsaNia.Quatatia.Park.Messages;
 using Xunit;
 
 namespace GalsaNia.Tests.Game.Jobs {
-  /// <summary>
-  /// The popup view's part when the player taps a button: the button's own click.
-  /// </summary>
-  class TappedPopup : INotification {
-    public PopupManager Manager { get; set; }
-    public void SetData(INotificationData data) { }
-    public INotificationData GetData() { return null; }
-    public void Close() { }
-    public void Open() { }
-    public void Minimize() { }
-    public void AddButtons(IEnumerable<NotificationButton> buttons) { }
-
-    public static void Tap(ShowPopupMessage popup, int button = 0) {
-      var tapped = popup.Buttons.ElementAt(button);
-      tapped.Notification = new TappedPopup();
-      tapped.OnUIButtonClicked(null);
-    }
-  }
-
   public class EconomyJobTests {
     // Wheat (1) and milk (2) make bread (3) in the bakery (building 11); data: 10 wheat, 4 milk.
     const int Wheat = 1, Milk = 2, Bread = 3;
@@ -131,7 +112,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.True(game.RunUntil(() => started));
 
         production.AccelerateProduction(slot);
-        TappedPopup.Tap(confirm);
+        Popup.Click(confirm);
         Assert.True(game.RunUntil(() => paid != null));
         Assert.Equal(95, balance.Balance.GetBalance(Currency.Premium));
         production.CollectProducts(slot, bakery.GetModule<BuildingDataProvider>());
@@ -155,7 +136,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.True(game.RunUntil(() => started));
 
         production.AccelerateProduction(slot);
-        TappedPopup.Tap(popup);
+        Popup.Click(popup);
         Assert.True(failed);
         Assert.Equal("purchase_error_balance_premium_title", popup.Data.Title);
         Assert.Equal(4, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Premium));
@@ -179,7 +160,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.Equal(new[] { 1, 3 }, new[] { slot.Product.Id, slot.Target.Value });
 
         customer.CommitPinAction("customer_task");
-        TappedPopup.Tap(popup, 0);
+        Popup.Click(popup, 0);
         Assert.True(game.RunUntil(() => !slot.HasTask()));
         Assert.Equal(7, game.Service<IProductManager>().GetProductCount(Wheat));
         Assert.Equal(5015, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
@@ -195,7 +176,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         game.Bus.Subscribe<ShowPopupMessage>(m => popup = m);
 
         customer.CommitPinAction("customer_task");
-        TappedPopup.Tap(popup, 1);
+        Popup.Click(popup, 1);
         Assert.True(game.RunUntil(() => !slot.HasTask()));
         Assert.Equal(10, game.Service<IProductManager>().GetProductCount(Wheat));
         Assert.Equal(5000, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));

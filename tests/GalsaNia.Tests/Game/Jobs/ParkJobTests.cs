@@ -262,7 +262,7 @@ namespace GalsaNia.Tests.Game.Jobs {
       game.Bus.Subscribe<GalsaNia.Quatatia.Modules.Notifications.Messages.ShowPopupMessage>(m => { if (m.Sender is GalsaNia.Assets.Quatatia.Park.Debris.Payment.StartCleaningDebrisRequest) popup = m; });
       debris.GetButtons().Single(b => b.Icon == "icon_remove_debris").ClickDelegate(null);
       Assert.True(game.RunUntil(() => popup != null));
-      TappedPopup.Tap(popup, 0);
+      Popup.Click(popup, 0);
     }
 
     [Fact]

@@ -27,24 +27,6 @@ namespace GalsaNia.Tests.Game.Jobs {
       game.Service<IPaymentManager>().ExecuteRequest(new BuyCardRequest(card, amount, game.Service<CardPaymentService>()));
     }
 
-    /// <summary>The player's click on a popup's first button (the popup itself is a screen, not built here).</summary>
-    internal static void Confirm(ShowPopupMessage popup) {
-      var button = popup.Buttons.First();
-      button.Notification = new Shown { Data = popup.Data };
-      button.OnUIButtonClicked(null);
-    }
-
-    class Shown : INotification {
-      public INotificationData Data;
-      public PopupManager Manager { get; set; }
-      public void SetData(INotificationData data) { Data = data; }
-      public INotificationData GetData() { return Data; }
-      public void Close() { }
-      public void Open() { }
-      public void Minimize() { }
-      public void AddButtons(IEnumerable<NotificationButton> buttons) { }
-    }
-
     /// <summary>Asks the server again for the cards and the balance, as the game does on a refresh.</summary>
     internal static void Reload(GameRun game) {
       var received = false;
@@ -119,7 +101,7 @@ namespace GalsaNia.Tests.Game.Jobs {
 
         var price = cards.CalcUnlockPriceForCard(pig);
         game.Service<IPaymentManager>().ExecuteRequest(new UnlockCardRequest(pig, price, game.Service<CardPaymentService>()));
-        ShopJobTests.Confirm(confirmation);
+        Popup.Click(confirmation);
         Assert.True(game.RunUntil(() => unlocked));
         Assert.True(pig.ManuallyUnlocked);
         Assert.Equal(100 - price.Price, wallet.Balance.GetBalance(Currency.Premium));

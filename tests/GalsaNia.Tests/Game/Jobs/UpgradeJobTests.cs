@@ -67,7 +67,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         game.Bus.Subscribe<UpgradeFinishedMessage>(m => finished = m);
 
         upgrades.StartUpgrade(bakery, upgrades.GetNextPossibleUpgradeForBuilding(bakery));
-        TappedPopup.Tap(confirm);
+        Popup.Click(confirm);
 
         Assert.True(game.RunUntil(() => finished != null));
         Assert.Same(bakery.Owner, finished.Entity);
@@ -92,12 +92,12 @@ namespace GalsaNia.Tests.Game.Jobs {
         game.Bus.Subscribe<PaymentSuccessMessage<BuyFinishUpgradeResponse>>(m => paid = m.Response);
         game.Bus.Subscribe<UpgradeFinishedMessage>(m => finished = m);
         upgrades.StartUpgrade(bakery, upgrades.GetNextPossibleUpgradeForBuilding(bakery));
-        TappedPopup.Tap(confirm);
+        Popup.Click(confirm);
         Assert.True(game.RunUntil(() => upgrades.GetUpgradeForBuilding(bakery) != null));
         var upgrade = upgrades.GetUpgradeForBuilding(bakery);
 
         upgrades.FinishUpgrade(bakery, upgrade);
-        TappedPopup.Tap(confirm);
+        Popup.Click(confirm);
         Assert.True(game.RunUntil(() => paid != null));
         Assert.Equal(95, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Premium));
         var pins = bakery.Owner.GetModule<PinModule>();
@@ -122,7 +122,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         game.Bus.Subscribe<PaymentFailMessage<StartUpgradeResponse>>(m => failed = true);
 
         upgrades.StartUpgrade(bakery, upgrades.GetNextPossibleUpgradeForBuilding(bakery));
-        TappedPopup.Tap(popup);
+        Popup.Click(popup);
 
         Assert.True(failed);
         Assert.Equal("purchase_error_balance_default_title", popup.Data.Title);
@@ -141,12 +141,12 @@ namespace GalsaNia.Tests.Game.Jobs {
         game.Bus.Subscribe<ShowPopupMessage>(m => popup = m);
         game.Bus.Subscribe<PaymentFailMessage<BuyFinishUpgradeResponse>>(m => failed = true);
         upgrades.StartUpgrade(bakery, upgrades.GetNextPossibleUpgradeForBuilding(bakery));
-        TappedPopup.Tap(popup);
+        Popup.Click(popup);
         Assert.True(game.RunUntil(() => upgrades.GetUpgradeForBuilding(bakery) != null));
         var upgrade = upgrades.GetUpgradeForBuilding(bakery);
 
         upgrades.FinishUpgrade(bakery, upgrade);
-        TappedPopup.Tap(popup);
+        Popup.Click(popup);
 
         Assert.True(failed);
         Assert.Equal("purchase_error_balance_premium_title", popup.Data.Title);

@@ -31,7 +31,7 @@ namespace GalsaNia.Tests.Game.Jobs {
       ShowPopupMessage popup = null;
       game.Bus.Subscribe<ShowPopupMessage>(m => popup = m);
       game.Service<IPaymentManager>().ExecuteRequest(new UseWishingWellRequest(well, new VOPrice { Price = coins, Currency = Currency.Default }, coins, WishingDonationType.Xp, game.Service<WonderPaymentService>()));
-      TappedPopup.Tap(popup);
+      Popup.Click(popup);
       return popup;
     }
 
