@@ -98,7 +98,7 @@ namespace GalsaNia.Quatatia.User
             _userService.getLevelInfo.OnError += onError;
 
             _userService.changeUserName.OnComplete += changeUserName_OnComplete;
-            _userService.changeUserName.OnError += onError;
+            _userService.changeUserName.OnError += changeUserName_OnError;
 
             _userService.changeLoginAndPassword.OnComplete += ChangeLoginAndPasswordOnComplete;
 
