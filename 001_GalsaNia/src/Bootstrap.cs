@@ -111,6 +111,8 @@ public class Bootstrap : MonoBehaviour, ICoroutineStarter
     {
         if (_updater != null)
         {
+            // The park's countdowns run against one clock, refreshed before the frame's answers are handed out.
+            DeltaTime.UpdateNow();
             _updater.Update(Time.deltaTime);
         }
     }
