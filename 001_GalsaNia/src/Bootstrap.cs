@@ -89,6 +89,8 @@ public class Bootstrap : MonoBehaviour, ICoroutineStarter
         _locator.GetService<VisitorManager>();
         _locator.GetService<CustomerSimulator>();
         _locator.GetService<MerchantSimulator>();
+        // The windows the scene holds open and close as the game navigates.
+        _locator.GetService<GalsaNia.Quatatia.Navigator>();
 
         // The scene holds the cache and the payment controller beside the start component.
         gameObject.AddComponent<DBCache>();

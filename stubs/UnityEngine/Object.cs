@@ -47,13 +47,14 @@ namespace UnityEngine {
     #region Find
     public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
     public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
+    public static Object FindObjectOfType(Type type, bool includeInactive) { return FindObjectsOfType(type, includeInactive).FirstOrDefault(); }
     public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-    public static Object[] FindObjectsOfType(Type type) {
+    public static Object[] FindObjectsOfType(Type type, bool includeInactive = false) {
       var found = new List<Object>();
       foreach (var go in GameObject.All.ToList()) {
-        if (!go.activeInHierarchy) continue;
+        if (!go.activeInHierarchy && !includeInactive) continue;
         if (type.IsInstanceOfType(go)) found.Add(go);
-        found.AddRange(go.Components.Where(c => type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)));
+        found.AddRange(go.Components.Where(c => type.IsInstanceOfType(c) && (includeInactive || !(c is Behaviour b) || b.enabled)));
       }
       return found.ToArray();
     }

@@ -1,12 +1,15 @@
 using System.Collections.Generic;
 using GalsaNia.Core.Messages;
 using GalsaNia.Quatatia.Modules.Navigator.Messages;
+using GalsaNia.Quatatia.Modules.Windows;
+using UnityEngine;
 
 namespace GalsaNia.Quatatia
 {
     /// <summary>
     /// Follows the Navigate messages to know which windows are open, and tells of each window that
-    /// opens or closes.
+    /// opens or closes. The window of that type that the scene holds is shown, handed the
+    /// message's window action, or hidden.
     /// </summary>
     public class Navigator
     {
@@ -33,8 +36,18 @@ namespace GalsaNia.Quatatia
             {
                 return;
             }
+            var window = Object.FindObjectOfType(msg.WindowType, true) as Component;
             if (msg.Action == NavigateAction.Show)
             {
+                if (window != null)
+                {
+                    window.gameObject.SetActive(true);
+                    var provider = window as IWindowActionProvider<BaseWindowAction>;
+                    if (provider != null)
+                    {
+                        provider.SetWindowAction(msg.WindowAction as BaseWindowAction);
+                    }
+                }
                 if (_openWindows.Add(msg.WindowType.Name))
                 {
                     _bus.Publish(new WindowOpenedMessage(this, msg.WindowType));
@@ -42,6 +55,10 @@ namespace GalsaNia.Quatatia
             }
             else if (msg.Action == NavigateAction.Close)
             {
+                if (window != null)
+                {
+                    window.gameObject.SetActive(false);
+                }
                 if (_openWindows.Remove(msg.WindowType.Name))
                 {
                     _bus.Publish(new WindowClosedMessage(this, msg.WindowType));

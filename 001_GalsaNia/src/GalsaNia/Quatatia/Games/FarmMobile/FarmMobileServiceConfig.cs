@@ -195,6 +195,7 @@ namespace GalsaNia.Quatatia.Games.FarmMobile
             // go to the same PaymentManager instance.
             locator.RegisterAlias<IBalanceProvider, IPaymentManager>();
             locator.RegisterSingleton<IInputManager, InputManager>();
+            locator.RegisterSingleton<Navigator, Navigator>();
 
             #endregion
 

@@ -1,0 +1,108 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using GalsaNia.Quatatia.Helper;
+using GalsaNia.Quatatia.Modules.Cards;
+using GalsaNia.Quatatia.Modules.Cards.Scripts;
+using GalsaNia.Quatatia.Modules.Cards.ViewModels;
+using GalsaNia.Quatatia.Modules.Notifications.Messages;
+using GalsaNia.Quatatia.Modules.Wonder;
+using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Payment;
+using GalsaNia.Quatatia.Payment.Messages;
+using GalsaNia.Quatatia.ValueObjects;
+using GalsaNia.Quatatia.WebServices;
+using GalsaNia.Quatatia.WebServices.DataTransfer;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace GalsaNia.Tests.Game.Jobs {
+  /// <summary>The windows the scene holds, opened and closed as the game navigates.</summary>
+  public class WindowJobTests {
+    const string Advert = "{\"Id\": 2, \"Type\": 310, \"Params\": {\"title\": \"Deko\", \"body\": \"Neu\", \"advert_background\": \"bg.png\", \"advert_button\": \"button.png\", \"advert_linktarget\": \"ShopWindow/32/0\", \"advert_bgcolor\": \"#ffffff\"}},";
+
+    static T Child<T>(GameObject parent) where T : Component {
+      var child = new GameObject(typeof(T).Name, typeof(RectTransform));
+      child.transform.SetParent(parent.transform, false);
+      return child.AddComponent<T>();
+    }
+
+    /// <summary>The shop window and the parts its code reaches for, hidden as the scene holds it.</summary>
+    static ShopWindow SceneShop() {
+      var window = new GameObject("ShopWindow", typeof(RectTransform));
+      window.SetActive(false);
+      var shop = window.AddComponent<ShopWindow>();
+      shop.CardSelection = Child<CardViewModel>(window).gameObject;
+      shop.SwipeListConfig = Child<SwipeListConfig>(window);
+      shop.SwipeListConfig.ItemsPerPage = 20;
+      shop.SwipeListConfig.ContentWrapper = Child<UpdatableWrapContent>(window);
+      shop.CardToggleGroup = Child<ToggleGroupExpanded>(window);
+      shop.SubCategories = Child<RectTransform>(window).gameObject;
+      shop.TempDecoTab = Child<RectTransform>(window).gameObject;
+      shop.LibraryFilters = Child<CardFilterList>(window);
+      shop._buttonAnimator = Child<Animator>(window);
+      return shop;
+    }
+
+    static WishingWellWindow SceneWell() {
+      var window = new GameObject("WishingWellWindow", typeof(RectTransform));
+      window.SetActive(false);
+      var well = window.AddComponent<WishingWellWindow>();
+      well.StateUsable = Child<RectTransform>(window);
+      well.CategoryHeadline = Child<Text>(window);
+      well.BuffAmount = Child<Text>(window);
+      well.BuffCost = Child<Text>(window);
+      well.Cooldown = Child<Text>(window);
+      well.BuyBuff = Child<Button>(window);
+      well.Slider = Child<Slider>(window);
+      well.Tabs = new[] { new WishingWellWindow.WishingWellTab { Toggle = Child<Toggle>(window), DonationType = WishingDonationType.Xp } };
+      well.Tabs[0].Toggle.isOn = true;
+      return well;
+    }
+
+    static VODecoration ServerWell(GameRun game) {
+      GetCompleteParkOfUserResponse park = null;
+      var userId = game.Service<IInstanceManager>().Own.ParkManager.ParkData.user_id;
+      game.Service<ParkService>().getCompleteParkOfUser.Call(answer => park = answer, null, userId);
+      Assert.True(game.RunUntil(() => park != null));
+      return park.decoration.Single(each => each.id == 51);
+    }
+
+    [Fact]
+    public void TheAdvertsShopLinkAndTheWellsButtonOpenTheirWindowsWithTheirActions() {
+      // The park's decoration 51 a wishing well (prototype 3), and an advert for the decorations.
+      using (var game = new GameRun(data => Regex.Replace(data, "(\"id\": 51,\\s*\"decoration_id\": )1", "${1}3").Replace("\"notifications\": [", "\"notifications\": [" + Advert))) {
+        var shop = SceneShop();
+        var wellWindow = SceneWell();
+        ShowPopupMessage advert = null;
+        game.Start();
+        game.Bus.Subscribe<ShowPopupMessage>(m => advert = m.Data is NewsNotificationData ? m : advert);
+        Assert.True(game.RunUntil(() => advert != null));
+
+        // The advert popup's button (AdvertPopup.OnOkay) follows its link.
+        game.Service<NewsManager>().OpenAdvertPopup(((NewsNotificationData)advert.Data).TargetWindow);
+
+        Assert.True(shop.gameObject.activeSelf);
+        var shown = (SwipeListContentProvider<ShopCardViewModel, ShopCard>)shop.SwipeListConfig.ContentWrapper.DataProvider;
+        Assert.Equal(new[] { 103, 111, 114 }, shown.GetSubset(0).Select(each => each.Card.Id).OrderBy(id => id));
+
+        // The well's context-menu button opens its window; a donation there closes it.
+        var well = game.Service<IInstanceManager>().Own.EntityManager.GetEntities().Single(each => each.HasModule<WishingWellModule>());
+        well.GetModule<WishingWellModule>().GetButtons().Single(b => b.Icon == "icon_wishingwell").ClickDelegate(null);
+        Assert.True(wellWindow.gameObject.activeSelf);
+        ShowPopupMessage confirmation = null;
+        var used = false;
+        game.Bus.Subscribe<ShowPopupMessage>(m => confirmation = m);
+        game.Bus.Subscribe<PaymentSuccessMessage<UseWishingWellResponse>>(m => used = true);
+        wellWindow.IncreaseCosts();
+        wellWindow.Donate();
+        Popup.Click(confirmation);
+
+        Assert.True(game.RunUntil(() => used));
+        Assert.False(wellWindow.gameObject.activeSelf);
+        Assert.Equal(4000, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
+        Assert.InRange(ServerWell(game).cooldown_expires_delta.GetRemainingSeconds(), 59990, 60000);
+      }
+    }
+  }
+}
