@@ -79,6 +79,14 @@ namespace UnityEngine {
       Quit();
     }
 
+    /// <summary>The app goes to the background (true) or comes back (false): OnApplicationPause on every running behaviour.</summary>
+    public static void Pause(bool paused) {
+      foreach (var mb in Running()) {
+        var m = MonoBehaviour.FindMethod(mb.GetType(), "OnApplicationPause", paused);
+        if (m != null) MonoBehaviour.CallSafely(mb, m, m.GetParameters().Length == 0 ? null : new object[] { paused });
+      }
+    }
+
     /// <summary>Ends the game: OnApplicationQuit on every behaviour, then every object is destroyed (OnDisable, OnDestroy).</summary>
     public static void Quit() {
       Application.QuitRequested = true;

@@ -381,6 +381,7 @@ namespace GalsaNia.Quatatia.Games.FarmMobile
             locator.RegisterSingleton<IHighscoreManager, HighscoreManager>();
 
             locator.RegisterSingleton<NewsManager, NewsManager>();
+            locator.RegisterSingleton<PushNotificationManager, PushNotificationManager>();
 
             locator.RegisterSingleton<RatingManager, RatingManager>();
 
