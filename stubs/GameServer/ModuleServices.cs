@@ -18,7 +18,7 @@ namespace GameServer
             d.On("employees", "getEmployeeData", a => staff);
             d.On("employees", "workerAssigned", a =>
             {
-                var employee = s.Find((JArray)staff["Employees"], (int)a[0], "Id", "employee");
+                var employee = s.Find((JArray)staff["Employees"], (int)a[0], "id", "employee");
                 foreach (var key in new[] { "building_instance_id", "enclosure_instance_id", "plant_instance_id" }) employee[key] = null;
                 if (a[1].Type != JTokenType.Null)
                 {
@@ -29,7 +29,7 @@ namespace GameServer
                 }
                 var slots = employee["building_instance_id"].Type == JTokenType.Null ? new JArray()
                     : new JArray(s.List("productionSlots").Where(each => (int)each["building_instance_id"] == (int)employee["building_instance_id"]));
-                return new JObject { ["employee_id"] = employee["Id"], ["Success"] = true, ["Employee"] = employee, ["production_slots"] = slots, ["buffed_production_slots"] = slots };
+                return new JObject { ["employee_id"] = employee["id"], ["Success"] = true, ["Employee"] = employee, ["production_slots"] = slots, ["buffed_production_slots"] = slots };
             });
             PaymentServices.On(d, "buyEmployee", a =>
             {
@@ -39,7 +39,7 @@ namespace GameServer
                 s.Pay((int)template["price"], template["Currency"]);
                 var employee = new JObject
                 {
-                    ["Id"] = s.NextId(),
+                    ["id"] = s.NextId(),
                     ["employee_id"] = template["Id"],
                     ["employee_expires_delta_at"] = State.Now() + (int)((double)template["Duration"] * 86400),
                     ["building_instance_id"] = null,
@@ -49,14 +49,16 @@ namespace GameServer
                     ["Gender"] = a[1].Type == JTokenType.Null ? (staff["Employees"].Count() % 2 == 0 ? "male" : "female") : a[1]
                 };
                 ((JArray)staff["Employees"]).Add(employee);
+                s.Count(Hired(template), 1);
                 return employee;
             });
             PaymentServices.On(d, "extendEmployeeContract", a =>
             {
-                var employee = s.Find((JArray)staff["Employees"], (int)a[0], "Id", "employee");
+                var employee = s.Find((JArray)staff["Employees"], (int)a[0], "id", "employee");
                 var template = s.Find((JArray)staff["Templates"], (int)employee["employee_id"], "Id", "employee template");
                 s.Pay((int)template["price"], template["Currency"]);
                 employee["employee_expires_delta_at"] = Math.Max(State.Now(), (int)employee["employee_expires_delta_at"]) + (int)((double)template["Duration"] * 86400);
+                s.Count(Hired(template), 1);
                 return employee;
             });
 
@@ -96,7 +98,11 @@ namespace GameServer
             {
                 var breeding = s.Find(s.List("breedings"), (int)a[0], "Id", "breeding");
                 if ((bool)breeding["fodder"]) throw new ServerError(Dispatcher.Refused, "breeding " + a[0] + " has fodder");
-                PaymentServices.PayFor(s, "fodder");
+                // Priced as the client shows it (BreedingManager.CalculateFertilityPrice): half the
+                // sell value one level adds to the animal, over benefit_factor, rounded up, in premium.
+                var animal = ParkServices.ParkObject(s, "animal", (int)breeding["animal_instance_id1"]);
+                var template = ParkServices.Template(s, new[] { "animals" }, (int)animal["animal_id"]);
+                s.Pay((int)Math.Ceiling((int)template["sell_price"] * Constant(s, "animal_sell_price_factor_for_level") * 0.5 / Constant(s, "benefit_factor")), "premium");
                 breeding["fodder"] = true;
                 return breeding;
             });
@@ -207,6 +213,14 @@ namespace GameServer
             double chance = min + max == 20 ? 100 : (max - min) * 5 + (double)template["breeding_prob"] + (barn == null ? 0 : (int)barn["stage"] * Constant(s, "breeding_enclosure_object_bonus_per_stage"));
             double factor = Constant(s, "animal_sell_price_factor_for_level");
             return (int)(price + price * (min - 1) * factor * (1 - chance / 100) + price * min * factor * chance / 100);
+        }
+
+        /// <summary>
+        /// The statistic a hire or an extension counts, as the client counts it (BuyEmployeeRequest).
+        /// </summary>
+        private static string Hired(JToken template)
+        {
+            return (int)template["Quality"] == 1 ? "employees_apprentice_hired" : "employees_expert_hired";
         }
 
         private static double Constant(State s, string name)

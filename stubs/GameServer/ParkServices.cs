@@ -229,7 +229,9 @@ namespace GameServer
                     if (!(bool)breeding["rolled"]) throw new ServerError(Dispatcher.Refused, "breeding " + breeding["Id"] + " not rolled");
                     breeding.Remove();
                     Create(s, Kinds["Animal"], entry, result, false);
-                    result["data"]["current_level"] = breeding["breeded_level"];
+                    var baby = ParkObject(s, "animal", (int)result["data"]["id"]);
+                    baby["current_level"] = breeding["breeded_level"];
+                    result["data"] = baby;
                     break;
                 }
                 case "harvestPlant":

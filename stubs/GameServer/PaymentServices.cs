@@ -77,6 +77,7 @@ namespace GameServer
                 var park = (JObject)s.Park["park"];
                 PayFor(s, "expandPark", (int)park["expansions"] + 1);
                 park["expansions"] = (int)park["expansions"] + 1;
+                s.Count("zoo_extensions", 1);
                 park["cell_width"] = (int)park["cell_width"] + 8;
                 park["cell_height"] = (int)park["cell_height"] + 8;
                 return new JObject { ["park"] = park };
@@ -146,10 +147,16 @@ namespace GameServer
             On(d, "upgradeEnclosureObject", a =>
             {
                 var obj = ParkServices.ParkObject(s, "enclosure_object", (int)a[0]);
-                PayFor(s, "upgradeEnclosureObject", (int)obj["stage"]);
+                // Priced as the client shows it: the buy option of the next stage
+                // (upgrade_enclosure_object_fee2 .. 5); the answer carries the enclosure's animals.
+                var option = ((JObject)s.Data["buyOptions"]).Values().SelectMany(each => each)
+                    .FirstOrDefault(each => (string)each["identifier"] == "upgrade_enclosure_object_fee" + ((int)obj["stage"] + 1));
+                if (option == null) throw new ServerError(Dispatcher.Refused, "enclosure object " + a[0] + " has no next stage");
+                s.Pay((int)option["price"], option["currency"]);
                 obj["stage"] = (int)obj["stage"] + 1;
                 obj["current_bonus"] = (int)obj["current_bonus"] + 1;
-                return new JObject { ["Data"] = obj, ["Objects"] = new JObject { ["enclosure_objects"] = new JArray(obj) } };
+                var animals = s.Park["animal"].Where(each => (int?)each["enclosure_instance_id"] == (int?)obj["enclosure_instance_id"]);
+                return new JObject { ["Data"] = obj, ["Objects"] = new JObject { ["animals"] = new JArray(animals) } };
             });
             On(d, "startCleanDebris", a =>
             {

@@ -168,10 +168,11 @@ namespace GameServer
             });
 
             // Highscores: the player among the friends, ranked by the score the entry names.
-            d.On("Highscore", "getHighscore", a => Highscore(s, "level"));
-            d.On("Highscore", "getBreedingHighscore", a => Highscore(s, "breeding"));
-            d.On("Highscore", "getProductCategoryHighscore", a => Highscore(s, "products"));
-            d.On("Highscore", "getAchievementHighscore", a => Highscore(s, "achievements"));
+            // Top only (the last argument, where the client sends it) answers the top list alone.
+            d.On("Highscore", "getHighscore", a => Highscore(s, "level", (bool)a[0]));
+            d.On("Highscore", "getBreedingHighscore", a => Highscore(s, "breeding", (bool)a[1]));
+            d.On("Highscore", "getProductCategoryHighscore", a => Highscore(s, "products", false));
+            d.On("Highscore", "getAchievementHighscore", a => Highscore(s, "achievements", (bool)a[0]));
 
             // Tables
             d.On("util", "getGameConstantsTable", a => s.Data["constants"]);
@@ -216,14 +217,14 @@ namespace GameServer
             return added;
         }
 
-        private static JObject Highscore(State s, string score)
+        private static JObject Highscore(State s, string score, bool topOnly)
         {
             var entries = s.List("friends").Select(each => new { id = (int)each["id"], name = (string)each["username"], value = (int)(each["scores"]?[score] ?? 0), level = (int)(each["level"] ?? 1) })
                 .Concat(new[] { new { id = s.UserId, name = (string)s.User["Username"], value = score == "level" ? (int)(long)s.User["xp"] : (int)(s.Data["statistics"][score] ?? 0), level = (int)s.User["level"] } })
                 .OrderByDescending(each => each.value)
                 .Select((each, i) => new JObject { ["user_id"] = each.id, ["rank"] = i + 1, ["previous_rank"] = i + 1, ["username"] = each.name, ["highscore_value"] = each.value, ["Level"] = each.level, ["Level10"] = 0 });
             var list = new JArray(entries);
-            return new JObject { ["entries"] = list, ["friendEntries"] = list };
+            return new JObject { ["entries"] = list, ["friendEntries"] = topOnly ? null : list.DeepClone() };
         }
     }
 }

@@ -13,15 +13,15 @@ using Xunit;
 
 namespace GalsaNia.Tests.Game.Jobs {
   public class AnimalJobTests {
-    private static IEnumerable<T> All<T>(GameRun game, GalsaNia.Core.Game.Entities.GameEntityType type) {
+    internal static IEnumerable<T> All<T>(GameRun game, GalsaNia.Core.Game.Entities.GameEntityType type) {
       return game.Service<IInstanceManager>().Own.EntityManager.GetEntitiesOfType(type).Select(each => each.GetModule<T>());
     }
 
-    private static EnclosureObjectDataProvider Object(GameRun game, EnclosureObjectType type) {
+    internal static EnclosureObjectDataProvider Object(GameRun game, EnclosureObjectType type) {
       return All<EnclosureObjectDataProvider>(game, GameEntityTypeZoo.ENCLOSURE_OBJECTS).Single(each => each.EnclosureObjectType == type);
     }
 
-    private static AnimalDataProvider Animal(GameRun game, AnimalGender gender) {
+    internal static AnimalDataProvider Animal(GameRun game, AnimalGender gender) {
       return All<AnimalDataProvider>(game, GameEntityTypeZoo.ANIMALS).Single(each => each.Gender == gender);
     }
 

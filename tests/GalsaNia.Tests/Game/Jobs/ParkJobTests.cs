@@ -45,7 +45,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     /// <summary>
     /// The park as the server now holds it, read through the game's own park service.
     /// </summary>
-    private static GetCompleteParkOfUserResponse ServerPark(GameRun game) {
+    internal static GetCompleteParkOfUserResponse ServerPark(GameRun game) {
       GetCompleteParkOfUserResponse park = null;
       var userId = game.Service<IInstanceManager>().Own.ParkManager.ParkData.user_id;
       game.Service<ParkService>().getCompleteParkOfUser.Call(answer => park = answer, null, userId);
