@@ -12,7 +12,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     /// <summary>
     /// What the hire popup's apprentice button does (EmployeeWindow.OnHireEmployeeNormal).
     /// </summary>
-    private static void HireApprentice(GameRun game) {
+    internal static void HireApprentice(GameRun game) {
       var template = game.Service<IEmployeeManager>().GetTemplates().First(t => t.Quality == EmployeeQuality.QUALITY_NORMAL);
       game.Service<IPaymentManager>().ExecuteRequest(new BuyEmployeeRequest(template, game.Service<EmployeePaymentService>()));
     }

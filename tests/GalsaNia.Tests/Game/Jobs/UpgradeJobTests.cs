@@ -24,7 +24,7 @@ namespace GalsaNia.Tests.Game.Jobs {
       return game;
     }
 
-    static BuildingDataProvider Bakery(GameRun game) {
+    internal static BuildingDataProvider Bakery(GameRun game) {
       return game.Service<IInstanceManager>().Own.EntityManager.GetEntitiesOfType(GameEntityTypeZoo.BUILDINGS)
         .Select(each => each.GetModule<BuildingDataProvider>()).Single(each => each.Id == 11);
     }
@@ -33,7 +33,7 @@ namespace GalsaNia.Tests.Game.Jobs {
       return Bakery(game).Owner.GetModule<ProductionEntityModule>().ProductionSlots.Count(each => !each.Locked);
     }
 
-    static VOUpgrade ServerUpgrade(GameRun game) {
+    internal static VOUpgrade ServerUpgrade(GameRun game) {
       GetCompleteParkOfUserResponse park = null;
       var userId = game.Service<IInstanceManager>().Own.ParkManager.ParkData.user_id;
       game.Service<ParkService>().getCompleteParkOfUser.Call(answer => park = answer, null, userId);
@@ -44,7 +44,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     /// <summary>
     /// The upgrade's slot produces: the server starts a production in it.
     /// </summary>
-    static void OpensOnTheServer(GameRun game) {
+    internal static void OpensOnTheServer(GameRun game) {
       var production = game.Service<IProductionManager>();
       var slot = Bakery(game).Owner.GetModule<ProductionEntityModule>().ProductionSlots.Single(each => each.Type == ProductionSlotType.Upgrade);
       var started = false;
