@@ -132,7 +132,8 @@ namespace GameServer
             d.On("Upgrades", "assumeUpgradeFinished", a =>
             {
                 var upgrade = Upgrade(s, (int)a[0]);
-                bool finished = (bool)upgrade["Finished"] || (int)upgrade["Completion_Delta_Time_at"] <= State.Now();
+                // Done as the client counts it: with less than a second left (DeltaTime truncates).
+                bool finished = (bool)upgrade["Finished"] || (int)upgrade["Completion_Delta_Time_at"] <= State.Now() + 1;
                 var answer = new JObject { ["upgrade_id"] = a[0], ["finished"] = finished, ["success"] = true, ["completion_delta_time"] = Math.Max(0, (int)upgrade["Completion_Delta_Time_at"] - State.Now()) };
                 if (finished && !(bool)upgrade["Finished"])
                 {

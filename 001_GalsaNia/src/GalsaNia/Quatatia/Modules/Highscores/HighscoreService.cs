@@ -58,8 +58,7 @@ namespace GalsaNia.Quatatia.Modules.Highscores
         public void GetAchievementHighscore(bool topOnly)
         {
             WebMessage message = RemoteServices.CreateMessage();
-            // topOnly is not passed to this call.
-            getAchievementHighscore.PrepareMessage(message);
+            getAchievementHighscore.PrepareMessage(message, topOnly);
             RemoteServices.QueueMessage(getAchievementHighscore, message);
         }
     }

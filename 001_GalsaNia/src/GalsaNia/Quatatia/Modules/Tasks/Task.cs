@@ -39,10 +39,10 @@ namespace GalsaNia.Quatatia.Modules.Tasks
         public float Target { get { return _target; } }
 
         /// <summary>
-        /// Divides absolute progress, not progress minus start count, by the target; a zero target
-        /// gives infinity or NaN.
+        /// Progress less the start count, as ProgressText shows it, divided by the target; a zero
+        /// target gives infinity or NaN.
         /// </summary>
-        public float ProgressPercent { get { return CurrentProgress / Target; } }
+        public float ProgressPercent { get { return (CurrentProgress - _startCount) / Target; } }
 
         public DoTaskAction Action { get; set; }
 
