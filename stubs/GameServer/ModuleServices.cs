@@ -168,9 +168,13 @@ namespace GameServer
             // The wonder is refilled with premium; the wishing well takes a donation for xp.
             PaymentServices.On(d, "refillWonder", a =>
             {
-                var wonder = s.Find(s.List("wonders"), (int)a[0], "id", "wonder");
-                PaymentServices.PayFor(s, "refillWonder");
-                wonder["filled"] = true;
+                // The wonder's decoration is charged for its prototype's charge price (as its fill
+                // pin shows it) and charges for its charge_duration in minutes.
+                var wonder = ParkServices.ParkObject(s, "decoration", (int)a[0]);
+                var template = ParkServices.Template(s, new[] { "decorations" }, (int)wonder["decoration_id"]);
+                if (!(bool)template["chargeable"] || wonder["charge_completion_delta_at"] != null) throw new ServerError(Dispatcher.Refused, "wonder " + a[0] + " is charged");
+                s.Pay((int)template["charge_price"], template["charge_currency"]);
+                wonder["charge_completion_delta_at"] = State.Now() + (int)template["charge_duration"] * 60;
                 return wonder;
             });
             PaymentServices.On(d, "useWishingWell", a =>

@@ -57,7 +57,7 @@ namespace GameServer
                 var template = Template(s, Kinds["Landmark"], (int)landmark["landmark_id"]);
                 var change = s.Pay((int)template["charge_price"], template["charge_currency"]);
                 landmark["charges_left"] = template["charges"];
-                return new JObject { ["success"] = true, ["landmark"] = landmark, ["balance"] = change };
+                return new JObject { ["success"] = true, ["data"] = landmark, ["balance"] = change };
             });
             d.On("park", "executeBatch", a =>
             {
@@ -197,7 +197,7 @@ namespace GameServer
                     var template = Template(s, kind, (int)obj[kind.TemplateKey]);
                     obj.Remove();
                     result["data"] = obj;
-                    result["balance"] = s.Grant((int)(template["sell_price"] ?? 0), 0);
+                    result["balance"] = s.Grant(action == "sellAnimal" ? AnimalSellPrice(s, obj, template) : PlantSellPrice(s, template), 0);
                     break;
                 }
                 case "createPlants":
@@ -240,15 +240,7 @@ namespace GameServer
                     int product = (int)template["product_id"], amount = (int)template["product_quantity"];
                     Space(s, amount);
                     s.AddProduct(product, amount);
-                    plant["productions_left"] = (int)plant["productions_left"] - 1;
-                    if ((int)plant["productions_left"] <= 0)
-                    {
-                        plant.Remove();
-                    }
-                    else
-                    {
-                        plant["completion_delta_time_at"] = State.Now() + (int)template["product_duration"];
-                    }
+                    Harvested(plant, template);
                     // No plant data in the answer: the client counts the harvest down itself (PlantDataProvider.ActionDone).
                     result["dropped_resources"] = new JArray(Drop(product, amount, plant));
                     result["granted_xp"] = s.GrantXp((int)template["harvest_xp"]);
@@ -430,18 +422,92 @@ namespace GameServer
                     break;
                 }
                 case "handleDecorations":
+                {
+                    // Watered plant decorations: full again, for their need_xp as the client grants it.
+                    int xp = 0;
+                    foreach (var instance in (JArray)entry["instances"])
+                    {
+                        var decoration = ParkObject(s, "decoration", (int)instance["id"]);
+                        decoration["current_water"] = 100.0;
+                        xp += (int)Template(s, "Decoration", (int)decoration["decoration_id"])["need_xp"];
+                    }
+                    result["granted_xp"] = s.GrantXp(xp);
+                    result["Instances"] = entry["instances"];
+                    break;
+                }
                 case "handleWonderProducts":
+                {
+                    // A charged wonder gives one of its products (weighted by its "probability") and its charge_xp.
+                    var wonder = ParkObject(s, "decoration", (int)entry["id"]);
+                    var template = Template(s, "Decoration", (int)wonder["decoration_id"]);
+                    if (wonder["charge_completion_delta_at"] == null) throw new ServerError(Dispatcher.Refused, "wonder " + wonder["id"] + " is not charged");
+                    Ready(wonder, "charge_completion_delta_at", "wonder");
+                    var weights = ((JObject)template["probability"]).Properties().ToList();
+                    double roll = new Random().NextDouble() * weights.Sum(each => (double)each.Value);
+                    var product = weights.First(each => (roll -= (double)each.Value) < 0 || each == weights.Last());
+                    Space(s, 1);
+                    s.AddProduct(int.Parse(product.Name), 1);
+                    wonder.Remove("charge_completion_delta_at");
+                    var data = (JObject)wonder.DeepClone();
+                    data["charge_completion_delta"] = null;
+                    result["data"] = data;
+                    result["dropped_resources"] = new JArray(Drop(int.Parse(product.Name), 1, wonder));
+                    result["granted_xp"] = s.GrantXp((int)(template["charge_xp"] ?? 0));
+                    break;
+                }
                 case "removeNpc":
                 {
-                    if (action == "removeNpc")
-                    {
-                        ParkObject(s, "npcs", (int)entry["id"]).Remove();
-                    }
+                    ParkObject(s, "npcs", (int)entry["id"]).Remove();
                     break;
                 }
                 default:
                     throw new ServerError(Dispatcher.UnknownCall, "unknown action " + action);
             }
+        }
+
+        /// <summary>
+        /// A harvest as the client's PlantDataProvider counts it: a tree regrows for its
+        /// grow_duration in minutes and, spent, stays to be sold; a crop stays ripe and, spent,
+        /// goes. Returns whether the plant went.
+        /// </summary>
+        public static bool Harvested(JObject plant, JObject template)
+        {
+            plant["productions_left"] = (int)plant["productions_left"] - 1;
+            bool tree = (string)template["plant_type"] == "tree", spent = (int)plant["productions_left"] <= 0;
+            if (spent && !tree) plant.Remove();
+            else if (spent) plant.Remove("completion_delta_time_at");
+            else if (tree) plant["completion_delta_time_at"] = State.Now() + (int)template["grow_duration"] * 60;
+            return spent && !tree;
+        }
+
+        /// <summary>
+        /// A plant's price as its sell popup shows it (PlantDataProvider.GetDirectSellPrice): its
+        /// card's price in coins (a premium price times benefit_factor) times plant_sell_factor.
+        /// </summary>
+        private static int PlantSellPrice(State s, JObject template)
+        {
+            var card = s.Card((int)template["card_id"]);
+            double benefit = State.IsPremium(card["currency"]) ? (int)((int)card["price"] * PaymentServices.Constant(s, "benefit_factor")) : (int)card["price"];
+            return (int)(benefit * PaymentServices.Constant(s, "plant_sell_factor"));
+        }
+
+        /// <summary>
+        /// An animal's price as its sell popup shows it (AnimalDataProvider.GetDirectSellPrice):
+        /// its sell_price, raised by the factor of its happiness level and of its level.
+        /// </summary>
+        private static int AnimalSellPrice(State s, JObject animal, JObject template)
+        {
+            int price = (int)template["sell_price"], happiness = 5;
+            for (int level = 1; level <= 5; level++)
+            {
+                if ((double)animal["current_happiness"] < PaymentServices.Constant(s, "animal_happiness_maximum_level_" + level))
+                {
+                    happiness = level;
+                    break;
+                }
+            }
+            double factor = PaymentServices.Constant(s, "animal_sell_price_happiness_factor_" + happiness) + ((int)animal["current_level"] - 1) * PaymentServices.Constant(s, "animal_sell_price_factor_for_level");
+            return price + (int)(price * factor);
         }
 
         private static bool Verb(string action, string verb, out string kind)
@@ -500,6 +566,7 @@ namespace GameServer
                     obj["fillage"] = 0;
                     obj["completed"] = (int)template["build_duration"] <= 0;
                     obj["completion_time_delta_at"] = now + (int)template["build_duration"];
+                    obj["acceleration_time_delta_at"] = now;
                     obj["acceleration_bonus"] = 60;
                     obj["acceleration_interval"] = 60;
                     obj["last_collect"] = now;

@@ -44,6 +44,23 @@ namespace GameServer
             s.Pay(times * (int)price["Price"], price["Currency"]);
         }
 
+        /// <summary>
+        /// The price of finishing at once as the client shows it: the buy option
+        /// finish_&lt;what&gt;_fee plus finish_&lt;what&gt;_hour_cap_increase for each started block of
+        /// finish_&lt;what&gt;_hour_cap hours left (the hours left rounded up).
+        /// </summary>
+        private static void PayToFinish(State s, string what, JToken at)
+        {
+            var fee = s.Data["buyOptions"]["fees"].First(each => (string)each["identifier"] == "finish_" + what + "_fee");
+            double hours = at == null || at.Type == JTokenType.Null ? 0 : Math.Ceiling(Math.Max(0, (int)at - State.Now()) / 3600.0);
+            s.Pay((int)((int)fee["price"] + Math.Ceiling(hours / Constant(s, "finish_" + what + "_hour_cap")) * Constant(s, "finish_" + what + "_hour_cap_increase")), fee["currency"]);
+        }
+
+        public static double Constant(State s, string name)
+        {
+            return double.Parse((string)s.Data["constants"][name][0], System.Globalization.CultureInfo.InvariantCulture);
+        }
+
         public static void Register(Dispatcher d)
         {
             var s = d.State;
@@ -85,14 +102,14 @@ namespace GameServer
             {
                 var building = ParkServices.ParkObject(s, "building", (int)a[0]);
                 if ((bool)building["completed"]) throw new ServerError(Dispatcher.Refused, "building " + a[0] + " is finished");
-                PayFor(s, "finish");
+                PayToFinish(s, "building", building["completion_time_delta_at"]);
                 building["completion_time_delta_at"] = State.Now();
                 return building;
             });
             On(d, "finishAnimal", a =>
             {
                 var animal = ParkServices.ParkObject(s, "animal", (int)a[0]);
-                PayFor(s, "finish");
+                PayToFinish(s, "animal", animal["adult_date_delta_at"]);
                 animal["adult_date_delta_at"] = State.Now();
                 animal["product_completion_delta_at"] = State.Now();
                 return animal;
@@ -114,10 +131,7 @@ namespace GameServer
                     ParkServices.Space(s, amount);
                     s.AddProduct((int)template["product_id"], amount);
                     dropped.Add(new JObject { ["id"] = template["product_id"], ["amount"] = amount, ["cell_x"] = plant["cell_x"], ["cell_y"] = plant["cell_y"] });
-                    plant["productions_left"] = (int)plant["productions_left"] - 1;
-                    bool remove = (int)plant["productions_left"] <= 0;
-                    if (remove) plant.Remove();
-                    else plant["completion_delta_time_at"] = State.Now() + (int)template["product_duration"];
+                    bool remove = ParkServices.Harvested(plant, template);
                     plants.Add(new JObject { ["Id"] = id, ["Data"] = plant, ["Remove"] = remove });
                     xp += (int)template["harvest_xp"];
                 }
@@ -199,7 +213,7 @@ namespace GameServer
         private static JObject FinishPlant(State s, int id)
         {
             var plant = ParkServices.ParkObject(s, "plant", id);
-            PayFor(s, "finish");
+            PayToFinish(s, "plant", plant["completion_delta_time_at"]);
             plant["completion_delta_time_at"] = State.Now();
             return plant;
         }
