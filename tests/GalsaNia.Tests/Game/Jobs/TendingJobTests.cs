@@ -198,5 +198,21 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.Null(ServerPark(game).decoration.Single(d => d.id == wonder.Id).charge_completion_delta);
       }
     }
+
+    [Fact]
+    public void ADryPlantDecorationIsWateredAtItsPinForItsXp() {
+      var sunflowers = "\"decoration\": [{\"id\": 91, \"decoration_id\": 5, \"cell_x\": 64, \"cell_y\": 56, \"flipped\": false, \"current_water\": 0, \"current_food\": 0},";
+      using (var game = Started(data => new System.Text.RegularExpressions.Regex("\"decoration\": \\[").Replace(data, sunflowers, 1))) {
+        var level = game.Service<IUserLevelProvider>();
+        var decoration = Entity<DecorationDataProvider>(game, 91).GetModule<DecorationDataProvider>();
+        var xp = level.Level.Xp;
+
+        ClickPin(game, decoration.Owner, "water_plants");
+
+        Assert.Equal(100, decoration.Data.current_water);
+        Assert.True(game.RunUntil(() => ServerPark(game).decoration.Single(d => d.id == 91).current_water == 100));
+        Assert.Equal(xp + 2, level.Level.Xp);
+      }
+    }
   }
 }
