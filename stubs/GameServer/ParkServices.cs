@@ -586,7 +586,8 @@ namespace GameServer
                     break;
                 case "plant":
                     obj["productions_left"] = template["max_productions"];
-                    obj["completion_delta_time_at"] = now + (int)template["grow_duration"];
+                    // grow_duration in minutes, as the client's PlantGrowthModule and card details read it.
+                    obj["completion_delta_time_at"] = now + (int)template["grow_duration"] * 60;
                     obj["water_interval"] = template["water_interval"];
                     obj["water_speedup"] = template["water_speedup"];
                     break;

@@ -113,6 +113,8 @@ namespace GalsaNia.Tests.Game.Jobs {
         var mode = Place(game, game.Service<ICardManager>().GetCard(171), Cell.GetCell(56, 64));
         Assert.True(game.RunUntil(() => !mode.WaitingForServerConfirmation));
         var tree = mode.Entity.GetModule<PlantDataProvider>();
+        // It grows for its grow_duration of an hour.
+        Assert.InRange(tree.Data.completion_delta_time.GetRemainingSeconds(), 3590, 3600);
         var coins = Balance(game, Currency.Default);
 
         ClickAndConfirm(game, tree, "icon_sell_n");
