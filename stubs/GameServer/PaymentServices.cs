@@ -51,9 +51,18 @@ namespace GameServer
         /// </summary>
         private static void PayToFinish(State s, string what, JToken at)
         {
-            var fee = s.Data["buyOptions"]["fees"].First(each => (string)each["identifier"] == "finish_" + what + "_fee");
+            s.Pay(FinishPrice(s, what, at), Fee(s, what)["currency"]);
+        }
+
+        private static int FinishPrice(State s, string what, JToken at)
+        {
             double hours = at == null || at.Type == JTokenType.Null ? 0 : Math.Ceiling(Math.Max(0, (int)at - State.Now()) / 3600.0);
-            s.Pay((int)((int)fee["price"] + Math.Ceiling(hours / Constant(s, "finish_" + what + "_hour_cap")) * Constant(s, "finish_" + what + "_hour_cap_increase")), fee["currency"]);
+            return (int)((int)Fee(s, what)["price"] + Math.Ceiling(hours / Constant(s, "finish_" + what + "_hour_cap")) * Constant(s, "finish_" + what + "_hour_cap_increase"));
+        }
+
+        private static JToken Fee(State s, string what)
+        {
+            return s.Data["buyOptions"]["fees"].First(each => (string)each["identifier"] == "finish_" + what + "_fee");
         }
 
         public static double Constant(State s, string name)
@@ -115,7 +124,16 @@ namespace GameServer
                 return animal;
             });
             On(d, "finishPlant", a => FinishPlant(s, (int)a[0]));
-            On(d, "finishAllPlants", a => new JArray(((JArray)a[0]).Select(id => FinishPlant(s, (int)id))));
+            On(d, "finishAllPlants", a =>
+            {
+                // Priced as the client's FinishAllPlantsRequest: the plants' finish prices, for
+                // more than one times finish_all_plants_cost_factor, in premium.
+                var plants = ((JArray)a[0]).Select(id => ParkServices.ParkObject(s, "plant", (int)id)).ToList();
+                double price = plants.Sum(each => FinishPrice(s, "plant", each["completion_delta_time_at"]));
+                s.Pay((int)Math.Ceiling(plants.Count > 1 ? price * Constant(s, "finish_all_plants_cost_factor") : price), "premium");
+                plants.ForEach(each => each["completion_delta_time_at"] = State.Now());
+                return new JArray(plants);
+            });
             On(d, "harvestAllPlants", a =>
             {
                 var dropped = new JArray();

@@ -60,6 +60,19 @@ namespace GalsaNia.Tests.Game.Jobs {
     }
 
     [Fact]
+    public void AGrowingFieldIsFertilizedForTheSumOfItsPlantsPrices() {
+      using (var game = Started(data => data.Replace(GrowingPlant, "\"completion_delta_time_at\": {now+1800}").Replace("\"completion_delta_time_at\": 1700000000", "\"completion_delta_time_at\": {now+1800}"))) {
+        var plant = Entity<PlantDataProvider>(game, 62).GetModule<PlantDataProvider>();
+
+        ClickAndConfirm(game, plant, "icon_fertilize_all");
+
+        Assert.True(game.RunUntil(() => plant.Data.completion_delta_time.Expired));
+        Assert.Equal(100 - 2 * 5, Balance(game, Currency.Premium));
+        Assert.All(ServerPark(game).plant, each => Assert.True(each.completion_delta_time.GetRemainingSeconds() <= 0));
+      }
+    }
+
+    [Fact]
     public void WithTooLittlePremiumNoPlantIsFertilized() {
       using (var game = Started(data => data.Replace(GrowingPlant, "\"completion_delta_time_at\": {now+1800}").Replace("\"balance_premium\": 100", "\"balance_premium\": 4"))) {
         var plant = Entity<PlantDataProvider>(game, 62).GetModule<PlantDataProvider>();
