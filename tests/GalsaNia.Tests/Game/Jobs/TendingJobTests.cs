@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using GalsaNia.Core.Game;
-using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Input.ContextMenu;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Items.Products;
@@ -11,7 +10,6 @@ using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Plants;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Payment.Messages;
-using GalsaNia.Quatatia.Payment.Scripts;
 using GalsaNia.Quatatia.User;
 using Xunit;
 using static GalsaNia.Tests.Game.Jobs.ParkJobTests;
@@ -135,6 +133,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         // The apple tree's card costs 10 coins; plant_sell_factor 1.
         Assert.Equal(10, tree.GetDirectSellPrice().Price);
         Assert.True(game.RunUntil(() => Balance(game, Currency.Default) == coins + 10));
+        Assert.DoesNotContain(mode.Entity, Park(game).GetEntities());
         Assert.DoesNotContain(ServerPark(game).plant, p => p.id == tree.Id);
       }
     }
@@ -142,13 +141,15 @@ namespace GalsaNia.Tests.Game.Jobs {
     [Fact]
     public void AnAnimalIsSoldForThePriceItsPopupShows() {
       using (var game = Started()) {
-        var bruno = Entity<AnimalDataProvider>(game, 32).GetModule<AnimalDataProvider>();
+        var entity = Entity<AnimalDataProvider>(game, 32);
+        var bruno = entity.GetModule<AnimalDataProvider>();
 
         ClickAndConfirm(game, bruno, "icon_sell_n");
 
         // 150, raised by the happiness factor 1 and the level factor 1 of its level 2.
         Assert.Equal(450, bruno.GetDirectSellPrice().Price);
         Assert.True(game.RunUntil(() => Balance(game, Currency.Default) == 5000 + 450));
+        Assert.DoesNotContain(entity, Park(game).GetEntities());
         Assert.DoesNotContain(ServerPark(game).animal, a => a.id == 32);
       }
     }
