@@ -44,6 +44,32 @@ namespace GameServer
             s.Pay(times * (int)price["Price"], price["Currency"]);
         }
 
+        /// <summary>
+        /// The price of finishing at once as the client shows it: the buy option
+        /// finish_&lt;what&gt;_fee plus finish_&lt;what&gt;_hour_cap_increase for each started block of
+        /// finish_&lt;what&gt;_hour_cap hours left (the hours left rounded up).
+        /// </summary>
+        private static void PayToFinish(State s, string what, JToken at)
+        {
+            s.Pay(FinishPrice(s, what, at), Fee(s, what)["currency"]);
+        }
+
+        private static int FinishPrice(State s, string what, JToken at)
+        {
+            double hours = at == null || at.Type == JTokenType.Null ? 0 : Math.Ceiling(Math.Max(0, (int)at - State.Now()) / 3600.0);
+            return (int)((int)Fee(s, what)["price"] + Math.Ceiling(hours / Constant(s, "finish_" + what + "_hour_cap")) * Constant(s, "finish_" + what + "_hour_cap_increase"));
+        }
+
+        private static JToken Fee(State s, string what)
+        {
+            return s.Data["buyOptions"]["fees"].First(each => (string)each["identifier"] == "finish_" + what + "_fee");
+        }
+
+        public static double Constant(State s, string name)
+        {
+            return double.Parse((string)s.Data["constants"][name][0], System.Globalization.CultureInfo.InvariantCulture);
+        }
+
         public static void Register(Dispatcher d)
         {
             var s = d.State;
@@ -86,20 +112,29 @@ namespace GameServer
             {
                 var building = ParkServices.ParkObject(s, "building", (int)a[0]);
                 if ((bool)building["completed"]) throw new ServerError(Dispatcher.Refused, "building " + a[0] + " is finished");
-                PayFor(s, "finish");
+                PayToFinish(s, "building", building["completion_time_delta_at"]);
                 building["completion_time_delta_at"] = State.Now();
                 return building;
             });
             On(d, "finishAnimal", a =>
             {
                 var animal = ParkServices.ParkObject(s, "animal", (int)a[0]);
-                PayFor(s, "finish");
+                PayToFinish(s, "animal", animal["adult_date_delta_at"]);
                 animal["adult_date_delta_at"] = State.Now();
                 animal["product_completion_delta_at"] = State.Now();
                 return animal;
             });
             On(d, "finishPlant", a => FinishPlant(s, (int)a[0]));
-            On(d, "finishAllPlants", a => new JArray(((JArray)a[0]).Select(id => FinishPlant(s, (int)id))));
+            On(d, "finishAllPlants", a =>
+            {
+                // Priced as the client's FinishAllPlantsRequest: the plants' finish prices, for
+                // more than one times finish_all_plants_cost_factor, in premium.
+                var plants = ((JArray)a[0]).Select(id => ParkServices.ParkObject(s, "plant", (int)id)).ToList();
+                double price = plants.Sum(each => FinishPrice(s, "plant", each["completion_delta_time_at"]));
+                s.Pay((int)Math.Ceiling(plants.Count > 1 ? price * Constant(s, "finish_all_plants_cost_factor") : price), "premium");
+                plants.ForEach(each => each["completion_delta_time_at"] = State.Now());
+                return new JArray(plants);
+            });
             On(d, "harvestAllPlants", a =>
             {
                 var dropped = new JArray();
@@ -115,10 +150,7 @@ namespace GameServer
                     ParkServices.Space(s, amount);
                     s.AddProduct((int)template["product_id"], amount);
                     dropped.Add(new JObject { ["id"] = template["product_id"], ["amount"] = amount, ["cell_x"] = plant["cell_x"], ["cell_y"] = plant["cell_y"] });
-                    plant["productions_left"] = (int)plant["productions_left"] - 1;
-                    bool remove = (int)plant["productions_left"] <= 0;
-                    if (remove) plant.Remove();
-                    else plant["completion_delta_time_at"] = State.Now() + (int)template["product_duration"];
+                    bool remove = ParkServices.Harvested(plant, template);
                     plants.Add(new JObject { ["Id"] = id, ["Data"] = plant, ["Remove"] = remove });
                     xp += (int)template["harvest_xp"];
                 }
@@ -206,7 +238,7 @@ namespace GameServer
         private static JObject FinishPlant(State s, int id)
         {
             var plant = ParkServices.ParkObject(s, "plant", id);
-            PayFor(s, "finish");
+            PayToFinish(s, "plant", plant["completion_delta_time_at"]);
             plant["completion_delta_time_at"] = State.Now();
             return plant;
         }
