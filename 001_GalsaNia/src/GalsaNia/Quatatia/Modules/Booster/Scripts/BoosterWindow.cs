@@ -153,10 +153,9 @@ namespace GalsaNia.Quatatia.Modules.Booster.Scripts
 
         private void BoosterClicked(BoosterQuality quality)
         {
-            // Owning a quality at all means opening it; otherwise a purchase starts. An entry
-            // whose count has dropped to 0 remains in the dictionary, so it still opens rather
-            // than buys.
-            if (this._qualityAvailable.ContainsKey(quality))
+            // A pack of the quality still left is opened; otherwise a purchase starts. An entry
+            // whose count has dropped to 0 remains in the dictionary, so the count is checked.
+            if (this._qualityAvailable.ContainsKey(quality) && this._qualityAvailable[quality] > 0)
             {
                 this._manager.OpenBooster((int)quality);
                 this._qualityAvailable[quality]--;
