@@ -60,12 +60,11 @@ public class StarterPackageNotification : AbstractNotification<StarterPackageNot
     }
 
     /// <summary>
-    /// Marks the pack as bought and refreshes the starter-pack button before the store purchase
-    /// starts, so the flag is set even if the purchase later fails or is cancelled.
+    /// Refreshes the starter-pack button and starts the store purchase; the pack is marked as
+    /// bought only when a purchase succeeds (StarterPackagePurchasedNotification).
     /// </summary>
     public void OnPurchase()
     {
-        PlayerPrefs.SetInt("StarterPackagePurchased", 1);
         ServiceLocator.Instance.GetService<GalsaNia.Core.Messages.IMessageBus>().Publish(new GalsaNia.Quatatia.Modules.Cards.Messages.UpdateStarterPackageButton(this));
         PaymentController.Instance.Purchase(_product.definition.id);
 
