@@ -39,8 +39,9 @@ namespace GameServer
                 int amount = (int)a[1];
                 if (!(bool)card["in_shop"]) throw new ServerError(Dispatcher.Refused, "card " + card["id"] + " not in the shop");
                 Level(s, card);
+                // The client buys whole stacks (BuyCardRequest's amount), each at the card's price.
                 s.Pay(amount * (int)card["price"], card["currency"]);
-                return s.AddCard((int)card["id"], amount);
+                return s.AddCard((int)card["id"], amount * (int)card["stack_size"]);
             });
             PaymentServices.On(d, "unlockCard", a =>
             {

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Text.RegularExpressions;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Cards.DataTransfer;
 using GalsaNia.Quatatia.Park.Messages;
@@ -8,10 +7,9 @@ using Xunit;
 
 namespace GalsaNia.Tests.Game.Jobs {
   public class CardSaleJobTests {
-    // Wheat seed cards (107): 5 held, price 10 a stack, here of 5 cards.
+    // Wheat seed cards (107): 5 held, price 10 a stack of 5 cards.
     static GameRun Started() {
-      var game = GameRun.Started(new GameRun(data => Regex.Replace(data, "(\"id\": 107,[^}]*\"stack_size\": )99", "${1}5")));
-      return game;
+      return GameRun.Started(new GameRun());
     }
 
     static int ServerCount(GameRun game, int card) {
@@ -28,13 +26,14 @@ namespace GalsaNia.Tests.Game.Jobs {
         var balance = game.Service<IBalanceProvider>();
         var card = cards.GetCard(107);
 
-        // The popup shows SellPrice x amount / stack size: 5 x 5 / 5.
-        cards.SellCard(card, 5);
+        // The popup shows SellPrice x amount / stack size: 5 x 2 / 5.
+        Assert.Equal(2, card.Price.SellPrice * 2 / card.stack_size);
+        cards.SellCard(card, 2);
 
         Assert.True(game.RunUntil(() => balance.Balance.GetBalance(Currency.Default) != 5000));
-        Assert.Equal(5005, balance.Balance.GetBalance(Currency.Default));
-        Assert.Equal(0, cards.GetCard(107).Count);
-        Assert.Equal(0, ServerCount(game, 107));
+        Assert.Equal(5002, balance.Balance.GetBalance(Currency.Default));
+        Assert.Equal(3, cards.GetCard(107).Count);
+        Assert.Equal(3, ServerCount(game, 107));
       }
     }
 
