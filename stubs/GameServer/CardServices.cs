@@ -228,7 +228,7 @@ namespace GameServer
             if ((int)card["level"] > (int)s.User["level"] && card["man_unlocked"] == null) throw new ServerError(Dispatcher.Refused, "card " + card["id"] + " needs level " + card["level"]);
         }
 
-        private static double Constant(State s, string key)
+        internal static double Constant(State s, string key)
         {
             return double.Parse((string)s.Data["constants"][key][0], System.Globalization.CultureInfo.InvariantCulture);
         }

@@ -69,7 +69,11 @@ namespace GameServer
                 int premium = (int)a[0];
                 if (premium <= 0) throw new ServerError(Dispatcher.Refused, "nothing to exchange");
                 s.Pay(premium, "premium");
-                s.Grant(premium * (int)s.Data["exchangeRate"], 0);
+                // Paid as the bank window computes it (BankWindow.CalcBenefit): premium times
+                // premium_to_dollar_factor, with a bonus for exactly 50, 100, 500 or 1000 premium.
+                float money = premium * (float)CardServices.Constant(s, "premium_to_dollar_factor");
+                money = money + (premium == 50 ? 0.05f : premium == 100 ? 0.10f : premium == 500 ? 0.15f : premium == 1000 ? 0.25f : 0f) * money;
+                s.Grant((int)money, 0);
                 return null;
             });
             On(d, "expandPark", a =>
