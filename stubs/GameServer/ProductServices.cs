@@ -185,20 +185,24 @@ namespace GameServer
                     sold.Add(new JObject { ["sell_amount"] = target, ["granted_money"] = gain, ["product_id"] = product, ["Success"] = true });
                 }
                 s.Grant(money, 0);
-                Cooldown(slot);
+                Cooldown(s, slot);
                 return new JObject { ["Success"] = true, ["slot_id"] = slot["id"], ["Slot"] = Slot(slot), ["granted_xp"] = s.GrantXp(xp), ["granted_money"] = money, ["products_sold"] = sold };
             });
             d.On("MerchantTasks", "declineTaskInSlot", a =>
             {
                 var slot = Merchant(s, (int)a[0]);
-                Cooldown(slot);
+                Cooldown(s, slot);
                 return new JObject { ["Success"] = true, ["Slot"] = Slot(slot) };
             });
             PaymentServices.On(d, "accelerateMerchantCooldown", a =>
             {
                 var slot = Merchant(s, (int)a[0]);
                 if (slot["cooldown_expires_delta_at"] == null) throw new ServerError(Dispatcher.Refused, "merchant slot " + a[0] + " is not cooling down");
-                PaymentServices.PayFor(s, "accelerateMerchant");
+                // Priced as the client shows it (MerchantTaskManager.AccelerateMerchant): from 20
+                // premium down, by the share of the cooldown (merchant_task_cooldown minutes) spent.
+                double cooldown = CardServices.Constant(s, "merchant_task_cooldown");
+                double spent = (cooldown - ((int)slot["cooldown_expires_delta_at"] - State.Now()) / 60.0) / cooldown * 100;
+                s.Pay((int)System.Math.Ceiling((0.008 * spent * spent - 1.8 * spent + 100) / 100 * 20), "premium");
                 slot.Remove("cooldown_expires_delta_at");
                 return Slot(slot);
             });
@@ -230,12 +234,12 @@ namespace GameServer
             return answer;
         }
 
-        private static void Cooldown(JObject slot)
+        private static void Cooldown(State s, JObject slot)
         {
             slot["occupied"] = false;
             slot["tasks"] = new JArray();
             slot.Remove("expires_delta_at");
-            slot["cooldown_expires_delta_at"] = State.Now() + 600;
+            slot["cooldown_expires_delta_at"] = State.Now() + (int)(CardServices.Constant(s, "merchant_task_cooldown") * 60);
         }
     }
 }
