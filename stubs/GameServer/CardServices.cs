@@ -153,8 +153,9 @@ namespace GameServer
                     s.Pay((int)System.Math.Ceiling((int)part["normalized"] * missing / factor), "premium");
                     s.AddCard((int)a[0], missing);
                 }
-                s.AddCard((int)a[0], -(int)part["parts"]);
-                return new JObject { ["new_card"] = s.AddCard((int)part["redeem_card_id"], 1), ["part_card_id"] = a[0], ["new_count"] = part["count"] };
+                // Completes the parts only, as the client takes it (CompleteCardPartsRequest sets
+                // the part's count to new_count); the card is then redeemed from the full set.
+                return new JObject { ["part_card_id"] = a[0], ["new_count"] = part["count"] };
             });
 
             // Trade offers: own offers sit in trade slots, the others' in "offers".

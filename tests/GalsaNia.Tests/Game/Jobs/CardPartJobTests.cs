@@ -44,14 +44,16 @@ namespace GalsaNia.Tests.Game.Jobs {
     }
 
     [Fact]
-    public void CompletingMissingPartsWithPremiumGivesTheCard() {
+    public void MissingPartsAreCompletedWithPremiumAndTheCardRedeemed() {
       using (var game = ShopJobTests.Started()) {
         var cards = game.Service<ICardManager>();
         var wallet = game.Service<IBalanceProvider>();
         ShowPopupMessage confirmation = null;
         var completed = false;
+        ICard redeemed = null;
         game.Bus.Subscribe<ShowPopupMessage>(m => confirmation = m);
         game.Bus.Subscribe<PaymentSuccessMessage<CompleteCardPartsResponse>>(m => completed = true);
+        game.Bus.Subscribe<CardRedeemedMessage>(m => redeemed = m.Card);
 
         game.Service<ICardPartManager>().CompleteCard(cards.GetCard(CowPart));
         var price = ((StandardNotificationData)confirmation.Data).Price;
@@ -59,13 +61,17 @@ namespace GalsaNia.Tests.Game.Jobs {
 
         Assert.True(game.RunUntil(() => completed));
         Assert.Equal(Currency.Premium, price.Currency);
-        Assert.Equal(100 - price.Price, wallet.Balance.GetBalance(Currency.Premium));
-        Assert.Equal(0, cards.GetCard(CowPart).Count);
-        ShopJobTests.Reload(game);
-        Assert.Equal(0, cards.GetCard(CowPart).Count);
-        Assert.Equal(2, cards.GetCard(Cow).Count);
-        Assert.Equal(100 - price.Price, wallet.Balance.GetBalance(Currency.Premium));
-        Assert.Equal(5000, wallet.Balance.GetBalance(Currency.Default));
+        Assert.Equal(3, cards.GetCard(CowPart).Count);
+        Assert.Equal(1, cards.GetCard(Cow).Count);
+        game.Service<ICardPartManager>().RedeemCard(CowPart);
+        Popup.Click(confirmation);
+        Assert.True(game.RunUntil(() => redeemed != null));
+        for (int i = 0; i < 2; i++) {
+          Assert.Equal(0, cards.GetCard(CowPart).Count);
+          Assert.Equal(2, cards.GetCard(Cow).Count);
+          Assert.Equal(100 - price.Price, wallet.Balance.GetBalance(Currency.Premium));
+          ShopJobTests.Reload(game);
+        }
       }
     }
 
