@@ -50,5 +50,24 @@ namespace GalsaNia.Tests.Game.Jobs {
         }
       }
     }
+
+    [Fact]
+    public void MorePremiumThanHeldIsNotExchanged() {
+      using (var game = ShopJobTests.Started(data => data.Replace("\"balance_premium\": 100", "\"balance_premium\": 40"))) {
+        var window = Open();
+        ShowPopupMessage popup = null;
+        var failed = false;
+        game.Bus.Subscribe<ShowPopupMessage>(m => popup = m);
+        game.Bus.Subscribe<PaymentFailMessage<ExchangeMoneyResponse>>(m => failed = true);
+
+        window.Exchange(50);
+
+        Assert.True(failed);
+        Assert.Equal("purchase_error_balance_premium_title", ((StandardNotificationData)popup.Data).Title);
+        ShopJobTests.Reload(game);
+        Assert.Equal(40, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Premium));
+        Assert.Equal(5000, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
+      }
+    }
   }
 }
