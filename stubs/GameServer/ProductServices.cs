@@ -197,7 +197,7 @@ namespace GameServer
             PaymentServices.On(d, "accelerateMerchantCooldown", a =>
             {
                 var slot = Merchant(s, (int)a[0]);
-                if (slot["cooldown_expires_delta_at"] == null) throw new ServerError(Dispatcher.Refused, "merchant slot " + a[0] + " is not cooling down");
+                if (slot["cooldown_expires_delta_at"] == null || (int)slot["cooldown_expires_delta_at"] <= State.Now()) throw new ServerError(Dispatcher.Refused, "merchant slot " + a[0] + " is not cooling down");
                 // Priced as the client shows it (MerchantTaskManager.AccelerateMerchant): from 20
                 // premium down, by the share of the cooldown (merchant_task_cooldown minutes) spent.
                 double cooldown = CardServices.Constant(s, "merchant_task_cooldown");
