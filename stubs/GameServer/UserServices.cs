@@ -102,7 +102,13 @@ namespace GameServer
             Setting(d, "changeInvite", "invite_enabled", true);
             Setting(d, "changeSound", "sound_enabled", true);
             Setting(d, "changePublicNPC", "hide_special_npcs_public", true);
-            Setting(d, "changeFriendFeatureEnabled", "friend_feature_enabled", true);
+            // The friend feature needs a validated name; without one, turning it on is refused.
+            d.On("user", "changeFriendFeatureEnabled", a =>
+            {
+                bool ok = !(bool)a[0] || (bool)s.User["username_validated"];
+                if (ok) s.User["friend_feature_enabled"] = a[0];
+                return ok;
+            });
             Setting(d, "changeNoAutoAcre", "no_auto_acre", true);
             Setting(d, "changeAutoDeleteAcre", "auto_delete_acre", true);
             d.On("user", "changeEmail", a =>

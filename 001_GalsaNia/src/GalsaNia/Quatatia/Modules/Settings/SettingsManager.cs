@@ -180,14 +180,12 @@ namespace GalsaNia.Quatatia.Modules.Settings
 			if (success)
 			{
                 _bus.Publish<ShowPopupMessage>(new ShowTextMessage(this, _loca.GetString("popup_change_friend_feature_success_text"), _loca.GetString("popup_change_friend_feature_success_title"), "success"));
+				Settings.FriendFeatureEnabled = !Settings.FriendFeatureEnabled;
 			}
 			else
 			{
 				_bus.Publish<ShowPopupMessage>(new ShowErrorMessage(this, _loca.GetString("popup_change_friend_feature_fail"), _loca.GetString("popup_change_friend_feature_success_title")));
 			}
-			// This runs whether the call succeeded or failed, so the cached flag flips on every
-			// reply.
-			Settings.FriendFeatureEnabled = !Settings.FriendFeatureEnabled;
 		}
 
 		void OnDeleteConfirmed(INotification not)
