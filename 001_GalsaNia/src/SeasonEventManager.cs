@@ -221,8 +221,8 @@ public class SeasonEventManager : InitializableService
 
         ServiceLocator.Instance.GetService<ICardManager>().AddCardFromServer(response.Data.Card);
 
-        // Rewards are sorted before the event is handed on to the popup data.
-        response.Data.Event.Rewards.Sort();
+        // Rewards are sorted by their target before the event is handed on to the popup data.
+        response.Data.Event.Rewards.Sort(new SeasonEventNotificationData.RewardTargetComparer());
 
         this.GetSeasonEventOnComplete(new List<VOSeasonEvent>() { response.Data.Event });
     }
@@ -502,9 +502,9 @@ public class SeasonEventManager : InitializableService
             this.CurrentCalendar = voCallendarEvents[0];
             SeasonEventButton.Instance.SetCalendar(true);
             
-            // Preloads the day images 1.png up to Count+1, so with 24 entries it requests 1.png
-            // through 25.png. No callback is passed, so the loads only fill the cache.
-            for (int i = 0; i <= this.CurrentCalendar.Entries.Count; i++) {
+            // Preloads the day images 1.png up to Count, so with 24 entries it requests 1.png
+            // through 24.png. No callback is passed, so the loads only fill the cache.
+            for (int i = 0; i < this.CurrentCalendar.Entries.Count; i++) {
                 ServiceLocator.Instance.GetService<ImageLoader>().LoadImage(Bootstrap.CDNUrl + "images/calendar/" + this.CurrentCalendar.Skin + "/" + (i + 1) + ".png", null);
             }
 

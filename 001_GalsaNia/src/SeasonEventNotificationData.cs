@@ -105,7 +105,7 @@ public class SeasonEventNotificationData : INotificationData
     ///     This comparer compares the target values of the seasonal event rewards.
     ///     We need this to ensure that the rewards are always listed in a ascending order
     /// </summary>
-    private class RewardTargetComparer : IComparer<VOSeasonEventReward>
+    internal class RewardTargetComparer : IComparer<VOSeasonEventReward>
     {
         /// <summary>
         /// Compares the target value of the reward object with another target object.

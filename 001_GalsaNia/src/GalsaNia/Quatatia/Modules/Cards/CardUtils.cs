@@ -209,9 +209,7 @@ namespace GalsaNia.Quatatia.Modules.Cards
             else
             {
                 string noFemale = card.name + suffix;
-                // This name carries a doubled underscore before the suffix, for example
-                // "lion_f__card", so it never equals noFemale.
-                string female = card.name + "_f_" + suffix;
+                string female = card.name + "_f" + suffix;
 
                 if (repo.HasImage(noFemale))
                 {
