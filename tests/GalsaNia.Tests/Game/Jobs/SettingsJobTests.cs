@@ -1,7 +1,10 @@
+using System.Linq;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Settings;
+using GalsaNia.Quatatia.Modules.Settings.Scripts;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.User.DataTransfer;
+using UnityEngine;
 using Xunit;
 
 namespace GalsaNia.Tests.Game.Jobs {
@@ -43,6 +46,27 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.True(game.RunUntil(() => refused));
         Assert.False(settings.Settings.FriendFeatureEnabled);
         Assert.False(ServerSettings(game).FriendFeatureEnabled);
+      }
+    }
+
+    [Fact]
+    public void TheLegalLinksOpenTheirAddresses() {
+      using (var game = GameRun.Started(new GameRun())) {
+        var window = new GameObject("SettingsWindow").AddComponent<SettingsWindow>();
+        var log = new System.IO.StringWriter();
+        var console = System.Console.Out;
+        System.Console.SetOut(log);
+        try {
+          window.OnAGBClick();
+          window.OnImprintClick();
+          window.OnPrivacyClick();
+          window.OnSupport();
+        } finally {
+          System.Console.SetOut(console);
+        }
+
+        Assert.Equal(new[] { "terms", "imprint", "privacy", "support" }.Select(page => "Application.OpenURL: https://galsania.example.invalid/" + page),
+          log.ToString().Split('\n').Where(line => line.StartsWith("Application.OpenURL")).Select(line => line.Trim()));
       }
     }
   }
