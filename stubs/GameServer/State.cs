@@ -193,6 +193,23 @@ namespace GameServer
             }
             User["xp"] = newXp;
             User["level"] = level;
+            if (level > oldLevel)
+            {
+                // The level-up popup's notification (the client's type 131, a LevelUpInfo).
+                List("notifications").Add(new JObject
+                {
+                    ["Id"] = NextId(),
+                    ["Type"] = 131,
+                    ["Params"] = new JObject { ["result"] = new JObject
+                    {
+                        ["new_level"] = level,
+                        ["money_granted"] = 0,
+                        ["premium_granted"] = 0,
+                        ["Cards"] = new JArray(List("cards").Where(each => (int)each["level"] > oldLevel && (int)each["level"] <= level)),
+                        ["Rewards"] = new JArray()
+                    } }
+                });
+            }
             return new JObject
             {
                 ["xp_granted"] = xp,

@@ -63,11 +63,12 @@ namespace GameServer
             d.On("user", "getAccountSettings", a => AccountSettings(s));
             d.On("user", "getLevelInfo", a => s.LevelInfo());
             d.On("user", "getLevelChallenge", a => s.Data["levelChallenge"]);
+            // What the next level unlocks: the client keeps it while old_level is the player's level.
             d.On("user", "getLevelUnlockRewards", a => new JObject
             {
-                ["old_level"] = (int)s.User["level"] - 1,
-                ["new_level"] = s.User["level"],
-                ["Cards"] = new JArray(s.List("cards").Where(each => (int)each["level"] == (int)s.User["level"])),
+                ["old_level"] = s.User["level"],
+                ["new_level"] = (int)s.User["level"] + 1,
+                ["Cards"] = new JArray(s.List("cards").Where(each => (int)each["level"] == (int)s.User["level"] + 1)),
                 ["Rewards"] = new JArray()
             });
             d.On("user", "getBalance", a => s.Balance());

@@ -16,7 +16,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     /// <summary>
     /// The player taps the harvest pin of the ripe wheat field (61).
     /// </summary>
-    private static void HarvestTheRipeField(GameRun game) {
+    internal static void HarvestTheRipeField(GameRun game) {
       var field = game.Service<IInstanceManager>().Own.EntityManager.GetEntitiesOfType(GameEntityTypeZoo.PLANTS)
         .Single(each => each.GetModule<PlantDataProvider>().Data.id == 61);
       field.GetModule<PinModule>().PinClicked(PlantDataProvider.PinHarvest);
