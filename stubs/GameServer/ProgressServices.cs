@@ -126,15 +126,11 @@ namespace GameServer
                 if (s.Progress((string)reward["Condition"]) < 1) throw new ServerError(Dispatcher.Refused, "reward " + a[0] + " not earned");
                 reward["Retrieved"] = 1;
                 s.Grant((int)(reward["money"] ?? 0), 0);
-                return new JObject { ["Success"] = "true" };
+                return new JObject { ["Success"] = "True" };
             });
+            // A read: the rewards an action brings, as the name popup shows them.
             d.On("ActionReward", "getRewardsForAction", a =>
-            {
-                var reward = s.Data["actionRewards"][(string)a[0]];
-                if (reward == null) return new JObject { ["balance_gain"] = 0, ["balance_premium_gain"] = 0, ["rewards"] = new JArray() };
-                s.Grant((int)reward["balance_gain"], 0);
-                return reward;
-            });
+                s.Data["actionRewards"][(string)a[0]] ?? new JObject { ["balance_gain"] = 0, ["balance_premium_gain"] = 0, ["rewards"] = new JArray() });
 
             // Seasonal events: cards of an event are bought with the event's currency.
             d.On("seasonalEvents", "getSeasonalEvents", a => s.List("seasonalEvents"));

@@ -282,12 +282,12 @@ namespace GameServer
         }
 
         /// <summary>
-        /// How far a condition "statistic:target" is met, 0..1.
+        /// How far a condition "statistic:target" is met, 0..1 ("level" is the player's level).
         /// </summary>
         public float Progress(string condition)
         {
             var parts = condition.Split(':');
-            double have = (double)(Data["statistics"][parts[0]] ?? 0);
+            double have = parts[0] == "level" ? (int)User["level"] : (double)(Data["statistics"][parts[0]] ?? 0);
             return (float)Math.Min(1.0, have / double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture));
         }
 

@@ -1,7 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
+using GalsaNia.Quatatia.Modules.ActionReward;
+using GalsaNia.Quatatia.Modules.ActionReward.DataTransfer;
+using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Rewards;
+using GalsaNia.Quatatia.Park.Messages;
+using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.User.DataTransfer;
 using UnityEngine;
@@ -58,6 +63,49 @@ namespace GalsaNia.Tests.Game.Jobs {
         game.Service<UserService>().getLevelInfo.Call(answer => server = answer, null);
         Assert.True(game.RunUntil(() => server != null));
         Assert.Equal(4, server.Level);
+      }
+    }
+
+    /// <summary>
+    /// The scene's popup root, holding the treasure chest's popup as its prefab would.
+    /// </summary>
+    private static TreasureTeaserPopup TreasurePopup() {
+      var popups = new GameObject("Popups").AddComponent<PopupManager>();
+      popups.ModalOverlay = new GameObject("ModalOverlay").AddComponent<Image>();
+      var popup = new GameObject("TreasureTeaserPopup");
+      popup.transform.SetParent(popups.transform, false);
+      popup.SetActive(false);
+      return popup.AddComponent<TreasureTeaserPopup>();
+    }
+
+    [Fact]
+    public void TheTreasureChestPaysOnce() {
+      using (var game = new GameRun()) {
+        // The main menu is in the scene from the start.
+        game.Start();
+        var menu = MainMenu();
+        var parkHandled = false;
+        game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
+        Assert.True(game.RunUntil(() => parkHandled));
+        Assert.True(menu.TreasureChestButton.gameObject.activeSelf);
+        var popup = TreasurePopup();
+        var balance = game.Service<IBalanceProvider>();
+
+        menu.OnTreasureChestButtonClicked();
+        Assert.True(popup.gameObject.activeSelf);
+        popup.OnRetrieveButtonClicked();
+
+        Assert.True(game.RunUntil(() => !menu.TreasureChestButton.gameObject.activeSelf));
+        Assert.True(game.RunUntil(() => balance.Balance.GetBalance(Currency.Default) == 5500));
+        // Again, the server refuses what is picked up.
+        game.Service<ICardManager>().PickupConditionReward(2);
+        GetConditionRewardsResponse server = null;
+        game.Service<ActionRewardService>().getConditionRewards.Call(answer => server = answer, null);
+        Assert.True(game.RunUntil(() => server != null));
+        Assert.Equal(1, server.Single(reward => reward.Id == 2).Retrieved);
+        balance.RefreshBalance();
+        game.RunUntil(() => false, 0.5);
+        Assert.Equal(5500, balance.Balance.GetBalance(Currency.Default));
       }
     }
   }
