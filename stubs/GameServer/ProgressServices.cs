@@ -140,16 +140,28 @@ namespace GameServer
                 var seasonEvent = s.List("seasonalEvents").OfType<JObject>().FirstOrDefault(each => each["buyable"].Any(x => (int)x["card_id"] == (int)a[0]));
                 if (seasonEvent == null) throw new ServerError(Dispatcher.UnknownId, "no event sells card " + a[0]);
                 var buyable = seasonEvent["buyable"].First(x => (int)x["card_id"] == (int)a[0]);
+                if ((int)buyable["buyed"] + (int)a[1] > (int)buyable["max"] || (int)buyable["buyed_total"] + (int)a[1] > (int)buyable["max_total"])
+                {
+                    throw new ServerError(Dispatcher.Refused, "card " + a[0] + " bought up");
+                }
                 s.Pay((int)a[1] * (int)buyable["price"], seasonEvent["Currency"]);
+                buyable["buyed"] = (int)buyable["buyed"] + (int)a[1];
+                buyable["buyed_total"] = (int)buyable["buyed_total"] + (int)a[1];
                 seasonEvent["progress"] = (int)seasonEvent["progress"] + (int)a[1];
                 return new JObject { ["balance"] = s.Balance(), ["data"] = new JObject { ["card"] = s.AddCard((int)a[0], (int)a[1]), ["event"] = seasonEvent } };
             });
+            // The reward chosen by its target ("card:<id>") is paid from the event's progress.
             d.On("seasonalEvents", "redeemReward", a =>
             {
                 var seasonEvent = s.Find(s.List("seasonalEvents"), (int)a[0], "id", "event");
-                if ((bool)seasonEvent["Done"]) throw new ServerError(Dispatcher.Refused, "event " + a[0] + " redeemed");
-                seasonEvent["Done"] = true;
-                return new JObject { ["success"] = true, ["card"] = s.AddCard((int)seasonEvent["reward_card_id"], 1) };
+                var reward = seasonEvent["Rewards"].FirstOrDefault(each => (int)each["Target"] == (int)a[1]);
+                if (reward == null) throw new ServerError(Dispatcher.UnknownId, "event " + a[0] + " has no reward at " + a[1]);
+                if ((int)seasonEvent["progress"] < (int)a[1]) throw new ServerError(Dispatcher.TooLittle, "event " + a[0] + " progress below " + a[1]);
+                int card = int.Parse(((string)reward["Reward"]).Split(':')[1]);
+                seasonEvent["progress"] = (int)seasonEvent["progress"] - (int)a[1];
+                s.AddCard(card, 1);
+                var rewards = new JArray { new JObject { ["type"] = "card", ["value"] = card, ["amount"] = 1 } };
+                return new JObject { ["success"] = 1, ["reward"] = new JObject { ["balance_gain"] = 0, ["balance_premium_gain"] = 0, ["rewards"] = rewards } };
             });
             d.On("seasonalEvents", "getShopDayEvent", a => s.Data["shopDayEvent"]);
             d.On("seasonalEvents", "getCalendarEvents", a => s.List("calendarEvents"));

@@ -116,7 +116,7 @@ namespace GalsaNia.Quatatia.Modules.Rewards
                     var cardReward = (CardReward)reward;
                     Logger.Log("[User]Grant Card Reward: " + cardReward.Value.ToString());
                     // A CardReward adds its card's stack_size copies, a CardIdReward adds one
-                    // copy.
+                    // copy, a CardAmountReward its amount.
                     _cardManager.AddCard(cardReward.Value, cardReward.Value.stack_size);
                 }
                 else if (reward is CardIdReward)
@@ -126,6 +126,11 @@ namespace GalsaNia.Quatatia.Modules.Rewards
                     var card = _cardManager.GetCard(cardIdReward.Value);
 
                     _cardManager.AddCard(card, 1);
+                }
+                else if (reward is CardAmountReward)
+                {
+                    var cardAmountReward = (CardAmountReward)reward;
+                    _cardManager.AddCard(_cardManager.GetCard(cardAmountReward.Value), cardAmountReward.Amount);
                 }
                 else if (reward.Type == RewardType.Booster)
                 {
