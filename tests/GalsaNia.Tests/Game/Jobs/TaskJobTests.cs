@@ -39,7 +39,7 @@ namespace GalsaNia.Tests.Game.Jobs {
       }
     }
 
-    private static void CollectTheBakery(GameRun game) {
+    internal static void CollectTheBakery(GameRun game) {
       var bakery = game.Service<IInstanceManager>().Own.EntityManager.GetEntitiesOfType(GameEntityTypeZoo.BUILDINGS)
         .Single(each => each.GetModule<BuildingDataProvider>().Data.id == 11);
       bakery.GetModule<PinModule>().PinClicked(BuildingDataProvider.MONEY_PIN);
