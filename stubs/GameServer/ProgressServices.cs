@@ -157,7 +157,9 @@ namespace GameServer
                 var reward = seasonEvent["Rewards"].FirstOrDefault(each => (int)each["Target"] == (int)a[1]);
                 if (reward == null) throw new ServerError(Dispatcher.UnknownId, "event " + a[0] + " has no reward at " + a[1]);
                 if ((int)seasonEvent["progress"] < (int)a[1]) throw new ServerError(Dispatcher.TooLittle, "event " + a[0] + " progress below " + a[1]);
-                int card = int.Parse(((string)reward["Reward"]).Split(':')[1]);
+                var parts = ((string)reward["Reward"]).Split(':');
+                if (parts[0] != "card") throw new ServerError(Dispatcher.BadArguments, "the stand-in pays card rewards only");
+                int card = int.Parse(parts[1]);
                 seasonEvent["progress"] = (int)seasonEvent["progress"] - (int)a[1];
                 s.AddCard(card, 1);
                 var rewards = new JArray { new JObject { ["type"] = "card", ["value"] = card, ["amount"] = 1 } };
