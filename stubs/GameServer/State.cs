@@ -193,6 +193,23 @@ namespace GameServer
             }
             User["xp"] = newXp;
             User["level"] = level;
+            if (level > oldLevel)
+            {
+                // The level-up popup's notification (the client's type 131, a LevelUpInfo).
+                List("notifications").Add(new JObject
+                {
+                    ["Id"] = NextId(),
+                    ["Type"] = 131,
+                    ["Params"] = new JObject { ["result"] = new JObject
+                    {
+                        ["new_level"] = level,
+                        ["money_granted"] = 0,
+                        ["premium_granted"] = 0,
+                        ["Cards"] = new JArray(List("cards").Where(each => (int)each["level"] > oldLevel && (int)each["level"] <= level)),
+                        ["Rewards"] = new JArray()
+                    } }
+                });
+            }
             return new JObject
             {
                 ["xp_granted"] = xp,
@@ -265,12 +282,12 @@ namespace GameServer
         }
 
         /// <summary>
-        /// How far a condition "statistic:target" is met, 0..1.
+        /// How far a condition "statistic:target" is met, 0..1 ("level" is the player's level).
         /// </summary>
         public float Progress(string condition)
         {
             var parts = condition.Split(':');
-            double have = (double)(Data["statistics"][parts[0]] ?? 0);
+            double have = parts[0] == "level" ? (int)User["level"] : (double)(Data["statistics"][parts[0]] ?? 0);
             return (float)Math.Min(1.0, have / double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture));
         }
 

@@ -63,11 +63,12 @@ namespace GameServer
             d.On("user", "getAccountSettings", a => AccountSettings(s));
             d.On("user", "getLevelInfo", a => s.LevelInfo());
             d.On("user", "getLevelChallenge", a => s.Data["levelChallenge"]);
+            // What the next level unlocks: the client keeps it while old_level is the player's level.
             d.On("user", "getLevelUnlockRewards", a => new JObject
             {
-                ["old_level"] = (int)s.User["level"] - 1,
-                ["new_level"] = s.User["level"],
-                ["Cards"] = new JArray(s.List("cards").Where(each => (int)each["level"] == (int)s.User["level"])),
+                ["old_level"] = s.User["level"],
+                ["new_level"] = (int)s.User["level"] + 1,
+                ["Cards"] = new JArray(s.List("cards").Where(each => (int)each["level"] == (int)s.User["level"] + 1)),
                 ["Rewards"] = new JArray()
             });
             d.On("user", "getBalance", a => s.Balance());
@@ -102,7 +103,13 @@ namespace GameServer
             Setting(d, "changeInvite", "invite_enabled", true);
             Setting(d, "changeSound", "sound_enabled", true);
             Setting(d, "changePublicNPC", "hide_special_npcs_public", true);
-            Setting(d, "changeFriendFeatureEnabled", "friend_feature_enabled", true);
+            // The friend feature needs a validated name; without one, turning it on is refused.
+            d.On("user", "changeFriendFeatureEnabled", a =>
+            {
+                bool ok = !(bool)a[0] || (bool)s.User["username_validated"];
+                if (ok) s.User["friend_feature_enabled"] = a[0];
+                return ok;
+            });
             Setting(d, "changeNoAutoAcre", "no_auto_acre", true);
             Setting(d, "changeAutoDeleteAcre", "auto_delete_acre", true);
             d.On("user", "changeEmail", a =>

@@ -12,7 +12,7 @@ namespace GalsaNia.Tests.Game.Jobs {
       return GameRun.Started(new GameRun());
     }
 
-    static int ServerCount(GameRun game, int card) {
+    internal static int ServerCount(GameRun game, int card) {
       GetAllCardsResponse answer = null;
       game.Service<CardService>().getAllCards.Call(each => answer = each, null);
       Assert.True(game.RunUntil(() => answer != null));
