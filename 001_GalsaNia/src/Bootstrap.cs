@@ -84,6 +84,12 @@ public class Bootstrap : MonoBehaviour, ICoroutineStarter
         _locator.GetService<ParkSimulator>().SetUpdater(_updater);
         _locator.GetService<ExecutionBatchManager>().SetUpdater(_updater);
         ((IUpdatable)_locator.GetService<ISoundManager>()).SetUpdater(_updater);
+        // The scene's start object holds the audio sources the sounds are played on.
+        for (var i = 0; i < 4; i++)
+        {
+            gameObject.AddComponent<AudioSource>();
+        }
+        _locator.GetService<ISoundManager>().SetAudioSource(GetComponents<AudioSource>());
         // The park's visitors, customers and merchant come and go with the simulation once their
         // simulators exist.
         _locator.GetService<VisitorManager>();
