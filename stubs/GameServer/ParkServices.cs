@@ -554,11 +554,12 @@ namespace GameServer
         }
 
         /// <summary>
-        /// An object whose time (a "_at" key) hasn't come yet can't be acted on.
+        /// An object whose time (a "_at" key) hasn't come yet can't be acted on. The client counts
+        /// the whole seconds left, so it takes a time as come once less than a second is left.
         /// </summary>
         private static void Ready(JObject obj, string atKey, string what)
         {
-            if (obj[atKey] != null && (int)obj[atKey] > State.Now())
+            if (obj[atKey] != null && (int)obj[atKey] > State.Now() + 1)
             {
                 throw new ServerError(Dispatcher.Refused, what + " " + obj["id"] + " not ready for " + ((int)obj[atKey] - State.Now()) + " s");
             }

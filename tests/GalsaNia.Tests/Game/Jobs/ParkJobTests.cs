@@ -45,7 +45,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     /// <summary>
     /// The park as the server now holds it, read through the game's own park service.
     /// </summary>
-    private static GetCompleteParkOfUserResponse ServerPark(GameRun game) {
+    internal static GetCompleteParkOfUserResponse ServerPark(GameRun game) {
       GetCompleteParkOfUserResponse park = null;
       var userId = game.Service<IInstanceManager>().Own.ParkManager.ParkData.user_id;
       game.Service<ParkService>().getCompleteParkOfUser.Call(answer => park = answer, null, userId);
@@ -119,7 +119,7 @@ namespace GalsaNia.Tests.Game.Jobs {
       }
     }
 
-    private static GameEntity Entity<T>(GameRun game, int id) where T : ParkObjectDataProvider {
+    internal static GameEntity Entity<T>(GameRun game, int id) where T : ParkObjectDataProvider {
       return Park(game).GetEntities().Single(e => e.HasModule<T>() && e.GetModule<T>().Id == id);
     }
 
@@ -182,7 +182,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     /// <summary>
     /// Waits for the entity's pin and clicks it, as the pin's button does.
     /// </summary>
-    private static void ClickPin(GameRun game, GameEntity entity, string pin) {
+    internal static void ClickPin(GameRun game, GameEntity entity, string pin) {
       var pins = entity.GetModule<PinModule>();
       Assert.True(game.RunUntil(() => pins.VisiblePins.Any(p => p.PinType == pin)));
       pins.PinClicked(pin);
