@@ -97,8 +97,10 @@ public class Bootstrap : MonoBehaviour, ICoroutineStarter
         _locator.GetService<MerchantSimulator>();
 
         // The scene holds the cache and the payment controller beside the start component.
-        gameObject.AddComponent<DBCache>();
+        var cache = gameObject.AddComponent<DBCache>();
         gameObject.AddComponent<PaymentController>();
+        // The start's data (constants, cards, prototypes) has come in once the park is handled.
+        _locator.GetService<IMessageBus>().Subscribe<CompleteParkHandledMessage>(message => cache.WriteCache());
         _startDataToken = _locator.GetService<IMessageBus>().Subscribe<StartDataMessage>(OnStartData);
         _locator.GetService<IUserManager>().Login(config.GetValue("deviceId"), config.GetValue("language"));
     }

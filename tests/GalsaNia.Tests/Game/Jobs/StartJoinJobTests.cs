@@ -1,12 +1,15 @@
 using System;
+using System.IO;
 using System.Linq;
+using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Park;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 
 namespace GalsaNia.Tests.Game.Jobs {
   /// <summary>
-  /// What only the start sets going: the park's clock.
+  /// What only the start sets going: the park's clock, the local cache.
   /// </summary>
   public class StartJoinJobTests {
     [Fact]
@@ -29,6 +32,30 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.True(DateTimeOffset.UtcNow.ToUnixTimeSeconds() >= ready - 1);
         Assert.True(game.RunUntil(() => bakery.Data.Completed));
         Assert.True(ParkJobTests.ServerPark(game).building.Single(each => each.id == 11).Completed);
+      }
+    }
+
+    [Fact]
+    public void ASecondStartTakesTheCardsAndPrototypesFromTheCache() {
+      using (var game = GameRun.Started(new GameRun())) {
+        // The cache's version is kept once all its entries are written.
+        Assert.True(game.RunUntil(() => PlayerPrefs.HasKey(DBCache.VersionPlayerprefsKey)));
+        game.Dispose();
+
+        var console = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try {
+          GameRun.Started(game);
+        } finally {
+          Console.SetOut(console);
+        }
+
+        Assert.Contains("user.getStartData", log.ToString());
+        Assert.DoesNotContain("Shop.getAllCards", log.ToString());
+        Assert.DoesNotContain("park.getGamePrototypes", log.ToString());
+        Assert.Equal("bakery", game.Service<ICardManager>().GetCard(101).name);
+        Assert.Equal(2, game.Service<IInstanceManager>().Own.EntityManager.GetEntitiesOfType(GameEntityTypeZoo.BUILDINGS).Count());
       }
     }
   }
