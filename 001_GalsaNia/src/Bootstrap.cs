@@ -101,6 +101,12 @@ public class Bootstrap : MonoBehaviour, ICoroutineStarter
         gameObject.AddComponent<PaymentController>();
         // The start's data (constants, cards, prototypes) has come in once the park is handled.
         _locator.GetService<IMessageBus>().Subscribe<CompleteParkHandledMessage>(message => cache.WriteCache());
+        Login();
+    }
+
+    private void Login()
+    {
+        var config = _locator.GetService<IConfig>();
         _startDataToken = _locator.GetService<IMessageBus>().Subscribe<StartDataMessage>(OnStartData);
         _locator.GetService<IUserManager>().Login(config.GetValue("deviceId"), config.GetValue("language"));
     }
@@ -141,13 +147,13 @@ public class Bootstrap : MonoBehaviour, ICoroutineStarter
     }
 
     /// <summary>
-    /// Tears every service down, then starts the game anew with a new start object.
+    /// Tears every service down, then logs in again and initializes the same services anew, as the
+    /// first start does (Const keeps the services it first looked up).
     /// </summary>
     public void RestartGame()
     {
         _locator.GetService<IMessageBus>().Publish(new DeInitializeApplicationMessage(this));
-        Destroy(gameObject);
-        new GameObject(gameObject.name).AddComponent<Bootstrap>();
+        Login();
     }
 
     void ICoroutineStarter.StartCoroutine(IEnumerator routine)

@@ -109,7 +109,8 @@ namespace GameServer
                 {
                     var plant = ParkServices.ParkObject(s, "plant", id);
                     var template = ParkServices.Template(s, new[] { "plants" }, (int)plant["plant_id"]);
-                    if ((int)plant["completion_delta_time_at"] > State.Now()) continue;
+                    // Ripe as the client counts it: less than a second left.
+                    if ((int)plant["completion_delta_time_at"] > State.Now() + 1) continue;
                     int amount = (int)template["product_quantity"];
                     ParkServices.Space(s, amount);
                     s.AddProduct((int)template["product_id"], amount);

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using GalsaNia.Core.Application;
 using GalsaNia.Core.Messages;
@@ -33,6 +34,8 @@ namespace GalsaNia.Tests.Game {
       File.WriteAllText(Path.Combine(Folder, "Resources", "config.xml"), config);
       Resources.Folder = Path.Combine(Folder, "Resources");
       Environment.SetEnvironmentVariable("UNITY_DATA_DIR", Folder);
+      // Each run is a first start of the game's process: Const's lookup, kept for the process, starts empty.
+      typeof(GalsaNia.Quatatia.Services.Const).GetField("_gameConstants", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
       WaitForServer(port);
     }
 

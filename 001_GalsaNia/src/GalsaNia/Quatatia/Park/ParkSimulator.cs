@@ -64,6 +64,9 @@ namespace GalsaNia.Quatatia.Park
 			_startDataManager = startDataManager;
             _mainParkState = new ParkState();
             _simulationListeners = new HashSet<ISimulationListener>();
+            // Kept for the simulator's life: a teardown removes the park's entities after the
+            // simulator's own teardown.
+            messageBus.Subscribe<EntitiesRemovedMessage>(OnEntityRemoved);
         }
 
         #endregion
@@ -84,7 +87,6 @@ namespace GalsaNia.Quatatia.Park
             _parkService.getParkSimulation.OnError += onError;
 
             AddSubscribtionForCleanup(_bus.Subscribe<EntitiesAddedMessage>(OnEntityAdded));
-            AddSubscribtionForCleanup(_bus.Subscribe<EntitiesRemovedMessage>(OnEntityRemoved));
             AddSubscribtionForCleanup(_bus.Subscribe<GameResumedMessage>(OnGameResumed));
             AddSubscribtionForCleanup(_bus.Subscribe<GamePausedMessage>(OnGamePaused));
 
