@@ -84,6 +84,12 @@ public class Bootstrap : MonoBehaviour, ICoroutineStarter
         _locator.GetService<ParkSimulator>().SetUpdater(_updater);
         _locator.GetService<ExecutionBatchManager>().SetUpdater(_updater);
         ((IUpdatable)_locator.GetService<ISoundManager>()).SetUpdater(_updater);
+        // The scene's start object holds the audio sources the sounds are played on.
+        for (var i = 0; i < 4; i++)
+        {
+            gameObject.AddComponent<AudioSource>();
+        }
+        _locator.GetService<ISoundManager>().SetAudioSource(GetComponents<AudioSource>());
         // The park's visitors, customers and merchant come and go with the simulation once their
         // simulators exist.
         _locator.GetService<VisitorManager>();
@@ -96,8 +102,16 @@ public class Bootstrap : MonoBehaviour, ICoroutineStarter
         Alvario.Modules.Core.ModuleManager.RegisterModule<Alvario.Modules.Notifications.INotificationModule>(gameObject.AddComponent<Alvario.Modules.Notifications.NotificationModule>());
 
         // The scene holds the cache and the payment controller beside the start component.
-        gameObject.AddComponent<DBCache>();
+        var cache = gameObject.AddComponent<DBCache>();
         gameObject.AddComponent<PaymentController>();
+        // The start's data (constants, cards, prototypes) has come in once the park is handled.
+        _locator.GetService<IMessageBus>().Subscribe<CompleteParkHandledMessage>(message => cache.WriteCache());
+        Login();
+    }
+
+    private void Login()
+    {
+        var config = _locator.GetService<IConfig>();
         _startDataToken = _locator.GetService<IMessageBus>().Subscribe<StartDataMessage>(OnStartData);
         _locator.GetService<IUserManager>().Login(config.GetValue("deviceId"), config.GetValue("language"));
     }
@@ -138,13 +152,13 @@ public class Bootstrap : MonoBehaviour, ICoroutineStarter
     }
 
     /// <summary>
-    /// Tears every service down, then starts the game anew with a new start object.
+    /// Tears every service down, then logs in again and initializes the same services anew, as the
+    /// first start does (Const keeps the services it first looked up).
     /// </summary>
     public void RestartGame()
     {
         _locator.GetService<IMessageBus>().Publish(new DeInitializeApplicationMessage(this));
-        Destroy(gameObject);
-        new GameObject(gameObject.name).AddComponent<Bootstrap>();
+        Login();
     }
 
     void ICoroutineStarter.StartCoroutine(IEnumerator routine)
