@@ -3,23 +3,35 @@ using GalsaNia.Core.Service;
 namespace GalsaNia.Quatatia.Services
 {
     /// <summary>
-    /// Static shortcut to IGameConstants; the service is looked up on each use, so a restart's
-    /// new constants are read.
+    /// Static shortcut to IGameConstants; the service is looked up on first use and cached for the
+    /// process lifetime.
     /// </summary>
     public static class Const
     {
+        private static IGameConstants _gameConstants;
+
         /// <summary>
         /// Throws if the key is missing or constants are not loaded; check with Has first when
         /// unsure.
         /// </summary>
         public static float Get(string key)
         {
-            return ServiceLocator.Instance.GetService<IGameConstants>().GetNumber(key);
+            if (_gameConstants == null)
+            {
+                _gameConstants = ServiceLocator.Instance.GetService<IGameConstants>();
+            }
+
+            return _gameConstants.GetNumber(key);
         }
 
         public static bool Has(string key)
         {
-            return ServiceLocator.Instance.GetService<IGameConstants>().HasKey(key);
+            if (_gameConstants == null)
+            {
+                _gameConstants = ServiceLocator.Instance.GetService<IGameConstants>();
+            }
+
+            return _gameConstants.HasKey(key);
         }
     }
 }
