@@ -32,7 +32,7 @@ namespace GameServer
                 string name = (string)a[0];
                 var user = s.List("users").Concat(s.List("friends")).FirstOrDefault(each => (string)each["username"] == name);
                 bool email = name.Contains("@");
-                return new JObject { ["IsEmail"] = email, ["Username"] = name, ["Email"] = email ? name : null, ["State"] = email ? "Email" : user == null ? "Unknown" : Friend(s, (int)user["id"]) != null ? "Accepted" : "User" };
+                return new JObject { ["IsEmail"] = email, ["Username"] = name, ["Email"] = email ? name : null, ["State"] = email ? "Email" : user == null ? "Unknown" : Friend(s, (int)user["id"]) != null ? "Accepted" : "New" };
             });
             d.On("friends", "createInviteByUsername", a =>
             {
@@ -44,6 +44,7 @@ namespace GameServer
                 invite["jobs_done"] = 0;
                 invite["jobs_open"] = 0;
                 s.List("friends").Add(invite);
+                s.Count("friend_invites", 1);
                 return true;
             });
             d.On("friends", "sendInviteMail", a => new JObject { ["email"] = a[0], ["state"] = "sent" });
@@ -97,7 +98,8 @@ namespace GameServer
                 return a[0];
             });
             d.On("friends", "createMessage", a => Send(s, new JArray(a[0]), (string)a[1], (string)a[2]));
-            d.On("friends", "createMultiMessage", a => Send(s, (JArray)a[0], (string)a[1], (string)a[2]));
+            // Several recipients come as the ids of friends (IFriend.Id).
+            d.On("friends", "createMultiMessage", a => Send(s, new JArray(((JArray)a[0]).Select(id => Friend(s, (int)id)?["username"])), (string)a[1], (string)a[2]));
 
             // Ignored users
             d.On("ignore", "getIgnores", a =>
@@ -110,7 +112,9 @@ namespace GameServer
                 var user = s.List("users").Concat(s.List("friends")).FirstOrDefault(each => (string)each["username"] == (string)a[0]);
                 if (user == null) return new JObject { ["success"] = false, ["reason"] = "unknown_user" };
                 if (s.List("ignores").Any(each => (int)each["id"] == (int)user["id"])) return new JObject { ["success"] = false, ["reason"] = "already_ignored" };
-                s.List("ignores").Add(Public(user));
+                var ignored = Public(user);
+                ignored["Note"] = a[1];
+                s.List("ignores").Add(ignored);
                 return new JObject { ["success"] = true };
             });
             d.On("ignore", "removeIgnore", a =>
@@ -127,7 +131,9 @@ namespace GameServer
                 var friend = Known(s, (int)a[0]);
                 int open = (int)friend["jobs_open"];
                 if (open <= 0) throw new ServerError(Dispatcher.Refused, "no open jobs at " + a[0]);
-                PaymentServices.PayFor(s, "friendJob", open);
+                // The buy option's price the client confirms with the player, once for all open jobs.
+                var option = ((JObject)s.Data["buyOptions"]).Values().SelectMany(each => each).First(each => (string)each["identifier"] == "complete_friend_jobs");
+                s.Pay((int)option["price"], option["currency"]);
                 var xp = Jobs(s, friend, open);
                 return new JObject { ["XpPerJob"] = s.Data["friendJobXp"], ["granted_xp"] = xp };
             });
@@ -188,7 +194,7 @@ namespace GameServer
         private static JObject JobDone(State s, int userId, int count)
         {
             var friend = Known(s, userId);
-            int done = Math.Min(count, (int)friend["jobs_open"]);
+            int done = Math.Max(0, Math.Min(count, (int)friend["jobs_open"]));
             var xp = Jobs(s, friend, done);
             s.List("friendJobsLog").Add(new JObject { ["user_id"] = userId, ["jobs_done"] = done, ["date"] = DateTime.UtcNow, ["jobs_done_player"] = true });
             return new JObject { ["jobs_open"] = friend["jobs_open"], ["jobs_done"] = friend["jobs_done"], ["granted_xp"] = xp };

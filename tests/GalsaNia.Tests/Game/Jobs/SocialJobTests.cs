@@ -13,7 +13,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     /// <summary>
     /// The friends the friends window lists.
     /// </summary>
-    private static IEnumerable<IFriend> Friends(GameRun game) {
+    internal static IEnumerable<IFriend> Friends(GameRun game) {
       IEnumerable<IFriend> friends = null;
       game.Bus.Subscribe<FriendsChangedMessage>(m => friends = m.Friends);
       game.Service<IFriendsManager>().RefreshFriends();

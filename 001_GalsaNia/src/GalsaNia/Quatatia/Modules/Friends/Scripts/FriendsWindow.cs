@@ -47,5 +47,13 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts
         {
             vm.Friend = friend;
         }
+
+        /// <summary>
+        /// A list item's star (FriendViewModel.OnStarButtonClicked): visits that friend.
+        /// </summary>
+        private void OnStarClicked(FriendViewModel vm)
+        {
+            _friends.VisitFriend(vm.Friend);
+        }
     }
 }

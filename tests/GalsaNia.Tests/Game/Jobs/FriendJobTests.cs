@@ -1,0 +1,189 @@
+using System.Collections.Generic;
+using System.Linq;
+using GalsaNia.Quatatia.Helper;
+using GalsaNia.Quatatia.Modules.Friends;
+using GalsaNia.Quatatia.Modules.Friends.Backend;
+using GalsaNia.Quatatia.Modules.Friends.Ignore;
+using GalsaNia.Quatatia.Modules.Friends.Messages;
+using GalsaNia.Quatatia.Modules.Friends.Payment;
+using GalsaNia.Quatatia.Modules.Friends.Scripts;
+using GalsaNia.Quatatia.Modules.Notifications;
+using GalsaNia.Quatatia.Modules.Notifications.Messages;
+using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Park.EntityModules;
+using GalsaNia.Quatatia.Payment;
+using GalsaNia.Quatatia.Payment.Messages;
+using GalsaNia.Quatatia.User;
+using GalsaNia.Assets.Quatatia.Modules.Friends.Messages;
+using UnityEngine;
+using Xunit;
+
+namespace GalsaNia.Tests.Game.Jobs {
+  public class FriendJobTests {
+    /// <summary>
+    /// Opens the friends window (its list of friend slots) and taps Anna's star.
+    /// </summary>
+    private static IFriend VisitAnnaFromTheStar(GameRun game) {
+      var window = Scene.Build<FriendsWindow>();
+      window.FriendList = Scene.Build<ListConfig>(window.transform);
+      var slot = Scene.Build<FriendViewModel>();
+      slot.VmStar = Scene.Build<FriendStarViewModel>(slot.transform);
+      window.FriendList.ItemPrefab = slot.gameObject;
+      window.gameObject.SetActive(true);
+      FriendViewModel anna = null;
+      Assert.True(game.RunUntil(() => (anna = window.GetComponentsInChildren<FriendViewModel>().FirstOrDefault(each => each.Friend.Name == "Anna")) != null));
+
+      anna.OnStarButtonClicked();
+
+      var instances = game.Service<IInstanceManager>();
+      Assert.True(game.RunUntil(() => !instances.IsOwn && !instances.Switching));
+      Assert.Same(anna.Friend, game.Service<IFriendsManager>().GetVisitingFriend().Friend);
+      return anna.Friend;
+    }
+
+    /// <summary>
+    /// Taps job pins shown in the friend's park.
+    /// </summary>
+    private static void DoJobs(GameRun game, int count) {
+      for (var tapped = 0; tapped < count; tapped++) {
+        var pins = game.Service<IInstanceManager>().Friend.EntityManager.GetEntities().Select(each => each.GetModule<PinModule>()).Where(each => each != null);
+        var pin = pins.SelectMany(each => each.VisiblePins.Select(p => new { Module = each, p.PinType })).First(each => each.Module.Owner.GetModules<FriendTask>().Any(t => !t.Done));
+        pin.Module.PinClicked(pin.PinType);
+      }
+    }
+
+    /// <summary>
+    /// The friend park's bar (FriendVisitUi), made before the visit so that it takes the visit on.
+    /// </summary>
+    private static Component VisitBar() {
+      var bar = Scene.Build(typeof(FriendsManager).Assembly.GetType("FriendVisitUi"));
+      bar.gameObject.SetActive(true);
+      return bar;
+    }
+
+    [Fact]
+    public void JobsDoneInAFriendsParkVisitedFromTheStarAreBookedWhenGoingHome() {
+      using (var game = GameRun.Started(new GameRun())) {
+        VisitAnnaFromTheStar(game);
+        DoJobs(game, 3);
+
+        game.Service<IFriendsManager>().GetVisitingFriend().GoBack();
+
+        var instances = game.Service<IInstanceManager>();
+        Assert.True(game.RunUntil(() => instances.IsOwn && game.Service<IUserLevelProvider>().Level.Xp == 350 + 3 * 5));
+        var anna = SocialJobTests.Friends(game).Single(each => each.Name == "Anna");
+        Assert.Equal(3, anna.JobsDone);
+        Assert.Equal(7, anna.JobsOpen);
+      }
+    }
+
+    [Fact]
+    public void AllOfAFriendsJobsAreCompletedForTheBuyOptionsPremium() {
+      using (var game = GameRun.Started(new GameRun())) {
+        var popups = new List<ShowPopupMessage>();
+        game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+        var bar = VisitBar();
+        var anna = VisitAnnaFromTheStar(game);
+        DoJobs(game, 2);
+
+        bar.GetType().GetMethod("CompleteAllJobs").Invoke(bar, null);
+        Popup.Click(popups.Last(), 0);
+
+        var balance = game.Service<IBalanceProvider>();
+        Assert.True(game.RunUntil(() => anna.JobsDone == 10));
+        Assert.Equal(100 - 5, balance.Balance.GetBalance(Currency.Premium));
+        Assert.Equal(10, game.Service<IFriendsManager>().GetVisitingFriend().JobsDone);
+        // The star's popup takes the player home.
+        Popup.Click(popups.Last(), 0);
+        var instances = game.Service<IInstanceManager>();
+        Assert.True(game.RunUntil(() => instances.IsOwn && instances.Friend == null));
+        game.RunUntil(() => false, 1);
+        var server = SocialJobTests.Friends(game).Single(each => each.Name == "Anna");
+        Assert.Equal(10, server.JobsDone);
+        Assert.Equal(0, server.JobsOpen);
+        Assert.Equal(350 + 10 * 5, game.Service<IUserLevelProvider>().Level.Xp);
+        balance.RefreshBalance();
+        Assert.False(game.RunUntil(() => balance.Balance.GetBalance(Currency.Premium) != 95, 2));
+      }
+    }
+
+    [Fact]
+    public void TooLittlePremiumCompletesNoJobs() {
+      using (var game = GameRun.Started(new GameRun(data => data.Replace("\"balance_premium\": 100", "\"balance_premium\": 4")))) {
+        var popups = new List<ShowPopupMessage>();
+        var failed = false;
+        game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+        game.Bus.Subscribe<PaymentFailMessage<CompleteFriendJobsResponse>>(m => failed = true);
+        var bar = VisitBar();
+        var anna = VisitAnnaFromTheStar(game);
+
+        bar.GetType().GetMethod("CompleteAllJobs").Invoke(bar, null);
+        Popup.Click(popups.Last(), 0);
+
+        Assert.True(game.RunUntil(() => failed));
+        Assert.Equal(0, anna.JobsDone);
+        Assert.Equal(0, game.Service<IFriendsManager>().GetVisitingFriend().JobsDone);
+        Assert.Equal(10, SocialJobTests.Friends(game).Single(each => each.Name == "Anna").JobsOpen);
+        Assert.Equal(4, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Premium));
+      }
+    }
+
+    [Fact]
+    public void APlayerNamedInTheInvitePopupIsInvited() {
+      using (var game = GameRun.Started(new GameRun())) {
+        var popups = new List<ShowPopupMessage>();
+        game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+        var invite = Scene.Build<FriendInviteNotification>();
+        invite.InputLabel.text = "Carla";
+
+        game.Service<IFriendsManager>().OnInviteClosed(invite);
+
+        // The invitation's popup, not the unknown user's.
+        Assert.True(game.RunUntil(() => popups.Any(each => ((StandardNotificationData)each.Data).Icon == "icon_friend")));
+        Assert.Equal(FriendState.Invite, SocialJobTests.Friends(game).Single(each => each.Name == "Carla").State);
+      }
+    }
+
+    [Fact]
+    public void MailToSeveralFriendsGoesToEachOfThem() {
+      using (var game = GameRun.Started(new GameRun())) {
+        var friends = game.Service<IFriendsManager>();
+        CreateMessageResult? result = null;
+        IEnumerable<IFriendMessage> outbox = null;
+        game.Bus.Subscribe<FriendMessageCreatedMessage>(m => result = m.Result);
+        game.Bus.Subscribe<FriendMessagesChangedMessage>(m => { if (m.Type == MessageBoxType.Outbox) outbox = m.Messages; });
+        var recipients = SocialJobTests.Friends(game).ToList();
+
+        friends.SendMessage(recipients.Select(each => each.Id).ToArray(), "Party", "At my farm tonight");
+
+        Assert.True(game.RunUntil(() => result != null));
+        Assert.Equal(CreateMessageResult.SUCCESS, result);
+        friends.GetOutboxMessages(10, 0);
+        Assert.True(game.RunUntil(() => outbox != null));
+        Assert.Equal(new[] { "Anna", "Ben" }, outbox.Where(each => each.Title == "Party").Select(each => each.Correspondent).OrderBy(each => each));
+      }
+    }
+
+    [Fact]
+    public void AnIgnoredUsersReasonShowsInTheIgnoreList() {
+      using (var game = GameRun.Started(new GameRun())) {
+        var ignores = game.Service<IgnoreManager>();
+        IgnoredUserAddedMessage added = null;
+        IEnumerable<IFriend> ignored = null;
+        game.Bus.Subscribe<IgnoredUserAddedMessage>(m => added = m);
+        game.Bus.Subscribe<IgnoredUserChangedMessage>(m => ignored = m.Users);
+
+        ignores.createIgnoreByUsername("Carla", "sends spam");
+        Assert.True(game.RunUntil(() => added != null));
+        Assert.True(added.Success);
+        ignores.RefreshIgnores();
+
+        Assert.True(game.RunUntil(() => ignored != null));
+        var row = Scene.Build<IgnoredUserViewModel>();
+        row.IgnoredUser = ignored.Single();
+        Assert.Equal("Carla", row.Name.text);
+        Assert.Equal("sends spam", row.Reason.text);
+      }
+    }
+  }
+}
