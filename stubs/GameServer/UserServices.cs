@@ -84,7 +84,10 @@ namespace GameServer
             d.On("user", "setNotificationFetched", a =>
             {
                 int id = (int)a[0];
-                s.Find(s.List("notifications"), id, "Id", "notification")["fetched"] = true;
+                var notification = s.Find(s.List("notifications"), id, "Id", "notification");
+                // The friend card pick (103): the player gets the first card, as the client adds it.
+                if ((int)notification["Type"] == 103 && notification["fetched"] == null) s.AddCard((int)notification["Params"]["cards"][0], 1);
+                notification["fetched"] = true;
                 return id;
             });
             d.On("user", "getSystemNotifications", a =>

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Quatatia.Helper;
+using GalsaNia.Quatatia.Modules.Booster;
+using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Friends;
 using GalsaNia.Quatatia.Modules.Friends.Backend;
 using GalsaNia.Quatatia.Modules.Friends.Ignore;
@@ -15,6 +17,7 @@ using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Payment.Messages;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Assets.Quatatia.Modules.Friends.Messages;
+using Galsania.Quatatia.Modules.Friends.Scripts;
 using UnityEngine;
 using Xunit;
 
@@ -183,6 +186,33 @@ namespace GalsaNia.Tests.Game.Jobs {
         row.IgnoredUser = ignored.Single();
         Assert.Equal("Carla", row.Name.text);
         Assert.Equal("sends spam", row.Reason.text);
+      }
+    }
+
+    [Fact]
+    public void TheCardPickedForAFriendsStarIsKeptAfterANewStart() {
+      // The server's notice of a star's card pick (103): three cards, the first is the player's.
+      var game = new GameRun(data => data.Replace("\"notifications\": [", "\"notifications\": [\n  {\"Id\": 2, \"Type\": 103, \"Params\": {\"cards\": [109, 103, 107]}},"));
+      try {
+        ShowPopupMessage pick = null;
+        game.Start();
+        game.Bus.Subscribe<ShowPopupMessage>(m => { if (m.Data is FriendCardSelectNotificationData) pick = m; });
+        Assert.True(game.RunUntil(() => pick != null));
+        var popup = Scene.Build<FriendCardSelectNotification>();
+        popup.SelectedCard = Scene.Build<BoosterCardViewModel>(popup.transform);
+        popup.SecondCard = Scene.Build<BoosterCardViewModel>(popup.transform);
+        popup.ThirdCard = Scene.Build<BoosterCardViewModel>(popup.transform);
+        popup.gameObject.SetActive(true);
+        popup.SetData(pick.Data);
+
+        popup.BoosterCardClicked(popup.ThirdCard);
+
+        Assert.True(game.RunUntil(() => game.Service<ICardManager>().GetCard(109).Count == 3));
+        game.Dispose();
+        GameRun.Started(game);
+        Assert.Equal(3, game.Service<ICardManager>().GetCard(109).Count);
+      } finally {
+        game.Dispose();
       }
     }
   }

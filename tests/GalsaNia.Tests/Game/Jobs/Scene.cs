@@ -18,10 +18,10 @@ namespace GalsaNia.Tests.Game.Jobs {
       if (type.Assembly == typeof(GameObject).Assembly) return component;
       foreach (var field in type.GetFields()) {
         if (field.GetValue(component) != null) continue;
-        if (field.FieldType == typeof(GameObject)) {
+        if (field.FieldType == typeof(GameObject) || field.FieldType == typeof(Transform)) {
           var child = new GameObject(field.Name);
           child.transform.SetParent(go.transform, false);
-          field.SetValue(component, child);
+          field.SetValue(component, field.FieldType == typeof(Transform) ? (object)child.transform : child);
         } else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly == typeof(GameObject).Assembly && !field.FieldType.IsAbstract) {
           field.SetValue(component, Build(field.FieldType, go.transform));
         }
