@@ -178,9 +178,11 @@ namespace GameServer
             PaymentServices.On(d, "insertTradeOffer", a =>
             {
                 int offered = (int)a[0];
-                var slot = trade["slots"].OfType<JObject>().FirstOrDefault(each => (string)each["Type"] == (string)a[2] && each["trade_offer_id"] == null);
+                var slot = trade["slots"].OfType<JObject>().FirstOrDefault(each => (string)each["Identifier"] == (string)a[2] && each["trade_offer_id"] == null);
                 if (slot == null) throw new ServerError(Dispatcher.Refused, "no free " + a[2] + " trade slot");
-                PayInsertPrice(s, trade, offered);
+                // The slot's price, which the trade window confirms with the player.
+                if (State.Count(s.Card(offered)) < 1) throw new ServerError(Dispatcher.TooLittle, "no card " + offered + " to trade");
+                s.Pay((int)slot["price"], slot["currency"]);
                 var lost = s.AddCard(offered, -1);
                 slot["trade_offer_id"] = s.NextId();
                 slot["offer_card"] = new JObject { ["card_id"] = offered };
@@ -201,10 +203,13 @@ namespace GameServer
             });
             PaymentServices.On(d, "accelerateTradeSlot", a =>
             {
-                var slot = trade["slots"].OfType<JObject>().FirstOrDefault(each => each["trade_offer_id"] != null && (int)each["trade_offer_id"] == (int)a[0]);
-                if (slot == null) throw new ServerError(Dispatcher.UnknownId, "no offer " + a[0]);
-                s.Pay((int)slot["price"], slot["currency"]);
-                slot.Remove("occupied_delta_at");
+                var slot = s.Find((JArray)trade["slots"], (int)a[0], "Id", "trade slot");
+                int left = slot["occupied_delta_at"] == null ? 0 : (int)slot["occupied_delta_at"] - State.Now();
+                if (left <= 0) throw new ServerError(Dispatcher.Refused, "trade slot " + a[0] + " has no cooldown");
+                // Priced as the slot shows it (TradeSlotViewModel): premium, trade_slot_accelerate_fac
+                // times the minutes left (rounded up) to the power trade_slot_accelerate_pow, rounded up.
+                s.Pay((int)System.Math.Ceiling(Constant(s, "trade_slot_accelerate_fac") * System.Math.Pow(System.Math.Ceiling(left / 60.0), Constant(s, "trade_slot_accelerate_pow"))), "premium");
+                foreach (var key in new[] { "trade_offer_id", "offer_card", "request_card", "State", "expires_delta_at", "occupied_delta_at" }) slot.Remove(key);
                 return slot;
             });
         }

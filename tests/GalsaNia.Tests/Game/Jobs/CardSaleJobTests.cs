@@ -14,7 +14,7 @@ namespace GalsaNia.Tests.Game.Jobs {
       return game;
     }
 
-    static int ServerCount(GameRun game, int card) {
+    internal static int ServerCount(GameRun game, int card) {
       GetAllCardsResponse answer = null;
       game.Service<CardService>().getAllCards.Call(each => answer = each, null);
       Assert.True(game.RunUntil(() => answer != null));

@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GalsaNia.Quatatia.Modules.CardParts;
+using GalsaNia.Quatatia.Modules.CardParts.Scripts;
+using GalsaNia.Quatatia.Modules.Cards;
+using GalsaNia.Quatatia.Modules.Notifications.Messages;
+using GalsaNia.Quatatia.Modules.Trade;
+using GalsaNia.Quatatia.Modules.Trade.Messages;
+using GalsaNia.Quatatia.Modules.Trade.Payment;
+using GalsaNia.Quatatia.Modules.Trade.Scripts;
+using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Payment;
+using GalsaNia.Quatatia.Payment.Messages;
+using UnityEngine;
+using Xunit;
+
+namespace GalsaNia.Tests.Game.Jobs {
+  public class TradeWindowJobTests {
+    /// <summary>
+    /// Opens the trade window once the park's trade right has come. Its panels' own screens are
+    /// not built: they stay under an inactive object and only their selections are used.
+    /// </summary>
+    private static TradeWindow OpenTradeWindow(GameRun game) {
+      Assert.True(game.RunUntil(() => game.Service<IInstanceManager>().Own.ParkManager.ParkData.CanTrade));
+      var window = Scene.Build<TradeWindow>();
+      var panels = new GameObject("panels");
+      panels.SetActive(false);
+      window.PartsOverview = Scene.Build<PartsOverviewViewModel>(panels.transform);
+      window.SlotSelection = Scene.Build<TradeSlotSelection>(panels.transform);
+      window.TradeSelection = Scene.Build<TradeSelection>(panels.transform);
+      window.TradeAcceptSelection = Scene.Build<TradeAcceptViewModel>(panels.transform);
+      window.TradePartnerSelection = Scene.Build<TradePartnerSelectionViewModel>(panels.transform);
+      window.OffersOverview = Scene.Build<OffersOverviewViewModel>(panels.transform);
+      window.gameObject.SetActive(true);
+      return window;
+    }
+
+    private static IEnumerable<VOTradeSlot<ICard>> Slots(GameRun game) {
+      var trade = game.Service<ITradeManager<ICard>>();
+      var changed = false;
+      game.Bus.Subscribe<TradeSlotsChangedMessage>(m => changed = true);
+      trade.RefreshTradeSlots();
+      Assert.True(game.RunUntil(() => changed));
+      return trade.TradeSlots;
+    }
+
+    /// <summary>
+    /// Offers the player's cow part for a pig part in the trade slot and confirms the price.
+    /// </summary>
+    private static void Offer(GameRun game, TradeWindow window, VOTradeSlot<ICard> slot, List<ShowPopupMessage> popups) {
+      var parts = game.Service<ICardPartManager>();
+      window.ShowTradeSlotSelection();
+      window.SlotSelection.SelectedTradeSlot = slot;
+      window.ShowTradeSelection();
+      window.TradeSelection.OwnCard = parts.GetCard(109);
+      window.TradeSelection.RequestedCard = parts.GetCard(121);
+      window.Trade();
+      Popup.Click(popups.Last(), 0);
+    }
+
+    [Fact]
+    public void TwoCardPartsAreOfferedInTheTradeWindowsFreeSlots() {
+      using (var game = GameRun.Started(new GameRun())) {
+        var popups = new List<ShowPopupMessage>();
+        var inserted = 0;
+        game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+        game.Bus.Subscribe<TradeOfferInserted>(m => inserted++);
+        var window = OpenTradeWindow(game);
+        var free = Slots(game).Where(each => each.Offer == null).ToList();
+
+        Offer(game, window, free[0], popups);
+        Assert.True(game.RunUntil(() => inserted == 1));
+        Offer(game, window, free[1], popups);
+        Assert.True(game.RunUntil(() => inserted == 2));
+
+        Assert.Equal(0, game.Service<ICardManager>().GetCard(109).Count);
+        Assert.Equal(0, CardSaleJobTests.ServerCount(game, 109));
+        Assert.Equal(100 - 2 * 5, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Premium));
+        var offered = Slots(game).Where(each => free.Any(f => f.Id == each.Id)).Select(each => each.Offer).ToList();
+        Assert.All(offered, each => Assert.Equal("cow_part", each.Offer.name));
+        Assert.All(offered, each => Assert.Equal("pig_part", each.Request.name));
+        Assert.DoesNotContain(popups, each => each.Data.Title == "popup_unlock_feature_title");
+      }
+    }
+
+    [Fact]
+    public void AnOfferIntoATakenSlotIsRefusedAndKeepsTheCard() {
+      using (var game = GameRun.Started(new GameRun())) {
+        var popups = new List<ShowPopupMessage>();
+        var failed = false;
+        game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+        game.Bus.Subscribe<PaymentFailMessage<InsertTradeOfferResponse>>(m => failed = true);
+        var window = OpenTradeWindow(game);
+
+        Offer(game, window, Slots(game).Single(each => each.Offer != null), popups);
+
+        Assert.True(game.RunUntil(() => failed));
+        Assert.Equal(2, game.Service<ICardManager>().GetCard(109).Count);
+        Assert.Equal(2, CardSaleJobTests.ServerCount(game, 109));
+      }
+    }
+
+    [Fact]
+    public void ASlotsCooldownIsSpedUpForTheShownPremium() {
+      // The slot's cooldown ends in ten minutes: one premium a minute left.
+      var end = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 600;
+      using (var game = GameRun.Started(new GameRun(data => data.Replace("\"occupied_delta_at\": 2000000000", "\"occupied_delta_at\": " + end)))) {
+        var popups = new List<ShowPopupMessage>();
+        game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+        var slot = Scene.Build<TradeSlotViewModel>();
+        slot.gameObject.SetActive(true);
+        slot.TradeSlot = Slots(game).Single(each => each.Offer != null);
+
+        slot.OnFinishCooldown();
+        Popup.Click(popups.Last(), 0);
+
+        var balance = game.Service<IBalanceProvider>();
+        Assert.True(game.RunUntil(() => balance.Balance.GetBalance(Currency.Premium) == 100 - 10));
+        var sped = Slots(game).Single(each => each.Id == slot.TradeSlot.Id);
+        Assert.Null(sped.Offer);
+      }
+    }
+  }
+}
