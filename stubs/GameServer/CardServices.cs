@@ -39,8 +39,9 @@ namespace GameServer
                 int amount = (int)a[1];
                 if (!(bool)card["in_shop"]) throw new ServerError(Dispatcher.Refused, "card " + card["id"] + " not in the shop");
                 Level(s, card);
+                // The client buys whole stacks (BuyCardRequest's amount), each at the card's price.
                 s.Pay(amount * (int)card["price"], card["currency"]);
-                return s.AddCard((int)card["id"], amount);
+                return s.AddCard((int)card["id"], amount * (int)card["stack_size"]);
             });
             PaymentServices.On(d, "unlockCard", a =>
             {
@@ -152,8 +153,9 @@ namespace GameServer
                     s.Pay((int)System.Math.Ceiling((int)part["normalized"] * missing / factor), "premium");
                     s.AddCard((int)a[0], missing);
                 }
-                s.AddCard((int)a[0], -(int)part["parts"]);
-                return new JObject { ["new_card"] = s.AddCard((int)part["redeem_card_id"], 1), ["part_card_id"] = a[0], ["new_count"] = part["count"] };
+                // Completes the parts only, as the client takes it (CompleteCardPartsRequest sets
+                // the part's count to new_count); the card is then redeemed from the full set.
+                return new JObject { ["part_card_id"] = a[0], ["new_count"] = part["count"] };
             });
 
             // Trade offers: own offers sit in trade slots, the others' in "offers".
@@ -232,7 +234,7 @@ namespace GameServer
             if ((int)card["level"] > (int)s.User["level"] && card["man_unlocked"] == null) throw new ServerError(Dispatcher.Refused, "card " + card["id"] + " needs level " + card["level"]);
         }
 
-        private static double Constant(State s, string key)
+        internal static double Constant(State s, string key)
         {
             return double.Parse((string)s.Data["constants"][key][0], System.Globalization.CultureInfo.InvariantCulture);
         }

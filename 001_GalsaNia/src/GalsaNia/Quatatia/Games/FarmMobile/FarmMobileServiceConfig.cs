@@ -195,6 +195,7 @@ namespace GalsaNia.Quatatia.Games.FarmMobile
             // go to the same PaymentManager instance.
             locator.RegisterAlias<IBalanceProvider, IPaymentManager>();
             locator.RegisterSingleton<IInputManager, InputManager>();
+            locator.RegisterSingleton<Navigator, Navigator>();
 
             #endregion
 
@@ -380,6 +381,7 @@ namespace GalsaNia.Quatatia.Games.FarmMobile
             locator.RegisterSingleton<IHighscoreManager, HighscoreManager>();
 
             locator.RegisterSingleton<NewsManager, NewsManager>();
+            locator.RegisterSingleton<PushNotificationManager, PushNotificationManager>();
 
             locator.RegisterSingleton<RatingManager, RatingManager>();
 
