@@ -4,7 +4,6 @@ using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Booster;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Friends;
-using GalsaNia.Quatatia.Modules.Friends.Backend;
 using GalsaNia.Quatatia.Modules.Friends.Ignore;
 using GalsaNia.Quatatia.Modules.Friends.Messages;
 using GalsaNia.Quatatia.Modules.Friends.Payment;
@@ -19,6 +18,7 @@ using GalsaNia.Quatatia.User;
 using GalsaNia.Assets.Quatatia.Modules.Friends.Messages;
 using Galsania.Quatatia.Modules.Friends.Scripts;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace GalsaNia.Tests.Game.Jobs {
@@ -136,10 +136,13 @@ namespace GalsaNia.Tests.Game.Jobs {
       using (var game = GameRun.Started(new GameRun())) {
         var popups = new List<ShowPopupMessage>();
         game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+        // The invite popup, closed by its animation.
         var invite = Scene.Build<FriendInviteNotification>();
+        invite.gameObject.AddComponent<Animator>();
+        invite.gameObject.SetActive(true);
         invite.InputLabel.text = "Carla";
 
-        game.Service<IFriendsManager>().OnInviteClosed(invite);
+        invite.OnInviteClosedClicked();
 
         // The invitation's popup, not the unknown user's.
         Assert.True(game.RunUntil(() => popups.Any(each => ((StandardNotificationData)each.Data).Icon == "icon_friend")));
@@ -150,19 +153,26 @@ namespace GalsaNia.Tests.Game.Jobs {
     [Fact]
     public void MailToSeveralFriendsGoesToEachOfThem() {
       using (var game = GameRun.Started(new GameRun())) {
-        var friends = game.Service<IFriendsManager>();
-        CreateMessageResult? result = null;
+        var popups = new List<ShowPopupMessage>();
         IEnumerable<IFriendMessage> outbox = null;
-        game.Bus.Subscribe<FriendMessageCreatedMessage>(m => result = m.Result);
+        game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
         game.Bus.Subscribe<FriendMessagesChangedMessage>(m => { if (m.Type == MessageBoxType.Outbox) outbox = m.Messages; });
-        var recipients = SocialJobTests.Friends(game).ToList();
+        var mail = Scene.Build<FriendMessages>();
+        mail.MassMailSelection = Scene.Build<FriendsMassMail>(mail.transform);
+        mail.MailList = Scene.Build<PagedListConfig>(mail.transform);
+        foreach (var field in new[] { mail.WriteRecipient, mail.WriteSubject, mail.WriteContent }) field.placeholder = Scene.Build<Text>(field.transform);
+        mail.gameObject.SetActive(true);
+        mail.OnWriteMessageClicked();
+        // The mass mail panel's pick: every friend in the list.
+        mail.SetRecipients(SocialJobTests.Friends(game).ToList());
+        mail.WriteSubject.text = "Party";
+        mail.WriteContent.text = "At my farm tonight";
+        // Typed in, the fields hide their placeholders.
+        mail.WriteSubject.placeholder.enabled = mail.WriteContent.placeholder.enabled = false;
 
-        friends.SendMessage(recipients.Select(each => each.Id).ToArray(), "Party", "At my farm tonight");
+        mail.OnSendMessageClicked();
 
-        Assert.True(game.RunUntil(() => result != null));
-        Assert.Equal(CreateMessageResult.SUCCESS, result);
-        friends.GetOutboxMessages(10, 0);
-        Assert.True(game.RunUntil(() => outbox != null));
+        Assert.True(game.RunUntil(() => popups.Any(each => ((StandardNotificationData)each.Data).Icon == "icon_checkmark") && outbox != null));
         Assert.Equal(new[] { "Anna", "Ben" }, outbox.Where(each => each.Title == "Party").Select(each => each.Correspondent).OrderBy(each => each));
       }
     }

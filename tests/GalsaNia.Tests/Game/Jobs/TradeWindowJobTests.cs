@@ -4,6 +4,7 @@ using System.Linq;
 using GalsaNia.Quatatia.Modules.CardParts;
 using GalsaNia.Quatatia.Modules.CardParts.Scripts;
 using GalsaNia.Quatatia.Modules.Cards;
+using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Trade;
 using GalsaNia.Quatatia.Modules.Trade.Messages;
@@ -113,6 +114,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         slot.TradeSlot = Slots(game).Single(each => each.Offer != null);
 
         slot.OnFinishCooldown();
+        Assert.Equal(10, ((StandardNotificationData)popups.Last().Data).Price.Price);
         Popup.Click(popups.Last(), 0);
 
         var balance = game.Service<IBalanceProvider>();
