@@ -1,0 +1,112 @@
+using System.Collections.Generic;
+using System.Linq;
+using GalsaNia.Quatatia.Modules.ActionReward;
+using GalsaNia.Quatatia.Modules.ActionReward.DataTransfer;
+using GalsaNia.Quatatia.Modules.Cards;
+using GalsaNia.Quatatia.Modules.Notifications.Messages;
+using GalsaNia.Quatatia.Modules.Rewards;
+using GalsaNia.Quatatia.Park.Messages;
+using GalsaNia.Quatatia.Payment;
+using GalsaNia.Quatatia.User;
+using GalsaNia.Quatatia.User.DataTransfer;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace GalsaNia.Tests.Game.Jobs {
+  public class RewardJobTests {
+    /// <summary>
+    /// The main menu as the scene holds it, with its buttons.
+    /// </summary>
+    internal static MainMenu MainMenu() {
+      var menu = new GameObject("MainMenu").AddComponent<MainMenu>();
+      menu.WorkerButton = new GameObject("WorkerButton").AddComponent<Button>();
+      menu.StarterPackageButton = new GameObject("StarterPackageButton").AddComponent<Button>();
+      menu.FirstPaymentItemButton = new GameObject("FirstPaymentItemButton").AddComponent<Button>();
+      menu.TreasureChestButton = new GameObject("TreasureChestButton").AddComponent<Button>();
+      return menu;
+    }
+
+    [Fact]
+    public void TheLevelUpPreviewShowsWhatTheNextLevelUnlocksAndIsKept() {
+      // At level 4 the pig (card 113) is what the next level unlocks.
+      using (var game = GameRun.Started(new GameRun(data => data.Replace("\"level\": 3,", "\"level\": 4,").Replace("\"xp\": 350", "\"xp\": 600")))) {
+        var previews = new List<LevelUpPreviewNotificationData>();
+        game.Bus.Subscribe<ShowPopupMessage>(m => { if (m.Data is LevelUpPreviewNotificationData) previews.Add((LevelUpPreviewNotificationData)m.Data); });
+
+        var menu = MainMenu();
+        menu.OnLevelBarClicked();
+
+        Assert.True(game.RunUntil(() => previews.Any()));
+        Assert.Equal(new[] { 4, 5 }, new[] { previews[0].PreviewRewards.OldLevel, previews[0].PreviewRewards.NewLevel });
+        Assert.Equal(new[] { 113 }, previews[0].PreviewRewards.Cards.Select(card => card.Id));
+        // Opened again on the same level, it shows from the cache at once.
+        menu.OnLevelBarClicked();
+        Assert.Equal(2, previews.Count);
+      }
+    }
+
+    [Fact]
+    public void ALevelUpShowsItsPopup() {
+      // The ripe field's harvest (3 xp) reaches level 4 at 600 xp.
+      using (var game = GameRun.Started(new GameRun(data => data.Replace("\"xp\": 350", "\"xp\": 597")))) {
+        LevelUpNotificationData popup = null;
+        game.Bus.Subscribe<ShowPopupMessage>(m => { if (m.Data is LevelUpNotificationData) popup = (LevelUpNotificationData)m.Data; });
+
+        MainMenu();
+        TaskJobTests.HarvestTheRipeField(game);
+
+        Assert.True(game.RunUntil(() => popup != null));
+        Assert.Equal(4, popup.LevelRewards.NewLevel);
+        Assert.Equal(4, game.Service<IUserLevelProvider>().Level.Level);
+        GetLevelInfoResponse server = null;
+        game.Service<UserService>().getLevelInfo.Call(answer => server = answer, null);
+        Assert.True(game.RunUntil(() => server != null));
+        Assert.Equal(4, server.Level);
+      }
+    }
+
+    /// <summary>
+    /// The scene's popup root, holding the treasure chest's popup as its prefab would.
+    /// </summary>
+    private static TreasureTeaserPopup TreasurePopup() {
+      var popups = new GameObject("Popups").AddComponent<PopupManager>();
+      popups.ModalOverlay = new GameObject("ModalOverlay").AddComponent<Image>();
+      var popup = new GameObject("TreasureTeaserPopup");
+      popup.transform.SetParent(popups.transform, false);
+      popup.SetActive(false);
+      return popup.AddComponent<TreasureTeaserPopup>();
+    }
+
+    [Fact]
+    public void TheTreasureChestPaysOnce() {
+      using (var game = new GameRun()) {
+        // The main menu is in the scene from the start.
+        game.Start();
+        var menu = MainMenu();
+        var parkHandled = false;
+        game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
+        Assert.True(game.RunUntil(() => parkHandled));
+        Assert.True(menu.TreasureChestButton.gameObject.activeSelf);
+        var popup = TreasurePopup();
+        var balance = game.Service<IBalanceProvider>();
+
+        menu.OnTreasureChestButtonClicked();
+        Assert.True(popup.gameObject.activeSelf);
+        popup.OnRetrieveButtonClicked();
+
+        Assert.True(game.RunUntil(() => !menu.TreasureChestButton.gameObject.activeSelf));
+        Assert.True(game.RunUntil(() => balance.Balance.GetBalance(Currency.Default) == 5500));
+        // Again, the server refuses what is picked up.
+        game.Service<ICardManager>().PickupConditionReward(2);
+        GetConditionRewardsResponse server = null;
+        game.Service<ActionRewardService>().getConditionRewards.Call(answer => server = answer, null);
+        Assert.True(game.RunUntil(() => server != null));
+        Assert.Equal(1, server.Single(reward => reward.Id == 2).Retrieved);
+        balance.RefreshBalance();
+        game.RunUntil(() => false, 0.5);
+        Assert.Equal(5500, balance.Balance.GetBalance(Currency.Default));
+      }
+    }
+  }
+}
