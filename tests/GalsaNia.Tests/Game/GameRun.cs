@@ -34,8 +34,9 @@ namespace GalsaNia.Tests.Game {
       File.WriteAllText(Path.Combine(Folder, "Resources", "config.xml"), config);
       Resources.Folder = Path.Combine(Folder, "Resources");
       Environment.SetEnvironmentVariable("UNITY_DATA_DIR", Folder);
-      // Each run is a first start of the game's process: Const's lookup, kept for the process, starts empty.
+      // Each run is a first start of the game's process: Const's and Loca's lookups, kept for the process, start empty.
       typeof(GalsaNia.Quatatia.Services.Const).GetField("_gameConstants", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+      typeof(GalsaNia.Quatatia.Services.Loca).GetField("_loca", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
       WaitForServer(port);
     }
 
