@@ -38,14 +38,14 @@ namespace GalsaNia.Tests.Game.Jobs {
       return game;
     }
 
-    private static IEntityManager Park(GameRun game) {
+    internal static IEntityManager Park(GameRun game) {
       return game.Service<IInstanceManager>().Own.EntityManager;
     }
 
     /// <summary>
     /// The park as the server now holds it, read through the game's own park service.
     /// </summary>
-    private static GetCompleteParkOfUserResponse ServerPark(GameRun game) {
+    internal static GetCompleteParkOfUserResponse ServerPark(GameRun game) {
       GetCompleteParkOfUserResponse park = null;
       var userId = game.Service<IInstanceManager>().Own.ParkManager.ParkData.user_id;
       game.Service<ParkService>().getCompleteParkOfUser.Call(answer => park = answer, null, userId);
@@ -119,7 +119,7 @@ namespace GalsaNia.Tests.Game.Jobs {
       }
     }
 
-    private static GameEntity Entity<T>(GameRun game, int id) where T : ParkObjectDataProvider {
+    internal static GameEntity Entity<T>(GameRun game, int id) where T : ParkObjectDataProvider {
       return Park(game).GetEntities().Single(e => e.HasModule<T>() && e.GetModule<T>().Id == id);
     }
 

@@ -141,6 +141,8 @@ namespace GalsaNia.Quatatia.Park
             if (animal != null)
             {
                 animal.EnclosureEntity = Owner;
+                // The gender the enclosure lacks, until the server gives the animal its own.
+                animal.SetTempGender(GetNextGender(null));
             }
             EnclosureObjectDataProvider enclosureObject = entity.GetModule<EnclosureObjectDataProvider>();
             if (enclosureObject != null)
