@@ -534,6 +534,9 @@ namespace GameServer
                     obj["park_id"] = s.Park["park"]["id"];
                     obj["charges_left"] = template["charges"];
                     obj["reward_duration"] = 3600;
+                    // The first reward comes after one reward duration, as after a collect.
+                    obj["reward_delta_time"] = obj["reward_duration"];
+                    obj["reward_money"] = template["reward_money"] ?? 0;
                     break;
             }
             ((JArray)s.Park[kind.List]).Add(obj);

@@ -29,5 +29,33 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.All(server, each => Assert.Equal(21, each.enclosure_instance_id));
       }
     }
+
+    [Fact]
+    public void ALandmarkIsPlacedForItsPrice() {
+      using (var game = StartPark()) {
+        var mode = Place(game, game.Service<ICardManager>().GetCard(111), Cell.GetCell(64, 52));
+
+        Assert.True(game.RunUntil(() => !mode.WaitingForServerConfirmation));
+        var placed = mode.Entity.GetModule<LandmarkDataProvider>();
+        Assert.True(placed.IsServerKnown);
+        Assert.Equal(3, placed.Data.Charges);
+        Assert.Equal(5000 - 800, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
+        var server = ServerPark(game).landmark.Single(each => each.id == placed.Id);
+        Assert.Equal(new[] { 64, 52 }, new[] { server.cell_x, server.cell_y });
+      }
+    }
+
+    [Fact]
+    public void ALandmarkPastItsCardsBuildLimitIsRefused() {
+      using (var game = StartPark(data => data.Replace("\"max_build_amount\": 2,", "\"max_build_amount\": 1,"))) {
+        var mode = Place(game, game.Service<ICardManager>().GetCard(111), Cell.GetCell(64, 52));
+
+        Assert.True(game.RunUntil(() => !mode.WaitingForServerConfirmation));
+        game.RunUntil(() => false, 0.5);
+        Assert.DoesNotContain(mode.Entity, Park(game).GetEntities());
+        Assert.Equal(5000, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
+        Assert.Single(ServerPark(game).landmark);
+      }
+    }
   }
 }
