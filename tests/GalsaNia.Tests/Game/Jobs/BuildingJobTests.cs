@@ -1,8 +1,16 @@
+using System.Collections.Generic;
 using System.Linq;
+using Galsania.Quatatia.Input.Scripts;
+using GalsaNia.Core.Game.Entities;
+using GalsaNia.Core.Game.Input;
+using GalsaNia.Quatatia.Input.ContextMenu;
+using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Core.Game;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Payment;
+using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using static GalsaNia.Tests.Game.Jobs.ParkJobTests;
 
@@ -55,6 +63,37 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.DoesNotContain(mode.Entity, Park(game).GetEntities());
         Assert.Equal(5000, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
         Assert.Single(ServerPark(game).landmark);
+      }
+    }
+
+    /// <summary>
+    /// Taps the entity's view as the park's input component takes it (the scene's sprite
+    /// raycaster finds no sprite here, so the tapped view is handed in).
+    /// </summary>
+    private static void Tap(GameEntity entity) {
+      var park = ParkInputComponent.Instance;
+      park.SpriteRaycaster = park.SpriteRaycaster ?? new GameObject("Raycaster").AddComponent<SpriteRaycaster>();
+      var view = new GameObject(entity.ToString()).AddComponent<VisualGameEntityBinding>();
+      view.Entity = entity;
+      park.OnPointerClick(new PointerEventData(EventSystem.current) { pointerEnter = view.gameObject });
+    }
+
+    [Fact]
+    public void TappingABuildingADecorationAnEnclosureOrItsBarnOpensItsMenu() {
+      using (var game = StartPark()) {
+        var shown = new List<ShowContextMenuMessage>();
+        game.Bus.Subscribe<ShowContextMenuMessage>(shown.Add);
+        var tapped = new[] { Entity<BuildingDataProvider>(game, 11), Entity<DecorationDataProvider>(game, 51), Entity<EnclosureDataProvider>(game, 21), Entity<EnclosureObjectDataProvider>(game, 42) };
+
+        foreach (var entity in tapped) {
+          Assert.True(game.RunUntil(() => !ParkInputComponent.Instance.Locked));
+          Tap(entity);
+        }
+
+        Assert.Equal(tapped, shown.Select(each => each.Entity));
+        Assert.All(shown, each => Assert.Equal(typeof(ContextMenuBase), each.ContextMenuProvider.GetContextMenu()));
+        // The menu's buttons, gathered as the context menu manager does.
+        Assert.All(shown, each => Assert.NotEmpty(each.Entity.GetModules<IContextMenuButtonProvider>().SelectMany(provider => provider.GetButtons()).ToList()));
       }
     }
   }

@@ -54,7 +54,7 @@ namespace GalsaNia.Quatatia.Park
   /// Data provider for one park building: shows pins, offers context-menu buttons, answers pin
   /// actions, handles finishing and selling, and builds the info tooltip.
   /// </summary>
-  public class BuildingDataProvider : ParkObjectDataProvider<VOBuildingTemplate, VOBuilding>, IContextMenuButtonProvider, ISimulationListener, IPinActionHandler, IFriendJobProvider, ITimeProvider, IInfoProvider, IEntityClickedModule, ISellable
+  public class BuildingDataProvider : ParkObjectDataProvider<VOBuildingTemplate, VOBuilding>, IContextMenuButtonProvider, IContextMenuProvider, ISimulationListener, IPinActionHandler, IFriendJobProvider, ITimeProvider, IInfoProvider, IEntityClickedModule, ISellable
   {
     private const string STAT_MONEY = "money_collected";
 

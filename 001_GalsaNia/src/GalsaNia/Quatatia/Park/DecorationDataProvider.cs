@@ -28,7 +28,7 @@ namespace GalsaNia.Quatatia.Park
     /// Park decoration. Only plants carry the watering job, pin and experience; other decoration
     /// types only get the store, move and flip buttons.
     /// </summary>
-    public class DecorationDataProvider : ParkObjectDataProvider<VODecorationTemplate, VODecoration>, IFriendJobProvider, IContextMenuButtonProvider, IJobProvider, IEntityClickedModule, ISimulationListener, IPinActionHandler, IInfoProvider
+    public class DecorationDataProvider : ParkObjectDataProvider<VODecorationTemplate, VODecoration>, IFriendJobProvider, IContextMenuButtonProvider, IContextMenuProvider, IJobProvider, IEntityClickedModule, ISimulationListener, IPinActionHandler, IInfoProvider
     {
         private const string WaterPinName = "water_plants";
         private const string STAT_WATER = "plants_watered";

@@ -27,7 +27,7 @@ namespace GalsaNia.Quatatia.Park
     /// Enclosure whose shape is stored as compact serialized cells and which can grow by
     /// attachments.
     /// </summary>
-    public class EnclosureDataProvider : ParkObjectDataProvider<VOEnclosureTemplate, VOEnclosure>, IContextMenuButtonProvider, IInfoProvider, IEntityClickedModule
+    public class EnclosureDataProvider : ParkObjectDataProvider<VOEnclosureTemplate, VOEnclosure>, IContextMenuButtonProvider, IContextMenuProvider, IInfoProvider, IEntityClickedModule
     {
         /// <summary>
         /// Cell count at construction before any stored shape is applied; GetAttachmentCount
