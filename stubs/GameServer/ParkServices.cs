@@ -416,10 +416,13 @@ namespace GameServer
                 case "useBulldozer":
                 {
                     result["card"] = s.AddCard((int)entry["card_id"], -1);
-                    // Decorations under the bulldozer (3x3 around x, y) go back to the inventory.
+                    // Decorations standing in the bulldozer's square go back to the inventory: as
+                    // the client's BulldozerInputMode, the card's dimension_bulldozer is the square's
+                    // area, from x, y less half the edge (rounded down) to x, y plus half (rounded up).
                     var added = new JArray();
                     int x = (int)entry["x"], y = (int)entry["y"];
-                    foreach (var deco in s.Park["decoration"].OfType<JObject>().Where(each => Math.Abs((int)each["cell_x"] - x) <= 1 && Math.Abs((int)each["cell_y"] - y) <= 1).ToList())
+                    int edge = (int)Math.Sqrt((int)result["card"]["dimension_bulldozer"]), before = edge / 2, after = edge - before;
+                    foreach (var deco in s.Park["decoration"].OfType<JObject>().Where(each => (int)each["cell_x"] >= x - before && (int)each["cell_x"] < x + after && (int)each["cell_y"] >= y - before && (int)each["cell_y"] < y + after).ToList())
                     {
                         int card = (int)Template(s, "Decoration", (int)deco["decoration_id"])["card_id"];
                         s.AddCard(card, 1);

@@ -4,6 +4,7 @@ using Galsania.Quatatia.Input.Scripts;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
 using GalsaNia.Quatatia.Input.ContextMenu;
+using Galsania.Quatatia.Modules.Bulldozer;
 using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Core.Game;
 using GalsaNia.Quatatia.Modules.Cards;
@@ -94,6 +95,28 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.All(shown, each => Assert.Equal(typeof(ContextMenuBase), each.ContextMenuProvider.GetContextMenu()));
         // The menu's buttons, gathered as the context menu manager does.
         Assert.All(shown, each => Assert.NotEmpty(each.Entity.GetModules<IContextMenuButtonProvider>().SelectMany(provider => provider.GetButtons()).ToList()));
+      }
+    }
+
+    [Fact]
+    public void TheBulldozerClearsOnlyItsCardsAreaOnClientAndServer() {
+      using (var game = StartPark()) {
+        var cards = game.Service<ICardManager>();
+        var input = game.Service<IInputManager>();
+        var neighbour = Place(game, cards.GetCard(103), Cell.GetCell(61, 51));
+        Assert.True(game.RunUntil(() => !neighbour.WaitingForServerConfirmation));
+
+        // dimension_bulldozer 1: the one cell pointed at.
+        var mode = new BulldozerInputMode(cards.GetCard(110), false);
+        input.StartInputMode(mode);
+        input.InjectUp(Cell.GetCell(60, 50));
+        input.StopInputMode(InputModeStop.Confirm);
+
+        Assert.True(game.RunUntil(() => !mode.WaitingForServerConfirmation));
+        var left = Park(game).GetEntitiesOfType(GameEntityTypeZoo.DECORATIONS).Select(each => each.GetModule<DecorationDataProvider>().Id);
+        Assert.Equal(new[] { neighbour.Entity.GetModule<DecorationDataProvider>().Id }, left);
+        Assert.Equal(2, cards.GetCard(103).Count);
+        Assert.Equal(left, ServerPark(game).decoration.Select(each => each.id));
       }
     }
   }
