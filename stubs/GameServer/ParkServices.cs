@@ -384,21 +384,28 @@ namespace GameServer
                 }
                 case "addNpc":
                 {
-                    var npc = new JObject { ["id"] = s.NextId(), ["npc_id"] = entry["npc_id"] ?? entry["prototype_id"], ["cell_x"] = entry["cell_x"] ?? 0, ["cell_y"] = entry["cell_y"] ?? 0, ["flipped"] = false };
-                    Template(s, "Npc", (int)npc["npc_id"]);
-                    ((JArray)s.Park["npcs"]).Add(npc);
-                    result["npc"] = npc;
-                    result["data"] = npc;
+                    // The client sends the NPC's card (and no cell: the NPC walks the paths).
+                    var template = s.Data["prototypes"]["npcs"].FirstOrDefault(each => (int)each["card_id"] == (int)entry["card_id"]);
+                    if (template == null) throw new ServerError(Dispatcher.UnknownId, "no npc of card " + entry["card_id"]);
+                    entry["prototype_id"] = template["id"];
+                    entry["cell_x"] = entry["cell_x"] ?? 0;
+                    entry["cell_y"] = entry["cell_y"] ?? 0;
+                    Create(s, Kinds["Npc"], entry, result, true);
+                    result["npc"] = result["data"];
                     break;
                 }
                 case "useNpc":
                 {
                     var npc = ParkObject(s, "npcs", (int)entry["id"]);
                     var template = Template(s, "Npc", (int)npc["npc_id"]);
+                    // A refused use answers the NPC as it is: the client takes its cooldown back from it.
+                    result["npc"] = npc;
                     Ready(npc, "cooldown_expires_delta_at", "npc");
                     npc["cooldown_expires_delta_at"] = State.Now() + (int)template["cooldown"];
                     result["npc"] = npc;
-                    result["balance"] = s.Grant((int)(template["reward_money"] ?? 0), 0);
+                    int money = (int)(template["reward_money"] ?? 0);
+                    result["rewards"] = new JObject { ["balance_gain"] = money, ["balance_premium_gain"] = 0, ["rewards"] = new JArray(new JObject { ["type"] = "money", ["value"] = money }) };
+                    result["balance"] = s.Grant(money, 0);
                     break;
                 }
                 case "collectLandmarkReward":
@@ -532,6 +539,10 @@ namespace GameServer
                 case "enclosure_object":
                     obj["stage"] = 1;
                     obj["current_bonus"] = template["bonus"];
+                    break;
+                case "npcs":
+                    // A new NPC may be used at once.
+                    obj["cooldown_expires_delta_at"] = now;
                     break;
                 case "landmark":
                     obj["park_id"] = s.Park["park"]["id"];

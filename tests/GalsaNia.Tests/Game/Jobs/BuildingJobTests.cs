@@ -8,6 +8,7 @@ using Galsania.Quatatia.Modules.Bulldozer;
 using GalsaNia.Quatatia.Input.Scripts;
 using GalsaNia.Core.Game;
 using GalsaNia.Quatatia.Modules.Cards;
+using GalsaNia.Quatatia.Modules.NPCs;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Payment;
 using UnityEngine;
@@ -117,6 +118,33 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.Equal(new[] { neighbour.Entity.GetModule<DecorationDataProvider>().Id }, left);
         Assert.Equal(2, cards.GetCard(103).Count);
         Assert.Equal(left, ServerPark(game).decoration.Select(each => each.id));
+      }
+    }
+
+    [Fact]
+    public void AnNpcIsPlacedUsedForItsRewardAndStoredBackAsItsCard() {
+      using (var game = StartPark()) {
+        var cards = game.Service<ICardManager>();
+        var balance = game.Service<IBalanceProvider>();
+        var mode = new NPCPlacementInputMode(cards.GetCard(112), game.Service<IFactoryManager>(), false, game.Service<IInstanceManager>());
+        game.Service<IInputManager>().StartInputMode(mode);
+        var npc = mode.Entity.GetModule<NPCDataProvider>();
+        Assert.True(game.RunUntil(() => npc.Data.id != 0));
+        Assert.Equal(0, cards.GetCard(112).Count);
+        Assert.Equal(npc.Data.id, ServerPark(game).npcs.Single().id);
+
+        ClickPin(game, npc.Owner, "star");
+
+        // farmer_joe gives 25 coins, then rests for 600 s.
+        Assert.True(game.RunUntil(() => balance.Balance.GetBalance(Currency.Default) == 5025));
+        Assert.InRange(npc.Data.cooldown_expires_delta.GetRemainingSeconds(), 590, 600);
+        Assert.InRange(ServerPark(game).npcs.Single().cooldown_expires_delta.GetRemainingSeconds(), 590, 600);
+
+        npc.GetButtons().Single(b => b.Icon == "einlagern").ClickDelegate(null);
+
+        Assert.True(game.RunUntil(() => !Park(game).GetEntities().Contains(npc.Owner)));
+        Assert.Equal(1, cards.GetCard(112).Count);
+        Assert.Empty(ServerPark(game).npcs);
       }
     }
   }

@@ -182,7 +182,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     /// <summary>
     /// Waits for the entity's pin and clicks it, as the pin's button does.
     /// </summary>
-    private static void ClickPin(GameRun game, GameEntity entity, string pin) {
+    internal static void ClickPin(GameRun game, GameEntity entity, string pin) {
       var pins = entity.GetModule<PinModule>();
       Assert.True(game.RunUntil(() => pins.VisiblePins.Any(p => p.PinType == pin)));
       pins.PinClicked(pin);
