@@ -512,6 +512,8 @@ namespace GameServer
                     obj["completion_time_delta_at"] = now + (int)template["build_duration"];
                     obj["acceleration_bonus"] = 60;
                     obj["acceleration_interval"] = 60;
+                    // A new building may be accelerated at once.
+                    obj["acceleration_time_delta_at"] = now;
                     obj["last_collect"] = now;
                     obj["unlocked_premium"] = 0;
                     obj["unlocked_upgrade"] = 0;

@@ -147,5 +147,21 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.Empty(ServerPark(game).npcs);
       }
     }
+
+    [Fact]
+    public void ANewBuildingUnderConstructionIsAcceleratedFromItsPin() {
+      using (var game = StartPark()) {
+        var mode = Place(game, game.Service<ICardManager>().GetCard(101), Cell.GetCell(62, 56));
+        Assert.True(game.RunUntil(() => !mode.WaitingForServerConfirmation));
+        var bakery = mode.Entity.GetModule<BuildingDataProvider>();
+
+        // The bakery builds for 60 s; one acceleration takes its 60 s bonus off.
+        ClickPin(game, mode.Entity, "accelerate");
+
+        Assert.True(game.RunUntil(() => !bakery.Data.MayAccelerate));
+        Assert.True(game.RunUntil(() => ServerPark(game).building.Single(each => each.id == bakery.Id).CompletionTime.GetRemainingSeconds() <= 0));
+        Assert.InRange(bakery.Data.CompletionTime.GetRemainingSeconds(), -5, 0);
+      }
+    }
   }
 }
