@@ -74,12 +74,17 @@ namespace GameServer
             });
             On(d, "expandPark", a =>
             {
+                // The client's buy option expand_park_fee<expansions> shows this price; it sends
+                // the option and the direction: "se" widens the park by one 8-cell strip, "sw"
+                // lengthens it (as the client's ExpansionButtonRenderComponent counts them).
                 var park = (JObject)s.Park["park"];
+                string direction = (string)a[1];
+                if (direction != "se" && direction != "sw") throw new ServerError(Dispatcher.BadArguments, "no direction " + direction);
                 PayFor(s, "expandPark", (int)park["expansions"] + 1);
                 park["expansions"] = (int)park["expansions"] + 1;
-                park["cell_width"] = (int)park["cell_width"] + 8;
-                park["cell_height"] = (int)park["cell_height"] + 8;
-                return new JObject { ["park"] = park };
+                string side = direction == "se" ? "cell_width" : "cell_height";
+                park[side] = (int)park[side] + 8;
+                return new JObject { ["park"] = park, ["newObjects"] = new JObject { ["debris"] = new JArray() } };
             });
             On(d, "finishBuilding", a =>
             {

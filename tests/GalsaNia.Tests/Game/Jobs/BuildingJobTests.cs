@@ -1,5 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using GalsaNia.Assets.Quatatia.Modules.Expansion;
+using GalsaNia.Quatatia.Modules.Notifications.Messages;
+using GalsaNia.Quatatia.Payment.Messages;
+using UnityEngine.UI;
 using Galsania.Quatatia.Input.Scripts;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
@@ -10,6 +15,7 @@ using GalsaNia.Core.Game;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.NPCs;
 using GalsaNia.Quatatia.Park;
+using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Payment;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -161,6 +167,66 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.True(game.RunUntil(() => !bakery.Data.MayAccelerate));
         Assert.True(game.RunUntil(() => ServerPark(game).building.Single(each => each.id == bakery.Id).CompletionTime.GetRemainingSeconds() <= 0));
         Assert.InRange(bakery.Data.CompletionTime.GetRemainingSeconds(), -5, 0);
+      }
+    }
+
+    /// <summary>
+    /// The park's expansion buttons as the scene holds them, with their button prefabs (art the
+    /// stand-in's Resources doesn't load).
+    /// </summary>
+    private static ExpansionButtonRenderComponent ExpansionButtons() {
+      var view = new GameObject("ExpansionButtons");
+      view.SetActive(false);
+      var buttons = view.AddComponent<ExpansionButtonRenderComponent>();
+      buttons.Directions = new List<string> { "SW", "SE" };
+      view.SetActive(true);
+      var prefabs = (Dictionary<string, GameObject>)typeof(ExpansionButtonRenderComponent).GetField("_buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(buttons);
+      foreach (var direction in buttons.Directions) {
+        prefabs[direction] = new GameObject("ButtonExpand" + direction);
+        prefabs[direction].AddComponent<Button>();
+      }
+      return buttons;
+    }
+
+    /// <summary>
+    /// Starts a player of level 5 (the level expanding needs) with the expansion buttons in the
+    /// scene, who taps the south-east one and the price in its popup.
+    /// </summary>
+    private static GameRun Expand(System.Func<string, string> changeData = null) {
+      var game = new GameRun(data => (changeData ?? (each => each))(data).Replace("\"level\": 3,", "\"level\": 5,").Replace("\"xp\": 350", "\"xp\": 1000"));
+      var parkHandled = false;
+      var popups = new List<ShowPopupMessage>();
+      game.Start();
+      var buttons = ExpansionButtons();
+      game.Bus.Subscribe<CompleteParkHandledMessage>(m => parkHandled = true);
+      game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+      Assert.True(game.RunUntil(() => parkHandled));
+      buttons.OnExpand("SE", 70, -54);
+      Popup.Click(popups.Single());
+      return game;
+    }
+
+    [Fact]
+    public void ThePlayerExpandsTheParkForTheFeeShown() {
+      var expanded = false;
+      using (var game = Expand()) {
+        game.Bus.Subscribe<PaymentSuccessMessage<ExpandBuildingZoneResponse>>(m => expanded = true);
+        Assert.True(game.RunUntil(() => expanded));
+        var park = game.Service<IInstanceManager>().Own.ParkManager.ParkData;
+        Assert.Equal(new[] { 28, 20, 1 }, new[] { park.cell_width, park.cell_height, park.Expansions });
+        Assert.Equal(5000 - 1000, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
+        var server = ServerPark(game).park;
+        Assert.Equal(new[] { 28, 20, 1 }, new[] { server.cell_width, server.cell_height, server.Expansions });
+      }
+    }
+
+    [Fact]
+    public void AnExpansionIsRefusedWithTooLittleMoney() {
+      using (var game = Expand(data => data.Replace("\"balance\": 5000,", "\"balance\": 500,"))) {
+        game.RunUntil(() => false, 1);
+        Assert.Equal(20, game.Service<IInstanceManager>().Own.ParkManager.ParkData.cell_width);
+        Assert.Equal(500, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
+        Assert.Equal(new[] { 20, 0 }, new[] { ServerPark(game).park.cell_width, ServerPark(game).park.Expansions });
       }
     }
   }
