@@ -359,8 +359,13 @@ namespace GameServer
                 }
                 case "createEnclosureAttachement":
                 {
-                    var enclosure = ParkObject(s, "enclosure", (int)entry["id"]);
-                    enclosure["attachement_count"] = (int)(enclosure["attachement_count"] ?? 0) + 1;
+                    // The client sends the enclosure's new shape (game_object_data) and its count
+                    // of attachments; the attachment takes its card.
+                    var enclosure = ParkObject(s, "enclosure", (int)entry["enclosure_id"]);
+                    var attachment = s.Find((JArray)s.Data["prototypes"]["attachments"], (int)entry["prototype_id"], "id", "attachment prototype");
+                    UseCard(s, s.Card((int)attachment["card_id"]), result);
+                    enclosure["game_object_data"] = entry["game_object_data"];
+                    enclosure["attachement_count"] = entry["attachement_count"];
                     result["data"] = enclosure;
                     break;
                 }
@@ -377,7 +382,13 @@ namespace GameServer
                     }
                     else
                     {
-                        s.Find((JArray)s.Data["prototypes"]["attachments"], prototype, "id", "attachment prototype");
+                        var attachment = s.Find((JArray)s.Data["prototypes"]["attachments"], prototype, "id", "attachment prototype");
+                        // Each tile takes one card, as the client counts them; terrain cleared for
+                        // an enclosure extension is free.
+                        if (!(bool)(entry["free"] ?? false))
+                        {
+                            result["card"] = s.AddCard((int)attachment["card_id"], -1);
+                        }
                         grid[x][y] = new JObject { ["prototype_id"] = prototype };
                     }
                     break;
@@ -482,16 +493,7 @@ namespace GameServer
             }
             if (useCard)
             {
-                if (State.Count(card) > 0)
-                {
-                    result["card"] = s.AddCard((int)card["id"], -1);
-                }
-                else
-                {
-                    result["balance"] = s.Pay((int)card["price"], card["currency"]);
-                    result["card"] = card;
-                }
-                result["granted_xp"] = s.GrantXp((int)(card["placement_xp"] ?? 0));
+                UseCard(s, card, result);
             }
             var obj = new JObject
             {
@@ -558,6 +560,24 @@ namespace GameServer
             ((JArray)s.Park[kind.List]).Add(obj);
             result["data"] = obj;
             s.Count(kind.Prototypes + "_placed", 1);
+        }
+
+        /// <summary>
+        /// Takes one card of the inventory, or when there is none, the card's price, and grants
+        /// its placement xp.
+        /// </summary>
+        private static void UseCard(State s, JObject card, JObject result)
+        {
+            if (State.Count(card) > 0)
+            {
+                result["card"] = s.AddCard((int)card["id"], -1);
+            }
+            else
+            {
+                result["balance"] = s.Pay((int)card["price"], card["currency"]);
+                result["card"] = card;
+            }
+            result["granted_xp"] = s.GrantXp((int)(card["placement_xp"] ?? 0));
         }
 
         /// <summary>

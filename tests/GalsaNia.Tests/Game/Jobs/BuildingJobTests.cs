@@ -19,6 +19,7 @@ using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Payment;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using Assets.Scripts.ViewModels;
 using Xunit;
 using static GalsaNia.Tests.Game.Jobs.ParkJobTests;
 
@@ -157,7 +158,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     [Fact]
     public void ANewBuildingUnderConstructionIsAcceleratedFromItsPin() {
       using (var game = StartPark()) {
-        var mode = Place(game, game.Service<ICardManager>().GetCard(101), Cell.GetCell(62, 56));
+        var mode = Place(game, game.Service<ICardManager>().GetCard(101), Cell.GetCell(64, 56));
         Assert.True(game.RunUntil(() => !mode.WaitingForServerConfirmation));
         var bakery = mode.Entity.GetModule<BuildingDataProvider>();
 
@@ -227,6 +228,31 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.Equal(20, game.Service<IInstanceManager>().Own.ParkManager.ParkData.cell_width);
         Assert.Equal(500, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
         Assert.Equal(new[] { 20, 0 }, new[] { ServerPark(game).park.cell_width, ServerPark(game).park.Expansions });
+      }
+    }
+
+    [Fact]
+    public void AnEnclosureIsExtendedByItsAttachmentCard() {
+      using (var game = StartPark()) {
+        var cards = game.Service<ICardManager>();
+        var input = game.Service<IInputManager>();
+        var meadow = Entity<EnclosureDataProvider>(game, 21);
+
+        // The card bar's mode for an "enc_..._attachment" card, pointed at the 4 by 4 block east of
+        // the 8 by 8 meadow.
+        var mode = new EnclosureExtensionPlacementInputMode(cards.GetCard(117), true);
+        input.StartInputMode(mode);
+        game.RunUntil(() => false, 0.1);
+        input.InjectCurrentCell(Cell.GetCell(64, 52));
+        input.StopInputMode(InputModeStop.Confirm);
+
+        Assert.True(game.RunUntil(() => !mode.WaitingForServerConfirmation));
+        Assert.Equal(64 + 16, meadow.Spatial.OccupiedCells.Count());
+        Assert.Contains(Cell.GetCell(67, 55), meadow.Spatial.OccupiedCells);
+        Assert.Equal(0, cards.GetCard(117).Count);
+        var server = ServerPark(game).enclosure.Single();
+        Assert.Equal(1, server.attachement_count);
+        Assert.NotNull(server.game_object_data);
       }
     }
   }
