@@ -8,8 +8,8 @@ using Xunit;
 namespace GalsaNia.Tests.Game {
   public class EnclosureTests {
     /// <summary>
-    /// The meadow of the server's park stands at 56,52 (5 by 5): its inner cells are 57..59 by
-    /// 53..55; the trough stands at 57,54, the bull Bruno at 58,53.
+    /// The meadow of the server's park stands at 56,52 (8 by 8): its inner cells are 57..62 by
+    /// 53..58; the trough stands at 57,54, the bull Bruno at 58,53.
     /// </summary>
     [Fact]
     public void AnAnimalStandsOnlyOnFreeInnerCellsOfAnEnclosure() {

@@ -255,5 +255,24 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.NotNull(server.game_object_data);
       }
     }
+
+    [Fact]
+    public void ATerrainTileTakesOneCardOnTheServer() {
+      using (var game = StartPark()) {
+        var cards = game.Service<ICardManager>();
+        var input = game.Service<IInputManager>();
+        var mode = new TerrainPlacementInputMode(cards.GetCard(116));
+        input.StartInputMode(mode);
+        game.RunUntil(() => false, 0.1);
+        input.InjectCurrentCell(Cell.GetCell(64, 64));
+        input.StopInputMode(InputModeStop.Confirm);
+
+        Assert.True(game.RunUntil(() => !mode.WaitingForServerConfirmation));
+        Assert.Equal(2, game.Service<IInstanceManager>().Own.PathManager.GetTerrainId(Cell.GetCell(65, 65)));
+        // The card count the server answers.
+        Assert.Equal(1, cards.GetCard(116).Count);
+        Assert.Equal(2, ServerPark(game).terrain[32][32].prototype_id);
+      }
+    }
   }
 }
