@@ -1,25 +1,26 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Assets.Scripts.ViewModels;
 using GalsaNia.Assets.Quatatia.Modules.Expansion;
-using GalsaNia.Quatatia.Modules.Notifications.Messages;
-using GalsaNia.Quatatia.Payment.Messages;
-using UnityEngine.UI;
-using Galsania.Quatatia.Input.Scripts;
+using GalsaNia.Core.Game;
 using GalsaNia.Core.Game.Entities;
 using GalsaNia.Core.Game.Input;
+using GalsaNia.Quatatia.Input;
 using GalsaNia.Quatatia.Input.ContextMenu;
-using Galsania.Quatatia.Modules.Bulldozer;
+using Galsania.Quatatia.Input.Scripts;
 using GalsaNia.Quatatia.Input.Scripts;
-using GalsaNia.Core.Game;
+using Galsania.Quatatia.Modules.Bulldozer;
 using GalsaNia.Quatatia.Modules.Cards;
+using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.NPCs;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Payment;
+using GalsaNia.Quatatia.Payment.Messages;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Assets.Scripts.ViewModels;
+using UnityEngine.UI;
 using Xunit;
 using static GalsaNia.Tests.Game.Jobs.ParkJobTests;
 
@@ -29,6 +30,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     public void TwoAnimalsPlacedIntoTheEnclosureTakeTheGenderItLacks() {
       using (var game = StartPark()) {
         var cards = game.Service<ICardManager>();
+        var open = MoveEntityInputMode.OpenServerConfirmations;
 
         // Berta and Bruno live there: the first cow is a cow (the tie), the second a bull.
         var first = Place(game, cards.GetCard(105), Cell.GetCell(57, 53));
@@ -40,6 +42,8 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.Equal(new[] { AnimalGender.FEMALE, AnimalGender.MALE }, animals.Select(each => each.Gender));
         Assert.All(animals, each => Assert.Equal(21, each.Data.enclosure_instance_id));
         Assert.Equal(0, cards.GetCard(105).Count);
+        // Nothing is left waiting: the card bar may start the next placement.
+        Assert.Equal(open, MoveEntityInputMode.OpenServerConfirmations);
         Assert.Equal(5000 - 300, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
         var server = ServerPark(game).animal.Where(each => animals.Any(animal => animal.Id == each.id)).OrderBy(each => each.id).ToArray();
         Assert.Equal(new[] { "female", "male" }, server.Select(each => each.Gender.TypeString));
@@ -50,9 +54,11 @@ namespace GalsaNia.Tests.Game.Jobs {
     [Fact]
     public void ALandmarkIsPlacedForItsPrice() {
       using (var game = StartPark()) {
+        var open = MoveEntityInputMode.OpenServerConfirmations;
         var mode = Place(game, game.Service<ICardManager>().GetCard(111), Cell.GetCell(64, 52));
 
         Assert.True(game.RunUntil(() => !mode.WaitingForServerConfirmation));
+        Assert.Equal(open, MoveEntityInputMode.OpenServerConfirmations);
         var placed = mode.Entity.GetModule<LandmarkDataProvider>();
         Assert.True(placed.IsServerKnown);
         Assert.Equal(3, placed.Data.Charges);
@@ -240,10 +246,13 @@ namespace GalsaNia.Tests.Game.Jobs {
 
         // The card bar's mode for an "enc_..._attachment" card, pointed at the 4 by 4 block east of
         // the 8 by 8 meadow.
+        var buttons = new List<SetPlacementButtonActiveMessage>();
+        game.Bus.Subscribe<SetPlacementButtonActiveMessage>(buttons.Add);
         var mode = new EnclosureExtensionPlacementInputMode(cards.GetCard(117), true);
         input.StartInputMode(mode);
         game.RunUntil(() => false, 0.1);
         input.InjectCurrentCell(Cell.GetCell(64, 52));
+        Assert.True(buttons.Last().Types.HasFlag(PlacementButtonTypes.Confirm));
         input.StopInputMode(InputModeStop.Confirm);
 
         Assert.True(game.RunUntil(() => !mode.WaitingForServerConfirmation));
