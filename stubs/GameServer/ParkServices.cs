@@ -409,7 +409,8 @@ namespace GameServer
                 {
                     var npc = ParkObject(s, "npcs", (int)entry["id"]);
                     var template = Template(s, "Npc", (int)npc["npc_id"]);
-                    // A refused use answers the NPC as it is: the client takes its cooldown back from it.
+                    // A refused use answers the NPC as it is: the client takes its cooldown back
+                    // from it.
                     result["npc"] = npc;
                     Ready(npc, "cooldown_expires_delta_at", "npc");
                     npc["cooldown_expires_delta_at"] = State.Now() + (int)template["cooldown"];
