@@ -353,8 +353,13 @@ namespace GameServer
                 }
                 case "createEnclosureAttachement":
                 {
-                    var enclosure = ParkObject(s, "enclosure", (int)entry["id"]);
-                    enclosure["attachement_count"] = (int)(enclosure["attachement_count"] ?? 0) + 1;
+                    // The client sends the enclosure's new shape (game_object_data) and its count
+                    // of attachments; the attachment takes its card.
+                    var enclosure = ParkObject(s, "enclosure", (int)entry["enclosure_id"]);
+                    var attachment = s.Find((JArray)s.Data["prototypes"]["attachments"], (int)entry["prototype_id"], "id", "attachment prototype");
+                    UseCard(s, s.Card((int)attachment["card_id"]), result);
+                    enclosure["game_object_data"] = entry["game_object_data"];
+                    enclosure["attachement_count"] = entry["attachement_count"];
                     result["data"] = enclosure;
                     break;
                 }
@@ -371,28 +376,42 @@ namespace GameServer
                     }
                     else
                     {
-                        s.Find((JArray)s.Data["prototypes"]["attachments"], prototype, "id", "attachment prototype");
+                        var attachment = s.Find((JArray)s.Data["prototypes"]["attachments"], prototype, "id", "attachment prototype");
+                        // Each tile takes one card, as the client counts them; terrain cleared for
+                        // an enclosure extension is free.
+                        if (!(bool)(entry["free"] ?? false))
+                        {
+                            result["card"] = s.AddCard((int)attachment["card_id"], -1);
+                        }
                         grid[x][y] = new JObject { ["prototype_id"] = prototype };
                     }
                     break;
                 }
                 case "addNpc":
                 {
-                    var npc = new JObject { ["id"] = s.NextId(), ["npc_id"] = entry["npc_id"] ?? entry["prototype_id"], ["cell_x"] = entry["cell_x"] ?? 0, ["cell_y"] = entry["cell_y"] ?? 0, ["flipped"] = false };
-                    Template(s, "Npc", (int)npc["npc_id"]);
-                    ((JArray)s.Park["npcs"]).Add(npc);
-                    result["npc"] = npc;
-                    result["data"] = npc;
+                    // The client sends the NPC's card (and no cell: the NPC walks the paths).
+                    var template = s.Data["prototypes"]["npcs"].FirstOrDefault(each => (int)each["card_id"] == (int)entry["card_id"]);
+                    if (template == null) throw new ServerError(Dispatcher.UnknownId, "no npc of card " + entry["card_id"]);
+                    entry["prototype_id"] = template["id"];
+                    entry["cell_x"] = entry["cell_x"] ?? 0;
+                    entry["cell_y"] = entry["cell_y"] ?? 0;
+                    Create(s, Kinds["Npc"], entry, result, true);
+                    result["npc"] = result["data"];
                     break;
                 }
                 case "useNpc":
                 {
                     var npc = ParkObject(s, "npcs", (int)entry["id"]);
                     var template = Template(s, "Npc", (int)npc["npc_id"]);
+                    // A refused use answers the NPC as it is: the client takes its cooldown back
+                    // from it.
+                    result["npc"] = npc;
                     Ready(npc, "cooldown_expires_delta_at", "npc");
                     npc["cooldown_expires_delta_at"] = State.Now() + (int)template["cooldown"];
                     result["npc"] = npc;
-                    result["balance"] = s.Grant((int)(template["reward_money"] ?? 0), 0);
+                    int money = (int)(template["reward_money"] ?? 0);
+                    result["rewards"] = new JObject { ["balance_gain"] = money, ["balance_premium_gain"] = 0, ["rewards"] = new JArray(new JObject { ["type"] = "money", ["value"] = money }) };
+                    result["balance"] = s.Grant(money, 0);
                     break;
                 }
                 case "collectLandmarkReward":
@@ -410,10 +429,13 @@ namespace GameServer
                 case "useBulldozer":
                 {
                     result["card"] = s.AddCard((int)entry["card_id"], -1);
-                    // Decorations under the bulldozer (3x3 around x, y) go back to the inventory.
+                    // Decorations standing in the bulldozer's square go back to the inventory: as
+                    // the client's BulldozerInputMode, the card's dimension_bulldozer is the square's
+                    // area, from x, y less half the edge (rounded down) to x, y plus half (rounded up).
                     var added = new JArray();
                     int x = (int)entry["x"], y = (int)entry["y"];
-                    foreach (var deco in s.Park["decoration"].OfType<JObject>().Where(each => Math.Abs((int)each["cell_x"] - x) <= 1 && Math.Abs((int)each["cell_y"] - y) <= 1).ToList())
+                    int edge = (int)Math.Sqrt((int)result["card"]["dimension_bulldozer"]), before = edge / 2, after = edge - before;
+                    foreach (var deco in s.Park["decoration"].OfType<JObject>().Where(each => (int)each["cell_x"] >= x - before && (int)each["cell_x"] < x + after && (int)each["cell_y"] >= y - before && (int)each["cell_y"] < y + after).ToList())
                     {
                         int card = (int)Template(s, "Decoration", (int)deco["decoration_id"])["card_id"];
                         s.AddCard(card, 1);
@@ -540,16 +562,7 @@ namespace GameServer
             }
             if (useCard)
             {
-                if (State.Count(card) > 0)
-                {
-                    result["card"] = s.AddCard((int)card["id"], -1);
-                }
-                else
-                {
-                    result["balance"] = s.Pay((int)card["price"], card["currency"]);
-                    result["card"] = card;
-                }
-                result["granted_xp"] = s.GrantXp((int)(card["placement_xp"] ?? 0));
+                UseCard(s, card, result);
             }
             var obj = new JObject
             {
@@ -571,6 +584,8 @@ namespace GameServer
                     obj["acceleration_time_delta_at"] = now;
                     obj["acceleration_bonus"] = 60;
                     obj["acceleration_interval"] = 60;
+                    // A new building may be accelerated at once.
+                    obj["acceleration_time_delta_at"] = now;
                     obj["last_collect"] = now;
                     obj["unlocked_premium"] = 0;
                     obj["unlocked_upgrade"] = 0;
@@ -600,15 +615,40 @@ namespace GameServer
                     obj["stage"] = 1;
                     obj["current_bonus"] = template["bonus"];
                     break;
+                case "npcs":
+                    // A new NPC may be used at once.
+                    obj["cooldown_expires_delta_at"] = now;
+                    break;
                 case "landmark":
                     obj["park_id"] = s.Park["park"]["id"];
                     obj["charges_left"] = template["charges"];
                     obj["reward_duration"] = 3600;
+                    // The first reward comes after one reward duration, as after a collect.
+                    obj["reward_delta_time"] = obj["reward_duration"];
+                    obj["reward_money"] = template["reward_money"] ?? 0;
                     break;
             }
             ((JArray)s.Park[kind.List]).Add(obj);
             result["data"] = obj;
             s.Count(kind.Prototypes + "_placed", 1);
+        }
+
+        /// <summary>
+        /// Takes one card of the inventory, or when there is none, the card's price, and grants
+        /// its placement xp.
+        /// </summary>
+        private static void UseCard(State s, JObject card, JObject result)
+        {
+            if (State.Count(card) > 0)
+            {
+                result["card"] = s.AddCard((int)card["id"], -1);
+            }
+            else
+            {
+                result["balance"] = s.Pay((int)card["price"], card["currency"]);
+                result["card"] = card;
+            }
+            result["granted_xp"] = s.GrantXp((int)(card["placement_xp"] ?? 0));
         }
 
         /// <summary>
