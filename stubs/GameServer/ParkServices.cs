@@ -378,8 +378,9 @@ namespace GameServer
                     {
                         var attachment = s.Find((JArray)s.Data["prototypes"]["attachments"], prototype, "id", "attachment prototype");
                         // Each tile takes one card, as the client counts them; terrain cleared for
-                        // an enclosure extension is free.
-                        if (!(bool)(entry["free"] ?? false))
+                        // an enclosure extension is free, and so is the acre (terrain 1) the client
+                        // lays under a placed plant without a card (PlantPlacementInputMode).
+                        if (!(bool)(entry["free"] ?? false) && !(action == "setTerrain" && prototype == 1))
                         {
                             result["card"] = s.AddCard((int)attachment["card_id"], -1);
                         }

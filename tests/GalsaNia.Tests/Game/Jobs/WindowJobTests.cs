@@ -84,7 +84,7 @@ namespace GalsaNia.Tests.Game.Jobs {
 
         Assert.True(shop.gameObject.activeSelf);
         var shown = (SwipeListContentProvider<ShopCardViewModel, ShopCard>)shop.SwipeListConfig.ContentWrapper.DataProvider;
-        Assert.Equal(new[] { 103, 111, 114 }, shown.GetSubset(0).Select(each => each.Card.Id).OrderBy(id => id));
+        Assert.Equal(new[] { 103, 114 }, shown.GetSubset(0).Select(each => each.Card.Id).OrderBy(id => id));
 
         // The well's context-menu button opens its window; a donation there closes it.
         var well = game.Service<IInstanceManager>().Own.EntityManager.GetEntities().Single(each => each.HasModule<WishingWellModule>());
