@@ -60,14 +60,6 @@ namespace GalsaNia.Tests.Game.Jobs {
       return well;
     }
 
-    static VODecoration ServerWell(GameRun game) {
-      GetCompleteParkOfUserResponse park = null;
-      var userId = game.Service<IInstanceManager>().Own.ParkManager.ParkData.user_id;
-      game.Service<ParkService>().getCompleteParkOfUser.Call(answer => park = answer, null, userId);
-      Assert.True(game.RunUntil(() => park != null));
-      return park.decoration.Single(each => each.id == 51);
-    }
-
     [Fact]
     public void TheAdvertsShopLinkAndTheWellsButtonOpenTheirWindowsWithTheirActions() {
       // The park's decoration 51 a wishing well (prototype 3), and an advert for the decorations.
@@ -101,7 +93,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.True(game.RunUntil(() => used));
         Assert.False(wellWindow.gameObject.activeSelf);
         Assert.Equal(4000, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
-        Assert.InRange(ServerWell(game).cooldown_expires_delta.GetRemainingSeconds(), 59990, 60000);
+        Assert.InRange(ParkJobTests.ServerPark(game).decoration.Single(each => each.id == 51).cooldown_expires_delta.GetRemainingSeconds(), 59990, 60000);
       }
     }
   }

@@ -35,14 +35,6 @@ namespace GalsaNia.Tests.Game.Jobs {
       return popup;
     }
 
-    static VODecoration ServerWell(GameRun game) {
-      GetCompleteParkOfUserResponse park = null;
-      var userId = game.Service<IInstanceManager>().Own.ParkManager.ParkData.user_id;
-      game.Service<ParkService>().getCompleteParkOfUser.Call(answer => park = answer, null, userId);
-      Assert.True(game.RunUntil(() => park != null));
-      return park.decoration.Single(each => each.id == 51);
-    }
-
     [Fact]
     public void CoinsDonatedToTheWishingWellBringXpAndACooldown() {
       DecorationDataProvider well;
@@ -57,7 +49,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.Equal(4900, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
         Assert.Equal(xp + 100, game.Service<IUserLevelProvider>().Level.Xp);
         Assert.InRange(well.Data.cooldown_expires_delta.GetRemainingSeconds(), 5990, 6000);
-        Assert.InRange(ServerWell(game).cooldown_expires_delta.GetRemainingSeconds(), 5990, 6000);
+        Assert.InRange(ParkJobTests.ServerPark(game).decoration.Single(each => each.id == 51).cooldown_expires_delta.GetRemainingSeconds(), 5990, 6000);
       }
     }
 
@@ -73,7 +65,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.True(failed);
         Assert.Equal("purchase_error_balance_default_title", popup.Data.Title);
         Assert.Equal(5000, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
-        Assert.Null(ServerWell(game).cooldown_expires_delta);
+        Assert.Null(ParkJobTests.ServerPark(game).decoration.Single(each => each.id == 51).cooldown_expires_delta);
       }
     }
   }
