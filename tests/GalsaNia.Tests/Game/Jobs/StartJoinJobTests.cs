@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using GalsaNia.Assets.Quatatia.Park.Debris;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
@@ -39,6 +40,21 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.True(DateTimeOffset.UtcNow.ToUnixTimeSeconds() >= ready - 1);
         Assert.True(game.RunUntil(() => bakery.Data.Completed));
         Assert.True(ParkJobTests.ServerPark(game).building.Single(each => each.id == 11).Completed);
+      }
+    }
+
+    [Fact]
+    public void AStonesTimedCleaningEndsAfterItsTime() {
+      var ready = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 8;
+      using (var game = ParkJobTests.StartPark(data => data.Replace("\"debris_id\": 1,", "\"debris_id\": 1, \"completion_delta_time_at\": " + ready + ","))) {
+        var stone = ParkJobTests.Entity<DebrisDataProvider>(game, 71).GetModule<DebrisDataProvider>();
+        Assert.False(stone.Finished);
+
+        ParkJobTests.ClickPin(game, stone.Owner, "remove_debris");
+
+        Assert.True(DateTimeOffset.UtcNow.ToUnixTimeSeconds() >= ready - 1);
+        Assert.True(game.RunUntil(() => !ParkJobTests.Park(game).GetEntities().Contains(stone.Owner)));
+        Assert.Empty(ParkJobTests.ServerPark(game).debris);
       }
     }
 
