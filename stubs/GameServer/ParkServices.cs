@@ -173,6 +173,12 @@ namespace GameServer
                 var kind = Kinds[kindName];
                 var obj = ParkObject(s, kind.List, (int)entry["id"]);
                 var template = Template(s, kind, (int)obj[kind.TemplateKey]);
+                if (kindName == "Debris")
+                {
+                    // Debris goes once its cleaning (startCleanDebris) has run its time.
+                    if (obj["completion_delta_time_at"] == null) throw new ServerError(Dispatcher.Refused, "debris " + obj["id"] + " is not being cleaned");
+                    Ready(obj, "completion_delta_time_at", "debris");
+                }
                 obj.Remove();
                 result["data"] = obj;
                 if (kindName == "Debris")
