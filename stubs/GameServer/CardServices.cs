@@ -160,16 +160,20 @@ namespace GameServer
 
             // Trade offers: own offers sit in trade slots, the others' in "offers".
             var trade = (JObject)s.Data["trade"];
-            d.On("trade", "getTradeSlots", a => trade["slots"]);
+            d.On("trade", "getTradeSlots", a => Slots(trade));
             d.On("trade", "getOffers", a => new JArray(trade["offers"].Where(each =>
                 (!(bool)a[1] || (bool)each["is_personal"]) && (!(bool)a[2] || each["request_id"] != null && each["request_id"].Type != JTokenType.Null))));
             d.On("trade", "getInsertPrice", a => trade["insertPrice"]);
             d.On("trade", "cancelOffer", a =>
             {
-                var slot = trade["slots"].OfType<JObject>().FirstOrDefault(each => each["trade_offer_id"] != null && (int)each["trade_offer_id"] == (int)a[0]);
+                var slot = Slots(trade).OfType<JObject>().FirstOrDefault(each => each["trade_offer_id"] != null && (int)each["trade_offer_id"] == (int)a[0] && (string)each["State"] == "new");
                 if (slot == null) throw new ServerError(Dispatcher.UnknownId, "no offer " + a[0]);
                 var card = s.AddCard((int)slot["offer_card"]["card_id"], 1);
-                foreach (var key in new[] { "trade_offer_id", "offer_card", "request_card", "State", "expires_delta_at" }) slot.Remove(key);
+                // The slot keeps the canceled offer and cools down for the data's trade cooldown (seconds),
+                // which the client shows (TradeSlotViewModel: a "canceled" offer, occupied_delta left).
+                slot["State"] = "canceled";
+                slot.Remove("expires_delta_at");
+                slot["occupied_delta_at"] = State.Now() + (int)trade["cooldown"];
                 return new JObject { ["success"] = true, ["regained_card"] = card };
             });
             d.On("trade", "declineOffer", a =>
@@ -180,7 +184,7 @@ namespace GameServer
             PaymentServices.On(d, "insertTradeOffer", a =>
             {
                 int offered = (int)a[0];
-                var slot = trade["slots"].OfType<JObject>().FirstOrDefault(each => (string)each["Identifier"] == (string)a[2] && each["trade_offer_id"] == null);
+                var slot = Slots(trade).OfType<JObject>().FirstOrDefault(each => (string)each["Identifier"] == (string)a[2] && each["trade_offer_id"] == null);
                 if (slot == null) throw new ServerError(Dispatcher.Refused, "no free " + a[2] + " trade slot");
                 // The slot's price, which the trade window confirms with the player.
                 if (State.Count(s.Card(offered)) < 1) throw new ServerError(Dispatcher.TooLittle, "no card " + offered + " to trade");
@@ -211,9 +215,23 @@ namespace GameServer
                 // Priced as the slot shows it (TradeSlotViewModel): premium, trade_slot_accelerate_fac
                 // times the minutes left (rounded up) to the power trade_slot_accelerate_pow, rounded up.
                 s.Pay((int)System.Math.Ceiling(Constant(s, "trade_slot_accelerate_fac") * System.Math.Pow(System.Math.Ceiling(left / 60.0), Constant(s, "trade_slot_accelerate_pow"))), "premium");
-                foreach (var key in new[] { "trade_offer_id", "offer_card", "request_card", "State", "expires_delta_at", "occupied_delta_at" }) slot.Remove(key);
+                Free(slot);
                 return slot;
             });
+        }
+
+        /// <summary>
+        /// The trade slots, each whose cooldown has come (less than a second left) free again.
+        /// </summary>
+        private static JArray Slots(JObject trade)
+        {
+            foreach (var slot in trade["slots"].OfType<JObject>().Where(each => (int?)each["occupied_delta_at"] < State.Now() + 1)) Free(slot);
+            return (JArray)trade["slots"];
+        }
+
+        private static void Free(JObject slot)
+        {
+            foreach (var key in new[] { "trade_offer_id", "offer_card", "request_card", "State", "expires_delta_at", "occupied_delta_at" }) slot.Remove(key);
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
+using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.CardParts;
 using GalsaNia.Quatatia.Modules.CardParts.Scripts;
 using GalsaNia.Quatatia.Modules.Cards;
@@ -89,38 +89,68 @@ namespace GalsaNia.Tests.Game.Jobs {
     public void AnOfferIntoATakenSlotIsRefusedAndKeepsTheCard() {
       using (var game = GameRun.Started(new GameRun())) {
         var popups = new List<ShowPopupMessage>();
+        var inserted = false;
         var failed = false;
         game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+        game.Bus.Subscribe<TradeOfferInserted>(m => inserted = true);
         game.Bus.Subscribe<PaymentFailMessage<InsertTradeOfferResponse>>(m => failed = true);
         var window = OpenTradeWindow(game);
+        var slot = Slots(game).First();
+        Offer(game, window, slot, popups);
+        Assert.True(game.RunUntil(() => inserted));
 
-        Offer(game, window, Slots(game).Single(each => each.Offer != null), popups);
+        Offer(game, window, slot, popups);
 
         Assert.True(game.RunUntil(() => failed));
-        Assert.Equal(2, game.Service<ICardManager>().GetCard(109).Count);
-        Assert.Equal(2, CardSaleJobTests.ServerCount(game, 109));
+        Assert.Equal(1, game.Service<ICardManager>().GetCard(109).Count);
+        Assert.Equal(1, CardSaleJobTests.ServerCount(game, 109));
       }
     }
 
-    [Fact]
-    public void ASlotsCooldownIsSpedUpForTheShownPremium() {
-      // The slot's cooldown ends in ten minutes: one premium a minute left.
-      var end = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 600;
-      using (var game = GameRun.Started(new GameRun(data => data.Replace("\"occupied_delta_at\": 2000000000", "\"occupied_delta_at\": " + end)))) {
-        var popups = new List<ShowPopupMessage>();
-        game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
-        var slot = Scene.Build<TradeSlotViewModel>();
-        slot.gameObject.SetActive(true);
-        slot.TradeSlot = Slots(game).Single(each => each.Offer != null);
+    /// <summary>
+    /// The trade window's slot overview, its list of slots as the window's prefab holds it.
+    /// </summary>
+    private static TradeSlotSelection ShowSlots(TradeWindow window) {
+      var list = window.SlotSelection;
+      list.TradeWindow = window;
+      list.PagedListConfig = Scene.Build<PagedListConfig>(list.transform);
+      list.PagedListConfig.ItemsPerPage = 3;
+      var slot = Scene.Build<TradeSlotViewModel>();
+      slot.OfferCardImage = Scene.Build<CardImage>(slot.transform);
+      slot.RequestCardImage = Scene.Build<CardImage>(slot.transform);
+      list.PagedListConfig.ItemPrefab = slot.gameObject;
+      list.transform.SetParent(window.transform, false);
+      window.ShowTradeSlotsOverview();
+      return list;
+    }
 
+    [Fact]
+    public void ASlotCoolingDownAfterItsOfferIsCanceledIsSpedUpForTheShownPremium() {
+      using (var game = GameRun.Started(new GameRun())) {
+        var popups = new List<ShowPopupMessage>();
+        var inserted = false;
+        game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+        game.Bus.Subscribe<TradeOfferInserted>(m => inserted = true);
+        var window = OpenTradeWindow(game);
+        Offer(game, window, Slots(game).First(), popups);
+        Assert.True(game.RunUntil(() => inserted));
+        var list = ShowSlots(window);
+        TradeSlotViewModel slot = null;
+        Assert.True(game.RunUntil(() => (slot = list.GetComponentsInChildren<TradeSlotViewModel>().FirstOrDefault(each => each.TradeSlot.Offer != null)) != null));
+
+        slot.Cancel();
+        Popup.Click(popups.Last(), 0);
+
+        // The slot cools down for the data's ten minutes: one premium a minute left.
+        Assert.True(game.RunUntil(() => slot.Cooldown.activeSelf && slot.TradeSlot.Offer.State == "canceled"));
+        Assert.Equal(2, game.Service<ICardManager>().GetCard(109).Count);
         slot.OnFinishCooldown();
         Assert.Equal(10, ((StandardNotificationData)popups.Last().Data).Price.Price);
         Popup.Click(popups.Last(), 0);
 
         var balance = game.Service<IBalanceProvider>();
-        Assert.True(game.RunUntil(() => balance.Balance.GetBalance(Currency.Premium) == 100 - 10));
-        var sped = Slots(game).Single(each => each.Id == slot.TradeSlot.Id);
-        Assert.Null(sped.Offer);
+        Assert.True(game.RunUntil(() => balance.Balance.GetBalance(Currency.Premium) == 100 - 5 - 10));
+        Assert.Null(Slots(game).Single(each => each.Id == slot.TradeSlot.Id).Offer);
       }
     }
   }
