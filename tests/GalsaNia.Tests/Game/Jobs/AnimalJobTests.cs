@@ -40,8 +40,8 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.True(game.RunUntil(() => Stat(game, AnimalDataProvider.STAT_FEED) == fed + 2));
         var animals = All<AnimalDataProvider>(game, GameEntityTypeZoo.ANIMALS);
         Assert.All(animals, animal => Assert.Equal(100, animal.Data.current_food));
-        // 350 xp before; each animal gives need_food_xp 2 for each of the 80 points restored.
-        Assert.Equal(350 + 2 * 160, game.Service<IUserLevelProvider>().Level.Xp);
+        // 1050 xp before; each animal gives need_food_xp 2 for each of the 80 points restored.
+        Assert.Equal(1050 + 2 * 160, game.Service<IUserLevelProvider>().Level.Xp);
       }
     }
 

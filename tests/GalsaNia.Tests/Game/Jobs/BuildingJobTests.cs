@@ -196,11 +196,11 @@ namespace GalsaNia.Tests.Game.Jobs {
     }
 
     /// <summary>
-    /// Starts a player of level 5 (the level expanding needs) with the expansion buttons in the
+    /// Starts the player (level 5, the level expanding needs) with the expansion buttons in the
     /// scene, who taps the south-east one and the price in its popup.
     /// </summary>
     private static GameRun Expand(System.Func<string, string> changeData = null) {
-      var game = new GameRun(data => (changeData ?? (each => each))(data).Replace("\"level\": 3,", "\"level\": 5,").Replace("\"xp\": 350", "\"xp\": 1000"));
+      var game = new GameRun(changeData);
       var parkHandled = false;
       var popups = new List<ShowPopupMessage>();
       game.Start();

@@ -73,7 +73,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         game.Service<IFriendsManager>().GetVisitingFriend().GoBack();
 
         var instances = game.Service<IInstanceManager>();
-        Assert.True(game.RunUntil(() => instances.IsOwn && game.Service<IUserLevelProvider>().Level.Xp == 350 + 3 * 5));
+        Assert.True(game.RunUntil(() => instances.IsOwn && game.Service<IUserLevelProvider>().Level.Xp == 1050 + 3 * 5));
         var anna = SocialJobTests.Friends(game).Single(each => each.Name == "Anna");
         Assert.Equal(3, anna.JobsDone);
         Assert.Equal(7, anna.JobsOpen);
@@ -104,7 +104,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         var server = SocialJobTests.Friends(game).Single(each => each.Name == "Anna");
         Assert.Equal(10, server.JobsDone);
         Assert.Equal(0, server.JobsOpen);
-        Assert.Equal(350 + 10 * 5, game.Service<IUserLevelProvider>().Level.Xp);
+        Assert.Equal(1050 + 10 * 5, game.Service<IUserLevelProvider>().Level.Xp);
         balance.RefreshBalance();
         Assert.False(game.RunUntil(() => balance.Balance.GetBalance(Currency.Premium) != 95, 2));
       }

@@ -29,8 +29,8 @@ namespace GalsaNia.Tests.Game.Jobs {
 
     [Fact]
     public void TheLevelUpPreviewShowsWhatTheNextLevelUnlocksAndIsKept() {
-      // At level 4 the pig (card 113) is what the next level unlocks.
-      using (var game = GameRun.Started(new GameRun(data => data.Replace("\"level\": 3,", "\"level\": 4,").Replace("\"xp\": 350", "\"xp\": 600")))) {
+      // At level 6 the pig (card 113) is what the next level unlocks.
+      using (var game = GameRun.Started(new GameRun(data => data.Replace("\"level\": 5,", "\"level\": 6,").Replace("\"xp\": 1050", "\"xp\": 1500")))) {
         var previews = new List<LevelUpPreviewNotificationData>();
         game.Bus.Subscribe<ShowPopupMessage>(m => { if (m.Data is LevelUpPreviewNotificationData) previews.Add((LevelUpPreviewNotificationData)m.Data); });
 
@@ -38,7 +38,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         menu.OnLevelBarClicked();
 
         Assert.True(game.RunUntil(() => previews.Any()));
-        Assert.Equal(new[] { 4, 5 }, new[] { previews[0].PreviewRewards.OldLevel, previews[0].PreviewRewards.NewLevel });
+        Assert.Equal(new[] { 6, 7 }, new[] { previews[0].PreviewRewards.OldLevel, previews[0].PreviewRewards.NewLevel });
         Assert.Equal(new[] { 113 }, previews[0].PreviewRewards.Cards.Select(card => card.Id));
         // Opened again on the same level, it shows from the cache at once.
         menu.OnLevelBarClicked();
@@ -48,8 +48,8 @@ namespace GalsaNia.Tests.Game.Jobs {
 
     [Fact]
     public void ALevelUpShowsItsPopup() {
-      // The ripe field's harvest (3 xp) reaches level 4 at 600 xp.
-      using (var game = GameRun.Started(new GameRun(data => data.Replace("\"xp\": 350", "\"xp\": 597")))) {
+      // The ripe field's harvest (3 xp) reaches level 6 at 1500 xp.
+      using (var game = GameRun.Started(new GameRun(data => data.Replace("\"xp\": 1050", "\"xp\": 1497")))) {
         LevelUpNotificationData popup = null;
         game.Bus.Subscribe<ShowPopupMessage>(m => { if (m.Data is LevelUpNotificationData) popup = (LevelUpNotificationData)m.Data; });
 
@@ -57,12 +57,12 @@ namespace GalsaNia.Tests.Game.Jobs {
         TaskJobTests.HarvestTheRipeField(game);
 
         Assert.True(game.RunUntil(() => popup != null));
-        Assert.Equal(4, popup.LevelRewards.NewLevel);
-        Assert.Equal(4, game.Service<IUserLevelProvider>().Level.Level);
+        Assert.Equal(6, popup.LevelRewards.NewLevel);
+        Assert.Equal(6, game.Service<IUserLevelProvider>().Level.Level);
         GetLevelInfoResponse server = null;
         game.Service<UserService>().getLevelInfo.Call(answer => server = answer, null);
         Assert.True(game.RunUntil(() => server != null));
-        Assert.Equal(4, server.Level);
+        Assert.Equal(6, server.Level);
       }
     }
 

@@ -60,7 +60,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.Equal(10, friends.GetVisitingFriend().JobsDone);
         Assert.True(game.RunUntil(() => anna.JobsDone == 10));
         Assert.Equal(0, anna.JobsOpen);
-        Assert.Equal(350 + 10 * 5, game.Service<IUserLevelProvider>().Level.Xp);
+        Assert.Equal(1050 + 10 * 5, game.Service<IUserLevelProvider>().Level.Xp);
       }
     }
   }

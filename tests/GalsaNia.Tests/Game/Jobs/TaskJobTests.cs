@@ -34,8 +34,8 @@ namespace GalsaNia.Tests.Game.Jobs {
 
         Assert.True(game.RunUntil(() => done.Any()));
         Assert.True(story.IsStoryTaskDone(1));
-        // 350 xp, the harvest's 3 and the story task's 20.
-        Assert.True(game.RunUntil(() => game.Service<IUserLevelProvider>().Level.Xp == 350 + 3 + 20));
+        // 1050 xp, the harvest's 3 and the story task's 20.
+        Assert.True(game.RunUntil(() => game.Service<IUserLevelProvider>().Level.Xp == 1050 + 3 + 20));
       }
     }
 
@@ -59,7 +59,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.True(game.RunUntil(() => done.Any()));
         Assert.Equal(1, done.Single().Task.TaskTemplate.Id);
         Assert.Equal(new[] { 2, 3, 4 }, tasks.GetUserTasks().Select(each => each.TaskTemplate.Id).OrderBy(id => id));
-        Assert.Equal(350 + 10, game.Service<IUserLevelProvider>().Level.Xp);
+        Assert.Equal(1050 + 10, game.Service<IUserLevelProvider>().Level.Xp);
       }
     }
 
@@ -80,7 +80,7 @@ namespace GalsaNia.Tests.Game.Jobs {
 
         Assert.False(game.RunUntil(() => done, 4));
         Assert.Contains(1, tasks.GetUserTasks().Select(each => each.TaskTemplate.Id));
-        Assert.Equal(350, game.Service<IUserLevelProvider>().Level.Xp);
+        Assert.Equal(1050, game.Service<IUserLevelProvider>().Level.Xp);
       }
     }
   }

@@ -61,7 +61,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         var entries = highscores.GetHighScoreResult<VOHighscoreLevelEntry>(HighscoreType.Level).entries;
         Assert.Equal(new[] { "Anna", "Farmer", "Ben" }, entries.OrderBy(each => each.Rank).Select(each => each.UserName));
         var player = entries.Single(each => each.UserName == "Farmer");
-        Assert.Equal(new[] { 2, 350, 3 }, new[] { player.Rank, player.Score, player.Level });
+        Assert.Equal(new[] { 2, 1050, 5 }, new[] { player.Rank, player.Score, player.Level });
       }
     }
   }
