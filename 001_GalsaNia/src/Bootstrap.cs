@@ -124,6 +124,8 @@ public class Bootstrap : MonoBehaviour, ICoroutineStarter
     {
         _startDataToken.Dispose();
         _locator.GetService<IInitializer>().Initialize();
+        // The tutorial's window steps ask the Navigator which windows are open.
+        _locator.GetService<GalsaNia.Quatatia.Modules.Tutorial.ITutorialManager>().Navigator = _locator.GetService<GalsaNia.Quatatia.Navigator>();
     }
 
     private void Update()
