@@ -251,7 +251,7 @@ namespace GameServer
                     Harvested(plant, template);
                     // No plant data in the answer: the client counts the harvest down itself (PlantDataProvider.ActionDone).
                     result["dropped_resources"] = new JArray(Drop(product, amount, plant));
-                    result["granted_xp"] = s.GrantXp((int)template["harvest_xp"]);
+                    result["granted_xp"] = s.GrantXp(HarvestXp(s, template));
                     s.Count("plants_harvested", 1);
                     break;
                 }
@@ -509,6 +509,16 @@ namespace GameServer
             else if (spent) plant.Remove("completion_delta_time_at");
             else if (tree) plant["completion_delta_time_at"] = State.Now() + (int)template["grow_duration"] * 60;
             return spent && !tree;
+        }
+
+        /// <summary>
+        /// A harvest's xp as the client grants it (PlantDataProvider.PrepareHarvest): the plant's
+        /// harvest_xp and its product's collect_xp for each unit harvested.
+        /// </summary>
+        public static int HarvestXp(State s, JObject template)
+        {
+            var product = s.Find(s.List("products"), (int)template["product_id"], "id", "product");
+            return (int)template["harvest_xp"] + (int)product["collect_xp"] * (int)template["product_quantity"];
         }
 
         /// <summary>

@@ -162,7 +162,7 @@ namespace GameServer
                     dropped.Add(new JObject { ["id"] = template["product_id"], ["amount"] = amount, ["cell_x"] = plant["cell_x"], ["cell_y"] = plant["cell_y"] });
                     bool remove = ParkServices.Harvested(plant, template);
                     plants.Add(new JObject { ["Id"] = id, ["Data"] = plant, ["Remove"] = remove });
-                    xp += (int)template["harvest_xp"];
+                    xp += ParkServices.HarvestXp(s, template);
                 }
                 return new JObject { ["dropped_resources"] = dropped, ["granted_xp"] = s.GrantXp(xp), ["Plants"] = plants, ["Result"] = "Success" };
             });

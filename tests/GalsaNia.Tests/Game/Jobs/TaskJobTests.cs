@@ -34,8 +34,8 @@ namespace GalsaNia.Tests.Game.Jobs {
 
         Assert.True(game.RunUntil(() => done.Any()));
         Assert.True(story.IsStoryTaskDone(1));
-        // 1050 xp, the harvest's 3 and the story task's 20.
-        Assert.True(game.RunUntil(() => game.Service<IUserLevelProvider>().Level.Xp == 1050 + 3 + 20));
+        // 1050 xp, the harvest's 5 (harvest_xp 3 and collect_xp 1 for each of its 2 wheat) and the story task's 20.
+        Assert.True(game.RunUntil(() => game.Service<IUserLevelProvider>().Level.Xp == 1050 + 5 + 20));
       }
     }
 
