@@ -55,6 +55,9 @@ namespace GameServer
                 if (!taken && name != (string)s.User["Username"])
                 {
                     s.User["Username"] = name;
+                    // The first name of one's own brings the rewards the name popup shows (action 1).
+                    var reward = (bool)s.User["username_validated"] ? null : s.Data["actionRewards"]["1"];
+                    if (reward != null) s.Grant((int)reward["balance_gain"], (int)reward["balance_premium_gain"]);
                     s.User["username_validated"] = true;
                     return new JObject { ["Username"] = name, ["Success"] = true };
                 }
