@@ -32,7 +32,7 @@ namespace GameServer
                 string name = (string)a[0];
                 var user = s.List("users").Concat(s.List("friends")).FirstOrDefault(each => (string)each["username"] == name);
                 bool email = name.Contains("@");
-                return new JObject { ["IsEmail"] = email, ["Username"] = name, ["Email"] = email ? name : null, ["State"] = email ? "Email" : user == null ? "Unknown" : Friend(s, (int)user["id"]) != null ? "Accepted" : "New" };
+                return new JObject { ["IsEmail"] = email, ["Username"] = name, ["Email"] = email ? name : null, ["State"] = email ? "Email" : user == null ? "Unknown" : (string)(Friend(s, (int)user["id"]) is JObject known ? known["State"] ?? "Accepted" : "New") };
             });
             d.On("friends", "createInviteByUsername", a =>
             {
