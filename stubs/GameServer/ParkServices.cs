@@ -426,7 +426,8 @@ namespace GameServer
                     var landmark = ParkObject(s, "landmark", (int)entry["id"]);
                     if (landmark["charges_left"] != null && (int)landmark["charges_left"] <= 0) throw new ServerError(Dispatcher.Refused, "landmark " + landmark["id"] + " has no charges");
                     if (landmark["charges_left"] != null) landmark["charges_left"] = (int)landmark["charges_left"] - 1;
-                    landmark["reward_delta_time"] = landmark["reward_duration"];
+                    Ready(landmark, "reward_delta_time_at", "landmark");
+                    landmark["reward_delta_time_at"] = State.Now() + (int)landmark["reward_duration"];
                     int money = (int)(landmark["reward_money"] ?? 0);
                     result["data"] = landmark;
                     result["rewards"] = new JObject { ["balance_gain"] = money, ["balance_premium_gain"] = 0, ["rewards"] = new JArray() };
@@ -641,7 +642,7 @@ namespace GameServer
                     obj["charges_left"] = template["charges"];
                     obj["reward_duration"] = 3600;
                     // The first reward comes after one reward duration, as after a collect.
-                    obj["reward_delta_time"] = obj["reward_duration"];
+                    obj["reward_delta_time_at"] = now + (int)obj["reward_duration"];
                     obj["reward_money"] = template["reward_money"] ?? 0;
                     break;
             }
