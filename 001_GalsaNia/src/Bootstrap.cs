@@ -97,7 +97,7 @@ public class Bootstrap : MonoBehaviour, ICoroutineStarter
         _locator.GetService<MerchantSimulator>();
         // The windows the scene holds open and close as the game navigates.
         _locator.GetService<GalsaNia.Quatatia.Navigator>();
-        // The start object holds the local reminders' module; a restart's start object takes its place.
+        // The start object holds the local reminders' module; a later start object takes its place.
         Alvario.Modules.Core.ModuleManager.UnregisterModule<Alvario.Modules.Notifications.INotificationModule>();
         Alvario.Modules.Core.ModuleManager.RegisterModule<Alvario.Modules.Notifications.INotificationModule>(gameObject.AddComponent<Alvario.Modules.Notifications.NotificationModule>());
 
