@@ -23,8 +23,8 @@ namespace GameServer
                 var card = s.AddCard((int)a[0], -(int)a[1]);
                 // Paid as the sell popup shows it (SellCardNotification): the sell price (benefit times
                 // sell_price_factor) for each sold card over the stack size.
-                int benefit = State.IsPremium(card["currency"]) ? (int)((int)card["price"] * Constant(s, "benefit_factor")) : (int)card["price"];
-                s.Grant((int)(benefit * Constant(s, "sell_price_factor")) * (int)a[1] / (int)card["stack_size"], 0);
+                int benefit = State.IsPremium(card["currency"]) ? (int)((int)card["price"] * s.Constant("benefit_factor")) : (int)card["price"];
+                s.Grant((int)(benefit * s.Constant("sell_price_factor")) * (int)a[1] / (int)card["stack_size"], 0);
                 return new JObject { ["Card"] = card, ["Success"] = true };
             });
             d.On("Shop", "releaseCard", a =>
@@ -49,9 +49,9 @@ namespace GameServer
                 // Priced as the client shows it: the base price plus
                 // max(ceil((card level - player level) / level cap) * linear increase, 1) ^ exponential increase.
                 var price = s.Data["unlockCardPrice"];
-                double levelCap = Constant(s, "unlock_shop_card_level_cap"), linear = Constant(s, "unlock_shop_card_level_cap_linear_increase");
+                double levelCap = s.Constant("unlock_shop_card_level_cap"), linear = s.Constant("unlock_shop_card_level_cap_linear_increase");
                 double steps = System.Math.Ceiling(((int)card["level"] - (int)s.User["level"]) / levelCap);
-                s.Pay((int)((int)price["Price"] + System.Math.Pow(System.Math.Max(steps * linear, 1), Constant(s, "unlock_shop_card_level_cap_exponential_increase"))), price["Currency"]);
+                s.Pay((int)((int)price["Price"] + System.Math.Pow(System.Math.Max(steps * linear, 1), s.Constant("unlock_shop_card_level_cap_exponential_increase"))), price["Currency"]);
                 card["man_unlocked"] = true;
                 return new JObject { ["Card"] = card };
             });
@@ -214,7 +214,7 @@ namespace GameServer
                 if (left <= 0) throw new ServerError(Dispatcher.Refused, "trade slot " + a[0] + " has no cooldown");
                 // Priced as the slot shows it (TradeSlotViewModel): premium, trade_slot_accelerate_fac
                 // times the minutes left (rounded up) to the power trade_slot_accelerate_pow, rounded up.
-                s.Pay((int)System.Math.Ceiling(Constant(s, "trade_slot_accelerate_fac") * System.Math.Pow(System.Math.Ceiling(left / 60.0), Constant(s, "trade_slot_accelerate_pow"))), "premium");
+                s.Pay((int)System.Math.Ceiling(s.Constant("trade_slot_accelerate_fac") * System.Math.Pow(System.Math.Ceiling(left / 60.0), s.Constant("trade_slot_accelerate_pow"))), "premium");
                 Free(slot);
                 return slot;
             });
@@ -252,10 +252,6 @@ namespace GameServer
             if ((int)card["level"] > (int)s.User["level"] && card["man_unlocked"] == null) throw new ServerError(Dispatcher.Refused, "card " + card["id"] + " needs level " + card["level"]);
         }
 
-        internal static double Constant(State s, string key)
-        {
-            return double.Parse((string)s.Data["constants"][key][0], System.Globalization.CultureInfo.InvariantCulture);
-        }
 
         /// <summary>
         /// What the player holds of a card, as UserHasCardData.

@@ -102,7 +102,7 @@ namespace GameServer
                 // sell value one level adds to the animal, over benefit_factor, rounded up, in premium.
                 var animal = ParkServices.ParkObject(s, "animal", (int)breeding["animal_instance_id1"]);
                 var template = ParkServices.Template(s, new[] { "animals" }, (int)animal["animal_id"]);
-                s.Pay((int)Math.Ceiling((int)template["sell_price"] * Constant(s, "animal_sell_price_factor_for_level") * 0.5 / Constant(s, "benefit_factor")), "premium");
+                s.Pay((int)Math.Ceiling((int)template["sell_price"] * s.Constant("animal_sell_price_factor_for_level") * 0.5 / s.Constant("benefit_factor")), "premium");
                 breeding["fodder"] = true;
                 return breeding;
             });
@@ -195,10 +195,10 @@ namespace GameServer
                 if (well == null) throw new ServerError(Dispatcher.Refused, "no wishing well");
                 if ((int?)well["cooldown_expires_delta_at"] > State.Now()) throw new ServerError(Dispatcher.Refused, "wishing well cooling down");
                 s.Pay(price, "default");
-                well["cooldown_expires_delta_at"] = State.Now() + (int)Math.Floor(price * Constant(s, "wishing_well_cooldown_factor")) * 60;
+                well["cooldown_expires_delta_at"] = State.Now() + (int)Math.Floor(price * s.Constant("wishing_well_cooldown_factor")) * 60;
                 var donations = (JObject)s.Data["wishingWell"];
                 donations["donated"] = (int)donations["donated"] + price;
-                int xp = (string)a[1] == "xp" ? (int)Math.Floor(price * Constant(s, "wishing_well_xp_factor")) : 0;
+                int xp = (string)a[1] == "xp" ? (int)Math.Floor(price * s.Constant("wishing_well_xp_factor")) : 0;
                 return new JObject { ["granted_xp"] = s.GrantXp(xp), ["production_slots"] = new JArray(), ["wishing_well"] = well };
             });
         }
@@ -211,12 +211,12 @@ namespace GameServer
         private static int BreedingPrice(State s, JObject male, JObject female, JObject template)
         {
             var card = s.Card((int)template["card_id"]);
-            double price = (int)card["price"] * (State.IsPremium(card["currency"]) ? Constant(s, "benefit_factor") : 1);
+            double price = (int)card["price"] * (State.IsPremium(card["currency"]) ? s.Constant("benefit_factor") : 1);
             int max = Math.Max((int)male["current_level"], (int)female["current_level"]), min = Math.Min((int)male["current_level"], (int)female["current_level"]);
             var barn = s.Park["enclosure_object"].FirstOrDefault(each => (int?)each["enclosure_instance_id"] == (int?)male["enclosure_instance_id"]
                 && (string)ParkServices.Template(s, new[] { "enclosureObjects" }, (int)each["enclosure_object_id"])["enclosure_object_type"] == "barn");
-            double chance = min + max == 20 ? 100 : (max - min) * 5 + (double)template["breeding_prob"] + (barn == null ? 0 : (int)barn["stage"] * Constant(s, "breeding_enclosure_object_bonus_per_stage"));
-            double factor = Constant(s, "animal_sell_price_factor_for_level");
+            double chance = min + max == 20 ? 100 : (max - min) * 5 + (double)template["breeding_prob"] + (barn == null ? 0 : (int)barn["stage"] * s.Constant("breeding_enclosure_object_bonus_per_stage"));
+            double factor = s.Constant("animal_sell_price_factor_for_level");
             return (int)(price + price * (min - 1) * factor * (1 - chance / 100) + price * min * factor * chance / 100);
         }
 
@@ -228,10 +228,6 @@ namespace GameServer
             return (int)template["Quality"] == 1 ? "employees_apprentice_hired" : "employees_expert_hired";
         }
 
-        private static double Constant(State s, string name)
-        {
-            return double.Parse((string)s.Data["constants"][name][0], System.Globalization.CultureInfo.InvariantCulture);
-        }
 
         private static JObject Upgrade(State s, int id)
         {

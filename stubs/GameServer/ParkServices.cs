@@ -529,8 +529,8 @@ namespace GameServer
         private static int PlantSellPrice(State s, JObject template)
         {
             var card = s.Card((int)template["card_id"]);
-            double benefit = State.IsPremium(card["currency"]) ? (int)((int)card["price"] * PaymentServices.Constant(s, "benefit_factor")) : (int)card["price"];
-            return (int)(benefit * PaymentServices.Constant(s, "plant_sell_factor"));
+            double benefit = State.IsPremium(card["currency"]) ? (int)((int)card["price"] * s.Constant("benefit_factor")) : (int)card["price"];
+            return (int)(benefit * s.Constant("plant_sell_factor"));
         }
 
         /// <summary>
@@ -542,13 +542,13 @@ namespace GameServer
             int price = (int)template["sell_price"], happiness = 5;
             for (int level = 1; level <= 5; level++)
             {
-                if ((double)animal["current_happiness"] < PaymentServices.Constant(s, "animal_happiness_maximum_level_" + level))
+                if ((double)animal["current_happiness"] < s.Constant("animal_happiness_maximum_level_" + level))
                 {
                     happiness = level;
                     break;
                 }
             }
-            double factor = PaymentServices.Constant(s, "animal_sell_price_happiness_factor_" + happiness) + ((int)animal["current_level"] - 1) * PaymentServices.Constant(s, "animal_sell_price_factor_for_level");
+            double factor = s.Constant("animal_sell_price_happiness_factor_" + happiness) + ((int)animal["current_level"] - 1) * s.Constant("animal_sell_price_factor_for_level");
             return price + (int)(price * factor);
         }
 

@@ -57,7 +57,7 @@ namespace GameServer
         private static int FinishPrice(State s, string what, JToken at)
         {
             double hours = at == null || at.Type == JTokenType.Null ? 0 : Math.Ceiling(Math.Max(0, (int)at - State.Now()) / 3600.0);
-            return (int)((int)Fee(s, what)["price"] + Math.Ceiling(hours / Constant(s, "finish_" + what + "_hour_cap")) * Constant(s, "finish_" + what + "_hour_cap_increase"));
+            return (int)((int)Fee(s, what)["price"] + Math.Ceiling(hours / s.Constant("finish_" + what + "_hour_cap")) * s.Constant("finish_" + what + "_hour_cap_increase"));
         }
 
         private static JToken Fee(State s, string what)
@@ -65,10 +65,6 @@ namespace GameServer
             return s.Data["buyOptions"]["fees"].First(each => (string)each["identifier"] == "finish_" + what + "_fee");
         }
 
-        public static double Constant(State s, string name)
-        {
-            return double.Parse((string)s.Data["constants"][name][0], System.Globalization.CultureInfo.InvariantCulture);
-        }
 
         public static void Register(Dispatcher d)
         {
@@ -97,7 +93,7 @@ namespace GameServer
                 s.Pay(premium, "premium");
                 // Paid as the bank window computes it (BankWindow.CalcBenefit): premium times
                 // premium_to_dollar_factor, with a bonus for exactly 50, 100, 500 or 1000 premium.
-                float money = premium * (float)CardServices.Constant(s, "premium_to_dollar_factor");
+                float money = premium * (float)s.Constant("premium_to_dollar_factor");
                 money = money + (premium == 50 ? 0.05f : premium == 100 ? 0.10f : premium == 500 ? 0.15f : premium == 1000 ? 0.25f : 0f) * money;
                 s.Grant((int)money, 0);
                 return null;
@@ -140,7 +136,7 @@ namespace GameServer
                 // more than one times finish_all_plants_cost_factor, in premium.
                 var plants = ((JArray)a[0]).Select(id => ParkServices.ParkObject(s, "plant", (int)id)).ToList();
                 double price = plants.Sum(each => FinishPrice(s, "plant", each["completion_delta_time_at"]));
-                s.Pay((int)Math.Ceiling(plants.Count > 1 ? price * Constant(s, "finish_all_plants_cost_factor") : price), "premium");
+                s.Pay((int)Math.Ceiling(plants.Count > 1 ? price * s.Constant("finish_all_plants_cost_factor") : price), "premium");
                 plants.ForEach(each => each["completion_delta_time_at"] = State.Now());
                 return new JArray(plants);
             });

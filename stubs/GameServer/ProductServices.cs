@@ -200,7 +200,7 @@ namespace GameServer
                 if (slot["cooldown_expires_delta_at"] == null || (int)slot["cooldown_expires_delta_at"] <= State.Now()) throw new ServerError(Dispatcher.Refused, "merchant slot " + a[0] + " is not cooling down");
                 // Priced as the client shows it (MerchantTaskManager.AccelerateMerchant): from 20
                 // premium down, by the share of the cooldown (merchant_task_cooldown minutes) spent.
-                double cooldown = CardServices.Constant(s, "merchant_task_cooldown");
+                double cooldown = s.Constant("merchant_task_cooldown");
                 double spent = (cooldown - ((int)slot["cooldown_expires_delta_at"] - State.Now()) / 60.0) / cooldown * 100;
                 s.Pay((int)System.Math.Ceiling((0.008 * spent * spent - 1.8 * spent + 100) / 100 * 20), "premium");
                 slot.Remove("cooldown_expires_delta_at");
@@ -239,7 +239,7 @@ namespace GameServer
             slot["occupied"] = false;
             slot["tasks"] = new JArray();
             slot.Remove("expires_delta_at");
-            slot["cooldown_expires_delta_at"] = State.Now() + (int)(CardServices.Constant(s, "merchant_task_cooldown") * 60);
+            slot["cooldown_expires_delta_at"] = State.Now() + (int)(s.Constant("merchant_task_cooldown") * 60);
         }
     }
 }

@@ -273,6 +273,14 @@ namespace GameServer
         #endregion
 
         /// <summary>
+        /// A game constant (the first value of its entry in "constants").
+        /// </summary>
+        public double Constant(string key)
+        {
+            return double.Parse((string)Data["constants"][key][0], System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
         /// Counts what the player did (statistics, read by tasks and achievements).
         /// </summary>
         public void Count(string statistic, double amount)

@@ -15,32 +15,27 @@ using GalsaNia.Quatatia.WebServices.DataTransfer;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static GalsaNia.Tests.Game.Jobs.BoosterWindowJobTests;
 
 namespace GalsaNia.Tests.Game.Jobs {
   /// <summary>The windows the scene holds, opened and closed as the game navigates.</summary>
   public class WindowJobTests {
     const string Advert = "{\"Id\": 2, \"Type\": 310, \"Params\": {\"title\": \"Deko\", \"body\": \"Neu\", \"advert_background\": \"bg.png\", \"advert_button\": \"button.png\", \"advert_linktarget\": \"ShopWindow/32/0\", \"advert_bgcolor\": \"#ffffff\"}},";
 
-    static T Child<T>(GameObject parent) where T : Component {
-      var child = new GameObject(typeof(T).Name, typeof(RectTransform));
-      child.transform.SetParent(parent.transform, false);
-      return child.AddComponent<T>();
-    }
-
     /// <summary>The shop window and the parts its code reaches for, hidden as the scene holds it.</summary>
     static ShopWindow SceneShop() {
       var window = new GameObject("ShopWindow", typeof(RectTransform));
       window.SetActive(false);
       var shop = window.AddComponent<ShopWindow>();
-      shop.CardSelection = Child<CardViewModel>(window).gameObject;
-      shop.SwipeListConfig = Child<SwipeListConfig>(window);
+      shop.CardSelection = Part<CardViewModel>(shop).gameObject;
+      shop.SwipeListConfig = Part<SwipeListConfig>(shop);
       shop.SwipeListConfig.ItemsPerPage = 20;
-      shop.SwipeListConfig.ContentWrapper = Child<UpdatableWrapContent>(window);
-      shop.CardToggleGroup = Child<ToggleGroupExpanded>(window);
-      shop.SubCategories = Child<RectTransform>(window).gameObject;
-      shop.TempDecoTab = Child<RectTransform>(window).gameObject;
-      shop.LibraryFilters = Child<CardFilterList>(window);
-      shop._buttonAnimator = Child<Animator>(window);
+      shop.SwipeListConfig.ContentWrapper = Part<UpdatableWrapContent>(shop);
+      shop.CardToggleGroup = Part<ToggleGroupExpanded>(shop);
+      shop.SubCategories = Part<RectTransform>(shop).gameObject;
+      shop.TempDecoTab = Part<RectTransform>(shop).gameObject;
+      shop.LibraryFilters = Part<CardFilterList>(shop);
+      shop._buttonAnimator = Part<Animator>(shop);
       return shop;
     }
 
@@ -48,14 +43,14 @@ namespace GalsaNia.Tests.Game.Jobs {
       var window = new GameObject("WishingWellWindow", typeof(RectTransform));
       window.SetActive(false);
       var well = window.AddComponent<WishingWellWindow>();
-      well.StateUsable = Child<RectTransform>(window);
-      well.CategoryHeadline = Child<Text>(window);
-      well.BuffAmount = Child<Text>(window);
-      well.BuffCost = Child<Text>(window);
-      well.Cooldown = Child<Text>(window);
-      well.BuyBuff = Child<Button>(window);
-      well.Slider = Child<Slider>(window);
-      well.Tabs = new[] { new WishingWellWindow.WishingWellTab { Toggle = Child<Toggle>(window), DonationType = WishingDonationType.Xp } };
+      well.StateUsable = Part<RectTransform>(well);
+      well.CategoryHeadline = Part<Text>(well);
+      well.BuffAmount = Part<Text>(well);
+      well.BuffCost = Part<Text>(well);
+      well.Cooldown = Part<Text>(well);
+      well.BuyBuff = Part<Button>(well);
+      well.Slider = Part<Slider>(well);
+      well.Tabs = new[] { new WishingWellWindow.WishingWellTab { Toggle = Part<Toggle>(well), DonationType = WishingDonationType.Xp } };
       well.Tabs[0].Toggle.isOn = true;
       return well;
     }
