@@ -193,6 +193,8 @@ namespace GameServer
             }
             User["xp"] = newXp;
             User["level"] = level;
+            // The level's rewards: the level-up notification and the xp answer hand on the same list.
+            var rewards = new JArray();
             if (level > oldLevel)
             {
                 // The level-up popup's notification (the client's type 131, a LevelUpInfo).
@@ -206,7 +208,7 @@ namespace GameServer
                         ["money_granted"] = 0,
                         ["premium_granted"] = 0,
                         ["Cards"] = new JArray(List("cards").Where(each => (int)each["level"] > oldLevel && (int)each["level"] <= level)),
-                        ["Rewards"] = new JArray()
+                        ["Rewards"] = rewards
                     } }
                 });
             }
@@ -222,6 +224,7 @@ namespace GameServer
                 ["next_level_xp"] = new JObject { ["Level"] = level + 1, ["xp_needed"] = LevelXp(level + 1) },
                 ["money_granted"] = 0,
                 ["premium_granted"] = 0,
+                ["Rewards"] = rewards,
                 ["story_tasks"] = NewStoryTasks(oldLevel, level)
             };
         }

@@ -5,6 +5,8 @@ using GalsaNia.Quatatia.Modules.ActionReward.DataTransfer;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Rewards;
+using GalsaNia.Quatatia.Modules.Tasks;
+using GalsaNia.Quatatia.Modules.Tasks.DataTransfer;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.User;
@@ -47,22 +49,26 @@ namespace GalsaNia.Tests.Game.Jobs {
     }
 
     [Fact]
-    public void ALevelUpShowsItsPopup() {
-      // The ripe field's harvest (3 xp) reaches level 6 at 1500 xp.
-      using (var game = GameRun.Started(new GameRun(data => data.Replace("\"xp\": 1050", "\"xp\": 1497")))) {
-        LevelUpNotificationData popup = null;
-        game.Bus.Subscribe<ShowPopupMessage>(m => { if (m.Data is LevelUpNotificationData) popup = (LevelUpNotificationData)m.Data; });
+    public void ALevelUpByATaskShowsItsPopupAndTheTaskIsDone() {
+      // The money task (one collection here) brings 10 xp, which reach level 6 at 1500 xp.
+      using (var game = GameRun.Started(new GameRun(data => data.Replace("\"xp\": 1050", "\"xp\": 1490").Replace("\"collectmoney:100\"", "\"collectmoney:1\"")))) {
+        var popups = new List<ShowPopupMessage>();
+        game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+        var tasks = game.Service<IMiniTaskManager>();
 
         MainMenu();
-        TaskJobTests.HarvestTheRipeField(game);
+        TaskJobTests.CollectTheBakery(game);
 
-        Assert.True(game.RunUntil(() => popup != null));
-        Assert.Equal(6, popup.LevelRewards.NewLevel);
+        Assert.True(game.RunUntil(() => popups.Any(m => m.Data is LevelUpNotificationData)));
+        Assert.Equal(6, ((LevelUpNotificationData)popups.First(m => m.Data is LevelUpNotificationData).Data).LevelRewards.NewLevel);
         Assert.Equal(6, game.Service<IUserLevelProvider>().Level.Level);
-        GetLevelInfoResponse server = null;
-        game.Service<UserService>().getLevelInfo.Call(answer => server = answer, null);
+        // What follows the level-up: the task is done, its popup shows and the next tasks are taken up.
+        Assert.True(game.RunUntil(() => popups.Any(m => m.PopupType == typeof(RewardNotification))));
+        Assert.Equal(new[] { 2, 3, 4 }, tasks.GetUserTasks().Select(each => each.TaskTemplate.Id).OrderBy(id => id));
+        List<UserTaskAndProgress> server = null;
+        game.Service<TaskService>().getUserTasksAndProgress.Call(answer => server = answer, null);
         Assert.True(game.RunUntil(() => server != null));
-        Assert.Equal(6, server.Level);
+        Assert.Equal(new[] { 2, 3, 4 }, server.Select(each => each.UserTask.TaskId).OrderBy(id => id));
       }
     }
 
