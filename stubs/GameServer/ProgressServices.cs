@@ -230,7 +230,7 @@ namespace GameServer
         private static JObject Highscore(State s, string score, bool topOnly)
         {
             var entries = s.List("friends").Select(each => new { id = (int)each["id"], name = (string)each["username"], value = (int)(each["scores"]?[score] ?? 0), level = (int)(each["level"] ?? 1) })
-                .Concat(new[] { new { id = s.UserId, name = (string)s.User["Username"], value = score == "level" ? (int)(long)s.User["xp"] : (int)(s.Data["statistics"][score] ?? 0), level = (int)s.User["level"] } })
+                .Concat(new[] { new { id = s.UserId, name = (string)s.User["Username"], value = score == "level" ? (int)(long)s.User["xp"] : score == "achievements" ? s.List("userAchievements").Count(each => each["Finished"].Type != JTokenType.Null) : (int)(s.Data["statistics"][score] ?? 0), level = (int)s.User["level"] } })
                 .OrderByDescending(each => each.value)
                 .Select((each, i) => new JObject { ["user_id"] = each.id, ["rank"] = i + 1, ["previous_rank"] = i + 1, ["username"] = each.name, ["highscore_value"] = each.value, ["Level"] = each.level, ["Level10"] = 0 });
             var list = new JArray(entries);

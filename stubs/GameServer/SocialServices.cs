@@ -9,6 +9,8 @@ namespace GameServer
     public static class SocialServices
     {
         private const int Inbox = 0, Outbox = 1;
+        // A friend's jobs a day, as the client counts them (FriendsManager, the visit's job counter).
+        private const int JobsADay = 10;
 
         public static void Register(Dispatcher d)
         {
@@ -53,6 +55,7 @@ namespace GameServer
                 var friend = Friend(s, (int)a[0]);
                 if (friend == null || (string)friend["State"] != "Invite") return new JObject { ["Success"] = false, ["Reason"] = "Unknown" };
                 friend["State"] = "Accepted";
+                friend["jobs_open"] = JobsADay - (int)friend["jobs_done"];
                 return new JObject { ["Success"] = true, ["Reason"] = "Accepted" };
             });
             d.On("friends", "declineInvite", a => Remove(s, (int)a[0], "Invite"));

@@ -24,24 +24,24 @@ using Xunit;
 namespace GalsaNia.Tests.Game.Jobs {
   public class FriendJobTests {
     /// <summary>
-    /// Opens the friends window (its list of friend slots) and taps Anna's star.
+    /// Opens the friends window (its list of friend slots) and taps the named friend's star.
     /// </summary>
-    private static IFriend VisitAnnaFromTheStar(GameRun game) {
+    private static IFriend VisitFromTheStar(GameRun game, string name) {
       var window = Scene.Build<FriendsWindow>();
       window.FriendList = Scene.Build<ListConfig>(window.transform);
       var slot = Scene.Build<FriendViewModel>();
       slot.VmStar = Scene.Build<FriendStarViewModel>(slot.transform);
       window.FriendList.ItemPrefab = slot.gameObject;
       window.gameObject.SetActive(true);
-      FriendViewModel anna = null;
-      Assert.True(game.RunUntil(() => (anna = window.GetComponentsInChildren<FriendViewModel>().FirstOrDefault(each => each.Friend.Name == "Anna")) != null));
+      FriendViewModel friend = null;
+      Assert.True(game.RunUntil(() => (friend = window.GetComponentsInChildren<FriendViewModel>().FirstOrDefault(each => each.Friend.Name == name)) != null));
 
-      anna.OnStarButtonClicked();
+      friend.OnStarButtonClicked();
 
       var instances = game.Service<IInstanceManager>();
       Assert.True(game.RunUntil(() => !instances.IsOwn && !instances.Switching));
-      Assert.Same(anna.Friend, game.Service<IFriendsManager>().GetVisitingFriend().Friend);
-      return anna.Friend;
+      Assert.Same(friend.Friend, game.Service<IFriendsManager>().GetVisitingFriend().Friend);
+      return friend.Friend;
     }
 
     /// <summary>
@@ -67,7 +67,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     [Fact]
     public void JobsDoneInAFriendsParkVisitedFromTheStarAreBookedWhenGoingHome() {
       using (var game = GameRun.Started(new GameRun())) {
-        VisitAnnaFromTheStar(game);
+        VisitFromTheStar(game, "Anna");
         DoJobs(game, 3);
 
         game.Service<IFriendsManager>().GetVisitingFriend().GoBack();
@@ -81,19 +81,24 @@ namespace GalsaNia.Tests.Game.Jobs {
     }
 
     [Fact]
-    public void AllOfAFriendsJobsAreCompletedForTheBuyOptionsPremium() {
-      using (var game = GameRun.Started(new GameRun())) {
+    public void AllOfAJustAcceptedFriendsJobsAreCompletedForTheBuyOptionsPremium() {
+      // Ben's invite (friend 3) comes as the server's invite notice (100).
+      using (var game = new GameRun(data => data.Replace("\"notifications\": [", "\"notifications\": [\n  {\"Id\": 2, \"Type\": 100, \"Params\": {\"id\": 3, \"username\": \"Ben\", \"user_level\": 2}},"))) {
         var popups = new List<ShowPopupMessage>();
+        game.Start();
         game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+        Assert.True(game.RunUntil(() => popups.Any(each => each.Data is FriendInviteNotificationData)));
+        Popup.Click(popups.Single(each => each.Data is FriendInviteNotificationData), 0);
+        Assert.True(game.RunUntil(() => SocialJobTests.Friends(game).Single(each => each.Name == "Ben").State == FriendState.Accepted));
         var bar = VisitBar();
-        var anna = VisitAnnaFromTheStar(game);
+        var ben = VisitFromTheStar(game, "Ben");
         DoJobs(game, 2);
 
         bar.GetType().GetMethod("CompleteAllJobs").Invoke(bar, null);
         Popup.Click(popups.Last(), 0);
 
         var balance = game.Service<IBalanceProvider>();
-        Assert.True(game.RunUntil(() => anna.JobsDone == 10));
+        Assert.True(game.RunUntil(() => ben.JobsDone == 10));
         Assert.Equal(100 - 5, balance.Balance.GetBalance(Currency.Premium));
         Assert.Equal(10, game.Service<IFriendsManager>().GetVisitingFriend().JobsDone);
         // The star's popup takes the player home.
@@ -101,7 +106,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         var instances = game.Service<IInstanceManager>();
         Assert.True(game.RunUntil(() => instances.IsOwn && instances.Friend == null));
         game.RunUntil(() => false, 1);
-        var server = SocialJobTests.Friends(game).Single(each => each.Name == "Anna");
+        var server = SocialJobTests.Friends(game).Single(each => each.Name == "Ben");
         Assert.Equal(10, server.JobsDone);
         Assert.Equal(0, server.JobsOpen);
         Assert.Equal(1050 + 10 * 5, game.Service<IUserLevelProvider>().Level.Xp);
@@ -118,7 +123,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
         game.Bus.Subscribe<PaymentFailMessage<CompleteFriendJobsResponse>>(m => failed = true);
         var bar = VisitBar();
-        var anna = VisitAnnaFromTheStar(game);
+        var anna = VisitFromTheStar(game, "Anna");
 
         bar.GetType().GetMethod("CompleteAllJobs").Invoke(bar, null);
         Popup.Click(popups.Last(), 0);

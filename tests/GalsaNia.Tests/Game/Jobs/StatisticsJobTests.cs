@@ -70,13 +70,15 @@ namespace GalsaNia.Tests.Game.Jobs {
 
     [Fact]
     public void TheAchievementHighscoreIsAskedForTheTopListAloneOrWithTheFriends() {
-      using (var game = GameRun.Started(new GameRun())) {
+      using (var game = GameRun.Started(new GameRun(data => data.Replace("\"Finished\": null", "\"Finished\": \"2026-03-01T00:00:00\"")))) {
         var top = AchievementHighscore(game, true);
         Assert.Equal("Anna", top.entries.OrderBy(each => each.Rank).First().UserName);
         Assert.Null(top.friendEntries);
 
         var friends = AchievementHighscore(game, false);
         Assert.Equal(new[] { "Anna", "Ben", "Farmer" }, friends.friendEntries.Select(each => each.UserName).OrderBy(each => each));
+        // The player's row counts the achievements finished.
+        Assert.Equal(1, friends.friendEntries.Single(each => each.UserName == "Farmer").Score);
       }
     }
 
