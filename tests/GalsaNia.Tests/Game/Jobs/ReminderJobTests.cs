@@ -19,13 +19,17 @@ namespace GalsaNia.Tests.Game.Jobs {
           var start = log.ToString().Length;
           PlayerLoop.Pause(true);
           var now = DateTime.Now;
-          var scheduled = Regex.Matches(log.ToString().Substring(start), "Local notification (\\d+) .*loginreminder(\\d+).* at (.+)").Cast<Match>().ToList();
+          var scheduled = Regex.Matches(log.ToString().Substring(start), "Local notification (\\d+) (\".*) at (.+)").Cast<Match>().ToList();
           Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 8 }, scheduled.Select(each => int.Parse(each.Groups[1].Value)));
-          Assert.Equal(new[] { 1, 2, 3, 5, 7, 10, 14, 60 }, scheduled.Select(each => int.Parse(each.Groups[2].Value)));
-          foreach (var each in scheduled) {
-            var fires = DateTime.ParseExact(each.Groups[3].Value.Trim(), "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
-            Assert.InRange((fires - now.AddDays(int.Parse(each.Groups[2].Value))).TotalSeconds, -60, 60);
+          var days = new[] { 1, 2, 3, 5, 7, 10, 14, 60 };
+          for (var i = 0; i < days.Length; i++) {
+            var fires = DateTime.ParseExact(scheduled[i].Groups[3].Value.Trim(), "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            Assert.InRange((fires - now.AddDays(days[i])).TotalSeconds, -60, 60);
+            // Shown with its texts, not its loca keys.
+            Assert.DoesNotContain("push_notification_", scheduled[i].Groups[2].Value);
           }
+          Assert.Contains("Your fields are ripe", scheduled[1].Groups[2].Value);
+          Assert.Contains("Your crops are ready to harvest.", scheduled[1].Groups[2].Value);
 
           start = log.ToString().Length;
           PlayerLoop.Pause(false);
