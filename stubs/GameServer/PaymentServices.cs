@@ -100,13 +100,16 @@ namespace GameServer
             });
             On(d, "expandPark", a =>
             {
-                // The client's buy option expand_park_fee<expansions> shows this price; it sends
-                // the option and the direction: "se" widens the park by one 8-cell strip, "sw"
+                // The client sends the buy option it shows, expand_park_fee<expansions> or its _free
+                // option, and the direction: "se" widens the park by one 8-cell strip, "sw"
                 // lengthens it (as the client's ExpansionButtonRenderComponent counts them).
                 var park = (JObject)s.Park["park"];
-                string direction = (string)a[1];
+                string direction = (string)a[1], next = "expand_park_fee" + park["expansions"];
                 if (direction != "se" && direction != "sw") throw new ServerError(Dispatcher.BadArguments, "no direction " + direction);
-                PayFor(s, "expandPark", (int)park["expansions"] + 1);
+                if ((string)a[0] != next && (string)a[0] != next + "_free") throw new ServerError(Dispatcher.Refused, "buy option " + a[0] + " is not for the next expansion");
+                var option = ((JObject)s.Data["buyOptions"]).Values().SelectMany(each => each).FirstOrDefault(each => (string)each["identifier"] == (string)a[0]);
+                if (option == null) throw new ServerError(Dispatcher.UnknownId, "no buy option " + a[0]);
+                s.Pay((int)option["price"], option["currency"]);
                 park["expansions"] = (int)park["expansions"] + 1;
                 s.Count("zoo_extensions", 1);
                 string side = direction == "se" ? "cell_width" : "cell_height";

@@ -124,8 +124,11 @@ namespace GameServer
                 var reward = s.Find(s.List("conditionRewards"), (int)a[0], "Id", "condition reward");
                 if ((int)reward["Retrieved"] != 0) throw new ServerError(Dispatcher.Refused, "reward " + a[0] + " already picked up");
                 if (s.Progress((string)reward["Condition"]) < 1) throw new ServerError(Dispatcher.Refused, "reward " + a[0] + " not earned");
+                // Paid as the reward says ("money:500", "premium:5").
+                var parts = ((string)reward["Reward"]).Split(':');
+                if (parts[0] != "money" && parts[0] != "premium") throw new ServerError(Dispatcher.BadArguments, "the stand-in pays money and premium rewards only");
                 reward["Retrieved"] = 1;
-                s.Grant((int)(reward["money"] ?? 0), 0);
+                s.Grant(parts[0] == "money" ? int.Parse(parts[1]) : 0, parts[0] == "premium" ? int.Parse(parts[1]) : 0);
                 return new JObject { ["Success"] = "True" };
             });
             // A read: the rewards an action brings, as the name popup shows them.
@@ -144,7 +147,9 @@ namespace GameServer
                 {
                     throw new ServerError(Dispatcher.Refused, "card " + a[0] + " bought up");
                 }
-                s.Pay((int)a[1] * (int)buyable["price"], seasonEvent["Currency"]);
+                // Priced as the client checks and shows it (SeasonEventManager, SeasonBuyEventPopup): the card's price.
+                var card = s.Card((int)a[0]);
+                s.Pay((int)a[1] * (int)card["price"], card["currency"]);
                 buyable["buyed"] = (int)buyable["buyed"] + (int)a[1];
                 buyable["buyed_total"] = (int)buyable["buyed_total"] + (int)a[1];
                 seasonEvent["progress"] = (int)seasonEvent["progress"] + (int)a[1];

@@ -18,6 +18,7 @@ using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Payment.Messages;
+using GalsaNia.Quatatia.Payment.Requests;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -221,9 +222,16 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.True(game.RunUntil(() => expanded));
         var park = game.Service<IInstanceManager>().Own.ParkManager.ParkData;
         Assert.Equal(new[] { 28, 20, 1 }, new[] { park.cell_width, park.cell_height, park.Expansions });
+        // Paid at its option's price, expand_park_fee0's 1000.
         Assert.Equal(5000 - 1000, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
         var server = ServerPark(game).park;
         Assert.Equal(new[] { 28, 20, 1 }, new[] { server.cell_width, server.cell_height, server.Expansions });
+        // The option already used is not for the next expansion: refused.
+        ExpandBuildingZoneResponse again = null;
+        game.Service<IPaymentManager>().PaymentService.ExpandBuildingZone("expand_park_fee0", "se", answer => again = answer);
+        Assert.True(game.RunUntil(() => again != null));
+        Assert.Equal(PaymentResultIdent.Fault, again.Result);
+        Assert.Equal(new[] { 28, 1 }, new[] { ServerPark(game).park.cell_width, ServerPark(game).park.Expansions });
       }
     }
 

@@ -96,6 +96,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         popup.OnRetrieveButtonClicked();
 
         Assert.True(game.RunUntil(() => !menu.TreasureChestButton.gameObject.activeSelf));
+        // It pays its reward, money:500.
         Assert.True(game.RunUntil(() => balance.Balance.GetBalance(Currency.Default) == 5500));
         // Again, the server refuses what is picked up.
         game.Service<ICardManager>().PickupConditionReward(2);

@@ -48,7 +48,8 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.True(game.RunUntil(() => cards.GetCard(103).Count == 3));
         events.BuyCardPart(103, 1);
         Assert.True(game.RunUntil(() => cards.GetCard(103).Count == 4));
-        Assert.Equal(4900, balance.Balance.GetBalance(Currency.Default));
+        // Paid at the price the popup shows: the card's.
+        Assert.Equal(5000 - 2 * cards.GetCard(103).Price.Price, balance.Balance.GetBalance(Currency.Default));
         // Bought up: the button goes.
         Assert.False(button.EventButton.activeSelf);
         Assert.Equal(2, events.GetEvent.Progress);
