@@ -1,13 +1,16 @@
 using System.Linq;
+using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.CardParts;
 using GalsaNia.Quatatia.Modules.CardParts.Messages;
 using GalsaNia.Quatatia.Modules.CardParts.Payment;
+using GalsaNia.Quatatia.Modules.CardParts.Scripts;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Payment.Messages;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 
 namespace GalsaNia.Tests.Game.Jobs {
@@ -43,8 +46,27 @@ namespace GalsaNia.Tests.Game.Jobs {
       }
     }
 
+    /// <summary>The parts overview as the scene holds it, its list made of part items, opened.</summary>
+    static PartsOverviewViewModel OpenOverview() {
+      var overview = Scene.Build<PartsOverviewViewModel>();
+      var list = overview.SwipeListConfig = Scene.Build<SwipeListConfig>(overview.transform);
+      list.ContentWrapper = BoosterWindowJobTests.Part<UpdatableWrapContent>(list);
+      var prefabs = new GameObject("prefabs");
+      prefabs.SetActive(false);
+      var item = Scene.Build<CardPartDetailViewModel>(prefabs.transform);
+      item.ProgressBar = Scene.Build<ProgressBar>(item.transform);
+      item.CardImage = Scene.Build<CardImage>(item.transform);
+      list.ItemPrefab = item.gameObject;
+      // Loaded with the scene (its list starts on the first frame) and hidden until the player opens it.
+      overview.Show();
+      PlayerLoop.Frame(1f);
+      overview.Hide();
+      overview.Show();
+      return overview;
+    }
+
     [Fact]
-    public void MissingPartsAreCompletedWithPremiumAndTheCardRedeemed() {
+    public void MissingPartsAreCompletedInThePartsOverviewForTheShownPremiumAndTheCardRedeemed() {
       using (var game = ShopJobTests.Started()) {
         var cards = game.Service<ICardManager>();
         var wallet = game.Service<IBalanceProvider>();
@@ -54,22 +76,33 @@ namespace GalsaNia.Tests.Game.Jobs {
         game.Bus.Subscribe<ShowPopupMessage>(m => confirmation = m);
         game.Bus.Subscribe<PaymentSuccessMessage<CompleteCardPartsResponse>>(m => completed = true);
         game.Bus.Subscribe<CardRedeemedMessage>(m => redeemed = m.Card);
+        var overview = OpenOverview();
+        CardPartDetailViewModel cow = null;
+        Assert.True(game.RunUntil(() => (cow = overview.GetComponentsInChildren<CardPartDetailViewModel>().FirstOrDefault(each => each.Card != null)) != null));
 
-        game.Service<ICardPartManager>().CompleteCard(cards.GetCard(CowPart));
+        cow.Selected();
+        Assert.Equal(CowPart, overview.SelectedCard.Id);
+        Assert.True(overview.CompleteButton.interactable);
+        Assert.False(overview.RedeemButton.interactable);
+        overview.CompleteCard();
         var price = ((StandardNotificationData)confirmation.Data).Price;
         Popup.Click(confirmation);
 
         Assert.True(game.RunUntil(() => completed));
+        // One missing part: its normalized price 20 over the benefit factor 1, in premium.
         Assert.Equal(Currency.Premium, price.Currency);
+        Assert.Equal(20, price.Price);
         Assert.Equal(3, cards.GetCard(CowPart).Count);
         Assert.Equal(1, cards.GetCard(Cow).Count);
-        game.Service<ICardPartManager>().RedeemCard(CowPart);
+        Assert.True(overview.RedeemButton.interactable);
+        Assert.False(overview.CompleteButton.interactable);
+        overview.RedeemCard();
         Popup.Click(confirmation);
         Assert.True(game.RunUntil(() => redeemed != null));
         for (int i = 0; i < 2; i++) {
           Assert.Equal(0, cards.GetCard(CowPart).Count);
           Assert.Equal(2, cards.GetCard(Cow).Count);
-          Assert.Equal(100 - price.Price, wallet.Balance.GetBalance(Currency.Premium));
+          Assert.Equal(100 - 20, wallet.Balance.GetBalance(Currency.Premium));
           ShopJobTests.Reload(game);
         }
       }
