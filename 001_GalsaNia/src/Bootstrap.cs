@@ -75,6 +75,8 @@ public class Bootstrap : MonoBehaviour, ICoroutineStarter
 
         var resources = (ResourceManager)_locator.GetService<IResourceManager>();
         resources.DataLoader = definition => Resources.Load(definition.path);
+        resources.AddTypeHandler("sound", new SoundResourceTypeHandler(_locator.GetService<SoundRepository>()));
+        resources.AddTypeHandler("atlas", _locator.GetService<AnimationRepository>());
         config.RegisterManifestLoaders(_locator);
         var manifest = _locator.GetService<IGraphSerializerFactory>().CreateSerializer("manifest", Resources.Load<TextAsset>("manifest").text);
         _locator.GetService<IManifestLoader>().Load(manifest);

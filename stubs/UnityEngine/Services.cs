@@ -93,11 +93,15 @@ namespace UnityEngine {
     public static Object Load(string path) { return Load(path, typeof(Object)); }
     public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
+    /// <summary>An audio file gives an AudioClip (that plays nothing), any other file a TextAsset.</summary>
     public static Object Load(string path, Type systemTypeInstance) {
-      if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
       var file = FindFile(path);
       if (file == null) return null;
-      return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
+      var audio = Array.IndexOf(new[] { ".wav", ".ogg", ".mp3", ".aif", ".aiff" }, Path.GetExtension(file).ToLowerInvariant()) >= 0;
+      var asset = audio ? new AudioClip() : (Object)new TextAsset(File.ReadAllBytes(file));
+      if (!systemTypeInstance.IsInstanceOfType(asset)) return null;
+      asset.name = Path.GetFileNameWithoutExtension(file);
+      return asset;
     }
 
     static string FindFile(string path) {

@@ -15,7 +15,7 @@ namespace GalsaNia.Tests.Game {
   /// <summary>
   /// Runs the game as the player program does: the server stand-in on a free port of 127.0.0.1
   /// (with its own copy of the data file, changed by the test where it must), the game's manifest
-  /// and a config pointing at that port, and Bootstrap on the frame loop.
+  /// and placeholder clip and a config pointing at that port, and Bootstrap on the frame loop.
   /// </summary>
   public sealed class GameRun : IDisposable {
     public readonly string Folder = Path.Combine(Path.GetTempPath(), "galsania-" + Guid.NewGuid().ToString("N"));
@@ -29,7 +29,7 @@ namespace GalsaNia.Tests.Game {
       var port = FreePort();
       var server = new Thread(() => global::GameServer.Program.Main(new[] { port.ToString(), DataFile })) { IsBackground = true };
       server.Start();
-      File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources", "manifest.xml"), Path.Combine(Folder, "Resources", "manifest.xml"));
+      foreach (var shipped in new[] { "manifest.xml", "blank.wav" }) File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources", shipped), Path.Combine(Folder, "Resources", shipped));
       var config = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "config.xml")).Replace(":8480/", ":" + port + "/");
       File.WriteAllText(Path.Combine(Folder, "Resources", "config.xml"), config);
       Resources.Folder = Path.Combine(Folder, "Resources");

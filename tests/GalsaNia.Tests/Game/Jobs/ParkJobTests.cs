@@ -240,6 +240,32 @@ namespace GalsaNia.Tests.Game.Jobs {
     }
 
     [Fact]
+    public void AButtonsAndAHarvestsSoundsArePlayedOnTheStartObject() {
+      var errors = System.Console.Error;
+      var log = new System.IO.StringWriter();
+      System.Console.SetError(log);
+      try {
+        using (var game = StartPark()) {
+          var sounds = game.Service<GalsaNia.Quatatia.Modules.Sound.SoundRepository>();
+          var sources = Bootstrap.Instance.GetComponents<AudioSource>();
+          var button = new GameObject("Ok").AddComponent<UnityEngine.UI.Button>();
+          button.gameObject.AddComponent<GalsaNia.Quatatia.Modules.Sound.PlayUISound>().Sound = "click01";
+
+          button.onClick.Invoke();
+          PlayerLoop.Frame();
+          Assert.Contains(sources, each => each.clip == sounds.GetEntry("click01"));
+
+          ClickPin(game, Entity<PlantDataProvider>(game, 61), PlantDataProvider.PinHarvest);
+          PlayerLoop.Frame();
+          Assert.Contains(sources, each => each.clip == sounds.GetEntry("place_plant"));
+          Assert.DoesNotContain("Audioclip not found", log.ToString());
+        }
+      } finally {
+        System.Console.SetError(errors);
+      }
+    }
+
+    [Fact]
     public void FinishedDebrisIsClearedForItsXp() {
       using (var game = StartPark(data => data.Replace("\"debris_id\": 1,", "\"debris_id\": 1, \"completion_delta_time_at\": 1700000000,"))) {
         var level = game.Service<IUserLevelProvider>();
