@@ -210,7 +210,7 @@ namespace GalsaNia.Tests.Game.Jobs {
       game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
       Assert.True(game.RunUntil(() => parkHandled));
       buttons.OnExpand("SE", 70, -54);
-      Popup.Click(popups.Single());
+      Popup.Click(popups.Last());
       return game;
     }
 

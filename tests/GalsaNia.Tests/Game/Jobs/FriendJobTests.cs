@@ -83,7 +83,7 @@ namespace GalsaNia.Tests.Game.Jobs {
     [Fact]
     public void AllOfAJustAcceptedFriendsJobsAreCompletedForTheBuyOptionsPremium() {
       // Ben's invite (friend 3) comes as the server's invite notice (100).
-      using (var game = new GameRun(data => data.Replace("\"notifications\": [", "\"notifications\": [\n  {\"Id\": 2, \"Type\": 100, \"Params\": {\"id\": 3, \"username\": \"Ben\", \"user_level\": 2}},"))) {
+      using (var game = new GameRun()) {
         var popups = new List<ShowPopupMessage>();
         game.Start();
         game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
