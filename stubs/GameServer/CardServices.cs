@@ -23,8 +23,7 @@ namespace GameServer
                 var card = s.AddCard((int)a[0], -(int)a[1]);
                 // Paid as the sell popup shows it (SellCardNotification): the sell price (benefit times
                 // sell_price_factor) for each sold card over the stack size.
-                int benefit = State.IsPremium(card["currency"]) ? (int)((int)card["price"] * s.Constant("benefit_factor")) : (int)card["price"];
-                s.Grant((int)(benefit * s.Constant("sell_price_factor")) * (int)a[1] / (int)card["stack_size"], 0);
+                s.Grant((int)(s.Benefit(card) * s.Constant("sell_price_factor")) * (int)a[1] / (int)card["stack_size"], 0);
                 return new JObject { ["Card"] = card, ["Success"] = true };
             });
             d.On("Shop", "releaseCard", a =>
@@ -149,8 +148,7 @@ namespace GameServer
                 {
                     // Priced as the client shows it: premium, the part's normalized price for each
                     // missing part over the constant benefit_factor, rounded up.
-                    double factor = double.Parse((string)s.Data["constants"]["benefit_factor"][0], System.Globalization.CultureInfo.InvariantCulture);
-                    s.Pay((int)System.Math.Ceiling((int)part["normalized"] * missing / factor), "premium");
+                    s.Pay((int)System.Math.Ceiling((int)part["normalized"] * missing / s.Constant("benefit_factor")), "premium");
                     s.AddCard((int)a[0], missing);
                 }
                 // Completes the parts only, as the client takes it (CompleteCardPartsRequest sets
@@ -251,7 +249,6 @@ namespace GameServer
         {
             if ((int)card["level"] > (int)s.User["level"] && card["man_unlocked"] == null) throw new ServerError(Dispatcher.Refused, "card " + card["id"] + " needs level " + card["level"]);
         }
-
 
         /// <summary>
         /// What the player holds of a card, as UserHasCardData.

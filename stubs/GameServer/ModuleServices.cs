@@ -228,7 +228,6 @@ namespace GameServer
             return (int)template["Quality"] == 1 ? "employees_apprentice_hired" : "employees_expert_hired";
         }
 
-
         private static JObject Upgrade(State s, int id)
         {
             return s.Find((JArray)s.Park["Upgrades"], id, "Id", "upgrade");

@@ -411,7 +411,7 @@ namespace GameServer
                     var npc = ParkObject(s, "npcs", (int)entry["id"]);
                     var template = Template(s, "Npc", (int)npc["npc_id"]);
                     // A refused use answers the NPC as it is: the client takes its cooldown back
-                    // from it.
+                    // from it. The answer holds a copy, so it is set again after the use.
                     result["npc"] = npc;
                     Ready(npc, "cooldown_expires_delta_at", "npc");
                     npc["cooldown_expires_delta_at"] = State.Now() + (int)template["cooldown"];
@@ -528,9 +528,7 @@ namespace GameServer
         /// </summary>
         private static int PlantSellPrice(State s, JObject template)
         {
-            var card = s.Card((int)template["card_id"]);
-            double benefit = State.IsPremium(card["currency"]) ? (int)((int)card["price"] * s.Constant("benefit_factor")) : (int)card["price"];
-            return (int)(benefit * s.Constant("plant_sell_factor"));
+            return (int)(s.Benefit(s.Card((int)template["card_id"])) * s.Constant("plant_sell_factor"));
         }
 
         /// <summary>
@@ -599,7 +597,6 @@ namespace GameServer
                     obj["fillage"] = 0;
                     obj["completed"] = (int)template["build_duration"] <= 0;
                     obj["completion_time_delta_at"] = now + (int)template["build_duration"];
-                    obj["acceleration_time_delta_at"] = now;
                     obj["acceleration_bonus"] = 60;
                     obj["acceleration_interval"] = 60;
                     // A new building may be accelerated at once.

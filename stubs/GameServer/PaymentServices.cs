@@ -45,6 +45,14 @@ namespace GameServer
         }
 
         /// <summary>
+        /// A buy option of any category by its identifier; null where the data file has none.
+        /// </summary>
+        public static JToken BuyOption(State s, string identifier)
+        {
+            return ((JObject)s.Data["buyOptions"]).Values().SelectMany(each => each).FirstOrDefault(each => (string)each["identifier"] == identifier);
+        }
+
+        /// <summary>
         /// The price of finishing at once as the client shows it: the buy option
         /// finish_&lt;what&gt;_fee plus finish_&lt;what&gt;_hour_cap_increase for each started block of
         /// finish_&lt;what&gt;_hour_cap hours left (the hours left rounded up).
@@ -64,7 +72,6 @@ namespace GameServer
         {
             return s.Data["buyOptions"]["fees"].First(each => (string)each["identifier"] == "finish_" + what + "_fee");
         }
-
 
         public static void Register(Dispatcher d)
         {
@@ -107,7 +114,7 @@ namespace GameServer
                 string direction = (string)a[1], next = "expand_park_fee" + park["expansions"];
                 if (direction != "se" && direction != "sw") throw new ServerError(Dispatcher.BadArguments, "no direction " + direction);
                 if ((string)a[0] != next && (string)a[0] != next + "_free") throw new ServerError(Dispatcher.Refused, "buy option " + a[0] + " is not for the next expansion");
-                var option = ((JObject)s.Data["buyOptions"]).Values().SelectMany(each => each).FirstOrDefault(each => (string)each["identifier"] == (string)a[0]);
+                var option = BuyOption(s, (string)a[0]);
                 if (option == null) throw new ServerError(Dispatcher.UnknownId, "no buy option " + a[0]);
                 s.Pay((int)option["price"], option["currency"]);
                 park["expansions"] = (int)park["expansions"] + 1;
@@ -190,8 +197,7 @@ namespace GameServer
                 var obj = ParkServices.ParkObject(s, "enclosure_object", (int)a[0]);
                 // Priced as the client shows it: the buy option of the next stage
                 // (upgrade_enclosure_object_fee2 .. 5); the answer carries the enclosure's animals.
-                var option = ((JObject)s.Data["buyOptions"]).Values().SelectMany(each => each)
-                    .FirstOrDefault(each => (string)each["identifier"] == "upgrade_enclosure_object_fee" + ((int)obj["stage"] + 1));
+                var option = BuyOption(s, "upgrade_enclosure_object_fee" + ((int)obj["stage"] + 1));
                 if (option == null) throw new ServerError(Dispatcher.Refused, "enclosure object " + a[0] + " has no next stage");
                 s.Pay((int)option["price"], option["currency"]);
                 obj["stage"] = (int)obj["stage"] + 1;

@@ -135,7 +135,7 @@ namespace GameServer
                 int open = (int)friend["jobs_open"];
                 if (open <= 0) throw new ServerError(Dispatcher.Refused, "no open jobs at " + a[0]);
                 // The buy option's price the client confirms with the player, once for all open jobs.
-                var option = ((JObject)s.Data["buyOptions"]).Values().SelectMany(each => each).First(each => (string)each["identifier"] == "complete_friend_jobs");
+                var option = PaymentServices.BuyOption(s, "complete_friend_jobs");
                 s.Pay((int)option["price"], option["currency"]);
                 var xp = Jobs(s, friend, open);
                 return new JObject { ["XpPerJob"] = s.Data["friendJobXp"], ["granted_xp"] = xp };

@@ -284,6 +284,15 @@ namespace GameServer
         }
 
         /// <summary>
+        /// A card's price in coins, as the client counts a sell price from it: a premium price
+        /// times benefit_factor.
+        /// </summary>
+        public int Benefit(JToken card)
+        {
+            return IsPremium(card["currency"]) ? (int)((int)card["price"] * Constant("benefit_factor")) : (int)card["price"];
+        }
+
+        /// <summary>
         /// Counts what the player did (statistics, read by tasks and achievements).
         /// </summary>
         public void Count(string statistic, double amount)
