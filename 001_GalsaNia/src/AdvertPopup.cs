@@ -24,6 +24,7 @@ public class AdvertPopup : AbstractNotification<NewsNotificationData>
 
 	private NewsManager manager;
 	private NewsNotificationData notificationData;
+	private bool closedInstant;
 
 	#endregion
 
@@ -35,6 +36,11 @@ public class AdvertPopup : AbstractNotification<NewsNotificationData>
 	/// </summary>
 	public void CloseInstant()
 	{
+		if (closedInstant) {
+			return;
+		}
+		closedInstant = true;
+
 		if (_onClose != null) {
 			_onClose (this);
 		}
@@ -88,6 +94,7 @@ public class AdvertPopup : AbstractNotification<NewsNotificationData>
 	{
 		manager = ServiceLocator.Instance.GetService<NewsManager>();
 		notificationData = data;
+		closedInstant = false;
 	}
 
 	protected override void LateInit ()
