@@ -132,19 +132,24 @@ namespace Alvario.Modules.Notifications
         }
 
         /// <summary>
-        /// Anything that is not a UniqueNotification is treated as repeating. A plain
-        /// AlvarioNotification reaches the repeating overload as null.
+        /// A notification that is neither unique nor repeating is reported through ErrorHandler
+        /// and not scheduled.
         /// </summary>
         private void AddNotification(AlvarioNotification notification)
         {
             var uniqueNotification = notification as UniqueNotification;
+            var repeatingNotification = notification as RepeatingNotification;
             if (uniqueNotification != null)
             {
                 SendLocalNotification(uniqueNotification);
             }
-            else
+            else if (repeatingNotification != null)
             {
-                SendLocalNotification(notification as RepeatingNotification);
+                SendLocalNotification(repeatingNotification);
+            }
+            else if (ErrorHandler != null)
+            {
+                ErrorHandler(this, new NotificationModuleEventArgs { ErrorMsg = "Unsupported notification type!" });
             }
         }
 
