@@ -65,11 +65,13 @@ public class AnimationRepository : IResourceTypeHandler, IGraphLoader
 
     private void RemoveAnimationSet(string name)
     {
-        // Every frame of the set must be in _frames, or the indexer throws. Frames whose names
+        // Frames of the set that are not in _frames are skipped. Frames whose names
         // were already taken by another set break this.
         foreach(var each in _animationSets[name].Animations.SelectMany(each => each.Frames))
         {
-            var frame = _frames[each.Name];
+            SetAnimationFrame frame;
+            if(!_frames.TryGetValue(each.Name, out frame))
+                continue;
             if(frame.Sprite != null)
                 UnityEngine.Object.Destroy(frame.Sprite);
             frame.Sprite = null;
