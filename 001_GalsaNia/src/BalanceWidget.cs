@@ -15,12 +15,21 @@ public class BalanceWidget : MonoBehaviour {
 	public CurrencyLabel Current;
 
     private IMessageBus _eventBus;
+    private MessageSubscriptionToken _balanceToken;
 	
     private void Awake()
     {
         IServiceLocator services = ServiceLocator.Instance;
         _eventBus = services.GetService<IMessageBus>();
-        _eventBus.Subscribe<BalanceChanged>(OnBalanceChanged);
+        _balanceToken = _eventBus.Subscribe<BalanceChanged>(OnBalanceChanged);
+    }
+
+    private void OnDestroy()
+    {
+        if (_balanceToken != null)
+        {
+            _balanceToken.Dispose();
+        }
     }
 
     private void OnBalanceChanged(BalanceChanged changedBalance){
