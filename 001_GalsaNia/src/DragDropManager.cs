@@ -45,8 +45,8 @@ public class DragDropManager
         {
             controle = new DragDropControle(draggedObject);
         }
-        // The default mode is saved here so CancelInput can restore it. DoClickClick does not save
-        // it, so a click drop restores whatever a drag last saved.
+        // The default mode is saved here so CancelInput can restore it. DoClickClick saves it the
+        // same way.
         _defaultInputMode = _inputManager.DefaultInputMode;
         _inputManager.StartInputMode(new DragDropDragMode(this, _messageBus, draggedObject,  _cursor.DragDropIcon, controle));
     }
@@ -66,6 +66,7 @@ public class DragDropManager
         {
             controle = new DragDropControle(draggedObject);
         }
+        _defaultInputMode = _inputManager.DefaultInputMode;
         _inputManager.StartInputMode(new DragDropClickMode(this, _messageBus, draggedObject, _cursor.DragDropIcon, controle));
     }
 
