@@ -78,7 +78,7 @@ public class FriendTask : IGameEntityModule, IPinActionHandler
                     {
                         _onClick();
                     }
-                    Owner.GetModule<PinModule>().HidePin(_jobType);
+                    Owner.GetModule<PinModule>().HidePin(_jobType + _depth);
                 }
                 else
                 {

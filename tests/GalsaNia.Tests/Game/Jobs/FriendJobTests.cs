@@ -116,6 +116,24 @@ namespace GalsaNia.Tests.Game.Jobs {
     }
 
     [Fact]
+    public void JobsCompletedForPremiumLeaveNoJobPinsInTheFriendsPark() {
+      using (var game = GameRun.Started(new GameRun())) {
+        var popups = new List<ShowPopupMessage>();
+        game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+        var bar = VisitBar();
+        VisitFromTheStar(game, "Anna");
+        var visit = game.Service<IFriendsManager>().GetVisitingFriend();
+
+        bar.GetType().GetMethod("CompleteAllJobs").Invoke(bar, null);
+        Popup.Click(popups.Last(), 0);
+
+        Assert.True(game.RunUntil(() => visit.JobsDone == visit.TotalJobs));
+        var entities = game.Service<IInstanceManager>().Friend.EntityManager.GetEntities().Where(each => each.GetModules<FriendTask>().Any());
+        Assert.Empty(entities.SelectMany(each => each.GetModule<PinModule>().VisiblePins));
+      }
+    }
+
+    [Fact]
     public void TooLittlePremiumCompletesNoJobs() {
       using (var game = GameRun.Started(new GameRun(data => data.Replace("\"balance_premium\": 100", "\"balance_premium\": 4")))) {
         var popups = new List<ShowPopupMessage>();
