@@ -125,6 +125,10 @@ internal class FriendVisitUi : ViewModelBehavior
     /// </summary>
     public void OnVisitNextFriend()
     {
+        if (_friendList == null)
+        {
+            return;
+        }
         List<IFriend> friends = _friendList.FindAll(each => each.State == FriendState.Accepted);
         int newIndex = friends.IndexOf(Subject.Friend) + 1;
         if (newIndex >= friends.Count)
