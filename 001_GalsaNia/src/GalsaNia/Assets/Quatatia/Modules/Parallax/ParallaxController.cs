@@ -32,6 +32,7 @@ namespace Galsania.Assets.Quatatia.Modules.Parallax {
     private void Update() {
       // Guards against division by zero in the layer moves.
       if (DisableUpdate || Layer2Smoothness == 0 || Layer3Smoothness == 0) {
+        oldCamPos = MainCamera.transform.localPosition;
         return;
       }
       deltaCamPos = MainCamera.transform.localPosition - oldCamPos;
