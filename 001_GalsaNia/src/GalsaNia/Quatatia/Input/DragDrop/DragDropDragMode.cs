@@ -14,10 +14,10 @@ namespace GalsaNia.Quatatia.Input.DragDrop
     public class DragDropDragMode : DragDropInputMode
     {
         /// <summary>
-        /// Static, so the cell is shared by all instances and survives between drags. A release
-        /// with no cell reported this drag uses the previous one.
+        /// Per instance, so each drag starts with no cell. A release with no cell reported this
+        /// drag publishes no cell.
         /// </summary>
-        private static Cell _currentCell;
+        private Cell _currentCell;
         private Image _cursor;
         private Canvas _canvas;
 
