@@ -26,6 +26,7 @@ namespace GalsaNia.Quatatia.Input.Scripts
         private PlantPlacementInputMode _plantPlacementInputMode;
         private ITutorialManager _tutorialManager;
         private Animation _animation;
+        private MessageSubscriptionToken _buttonActiveToken;
 
         private void Awake()
         {
@@ -34,8 +35,20 @@ namespace GalsaNia.Quatatia.Input.Scripts
             _input = (GalsaNia.Core.Game.Input.InputManager) locator.GetService<GalsaNia.Core.Game.Input.IInputManager>();
             _input.OnInputModeChanged += OnInputModeChanged;
 
-            locator.GetService<IMessageBus>()
+            _buttonActiveToken = locator.GetService<IMessageBus>()
                 .Subscribe<SetPlacementButtonActiveMessage>(OnButtonActiveChanged);
+        }
+
+        private void OnDestroy()
+        {
+            if (_input != null)
+            {
+                _input.OnInputModeChanged -= OnInputModeChanged;
+            }
+            if (_buttonActiveToken != null)
+            {
+                _buttonActiveToken.Dispose();
+            }
         }
 
         private void OnEnable()
