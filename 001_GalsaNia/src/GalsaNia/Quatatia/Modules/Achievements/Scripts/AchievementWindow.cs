@@ -68,6 +68,8 @@ namespace GalsaNia.Quatatia.Modules.Achievements.Scripts
 			// loaded.
 			if (_userAchievements != null)
 			{
+				RealContent.gameObject.SetActive(true);
+				PlaceholderContent.gameObject.SetActive(false);
 				ShowIncompleted();
 				RefreshProgress();
 			}
