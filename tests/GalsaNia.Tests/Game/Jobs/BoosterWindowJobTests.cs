@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Booster;
@@ -68,6 +69,40 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.Equal(100 - 5, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Premium));
         Assert.Equal(game.Service<ILocalization>().GetString("booster_button_open", "count", "1"), window.SilverLabel.text);
         Assert.Equal(1, ServerSilverPacks(game));
+      }
+    }
+
+    [Fact]
+    public void ASecondTryClickWhileTheFirstIsPendingChargesOnce() {
+      using (var game = ShopJobTests.Started()) {
+        var window = Open(game);
+        window.CardList.ItemPrefab = Scene.Build<BoosterListEntryViewModel>().gameObject;
+        var tile = Scene.Build<BoosterCardViewModel>();
+        tile.Rarity = null; // a pack's tile shows no rarity while its card is hidden
+        window.Cards.ItemPrefab = tile.gameObject;
+        var boosters = game.Service<IBoosterManager>();
+        IBoosterGameData open = null;
+        var confirmations = new List<ShowPopupMessage>();
+        var revealed = 0;
+        var bought = 0;
+        game.Bus.Subscribe<BoosterOpenedMessage>(m => open = m.BoosterGameData);
+        game.Bus.Subscribe<PaymentSuccessMessage<BuyAnotherTryResponse>>(m => bought++);
+        game.Bus.Subscribe<CardRevealedMessage>(m => revealed++);
+        game.Bus.Subscribe<ShowPopupMessage>(m => { if (m.Sender is BuyAnotherTryRequest) confirmations.Add(m); });
+        window.BronzeClicked();
+        Assert.True(game.RunUntil(() => open != null));
+        for (int slot = 1; slot <= 4; slot++) boosters.RevealCard(slot);
+        Assert.True(game.RunUntil(() => revealed == 4));
+
+        window.BuyTry();
+        window.BuyTry();
+        foreach (var confirmation in confirmations.ToList()) Popup.Click(confirmation);
+
+        Assert.True(game.RunUntil(() => bought > 0));
+        game.RunUntil(() => bought > 1, 1);
+        Assert.Single(confirmations);
+        Assert.Equal(1, bought);
+        Assert.Equal(100 - 2, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Premium));
       }
     }
 

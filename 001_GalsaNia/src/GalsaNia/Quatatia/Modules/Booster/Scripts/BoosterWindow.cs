@@ -109,6 +109,7 @@ namespace GalsaNia.Quatatia.Modules.Booster.Scripts
             this.AddSubscribtionForCleanup(this._bus.Subscribe<CardRevealedMessage>(this.OnCardRevealed));
             this.AddSubscribtionForCleanup(this._bus.Subscribe<BoosterTryBoughtMessage>(this.OnBoosterTryBought));
             this.AddSubscribtionForCleanup(this._bus.Subscribe<PaymentCanceledMessage>(PaymentCanceled));
+            this.AddSubscribtionForCleanup(this._bus.Subscribe<PaymentFailMessage<BuyAnotherTryResponse>>(this.OnBoosterTryFailed));
             this.AddSubscribtionForCleanup(this._bus.Subscribe<BoosterClosedMessage>(this.OnBoosterClosed));
             this.AddSubscribtionForCleanup(this._bus.Subscribe<PaymentSuccessMessage<BuyBoosterResponse>>(this.OnBoosterBought));
 
@@ -246,6 +247,8 @@ namespace GalsaNia.Quatatia.Modules.Booster.Scripts
             }
 
             var request = new BuyAnotherTryRequest(this._boosterGameData.BoosterId, this._boosterGameData.RevealPrice, slotId, this._paymentService);
+
+            this._buyingAnotherTry = true;
 
             this._paymentManager.ExecuteRequest(request);
         }
@@ -468,7 +471,7 @@ namespace GalsaNia.Quatatia.Modules.Booster.Scripts
             }
             
             //do the same with the entry in the list if we found one
-            var entry = this._listDataProvider.DataProvider.FirstOrDefault(e => e.Entry.CardId == msg.Card.Id && !e.Entry.Revealed);
+            var entry = this._listDataProvider.DataProvider.FirstOrDefault(e => msg.Card != null && e.Entry.CardId == msg.Card.Id && !e.Entry.Revealed);
 
             if (entry != null)
             {
@@ -488,6 +491,11 @@ namespace GalsaNia.Quatatia.Modules.Booster.Scripts
         }
 
         private void PaymentCanceled(PaymentCanceledMessage msg)
+        {
+            _buyingAnotherTry = false;
+        }
+
+        private void OnBoosterTryFailed(PaymentFailMessage<BuyAnotherTryResponse> msg)
         {
             _buyingAnotherTry = false;
         }
