@@ -17,6 +17,7 @@ namespace Galsania.Quatatia.Modules.Border
 	{
 		private const int _stepsize = 2;
 		private IMessageBus _bus;
+		private readonly List<MessageSubscriptionToken> _tokens = new List<MessageSubscriptionToken>();
 		public GameObject BorderPrefab;
 
 		private bool _showsOwn;
@@ -34,9 +35,15 @@ namespace Galsania.Quatatia.Modules.Border
 		public void Awake()
 		{
 			_bus = ServiceLocator.Instance.GetService<IMessageBus>();
-			_bus.Subscribe<ParkResizeMessage>(OnParkResized);
-			_bus.Subscribe<ParkMessage>(OnParkReceived);
-			_bus.Subscribe<ParkSwitchedMessage>(OnParkSwitched);
+			_tokens.Add(_bus.Subscribe<ParkResizeMessage>(OnParkResized));
+			_tokens.Add(_bus.Subscribe<ParkMessage>(OnParkReceived));
+			_tokens.Add(_bus.Subscribe<ParkSwitchedMessage>(OnParkSwitched));
+		}
+
+		public void OnDestroy()
+		{
+			_tokens.ForEach(token => token.Dispose());
+			_tokens.Clear();
 		}
 
 		void Clear()
