@@ -293,6 +293,7 @@ namespace GalsaNia.Quatatia.Modules.Breeding
 			VOBreedingProcess breeding = GetBreedingProcessForEnclosure(response.Response.Data.EnclosureInstanceId);
 			if (breeding != null)
 			{
+				_breedings[_breedings.IndexOf(breeding)] = response.Response.Data;
 				breeding = response.Response.Data;
 			}
 			else
@@ -393,7 +394,7 @@ namespace GalsaNia.Quatatia.Modules.Breeding
             {
                 // For plain breed tasks param[1] is optional; without a matching template a heart
                 // icon is used.
-                var guiConfig = _factoryManager.GetFactory<AnimalFactory>().Templates.GetTemplates().FirstOrDefault(each => each.game_object_type == param[1]);
+                var guiConfig = param.Length > 1 ? _factoryManager.GetFactory<AnimalFactory>().Templates.GetTemplates().FirstOrDefault(each => each.game_object_type == param[1]) : null;
                 if(guiConfig != null)
                 {
                     iTask.IconProvider = new TaskCardImageProvider(guiConfig.card_id, _cards);
