@@ -511,12 +511,11 @@ namespace GalsaNia.Quatatia.Modules.Cards
 			// Start data may already carry the library. When it does, that copy is used once and
 			// then cleared, so the next refresh goes to the server. Clearing happens after the
 			// callback so the callback still sees the cached response.
-			if (_startDataManager.CachedResponse != null && _startDataManager.CachedResponse.Shop_getLibraryCards == null) {
+			if (_startDataManager.CachedResponse == null || _startDataManager.CachedResponse.Shop_getLibraryCards == null) {
 				_cardService.GetLibraryCards();
 			}
 			else {
-				// This branch also runs when CachedResponse is null, and then it dereferences that
-				// null.
+				// This branch runs only when the cached response carries the library.
 				getLibraryCards_OnComplete(_startDataManager.CachedResponse.Shop_getLibraryCards);
 				_startDataManager.CachedResponse.Shop_getLibraryCards = null;
 			}
