@@ -34,7 +34,7 @@ namespace GalsaNia.Quatatia.Modules.Cards.DataTransfer
             string memberName = string.Empty;
             // isArray marks that the reader is inside the card array; isFinal marks that the array
             // has closed, so the next EndObject ends the response.
-            bool isArray = false, isFinal = false;
+            bool isArray = false, isFinal = false, inCard = false;
             
             while (reader.Read())
             {
@@ -180,8 +180,15 @@ namespace GalsaNia.Quatatia.Modules.Cards.DataTransfer
                 }
                 else
                 {
-                    // Any array start, including one nested inside a card, replaces Cards with a
-                    // new empty list.
+                    // A value nested inside a card is kept whole in CardInfoToken under its
+                    // property name.
+                    if (inCard && (reader.TokenType == JsonToken.StartArray || reader.TokenType == JsonToken.StartObject))
+                    {
+                        card.CardInfoToken[memberName] = JToken.ReadFrom(reader);
+                        continue;
+                    }
+
+                    // Any other array start replaces Cards with a new empty list.
                     if (reader.TokenType == JsonToken.StartArray)
                     {
                         response.Cards = new List<VOCard>();
@@ -200,13 +207,14 @@ namespace GalsaNia.Quatatia.Modules.Cards.DataTransfer
                     {
                         card = new VOCard();
                         card.built = null;
+                        inCard = true;
                     }
                     
-                    // Any object end inside the array adds the current card, including the end of
-                    // a nested object.
+                    // An object end inside the array closes and adds the current card.
                     if (reader.TokenType == JsonToken.EndObject && isArray)
                     {
                         response.Cards.Add(card);
+                        inCard = false;
                     }
 
                     // Stops at the first object end after the array closes so the reader is left
@@ -239,8 +247,7 @@ namespace GalsaNia.Quatatia.Modules.Cards.DataTransfer
             VOCard card = new VOCard();
             string memberName = string.Empty;
             
-            // The loop ends at the first EndObject, so a nested object inside a card cuts the card
-            // short.
+            // The loop ends at the card's own EndObject; nested objects and arrays are read whole.
             while (reader.Read())
             {
                 if (reader.Value != null)
@@ -530,6 +537,12 @@ namespace GalsaNia.Quatatia.Modules.Cards.DataTransfer
                 }
                 else
                 {
+                    if (reader.TokenType == JsonToken.StartArray || reader.TokenType == JsonToken.StartObject)
+                    {
+                        card.CardInfoToken[memberName] = JToken.ReadFrom(reader);
+                        continue;
+                    }
+
                     if (reader.TokenType == JsonToken.EndObject)
                     {
                         break;
