@@ -13,7 +13,7 @@ using Xunit;
 namespace GalsaNia.Tests.Game.Jobs {
   public class EmployeeJobTests {
     /// <summary>
-    /// The employee as the server has it; the manager takes the answer as well and links its new record again at the next simulation update.
+    /// The employee as the server has it; the manager takes the answer as well and keeps its record's character and workplace on the new record.
     /// </summary>
     static VOEmployee ServerEmployee(GameRun game) {
       GetEmployeeDataResponse answer = null;
@@ -57,6 +57,20 @@ namespace GalsaNia.Tests.Game.Jobs {
 
         Assign(game, game.Service<IInstanceManager>().Own.EntityManager.GetEntitiesOfType(GameEntityTypeZoo.ENCLOSURES).Single());
         Assert.Equal(GameEntityTypeZoo.ENCLOSURES, Employee(game, each => true).WorkingEntityType);
+      }
+    }
+
+    [Fact]
+    public void AWalkingWorkerKeepsOneCharacterWhenTheStaffIsLoadedAgain() {
+      using (var game = GameRun.Started(new GameRun())) {
+        StaffJobTests.HireApprentice(game);
+        Employee(game, each => each.Entity != null);
+        ServerEmployee(game);
+
+        // Simulation updates give a record without a character a new one.
+        game.RunUntil(() => false, 1);
+        var characters = game.Service<IInstanceManager>().Own.EntityManager.GetEntities().Where(each => each.GetModule<EmployeeDataProvider>() != null);
+        Assert.Same(characters.Single().GetModule<EmployeeDataProvider>(), Employee(game, each => true).Entity);
       }
     }
 

@@ -280,10 +280,16 @@ namespace GalsaNia.Quatatia.Modules.Employees
 		/// BaseEmployeeId. An unknown id leaves Template null.
 		/// </summary>
 		private void getEmployees_OnComplete(GetEmployeeDataResponse result) {
+			List<VOEmployee> previous = _employees;
 			_baseEmployees = result.Templates;
 			_employees = result.Employees;
 			_employees.ForEach ((e) => {
 				e.Template = GetTemplate(e.BaseEmployeeId);
+				VOEmployee old = previous != null ? previous.Find((p) => p.Id == e.Id) : null;
+				if (old != null) {
+					e.Entity = old.Entity;
+					e.Assignment = old.Assignment;
+				}
 			});
 
 			_maxSpace = result.Space;
