@@ -174,7 +174,7 @@ namespace GalsaNia.Quatatia.Modules.Friends
 		{
 			var msg = RemoteServices.CreateMessage ();
 			createMultiMessage.PrepareMessage (msg, recipients, subject, text);
-			RemoteServices.QueueMessage (createMessage, msg);
+			RemoteServices.QueueMessage (createMultiMessage, msg);
 		}
 
 		public virtual void DeleteMessage (int messageId)
