@@ -50,9 +50,9 @@ namespace Galsania.Quatatia.Modules.Friends.Scripts
             SecondCard.Card = BuildDisplayableCard(_data.SecondCard);
             ThirdCard.Card = BuildDisplayableCard(_data.ThirdCard);
 
-            // Only the SelectedCard toggle can be used; the other two stay disabled.
-            SecondCard.Toggle.interactable = false;
-            ThirdCard.Toggle.interactable = false;
+            // All three toggles can be used; any tapped slot ends up showing the SelectedCard.
+            SecondCard.Toggle.interactable = true;
+            ThirdCard.Toggle.interactable = true;
 
             foreach (BoosterCardViewModel cardVM in new[] {SelectedCard, SecondCard, ThirdCard})
             {
