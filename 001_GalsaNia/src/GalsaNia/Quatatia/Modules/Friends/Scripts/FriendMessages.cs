@@ -580,6 +580,8 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts
                     message = _loca.GetString("friends_view_model_message_sended");
                     title = _loca.GetString("friends_view_model_success");
                     rewardType = "icon_checkmark";
+                    OutboxTab.isOn = true;
+                    InboxTab.isOn = false;
                     ShowBox(MessageBoxType.Outbox);
                     break;
                 case CreateMessageResult.ERROR_UNKNOWN_RECIPIENT:
