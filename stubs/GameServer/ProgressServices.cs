@@ -186,7 +186,7 @@ namespace GameServer
             // Top only (the last argument, where the client sends it) answers the top list alone.
             d.On("Highscore", "getHighscore", a => Highscore(s, "level", (bool)a[0]));
             d.On("Highscore", "getBreedingHighscore", a => Highscore(s, "breeding", (bool)a[1]));
-            d.On("Highscore", "getProductCategoryHighscore", a => Highscore(s, "products", false));
+            d.On("Highscore", "getProductCategoryHighscore", a => Highscore(s, "products", (bool)a[1]));
             d.On("Highscore", "getAchievementHighscore", a => Highscore(s, "achievements", (bool)a[0]));
 
             // Tables

@@ -49,9 +49,8 @@ namespace GalsaNia.Quatatia.Modules.Highscores
         public void GetProductCategoryHighscore(int category, bool topOnly)
         {
             WebMessage message = RemoteServices.CreateMessage();
-            // Only the message is passed here, so neither category nor topOnly reaches the
-            // request.
-            getProductCategoryHighscore.PrepareMessage(message);
+            // Category and topOnly are passed in order after the message.
+            getProductCategoryHighscore.PrepareMessage(message, category, topOnly);
             RemoteServices.QueueMessage(getProductCategoryHighscore, message);
         }
 
