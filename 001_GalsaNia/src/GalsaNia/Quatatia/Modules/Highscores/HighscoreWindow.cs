@@ -28,6 +28,8 @@ namespace GalsaNia.Quatatia.Modules.Highscores
         public Text ScoreTitle;
 
         private HighscoreType CurrentScoreType;
+
+        private readonly HashSet<HighscoreType> _receivedTypes = new HashSet<HighscoreType>();
         
         private SwipeListContentProvider<HighscoreEntryViewModel, IHighscoreFieldProvider> _pageContentProvider;
 
@@ -77,6 +79,7 @@ namespace GalsaNia.Quatatia.Modules.Highscores
         {
             // The friend filter is read at arrival time, so a toggle change made while the request
             // was pending still applies.
+            _receivedTypes.Add(msg.HighscoreType);
             UpdateSwipeList(msg.HighscoreType, FriendToggle.isOn);
         }
 
@@ -164,12 +167,13 @@ namespace GalsaNia.Quatatia.Modules.Highscores
         public void OnShowFriendScoresChanged()
         {
             // Turning friends on while Top 100 is on needs a new full request, because the cached
-            // result may hold only the top list; other changes re-filter the cached data.
+            // result may hold only the top list; other changes re-filter the cached data once it
+            // has arrived.
             if (Top100Toggle.isOn && FriendToggle.isOn)
             {
                 RefreshScore();
             }
-            else
+            else if (_receivedTypes.Contains(CurrentScoreType))
             {
                 UpdateSwipeList(CurrentScoreType, FriendToggle.isOn);
             }
