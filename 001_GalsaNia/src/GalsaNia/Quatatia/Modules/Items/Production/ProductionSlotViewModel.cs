@@ -393,6 +393,12 @@ namespace GalsaNia.Quatatia.Modules.Items.Production
         {
             if (_draggedProduct != null)
             {
+                // Right after Init the product's DeInit has already given the quantity back.
+                if (!_refreshAmountOnInit)
+                {
+                    _draggedProduct.Quantity -= ProductSelectionView.Quantity;
+                    _draggedProduct.UpdateAmount();
+                }
                 _draggedProduct = null;
             }
             ProductSelectionView.Quantity = 0;
