@@ -149,6 +149,9 @@ namespace GalsaNia.Quatatia.Modules.Items.Production
                 {
                     ButtonCancel.gameObject.SetActive(false);
                 }
+            }
+            if (SelectedSlot.ProductConversion != _production.ProductConversion)
+            {
                 SetQuantity(1);
             }
 
