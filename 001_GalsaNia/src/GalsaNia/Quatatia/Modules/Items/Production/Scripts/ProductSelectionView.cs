@@ -89,6 +89,8 @@ namespace GalsaNia.Quatatia.Modules.Items.Production.Scripts
 				private IProductionSlot _selectedSlot;
 				private IProductConversion _conversionChange;
 				private ProductSelectionViewModel _savedSelection;
+				private int _pendingMaxAmount;
+				private IProductionSlot _pendingSlot;
 				private ProductSelectionViewModel currentSelection;
 
 				public void SetData(IProductConversion conversion, int maxSlotAmount, ProductSelectionViewModel selection, IProductionSlot productionSlot)
@@ -96,9 +98,15 @@ namespace GalsaNia.Quatatia.Modules.Items.Production.Scripts
 						int possibleAmount = _productionManager.GetMaxPossibleAmount(conversion);
 						// The amount is capped by both the slot limit and what the current stock
 						// allows, whichever is lower.
-						_maxAmount = Math.Min(maxSlotAmount, possibleAmount);
-						currentSelection = selection;
-						slot = productionSlot;
+						int newMaxAmount = Math.Min(maxSlotAmount, possibleAmount);
+						if (_selectedConversion != null && _selectedConversion.Id != conversion.Id) {
+								_pendingMaxAmount = newMaxAmount;
+								_pendingSlot = productionSlot;
+						} else {
+								_maxAmount = newMaxAmount;
+								currentSelection = selection;
+								slot = productionSlot;
+						}
 
 						// Picking the recipe already shown adds one to the amount; picking a
 						// different one asks for confirmation first and keeps the new recipe and
@@ -133,6 +141,11 @@ namespace GalsaNia.Quatatia.Modules.Items.Production.Scripts
 								// Keeps an amount carried over from earlier, otherwise starts at
 								// 1.
 								SetQuantity(Quantity > 0 ? Quantity : 1);
+								if (QuantityLabel != null) {
+										QuantityLabel.text = Quantity + " / " + _maxAmount;
+								}
+								UpdateProducts();
+								UpdateTime();
 								_previousSelectedViewModel = selection;
 								Refresh();
 						}
@@ -209,6 +222,9 @@ namespace GalsaNia.Quatatia.Modules.Items.Production.Scripts
 				private void OnChangeConfirmed(Modules.Notifications.INotification notification)
 				{
 						_selectedConversion = _conversionChange;
+						_maxAmount = _pendingMaxAmount;
+						currentSelection = _savedSelection;
+						slot = _pendingSlot;
 
 						// Gives the amount taken by the old recipe back to its selection before
 						// the view switches to the new one.
