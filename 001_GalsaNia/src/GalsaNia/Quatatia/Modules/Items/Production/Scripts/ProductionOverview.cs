@@ -273,7 +273,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Production.Scripts
 								if (_instanceManager.Own.ParkManager.ParkData.CanAdminister) {
 										var request = new BuyEmployeeSlotRequest(vm.Slot.UnlockPrice, _building, _paymentService);
 										_paymentManager.ExecuteRequest(request);
-								} else if (vm.Slot.MinLevel >= _levelProvider.Level.Level) {
+								} else if (vm.Slot.MinLevel <= _levelProvider.Level.Level) {
 										var config = new NotificationConfig(typeof(StandardNotification),
 										new NotificationButton[] {
 											new NotificationButton(Loca.Get("alert_button_yes_goto_shop"), OpenBuildingShop, true, null, string.Empty),
