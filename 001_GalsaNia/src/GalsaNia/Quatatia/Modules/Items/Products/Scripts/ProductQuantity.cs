@@ -151,9 +151,13 @@ namespace GalsaNia.Quatatia.Modules.Items.Products.Scripts
                 }
 
                 // Matches the first production template whose first upgrade builds the
-                // conversion's building; FirstOrDefault can return null, which the next line
-                // dereferences, and PossibleUpgrades must hold at least one entry.
+                // conversion's building; FirstOrDefault can return null, in which case nothing
+                // opens, and PossibleUpgrades must hold at least one entry.
                 VOBuildingTemplate template = _factoryManager.GetFactory<BuildingFactory>().Templates.GetTemplates().FirstOrDefault(each => each.building_type == "production" && each.PossibleUpgrades[0].Building_id == productConversion.BuildingId);
+                if (template == null)
+                {
+                    return;
+                }
                 card = _cardManager.GetCard((int)template.card_id);
                 if (card != null)
                 {
