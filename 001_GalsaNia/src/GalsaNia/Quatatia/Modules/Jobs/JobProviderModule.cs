@@ -128,7 +128,10 @@ namespace GalsaNia.Quatatia.Modules.Jobs
 
         public void OnNewEntityManager(IEntityManager oldValue)
         {
-            ReRegister();
+            if (_owner != null && _owner.CurrentState == GameEntityState.Placed)
+                ReRegister();
+            else
+                Deregister();
         }
     }
 }
