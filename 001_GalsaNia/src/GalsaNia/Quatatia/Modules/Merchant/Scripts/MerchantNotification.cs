@@ -151,7 +151,7 @@ namespace Galsania.Quatatia.Modules.Merchant.Scripts {
 
         private void Refresh()
         {
-            if (_task != null)
+            if (_task != null && _productManager != null)
             {
                 int currentCount = _productManager.GetProductCount(Task.ProductId);
                 Product.Product = Task.Product;
