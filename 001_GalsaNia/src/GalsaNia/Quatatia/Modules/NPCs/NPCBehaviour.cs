@@ -81,15 +81,18 @@ namespace GalsaNia.Quatatia.Modules.NPCs
                     {
                         var idleCell = SelectCell(Owner.Spatial.Cell, Owner);
 
-                        var idleAnimation = "idle_forward";
-                        // Facing is picked from the chosen cell: a cell ahead in X or Y uses the
-                        // plain idle clip, any other uses the forward clip.
-                        if (idleCell.Y > Owner.Spatial.Cell.Y || idleCell.X > Owner.Spatial.Cell.X)
+                        if (idleCell != null)
                         {
-                            idleAnimation = "idle";
-                        }
+                            var idleAnimation = "idle_forward";
+                            // Facing is picked from the chosen cell: a cell ahead in X or Y uses the
+                            // plain idle clip, any other uses the forward clip.
+                            if (idleCell.Y > Owner.Spatial.Cell.Y || idleCell.X > Owner.Spatial.Cell.X)
+                            {
+                                idleAnimation = "idle";
+                            }
 
-                        AnimationJobs.Enqueue(new SpecialAnimationJob(idleAnimation, idleCell, () => { }, false));
+                            AnimationJobs.Enqueue(new SpecialAnimationJob(idleAnimation, idleCell, () => { }, false));
+                        }
                     }
                     else
                     {
