@@ -77,7 +77,10 @@ namespace GalsaNia.Quatatia.Modules.NPCs
             {
                 // Sets a very long cooldown so the NPC cannot be used again until the server
                 // result replaces this value in ActionDone or ActionFailed.
-                _data.cooldown_expires_delta.Set(COOLDOWN_EXPIRED_IN_SECONDS);
+                if (_data.cooldown_expires_delta == null)
+                    _data.cooldown_expires_delta = new DeltaTime(COOLDOWN_EXPIRED_IN_SECONDS);
+                else
+                    _data.cooldown_expires_delta.Set(COOLDOWN_EXPIRED_IN_SECONDS);
 
 
                 // Goes through the lazy batch, while creation and removal use the immediate batch.
