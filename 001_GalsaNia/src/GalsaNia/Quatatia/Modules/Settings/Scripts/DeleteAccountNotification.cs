@@ -16,9 +16,7 @@ namespace GalsaNia.Quatatia.Modules.Settings.Scripts
 		{
 			this.Title.text = data.Title;
 
-			// Assumes the placeholder is a Text component. Any other graphic makes holder null.
-			var holder = Password.placeholder as Text;
-			Password.text = holder.text;
+			Password.text = string.Empty;
 		}
 	}
 }

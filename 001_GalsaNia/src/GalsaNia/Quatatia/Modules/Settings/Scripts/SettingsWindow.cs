@@ -349,8 +349,8 @@ namespace GalsaNia.Quatatia.Modules.Settings.Scripts
 		{
 			DeleteAccountNotification chg = not as DeleteAccountNotification;
 
-			// Sends whatever is in the field. ProcessData has prefilled it with the placeholder
-			// text.
+			// Sends whatever is in the field. ProcessData has emptied it, so it holds only what
+			// the user typed.
 			_settingsManager.DeleteAccount(chg.Password.text);
 		}
 	}
