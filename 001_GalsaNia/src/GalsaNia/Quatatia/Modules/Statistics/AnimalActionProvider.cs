@@ -33,9 +33,10 @@ namespace GalsaNia.Quatatia.Modules.Statistics
         protected override void InitializeSelf()
         {
             _userService.getAnimalActions.OnComplete += getAnimalActions_OnComplete;
-            // Seeds the counters from the cached start-data response, so the provider is ready
-            // before any server call completes.
-            getAnimalActions_OnComplete(_startDataManager.CachedResponse.User_getAnimalActions);
+            // Seeds the counters from the cached start-data response, when one is cached, so the
+            // provider is ready before any server call completes.
+            if (_startDataManager.CachedResponse != null)
+                getAnimalActions_OnComplete(_startDataManager.CachedResponse.User_getAnimalActions);
         }
 
         protected override void DeInitializeSelf()
