@@ -55,7 +55,7 @@ namespace GalsaNia.Quatatia.Modules.StoryTasks.Scripts
             transform.localScale = new Vector3(1f, 1f, 1f);
 
             // A default Quaternion is all zeros, not the identity rotation.
-            transform.localRotation = new Quaternion();
+            transform.localRotation = Quaternion.identity;
         }
 
 
