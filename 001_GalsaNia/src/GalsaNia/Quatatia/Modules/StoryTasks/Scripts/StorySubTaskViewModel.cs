@@ -43,10 +43,10 @@ namespace GalsaNia.Quatatia.Modules.StoryTasks.Scripts
             {
                 return;
             }
-            Text.text = TaskUtils.GetTaskText(SubTask.StorySubTask.Name, SubTask.TaskEvaluator);
+            Text.text = SubTask.TaskEvaluator == null ? string.Empty : TaskUtils.GetTaskText(SubTask.StorySubTask.Name, SubTask.TaskEvaluator);
             // A finished sub-task shows target/target, e.g. "5/5", rather than the evaluator's own
             // progress text.
-            Progress.text = SubTask.IsFinished() ? SubTask.TaskEvaluator.Target + "/" + SubTask.TaskEvaluator.Target : SubTask.TaskEvaluator.ProgressText;
+            Progress.text = SubTask.TaskEvaluator == null ? string.Empty : SubTask.IsFinished() ? SubTask.TaskEvaluator.Target + "/" + SubTask.TaskEvaluator.Target : SubTask.TaskEvaluator.ProgressText;
 
             // The finished colour is set but never set back, so a recycled row keeps it if later
             // given an unfinished sub-task.
@@ -62,11 +62,11 @@ namespace GalsaNia.Quatatia.Modules.StoryTasks.Scripts
                 Border.gameObject.SetActive(SubTask.TaskEvaluator != null);
             }
 
-            if (SubTask.TaskEvaluator.IconProvider != null)
+            if (SubTask.TaskEvaluator != null && SubTask.TaskEvaluator.IconProvider != null)
             {
                 SetIcon();
             }
-            else
+            else if (SubTask.TaskEvaluator != null)
             {
                 Logger.Log("[StorySubTaskViewModel] Missing Iconprovider for task: " + SubTask.StorySubTask.Name + "/" + SubTask.StorySubTask.Task + "\nHandler:" + SubTask.TaskEvaluator.GetType(),  LogLevel.Warning);
             }
