@@ -336,6 +336,10 @@ namespace GalsaNia.Quatatia.Modules.Tasks
 			// A done response grants experience, ends the tracker and removes the task before the
 			// popup and done message. Any tasks returned with it are added afterwards.
 			var userTask = GetUserTask(response.UserTaskId);
+			if (userTask == null)
+			{
+				return;
+			}
 			if (response.TaskDone)
 			{
 				_userManager.GrantedXp(response.GrantedXp);
@@ -405,6 +409,13 @@ namespace GalsaNia.Quatatia.Modules.Tasks
 		private void evaluateUserTask_OnError(WebError error)
 		{
 			Logger.Log ("[Tasks]Error trying to evaluate task: " + error.message, LogLevel.Error);
+			if (_userTasks != null)
+			{
+				foreach (var utask in _userTasks)
+				{
+					utask.Evaluating = false;
+				}
+			}
 		}
 
 		/// <summary>
