@@ -35,8 +35,12 @@ namespace GalsaNia.Quatatia.Modules.Tasks.Progress
 			{
 				AnimalDataProvider data = animal.GetModule<AnimalDataProvider>();
 				
-				// Every animal entity is expected to carry an AnimalDataProvider here; unlike the
-				// category count, no null check is done.
+				// Animal entities without an AnimalDataProvider are skipped, as in the
+				// category count.
+				if(data == null)
+				{
+					continue;
+				}
 				int animalCardId = GetAnimalCardId(data);
 
 				//throwing out animals with card_id below 0
