@@ -8,6 +8,7 @@ using GalsaNia.Quatatia.Modules.Trade.Payment;
 using GalsaNia.Quatatia.Park.Messages;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Payment.Messages;
+using GalsaNia.Quatatia.Services;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -73,6 +74,27 @@ namespace GalsaNia.Tests.Game.Jobs {
         trade.RefreshOffers(new List<int>(), new List<int>(), false, false);
         game.RunUntil(() => false, 2);
         Assert.Single(trade.Offers);
+      }
+    }
+
+    [Fact]
+    public void ATradeWithAFriendShowsTheLostCardAsTradedAndTheGainedCardAsGained() {
+      // A friend took the player's pig part (121) for a cow part (109).
+      using (var game = new GameRun(data => {
+        var json = JObject.Parse(data);
+        ((JArray)json["notifications"]).Add(JObject.Parse("{\"Id\": 3, \"Type\": 110, \"Params\": {\"friend\": {\"username\": \"Ben\"}, \"lost_card\": 121, \"gained_card\": 109}}"));
+        return json.ToString();
+      })) {
+        TradeBackendNotificationData<ICard> traded = null;
+        game.Start();
+        game.Bus.Subscribe<ShowPopupMessage>(m => traded = m.Data as TradeBackendNotificationData<ICard> ?? traded);
+
+        Assert.True(game.RunUntil(() => traded != null));
+        var loca = game.Service<ILocalization>();
+        Assert.Equal("pig_part", traded.Offer.name);
+        Assert.Equal(loca.GetString("trade_traded_card"), traded.LeftSubTitle);
+        Assert.Equal("cow_part", traded.Request.name);
+        Assert.Equal(loca.GetString("trade_gained_card"), traded.RightSubTitle);
       }
     }
   }

@@ -78,8 +78,8 @@ namespace GalsaNia.Quatatia.Modules.Trade
 						Offer = _cardPartManager.GetCard(notification.Params.Value<int>("lost_card")),
 						Request = _cardPartManager.GetCard(notification.Params.Value<int>("gained_card")),
 						OnClose = OnCardsTraded,
-						LeftSubTitle = _loca.GetString("trade_gained_card"),
-						RightSubTitle = _loca.GetString("trade_traded_card")
+						LeftSubTitle = _loca.GetString("trade_traded_card"),
+						RightSubTitle = _loca.GetString("trade_gained_card")
 					});
 			});
 
