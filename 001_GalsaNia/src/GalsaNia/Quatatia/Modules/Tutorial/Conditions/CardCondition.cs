@@ -60,7 +60,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
 		/// </summary>
 		protected virtual bool CardMatches(ICard card)
 		{
-            if (_cardName == string.Empty || (_cardName == card.name && _cardCategory == 0 || (_cardCategory & card.category) > 0))
+            if (_cardName == string.Empty || (_cardName == null && _cardCategory == 0) || (_cardName == card.name && _cardCategory == 0 || (_cardCategory & card.category) > 0))
 			{
 				return true;
 			}
