@@ -14,6 +14,14 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
     public class StoryTaskDoneCondition : TutorialCondition
     {
         StoryTaskInfo _taskInfo;
+        string _taskName;
+
+        private StoryTaskInfo ResolveTask()
+        {
+            if (_taskInfo == null)
+                _taskInfo = ServiceLocator.Instance.GetService<IStoryTaskManager>().GetUnlockedTasks().FirstOrDefault((e) => e.Task.Name == _taskName);
+            return _taskInfo;
+        }
 
         public StoryTaskDoneCondition(int id, IMessageBus bus) : base(id, bus, 1)
         {
@@ -24,8 +32,9 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
             if (param.GetAttribute("name", string.Empty) == "storyTask")
             {
                 var taskName = param.GetAttribute("value", string.Empty);
-                // The task is resolved when the parameter is read, so it must already be unlocked
-                // then; otherwise the field stays null and later reads throw.
+                _taskName = taskName;
+                // The task is resolved when the parameter is read if already unlocked; otherwise
+                // it is resolved again on activation and on later task messages.
                 _taskInfo = ServiceLocator.Instance.GetService<IStoryTaskManager>().GetUnlockedTasks().FirstOrDefault((e) => e.Task.Name == taskName);
             }
         }
@@ -36,7 +45,8 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
             Subscribed(_bus.Subscribe<StoryTaskDoneMessage>(OnStoryTaskDone));
             // Counts the task as done at activation when all its sub tasks are finished; an empty
             // sub task list also counts.
-            if (_taskInfo.SubTasks.All(each => each.IsFinished()))
+            var task = ResolveTask();
+            if (task != null && task.SubTasks.All(each => each.IsFinished()))
             {
                 Progress++;
             }
@@ -50,7 +60,8 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
         {
             // Adds one on every task list received while the task is done, so progress may exceed
             // the target.
-            if (ServiceLocator.Instance.GetService<IStoryTaskManager>().IsStoryTaskDone(_taskInfo.Task.Id))
+            var task = ResolveTask();
+            if (task != null && ServiceLocator.Instance.GetService<IStoryTaskManager>().IsStoryTaskDone(task.Task.Id))
             {
                 Progress++;
             }
@@ -58,7 +69,8 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Conditions
 
         private void OnStoryTaskDone(StoryTaskDoneMessage msg)
         {
-            if (ServiceLocator.Instance.GetService<IStoryTaskManager>().IsStoryTaskDone(_taskInfo.Task.Id))
+            var task = ResolveTask();
+            if (task != null && ServiceLocator.Instance.GetService<IStoryTaskManager>().IsStoryTaskDone(task.Task.Id))
                 Progress++;
         }
     }
