@@ -144,7 +144,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
                     foreach (var selectable in selectableComponents)
                     {
                         var alwaysActiveButton = selectable.gameObject.GetComponent<TutorialAlwaysActiveButton>();
-                        if (alwaysActiveButton == null || alwaysActiveButton.Active)
+                        if (alwaysActiveButton == null || !alwaysActiveButton.Active)
                         {
                             selectable.interactable = true;
                         }
