@@ -85,9 +85,9 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
                     Container.SetActive(false);
                 }
 
-                // This overrides the sub id result above, so only the target's hierarchy
-                // visibility decides what is shown.
-                Container.SetActive(_targetGO.activeInHierarchy);
+                // This combines the sub id result above with the target's hierarchy
+                // visibility to decide what is shown.
+                Container.SetActive(Container.activeSelf && _targetGO.activeInHierarchy);
             }
         }
 
