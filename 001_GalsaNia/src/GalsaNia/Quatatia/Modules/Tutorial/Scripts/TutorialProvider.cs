@@ -59,6 +59,8 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
 		/// </summary>
 		private bool _popupClosed;
 
+		private bool _listensToRefresh;
+
 		public bool IsActive
 		{
 			get
@@ -84,11 +86,16 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
 			if (_tutorialManager != null && !_tutorialManager.TutorialsInitialized)
 			{
 				AddSubscribtionForCleanup(_bus.Subscribe<TutorialsInitializedMessage>(OnTutorialsInitialized));
-				_bus.Subscribe<RefreshTutorialProviderMessage>(OnRefresh);
+				_listensToRefresh = true;
 			}
 			else
 			{
 				LoadTutorial();
+			}
+			// Disposed on disable, so it is made again on each later enable.
+			if (_listensToRefresh)
+			{
+				AddSubscribtionForCleanup(_bus.Subscribe<RefreshTutorialProviderMessage>(OnRefresh));
 			}
 		}
 
@@ -155,7 +162,21 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
 			_bus.Publish(new RefreshTutorialProviderMessage(this, "refreshFinished"));
 			// Picks up the manager's active tutorial again after the refresh, so the name check
 			// below uses that one.
-			_tutorial = _tutorialManager.GetActiveTutorial();
+			ITutorial activeTutorial = _tutorialManager.GetActiveTutorial();
+			if (activeTutorial != _tutorial)
+			{
+				if (_tutorial != null)
+				{
+					_tutorial.OnProgress -= _tutorial_OnProgress;
+					_tutorial.OnTextChanged -= _tutorial_OnTextChanged;
+				}
+				_tutorial = activeTutorial;
+				if (_tutorial != null)
+				{
+					_tutorial.OnProgress += _tutorial_OnProgress;
+					_tutorial.OnTextChanged += _tutorial_OnTextChanged;
+				}
+			}
 			// Opens the user name popup only on this step, only while the name is not validated
 			// and only until the player closes it.
 			if (_tutorial != null && _tutorial.CurrentStep.StepID == "tutorial_018_03" && !ServiceLocator.Instance.GetService<ISettingsManager>().Settings.UsernameValidated && !_popupClosed)
@@ -248,7 +269,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
 				string buttonSubId = (button.SubId == null) ? string.Empty : ((string)button.SubId.Get());
 				// An empty SubId in the step config matches any SubId on the button; otherwise
 				// both must be equal.
-				TutorialActiveButton tutorialActiveButton = activeButtons.FirstOrDefault((TutorialActiveButton b) => b.Id == button.Id && (b.SubId == string.Empty || buttonSubId == b.SubId));
+				TutorialActiveButton tutorialActiveButton = (activeButtons == null) ? null : activeButtons.FirstOrDefault((TutorialActiveButton b) => b.Id == button.Id && (b.SubId == string.Empty || buttonSubId == b.SubId));
 				if (tutorialActiveButton != null)
 				{
 					button.Active = true;
