@@ -196,14 +196,16 @@ namespace GalsaNia.Quatatia.Modules.Tutorial
         /// </summary>
         public void FinishAllTutorials()
         {
-            // The server is notified and the to-do list updated, but the tutorial objects
-            // themselves are not marked fulfilled or deactivated here.
+            // The server is notified, the to-do list updated, and the tutorial objects
+            // themselves are marked fulfilled and deactivated.
             foreach (ITutorial tutorial in _tutorials)
             {
                 if (!tutorial.Fulfilled)
                 {
                     _service.SetTutorialFinished(tutorial.Name);
                     _tutorialsToDo.Remove(tutorial.Name);
+                    tutorial.Fulfilled = true;
+                    tutorial.DeActivate();
                 }
             }
         }
