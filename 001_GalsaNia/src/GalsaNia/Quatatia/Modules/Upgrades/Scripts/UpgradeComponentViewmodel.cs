@@ -48,8 +48,8 @@ namespace GalsaNia.Quatatia.Modules.Upgrades.Scripts
 		{
 			if (_building != null && _upgradeManager != null)
 			{
-				var templates = _upgradeManager.GetUpgradeTemplatesForBuilding(_building);
-				templates.OrderBy(each=>each.Stage);
+				var unsortedTemplates = _upgradeManager.GetUpgradeTemplatesForBuilding(_building);
+				var templates = unsortedTemplates.OrderBy(each=>each.Stage).ToList();
 				var upgrades = _upgradeManager.GetUpgradesForBuilding(_building);
 
 				var uss = UpgradeList.GetComponentsInChildren<UpgradeSlotViewModel>();
