@@ -1,10 +1,13 @@
 using System;
 using System.Linq;
 using GalsaNia.Core.Game.Entities;
+using GalsaNia.Quatatia.Modules.Cards.Scripts;
 using GalsaNia.Quatatia.Modules.Items.Production;
+using GalsaNia.Quatatia.Modules.Notifications.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Upgrades;
 using GalsaNia.Quatatia.Modules.Upgrades.DataTransfer;
+using GalsaNia.Quatatia.Modules.Upgrades.Scripts;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Park.EntityModules;
 using GalsaNia.Quatatia.Park.Messages;
@@ -14,6 +17,7 @@ using GalsaNia.Quatatia.Services;
 using GalsaNia.Quatatia.WebServices;
 using GalsaNia.Quatatia.User;
 using GalsaNia.Quatatia.WebServices.DataTransfer;
+using UnityEngine.UI;
 using Xunit;
 
 namespace GalsaNia.Tests.Game.Jobs {
@@ -108,6 +112,22 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.True(upgrade.Finished);
         Assert.Equal(4700, game.Service<IBalanceProvider>().Balance.GetBalance(Currency.Default));
         OpensOnTheServer(game);
+      }
+    }
+
+    [Fact]
+    public void TheBakerysUpgradeSlotShowsItsTwoMinutes() {
+      using (var game = Started()) {
+        var component = Scene.Build<UpgradeComponentViewmodel>();
+        component.UpgradeList = Scene.Build<VerticalLayoutGroup>(component.transform);
+        var slot = Scene.Build<UpgradeSlotViewModel>(component.UpgradeList.transform);
+        slot.Price = Scene.Build<PriceDisplayConfig>(slot.transform);
+        slot.Lock = Scene.Build<LockComponent>(slot.transform);
+        component.gameObject.SetActive(true);
+
+        component.SetBuildingData(Bakery(game));
+
+        Assert.Equal("2m 00s", slot.Time.text);
       }
     }
 

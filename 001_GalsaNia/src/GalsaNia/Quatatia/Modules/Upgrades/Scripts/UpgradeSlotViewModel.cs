@@ -158,7 +158,7 @@ namespace GalsaNia.Quatatia.Modules.Upgrades.Scripts
 			{
 				case SlotState.Basic:
 					ButtonText.text = _loca.GetString("upgrade_button_enhance");
-					Time.text = DateUtils.timeSpanString((float) _template.Upgrade_Duration.TotalSeconds / 24f / 60f);
+					Time.text = DateUtils.timeSpanString((float) _template.Upgrade_Duration.TotalSeconds);
 					ExperienceText.text = _loca.GetString("upgrade_xp","xp",_template.Upgrade_Xp.ToString());
 					break;
 				case SlotState.Upgrading:
