@@ -153,9 +153,10 @@ namespace GalsaNia.Quatatia.Modules.Upgrades
             if (appliers.Count() == 0)
             {
                 Core.Utils.Logger.Log("No Upgradeapplier for " + upgrade.Template.Type + " set", Core.Utils.LogLevel.WARN);
+                return;
             }
 
-            // With no matching applier this is null, so the next call throws after the warning.
+            // With no matching applier the method has already returned after the warning.
             IUpgradeApplier applier = appliers.FirstOrDefault();
             if (!applier.ApplyUpgrade(upgrade))
             {
@@ -188,8 +189,8 @@ namespace GalsaNia.Quatatia.Modules.Upgrades
         public void AssumeUpgradeFinished(int buildingInstanceId, int upgradeId)
         {
             var upgrade = GetUpgradeForBuilding(buildingInstanceId);
-            // Throws if the building has no unfinished upgrade, because the lookup returns null.
-            if (upgradeId == upgrade.Id)
+            // Ignored if the building has no unfinished upgrade, because the lookup returns null.
+            if (upgrade != null && upgradeId == upgrade.Id)
             {
                 _service.AssumeUpgradeFinished(upgradeId);
             }
