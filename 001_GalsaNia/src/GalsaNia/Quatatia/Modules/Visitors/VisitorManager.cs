@@ -166,10 +166,9 @@ namespace GalsaNia.Quatatia.Modules.Visitors
             }
             if (bubbledVisitors > normalizedCount)
             {
-                // Passing false means any provider can be picked, including one bubbled for
-                // another need or not bubbled at all, so the one cleared is the neediest, not
-                // necessarily one showing this need.
-                targetProvider = GetMostNeedyProvider(need, false);
+                // Only a provider currently showing this need is picked, so bubbles for other
+                // needs are kept.
+                targetProvider = _needProviders.FirstOrDefault(provider => provider.BubbleNeed == need);
                 if (targetProvider != null)
                 {
                     
