@@ -1016,7 +1016,7 @@ namespace GalsaNia.Quatatia.Park
 
             // A keeper job is offered only when a need has fully run out. Handling from the menu
             // is allowed earlier, at the threshold.
-            return this.data.current_food <= 0 || this.data.current_happiness <= 0 || this.data.current_care <= 0;
+            return this.data.current_food <= 0 || this.data.current_care <= 0;
         }
 
         public void DoJob(JobType jobType, float power)
@@ -1242,7 +1242,8 @@ namespace GalsaNia.Quatatia.Park
         {
             // Removal is allowed when no breeding is running, or when another adult of the same
             // gender is in the enclosure. Otherwise the animal is reported as needed for breeding.
-            if (this.EnclosureEntity.GetModule<EnclosureObjectBreedingModule>().CurrentBreeding == null)
+            var breedingModule = this.EnclosureEntity.GetModule<EnclosureContainerModule>().GetContainedModules<EnclosureObjectBreedingModule>().FirstOrDefault();
+            if (breedingModule == null || breedingModule.CurrentBreeding == null)
             {
                 return EntityRemovalCancelResult.Empty;
             }
