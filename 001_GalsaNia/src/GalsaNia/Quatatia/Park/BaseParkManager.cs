@@ -253,6 +253,8 @@ namespace GalsaNia.Quatatia.Park {
         /// Both requests go out together, and their handlers join the two results.
         /// </summary>
         private void RefreshPark() {
+            _parkResponse = null;
+            _parkStateResponse = null;
             _parkService.getCompleteParkOfUser.Call(getCompleteParkOfUser_OnComplete, OnError, ParkId);
             _parkService.getParkState.Call(getParkState_OnComplete, OnError, ParkId);
         }
