@@ -36,6 +36,8 @@ namespace GalsaNia.Quatatia.Park.EntityModules
 
         private IMessageBus _messageBus;
 
+        private bool _growUpPending;
+
         public BabyModule(IBabyData data, GameEntity entity, IMessageBus messageBus, ExecutionBatchManager batchManager)
         {
             _data = data;
@@ -73,13 +75,13 @@ namespace GalsaNia.Quatatia.Park.EntityModules
 
         /// <summary>
         /// Runs on each simulation update; a missing adult date means the animal never grows up.
-        /// While the server reply is pending the condition stays true, so GrowUp may queue the
-        /// action again.
+        /// While the server reply is pending, the action is not queued again.
         /// </summary>
         public void UpdateSimulation()
         {
-            if(_data.adult_date_delta != null && _data.adult_date_delta.GetRemainingSeconds() <= 0)
+            if(!_growUpPending && _data.adult_date_delta != null && _data.adult_date_delta.GetRemainingSeconds() <= 0)
             {
+                _growUpPending = true;
                 GrowUp();
             }
         }
@@ -157,6 +159,7 @@ namespace GalsaNia.Quatatia.Park.EntityModules
         {
             // On failure the server's data overwrites local state, which can reset the adult date
             // and stop the repeat attempts.
+            _growUpPending = false;
             var dataProvider = Owner.GetModule<IGameEntityDataProvider>();
             dataProvider.UpdateData(result.data);
         }
