@@ -178,6 +178,19 @@ namespace GalsaNia.Tests.Game.Jobs {
       }
     }
 
+    [Fact]
+    public void AcceleratingABuildingTakesItsBonusOffTheCountdownAtOnce() {
+      using (var game = StartPark()) {
+        var mode = Place(game, game.Service<ICardManager>().GetCard(101), Cell.GetCell(64, 56));
+        Assert.True(game.RunUntil(() => !mode.WaitingForServerConfirmation));
+        var bakery = mode.Entity.GetModule<BuildingDataProvider>();
+
+        // Before the server answers, the countdown shown is the 60 s build less the 60 s bonus.
+        ClickPin(game, mode.Entity, "accelerate");
+        Assert.InRange(bakery.Data.CompletionTime.GetRemainingSeconds(), -5, 0);
+      }
+    }
+
     /// <summary>
     /// The park's expansion buttons as the scene holds them, with their button prefabs (art the
     /// stand-in's Resources doesn't load).

@@ -90,7 +90,7 @@ namespace GalsaNia.Quatatia.Park.EntityModules
                 // Local timers change right after queuing, without waiting for the server. The
                 // next acceleration becomes possible after AccelerationInterval.
                 _data.AccelerationTime = new DeltaTime(_data.AccelerationInterval);
-                _data.CompletionTime.Add(new TimeSpan(-1*(long)_data.AccelerationBonus));
+                _data.CompletionTime.Add(TimeSpan.FromSeconds(-1*(double)_data.AccelerationBonus));
 
                 Owner.GetModule<SoundModule>().PlaySound("accelerate_building");
 
@@ -196,10 +196,9 @@ namespace GalsaNia.Quatatia.Park.EntityModules
 
                 var bdp = Owner.GetModule<BuildingDataProvider>();
 
-                _messageBus.Publish(new GameEntityFinishedMessage(this, Owner, ServiceLocator.Instance.GetService<ICardManager>().GetCard(bdp.CardId)));
-
                 if (bdp != null)
                 {
+                    _messageBus.Publish(new GameEntityFinishedMessage(this, Owner, ServiceLocator.Instance.GetService<ICardManager>().GetCard(bdp.CardId)));
                     bdp.UpdateSimulation();
                 }
             }
