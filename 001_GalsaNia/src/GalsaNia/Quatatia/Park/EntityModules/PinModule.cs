@@ -68,8 +68,9 @@ namespace GalsaNia.Quatatia.Park.EntityModules
 
         public virtual void PinClicked(string pinType)
         {
-            // Runs before the Owner null check, so a click on an ownerless module throws here.
+            // Skipped when the module has no owner.
             // ToArray copies the list so a handler may change the owner's modules.
+            if (Owner != null)
             foreach (var client in Owner.GetModules<IPinActionHandler>().ToArray())
             {
                 //A client is responsible for asking itself whether it should do something.
