@@ -95,9 +95,13 @@ namespace GalsaNia.Quatatia.Park.Factories
         {
             // Looks up by attachment ground type, for example name "lion" matches
             // "enc_lion_attachment". Returns null when nothing matches, and a template with no
-            // attachment template assigned will throw here.
+            // attachment template assigned is skipped.
             VOEnclosureTemplate template = Templates.GetTemplates().FirstOrDefault(tpl =>
-            tpl.AttachmentTemplate.ground_type == "enc_" + name + "_attachment");
+            tpl.AttachmentTemplate != null && tpl.AttachmentTemplate.ground_type == "enc_" + name + "_attachment");
+            if (template == null)
+            {
+                return null;
+            }
             // An attachment count of -1 marks this data as a preview rather than a placed
             // enclosure.
             VOEnclosure enclosure = new VOEnclosure() { attachement_count = -1 };
