@@ -196,7 +196,7 @@ namespace GalsaNia.Quatatia.Park {
         /// Hearts appear only for baby animals that are not yet grown.
         /// </summary>
         private void ShowHearts() {
-			if ( Owner.HasModule<BabyModule>() && !Owner.GetModule<BabyModule>().IsGrownUp()) {
+			if (Owner != null && Owner.HasModule<BabyModule>() && !Owner.GetModule<BabyModule>().IsGrownUp()) {
 				ServiceLocator.Instance.GetService<IMessageBus>().Publish(new ShowEffectMessage(this, EffectType.BabyPlacementEffect)
 				{
 					GameCell = Owner.Spatial.Cell
@@ -217,7 +217,7 @@ namespace GalsaNia.Quatatia.Park {
 
 		protected void ShowSmoke() {
 			// The dust effect appears only for buildings and enclosures.
-			if ((string)_gameEntityType == "buildings" || (string)_gameEntityType == "enclosures") {
+			if (Owner != null && ((string)_gameEntityType == "buildings" || (string)_gameEntityType == "enclosures")) {
 				ServiceLocator.Instance.GetService<IMessageBus>().Publish(new ShowEffectMessage(this, EffectType.PlacementDustEffect)
 				{
 					EffectTarget = Owner,
