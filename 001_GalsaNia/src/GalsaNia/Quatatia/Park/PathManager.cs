@@ -146,8 +146,8 @@ namespace GalsaNia.Quatatia.Park
 		public void RollbackTerrain (int x, int y)
 		{
 			_terrainIds [x, y] = _serverCommittedTerrain [x, y];
-			if (x % 2 == 0 && y % 2 == 0) {
-				ReCreateGround (x, y, 1, 1, true);
+			if ((x + _parkDatacell_x) % 2 == 0 && (y + _parkDatacell_y) % 2 == 0) {
+				ReCreateGround (x + _parkDatacell_x, y + _parkDatacell_y, 1, 1, true);
 			}
 		}
 
@@ -283,10 +283,9 @@ namespace GalsaNia.Quatatia.Park
 					groundEntity.Renderer.Layer = "Ground";
 
 					groundEntity.Spatial.Init ((float)x, (float)y, new CellSet (0, 0, 2, 2));
-					// Because unblockCost is -100 for every real path, path modules are added even
-					// when createPathModules is false. The flag only affects ids that are positive
-					// and not PATH_TYPE_NONE while unblockCost is 0, which cannot occur.
-					if (unblockCost == -100 || (prototype_id > 0 && prototype_id != PATH_TYPE_NONE && createPathModules)) {
+					// Path modules are only added when createPathModules is set, so a preview
+					// leaves the path network untouched.
+					if (createPathModules && (unblockCost == -100 || (prototype_id > 0 && prototype_id != PATH_TYPE_NONE))) {
 						groundEntity.AddModule (new PathModule ());
 						if (unblockCost != 0) {
 							groundEntity.AddModule (new PathUnblockerModule (_pathNetwork, unblockCost));
@@ -435,11 +434,11 @@ namespace GalsaNia.Quatatia.Park
 				
 				int x = cell.X - _parkDatacell_x;
 				int y = cell.Y - _parkDatacell_y;
-				// Unlike the preview setter, this stops the whole reset at the first out-of-range
-				// cell, and the remaining cells keep their preview values.
+				// Like the preview setter, out-of-range cells are skipped, and the remaining cells
+				// are still reset.
 				if (x < 0 || x >= _terrainIds.GetLength (0) || y < 0 || y >= _terrainIds.GetLength (1)) {					
 					Logger.Log ("[PathManager] Resetting out of bounds", LogLevel.WARN);
-					return;
+					continue;
 				}
 				
 				int terrainTypeAtCell = _terrainIds [x, y];
@@ -510,8 +509,8 @@ namespace GalsaNia.Quatatia.Park
 			int x = cell.X - _parkDatacell_x;
 			int y =	cell.Y- _parkDatacell_y;
 
-			// Only negative indices are guarded. Cells beyond the upper bound throw.
-			if (x < 0 || y < 0)
+			// Cells outside the park return 0.
+			if (x < 0 || y < 0 || x > _pathIds.GetUpperBound (0) || y > _pathIds.GetUpperBound (1))
 			{			
 				return 0;
 			}
