@@ -64,6 +64,7 @@ namespace GalsaNia.Quatatia.Payment
         public PaymentManager(IMessageBus bus)
             : base(bus)
         {
+            _bus = bus;
             Balance = new Balance();
 		}
 
