@@ -27,7 +27,7 @@ namespace GalsaNia.Quatatia.Payment.Scripts
             _sellable = _entity.GetModules<ISellable>().FirstOrDefault();
 
             // Stays null when the entity has no ParkObjectDataProvider; the type checks below
-            // dereference it without a guard.
+            // then fall through to the generic sell text.
             var card = (ICard)null;
             var message = string.Empty;
             var title = string.Empty;
@@ -41,12 +41,12 @@ namespace GalsaNia.Quatatia.Payment.Scripts
                 card = this._serviceLocator.GetService<ICardManager>().GetCard(this._entity.GetModule<ParkObjectDataProvider>().CardId);
             }
 
-            if (card.type == CardType.Animal)
+            if (card?.type == CardType.Animal)
             {
                 message = Loca.Get("popup_sell_animal_text");
                 title = Loca.Get("popup_sell_animal_title");
             }
-            else if (card.type == CardType.Plant)
+            else if (card?.type == CardType.Plant)
             {
                 var provider = _entity.GetModule<PlantDataProvider>();
 
@@ -66,7 +66,7 @@ namespace GalsaNia.Quatatia.Payment.Scripts
 
                 title = Loca.Get("popup_sell_plant_title");
             }
-            else if (card.type == CardType.Building)
+            else if (card?.type == CardType.Building)
             {
                 // A price of zero or less counts as a plain building; any positive price is
                 // treated as an upgraded one.
@@ -84,7 +84,7 @@ namespace GalsaNia.Quatatia.Payment.Scripts
             }
             else
             {
-                message = Loca.Get("popup_sell_card_text", "item", card.Translation);
+                message = Loca.Get("popup_sell_card_text", "item", card?.Translation);
                 title = Loca.Get("popup_sell_card_title");
             }
 
