@@ -38,12 +38,9 @@ namespace GalsaNia.Quatatia.Services
             if (reader.TokenType != JsonToken.StartObject)
             {
                 // skip the faulty tree
-                var depth = reader.Depth;
-                // Advances the reader past the tokens of the faulty value so the enclosing parse
+                // Moves the reader to the last token of the faulty value so the enclosing parse
                 // can go on.
-                while (reader.Read() && reader.Depth == depth)
-                {
-                }
+                reader.Skip();
 
                 return new AnnoyingIosHashtable();
             }
