@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Cards.DataTransfer;
@@ -34,6 +35,22 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.Equal(5002, balance.Balance.GetBalance(Currency.Default));
         Assert.Equal(3, cards.GetCard(107).Count);
         Assert.Equal(3, ServerCount(game, 107));
+      }
+    }
+
+    [Fact]
+    public void TheSellPopupsPriceIsTheSameOnADeviceWithCommaDecimals() {
+      var culture = CultureInfo.CurrentCulture;
+      CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+      try {
+        using (var game = Started()) {
+          var card = game.Service<ICardManager>().GetCard(107);
+
+          // sell_price_factor comes as the text "0.5": 5 x 2 / 5, as above.
+          Assert.Equal(2, card.Price.SellPrice * 2 / card.stack_size);
+        }
+      } finally {
+        CultureInfo.CurrentCulture = culture;
       }
     }
 

@@ -126,9 +126,9 @@ namespace GalsaNia.Quatatia.Services
                 }
                 else if (item is string)
                 {
-                    // float.Parse uses the current culture, so "1.5" may fail to parse on devices
-                    // with comma decimals.
-                    val = float.Parse((string)item);
+                    // Parsed with the invariant culture so a dot is always read as the decimal
+                    // separator, whatever the device culture.
+                    val = float.Parse((string)item, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 _gameConstants[key] = val;
             }
