@@ -243,6 +243,18 @@ namespace GalsaNia.Quatatia.Services
         private void OnError(WebError error)
         {
             Logger.Log(error);
+            if (!IsInitializedSelf)
+            {
+                // Loading ends with what has arrived; missing keys are fetched on demand later.
+                foreach (var translationStackItem in this.translationStack)
+                {
+                    translationStackItem.translateProperty(this.GetString(translationStackItem.getKey(), translationStackItem.getTokens()));
+                }
+
+                this.translationStack.Clear();
+
+                IsInitializedSelf = true;
+            }
         }
 		
         private void getLocalizationPart_OnComplete(GetLocalizationTableResponse response)
