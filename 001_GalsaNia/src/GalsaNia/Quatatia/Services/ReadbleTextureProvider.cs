@@ -58,11 +58,11 @@ namespace GalsaNia.Quatatia.Services
             var tex = GetReadableTexture(SpriteRenderer.sprite.texture);
 
             //are we still inside its rect?
-            if (x < 0 || x < sr.x || x >= tex.width)
+            if (x < 0 || x < sr.x || x >= sr.xMax || x >= tex.width)
             {
                 return false;
             }
-            if (y < 0 || y < sr.y || y >= tex.height)
+            if (y < 0 || y < sr.y || y >= sr.yMax || y >= tex.height)
             {
                 return false;
             }
