@@ -198,6 +198,10 @@ namespace GalsaNia.Quatatia.ValueObjects
 						{
 							template.worker_price2_id = int.Parse(reader.Value.ToString());
 						}
+						else if (property == "worker_price2_currency")
+						{
+							template.worker_price2_currency = EnumConverter<Currency>.Convert(reader.Value.ToString(), true);
+						}
 						else if (property == "worker_price2_min_level")
 						{
 							template.worker_price2_min_level = int.Parse(reader.Value.ToString());
