@@ -6,6 +6,7 @@ namespace GalsaNia.Quatatia.ValueObjects
     using Newtonsoft.Json.Linq;
     using System;
     using System.Diagnostics.CodeAnalysis;
+    using System.Globalization;
 
     /// <summary>
     /// Reads one decoration record, taking each field as either a JSON string or a number, since
@@ -65,12 +66,12 @@ namespace GalsaNia.Quatatia.ValueObjects
                                 vod.decoration_id = int.Parse(reader.Value.ToString());
                                 break;
                             case "current_water":
-                                // float.Parse follows the current culture. In a locale that uses a
-                                // comma decimal separator, "0.5" will not parse as intended.
-                                vod.current_water = float.Parse(reader.Value.ToString());
+                                // Parsed with the invariant culture, so "0.5" reads the same in
+                                // every locale.
+                                vod.current_water = float.Parse(reader.Value.ToString(), CultureInfo.InvariantCulture);
                                 break;
                             case "current_food":
-                                vod.current_food = float.Parse(reader.Value.ToString());
+                                vod.current_food = float.Parse(reader.Value.ToString(), CultureInfo.InvariantCulture);
                                 break;
                             case "charge_completion_delta":
                                 // Both deltas are whole numbers wrapped in a DeltaTime. A
@@ -84,10 +85,16 @@ namespace GalsaNia.Quatatia.ValueObjects
                     }
                     else if (reader.TokenType == JsonToken.Integer)
                     {
-                        // Integer tokens take the same fields as strings, except for water and
-                        // food, which are read only from string or float tokens.
+                        // Integer tokens take the same fields as strings, including whole-number
+                        // water and food values.
                         switch (propname)
                         {
+                            case "current_water":
+                                vod.current_water = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture);
+                                break;
+                            case "current_food":
+                                vod.current_food = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture);
+                                break;
                             case "id":
                                 vod.id = int.Parse(reader.Value.ToString());
                                 break;
@@ -116,7 +123,7 @@ namespace GalsaNia.Quatatia.ValueObjects
                     else if (reader.TokenType == JsonToken.Float)
                     {
                         // A whole-number water or food value, such as 3, arrives as an Integer
-                        // token, not a Float, so it is skipped and stays at zero.
+                        // token, not a Float, and is read in the Integer branch above.
                         switch (propname)
                         {
                             case "current_water":
