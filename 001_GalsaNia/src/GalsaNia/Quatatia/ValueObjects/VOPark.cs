@@ -37,8 +37,8 @@ namespace GalsaNia.Quatatia.ValueObjects
         public int Expansions { get; set; }
 
         /// <summary>
-        /// Waste is a float, but the converter reads it through int.Parse, so a value like "1.5"
-        /// throws.
+        /// Waste is a float; the converter reads it from a string, a whole number or a
+        /// fractional number.
         /// </summary>
         public float Waste { get; set; }
 

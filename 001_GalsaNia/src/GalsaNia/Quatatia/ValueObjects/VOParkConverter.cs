@@ -5,6 +5,7 @@ namespace GalsaNia.Quatatia.ValueObjects
     using Newtonsoft.Json.Linq;
     using System;
     using System.Diagnostics.CodeAnalysis;
+    using System.Globalization;
 
     /// <summary>
     /// Reads a park record, accepting fields as strings or numbers.
@@ -68,9 +69,8 @@ namespace GalsaNia.Quatatia.ValueObjects
                                 vop.Expansions = int.Parse(reader.Value.ToString());
                                 break;
                             case "waste":
-                                // Read as an int even though the field is a float, so a fractional
-                                // waste value throws.
-                                vop.Waste = int.Parse(reader.Value.ToString());
+                                // Read as a float, so a fractional waste value is kept.
+                                vop.Waste = float.Parse(reader.Value.ToString(), CultureInfo.InvariantCulture);
                                 break;
                             case "is_initialized":
                                 vop.is_initialized = int.Parse(reader.Value.ToString());
@@ -114,8 +114,8 @@ namespace GalsaNia.Quatatia.ValueObjects
                                 vop.Expansions = int.Parse(reader.Value.ToString());
                                 break;
                             case "waste":
-                                // A Float token such as 2.5 falls through to no branch, so waste
-                                // stays 0. Only a whole number gets here.
+                                // Only a whole number gets here. A Float token such as 2.5 is
+                                // read in the branch below.
                                 vop.Waste = int.Parse(reader.Value.ToString());
                                 break;
                             case "is_initialized":
@@ -125,6 +125,10 @@ namespace GalsaNia.Quatatia.ValueObjects
                                 vop.park_data_version = int.Parse(reader.Value.ToString());
                                 break;
                         }
+                    }
+                    else if (reader.TokenType == JsonToken.Float && propname == "waste")
+                    {
+                        vop.Waste = Convert.ToSingle(reader.Value, CultureInfo.InvariantCulture);
                     }
                 }
 
