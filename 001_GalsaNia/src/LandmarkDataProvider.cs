@@ -107,7 +107,7 @@ public class LandmarkDataProvider : ParkObjectDataProvider<VOLandmarkTemplate, V
 			data.LandmarkId = int.Parse((string)result.data["landmark_id"]);
 			data.ParkId = int.Parse((string)result.data["park_id"]);
 			// Fractional seconds round up, so 12.2 becomes 13 and the timer never ends early.
-			var deltaTime = (int) Mathf.Ceil(float.Parse((string) result.data["reward_delta_time"]));
+			var deltaTime = (int) Mathf.Ceil(float.Parse((string) result.data["reward_delta_time"], System.Globalization.CultureInfo.InvariantCulture));
 			var charges = (string) result.data["charges_left"];
 			int? chargesResult = string.IsNullOrEmpty(charges) ? null : (int?)int.Parse(charges);
 
@@ -242,7 +242,7 @@ public class LandmarkDataProvider : ParkObjectDataProvider<VOLandmarkTemplate, V
 				// unlimited, keeps it disabled.
 				yield return new ContextMenuButtonConfig(ContextMenuButtonConfig.ContextMenuButtonPosition.MiddleLeft,
 					"icon_currency_normal",
-					OnCollectLandmark, data.Charges == 0 && !(data.Charges == null), "tt_context_menu_deco_flip");
+					button => Recharge(), data.Charges == 0 && !(data.Charges == null), "tt_context_menu_deco_flip");
 			}
 		}
 	}

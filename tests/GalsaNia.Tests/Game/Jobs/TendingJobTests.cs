@@ -190,6 +190,17 @@ namespace GalsaNia.Tests.Game.Jobs {
     }
 
     [Fact]
+    public void AnEmptyWindmillIsRechargedFromItsContextMenu() {
+      using (var game = Started(data => data.Replace("\"charges_left\": 3,", "\"charges_left\": 0,"))) {
+        var landmark = Entity<LandmarkDataProvider>(game, 81).GetModule<LandmarkDataProvider>();
+
+        ClickAndConfirm(game, landmark, "icon_currency_normal");
+
+        Assert.True(game.RunUntil(() => landmark.Data.Charges == 3 && Balance(game, Currency.Premium) == 100 - 5));
+      }
+    }
+
+    [Fact]
     public void AWonderIsRefilledForPremiumChargesAndIsHarvestedForItsProductAndXp() {
       using (var game = Started(data => data.Replace("\"charge_duration\": 60,", "\"charge_duration\": 0,"))) {
         var products = game.Service<IProductManager>();
