@@ -99,7 +99,8 @@ public class NewsManager : InitializableService
     private NotificationConfig HandleNews(VOBackendNotification notification)
 	{
 		int cardId = 0;
-		int.TryParse(notification.Params["card_id"].ToString(), out cardId);
+		if (notification.Params["card_id"] != null)
+			int.TryParse(notification.Params["card_id"].ToString(), out cardId);
 		
 		NotificationConfig config = new NotificationConfig(
 			typeof(NewsPopup),
