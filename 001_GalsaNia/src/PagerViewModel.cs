@@ -49,7 +49,7 @@ public class PagerViewModel : MonoBehaviour
 
         if (keepPage)
         {
-            SelectedIndex = (selectedIndexSave < _data.PageItemCount) ? selectedIndexSave : _data.PageItemCount;
+            SelectedIndex = (selectedIndexSave < _data.PageItemCount) ? selectedIndexSave : _data.PageItemCount - 1;
         }
     }
 
