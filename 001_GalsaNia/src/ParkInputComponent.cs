@@ -618,7 +618,7 @@ public class ParkInputComponent : MonoBehaviour, IInputMode, IWorldPositionProvi
 			MainCamera.transform.position = new Vector3(Mathf.SmoothStep(startingPos.x, targetCameraPosition.x, t), Mathf.SmoothStep(startingPos.y, targetCameraPosition.y, t), Mathf.SmoothStep(startingPos.z, targetCameraPosition.z, t));
 			yield return 0;
 		}
-		Locked = false;
+		SetTutorialCameraLock();
 	}
 
 	private Vector3 GetBorderScroll(Vector3 viewportPoint)
