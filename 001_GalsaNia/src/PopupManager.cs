@@ -172,13 +172,13 @@ public class PopupManager : MonoBehaviour
             var dataEquals = true;
             if (!isOpen)
             {
-                if (message.Data.Title != null || message.Data.Content != null || i.Data != message.Data)
+                if (message.Data.Title != null || message.Data.Content != null)
                 {
                     dataEquals = i.PopupType == message.PopupType && i.Data.Title == message.Data.Title && i.Data.Content == message.Data.Content && i.Data.Priority == message.Data.Priority;
                 }
                 else
                 {
-                    dataEquals = true;
+                    dataEquals = i.Data == message.Data;
                 }
             }
 
