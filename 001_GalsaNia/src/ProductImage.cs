@@ -92,6 +92,11 @@ public class ProductImage : MonoBehaviour
                 _loadingFrame.OnSpriteUpdate += OnFrameSpriteUpdated;
             }
         }
+        else if (_loadingFrame != null)
+        {
+            this._loadingFrame.OnSpriteUpdate -= this.OnFrameSpriteUpdated;
+            this._loadingFrame = null;
+        }
         return productImageSprite;
     }
 
