@@ -29,12 +29,14 @@ public class SetAccountDataPopup : AbstractNotification<StandardNotificationData
 		if (!string.IsNullOrEmpty(username))
 		{
 			this.UsernameLabel.text = username;
+			this.UsernameInput.text = username;
 		}
 	}
 
 	public void OnSetData() {
-		// Sends the label texts, trimmed, then clears the password label before closing.
-		this.manager.SetAccountData(this.UsernameLabel.text.Trim(), this.PasswordLabel.text.Trim());
+		// Sends the input values, trimmed, then clears the password input and label before closing.
+		this.manager.SetAccountData(this.UsernameInput.text.Trim(), this.PasswordInput.text.Trim());
+		this.PasswordInput.text = string.Empty;
 		this.PasswordLabel.text = string.Empty;
 		this.Close();
 	}
