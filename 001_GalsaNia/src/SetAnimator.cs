@@ -229,6 +229,16 @@ public class SetAnimator : MonoBehaviour, ISpriteRaycasterTarget
                 var bound = _spriteRenderer.bounds;
                 var mesh = new Mesh();
                 mesh.bounds = bound;
+                var min = bound.min;
+                var max = bound.max;
+                var vertices = new Vector3[8];
+                for (int i = 0; i < 8; i++)
+                {
+                    vertices[i] = transform.InverseTransformPoint(new Vector3((i & 1) == 0 ? min.x : max.x, (i & 2) == 0 ? min.y : max.y, (i & 4) == 0 ? min.z : max.z));
+                }
+                mesh.vertices = vertices;
+                mesh.triangles = new int[] { 0, 2, 3, 0, 3, 1, 5, 7, 6, 5, 6, 4, 4, 6, 2, 4, 2, 0, 1, 3, 7, 1, 7, 5, 0, 1, 5, 0, 5, 4, 2, 6, 7, 2, 7, 3 };
+                mesh.RecalculateBounds();
                 // The collider is disabled and enabled again around the mesh change, so the new
                 // mesh takes effect.
                 collider.enabled = false;
