@@ -528,8 +528,8 @@ public class ShopWindow : BaseWindow<ShopWindowAction>, IFilteredCardList {
         if(message.OldCount < message.NewCount) {
             PlayCardBoughtAnimation(_loca.GetString("card_bought_message", "amount", "" + (message.NewCount - message.OldCount), "card", message.ChangedCard.Translation));
         }
-        // Assumes a card is selected; a null _selectedCard.Card throws here.
-        if(_selectedCard.Card.Id == message.ChangedCard.Id) {
+        // The selection is updated only when a card is selected.
+        if(_selectedCard.Card != null && _selectedCard.Card.Id == message.ChangedCard.Id) {
             _selectedCard.Card = message.ChangedCard;
         }
         // A card that drops to zero is removed from the library, and the list is rebuilt on the
