@@ -37,10 +37,10 @@ public class SwitchAccountPopup : AbstractNotification<StandardNotificationData>
 	}
 
 	public void OnLogin() {
-		// Uses the trimmed label texts, then clears the password label before closing.
-		this.manager.LoginWithUserdata(this.UsernameLabel.text.Trim(), this.PasswordLabel.text.Trim());
+		// Uses the trimmed input field texts, then clears the password input before closing.
+		this.manager.LoginWithUserdata(this.UsernameInput.text.Trim(), this.PasswordInput.text.Trim());
 
-		this.PasswordLabel.text = string.Empty;
+		this.PasswordInput.text = string.Empty;
 
 		this.Close();
 	}

@@ -91,9 +91,10 @@ namespace GalsaNia.Tests.Game.Jobs {
         popup.UsernameLabel = new GameObject("name").AddComponent<Text>();
         popup.PasswordLabel = new GameObject("password").AddComponent<Text>();
         popup.SetData(new StandardNotificationData());
-        popup.UsernameLabel.text = "farmer";
-        popup.PasswordLabel.text = "secret";
+        popup.UsernameInput.text = "farmer";
+        popup.PasswordInput.text = "secret";
         popup.OnLogin();
+        Assert.Equal(string.Empty, popup.PasswordInput.text);
 
         Assert.True(game.RunUntil(() => parkHandled));
         HarvestField(game);
