@@ -136,9 +136,16 @@ public class VisualEntityPinComponent : MonoBehaviour
                     {
                         var imageLoader = ServiceLocator.Instance.GetService<ImageLoader>();
                         string url = Bootstrap.CDNUrl + "images/" + pinConfig.IconPath.ToLower() + ".png";
-                        // The download finishes later, and the callback writes to whatever pin is
-                        // showing at that time.
-                        imageLoader.LoadImage(url, this.PinCallback);
+                        // The download finishes later, and the icon is applied only if the same pin
+                        // and config are still showing at that time.
+                        var iconPin = _pinShowing;
+                        imageLoader.LoadImage(url, texture =>
+                        {
+                            if (_pinShowing != null && _pinShowing == iconPin && iconPin.Config == pinConfig)
+                            {
+                                PinCallback(texture);
+                            }
+                        });
                     }
                     else
                     {
@@ -158,7 +165,14 @@ public class VisualEntityPinComponent : MonoBehaviour
                 {
                     var imageLoader = ServiceLocator.Instance.GetService<ImageLoader>();
                     string url = Bootstrap.CDNUrl + "images/" + pinConfig.PinBase.ToLower() + ".png";
-                    imageLoader.LoadImage(url, this.PinBaseCallback);
+                    var basePin = _pinShowing;
+                    imageLoader.LoadImage(url, texture =>
+                    {
+                        if (_pinShowing != null && _pinShowing == basePin && basePin.Config == pinConfig)
+                        {
+                            PinBaseCallback(texture);
+                        }
+                    });
                 }
                 else
                 {
