@@ -47,17 +47,17 @@ namespace GalsaNia.Core.Game
 		{
 			
 			int ret = 0;
-			if ((x & int.MaxValue) != 0)
+			if ((x & int.MinValue) != 0)
 				ret |= 1;
-			// Both flag bits test x; y never reaches the high bits.
+			// The flag bits record the signs of x and y.
 			ret <<= 1;
-			if ((x & int.MaxValue) != 0)
+			if ((y & int.MinValue) != 0)
 				ret |= 1;
 			ret <<= 1;
 			x &= (1<<15)-1;
 			y &= (1<<15)-1;
 
-			return (ret << 30) | ((x & ((1<<15)-1)) << 15) | y;
+			return (ret << 29) | ((x & ((1<<15)-1)) << 15) | y;
 		}
 
 		public override string ToString ()
