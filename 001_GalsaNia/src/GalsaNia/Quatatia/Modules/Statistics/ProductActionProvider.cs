@@ -30,7 +30,8 @@ namespace GalsaNia.Quatatia.Modules.Statistics
         protected override void InitializeSelf()
         {
             _userService.getProductActions.OnComplete += getProductActions_OnComplete;
-            getProductActions_OnComplete(_startDataManager.CachedResponse.Products_getProductActions);
+            if (_startDataManager.CachedResponse != null)
+                getProductActions_OnComplete(_startDataManager.CachedResponse.Products_getProductActions);
         }
 
         protected override void DeInitializeSelf()
