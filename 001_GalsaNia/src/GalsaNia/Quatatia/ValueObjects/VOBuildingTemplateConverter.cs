@@ -86,9 +86,9 @@ namespace GalsaNia.Quatatia.ValueObjects
 						}
 						else if (property == "income")
 						{
-							// float.Parse uses the current culture, so a string like "1.5" may
-							// parse differently where the decimal separator is a comma.
-							template.income = float.Parse(reader.Value.ToString());
+							// Parsed with the invariant culture, so the server's "1.5" reads the same
+							// where the decimal separator is a comma.
+							template.income = float.Parse(reader.Value.ToString(), System.Globalization.CultureInfo.InvariantCulture);
 						}
 						else if (property == "max_income")
 						{
@@ -106,7 +106,7 @@ namespace GalsaNia.Quatatia.ValueObjects
 						}
 						else if (property == "quality_price_factor")
 						{
-							template.QualityPriceFactor = float.Parse(reader.Value.ToString());
+							template.QualityPriceFactor = float.Parse(reader.Value.ToString(), System.Globalization.CultureInfo.InvariantCulture);
 						}
 						else if (property == "shelves")
 						{
