@@ -193,24 +193,24 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
 
 		private void ToggleEnableStates()
 		{
-			foreach (KeyValuePair<Selectable, bool> item in _buttonStates)
+			foreach (KeyValuePair<Selectable, bool> buttonState in _buttonStates)
 			{
-				if (!(item.Key == null) && item.Key.interactable != item.Value)
+				if (!(buttonState.Key == null) && buttonState.Key.interactable != buttonState.Value)
 				{
-					item.Key.interactable = item.Value;
+					buttonState.Key.interactable = buttonState.Value;
 				}
 			}
-			foreach (KeyValuePair<Behaviour, bool> item2 in _behaviourStates)
+			foreach (KeyValuePair<Behaviour, bool> behaviourState in _behaviourStates)
 			{
-				if (!(item2.Key == null))
+				if (!(behaviourState.Key == null))
 				{
-					if (item2.Key is WrappedScrollView)
+					if (behaviourState.Key is WrappedScrollView)
 					{
-						(item2.Key as WrappedScrollView).Locked = !item2.Value;
+						(behaviourState.Key as WrappedScrollView).Locked = !behaviourState.Value;
 					}
-					else if (item2.Key.enabled != item2.Value)
+					else if (behaviourState.Key.enabled != behaviourState.Value)
 					{
-						item2.Key.enabled = item2.Value;
+						behaviourState.Key.enabled = behaviourState.Value;
 					}
 				}
 			}
@@ -218,24 +218,24 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
 
 		private void RefreshText()
 		{
-			string text = string.Empty;
-			string text2 = null;
+			string headline = string.Empty;
+			string hintText = null;
 			if (_tutorial != null && !_tutorial.Fulfilled && !_tutorial.Paused)
 			{
 				// Headline and text are read only when the step changes, so a refresh on the same
-				// step leaves text2 null and shows no hint again.
+				// step leaves hintText null and shows no hint again.
 				if (_currentStepID != _tutorial.CurrentStep.StepID)
 				{
 					_currentStepID = _tutorial.CurrentStep.StepID;
-					text = _loca.GetString(_tutorial.CurrentStep.Headline);
+					headline = _loca.GetString(_tutorial.CurrentStep.Headline);
 					if (_tutorial.CurrentStep.Text != null && _tutorial.CurrentStep.Text != string.Empty)
 					{
-						text2 = _loca.GetString(_tutorial.CurrentStep.Text);
+						hintText = _loca.GetString(_tutorial.CurrentStep.Text);
 					}
 				}
-				if (!string.IsNullOrEmpty(text2))
+				if (!string.IsNullOrEmpty(hintText))
 				{
-					HintConfig data = new HintConfig("tutorial_text", text2, string.Empty, null, HintPriority.Tutorial);
+					HintConfig data = new HintConfig("tutorial_text", hintText, string.Empty, null, HintPriority.Tutorial);
 					_bus.Publish(new ShowHintMessage(this, data));
 				}
 			}
@@ -301,30 +301,30 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
 
 		private void EnableAll(TutorialButton button)
 		{
-			IEnumerable<Selectable> componentsInChildren = button.GetComponentsInChildren<Selectable>(true);
-			foreach (Selectable item in componentsInChildren)
+			IEnumerable<Selectable> selectables = button.GetComponentsInChildren<Selectable>(true);
+			foreach (Selectable selectable in selectables)
 			{
 				// Only updates controls already recorded; a control that DisableAll never saw is
 				// not added here.
-				if (_buttonStates.ContainsKey(item))
+				if (_buttonStates.ContainsKey(selectable))
 				{
-					_buttonStates[item] = true;
+					_buttonStates[selectable] = true;
 				}
 			}
-			IEnumerable<Behaviour> componentsInChildren2 = button.gameObject.GetComponentsInChildren<DragObject>(true);
-			foreach (Behaviour item2 in componentsInChildren2)
+			IEnumerable<Behaviour> dragObjects = button.gameObject.GetComponentsInChildren<DragObject>(true);
+			foreach (Behaviour dragObject in dragObjects)
 			{
-				if (_behaviourStates.ContainsKey(item2))
+				if (_behaviourStates.ContainsKey(dragObject))
 				{
-					_behaviourStates[item2] = true;
+					_behaviourStates[dragObject] = true;
 				}
 			}
-			IEnumerable<Behaviour> componentsInChildren3 = button.gameObject.GetComponentsInChildren<WrappedScrollView>(true);
-			foreach (Behaviour item3 in componentsInChildren3)
+			IEnumerable<Behaviour> scrollViews = button.gameObject.GetComponentsInChildren<WrappedScrollView>(true);
+			foreach (Behaviour scrollView in scrollViews)
 			{
-				if (_behaviourStates.ContainsKey(item3))
+				if (_behaviourStates.ContainsKey(scrollView))
 				{
-					_behaviourStates[item3] = true;
+					_behaviourStates[scrollView] = true;
 				}
 			}
 		}
@@ -333,36 +333,36 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
 		{
 			if (_tutorial == null || (_tutorial.CurrentStep != null && _tutorial.CurrentStep.KeepButtonsActive))
 			{
-				IEnumerable<TutorialButton> componentsInChildren = GetComponentsInChildren<TutorialButton>(true);
-				foreach (TutorialButton item in componentsInChildren)
+				IEnumerable<TutorialButton> tutorialButtons = GetComponentsInChildren<TutorialButton>(true);
+				foreach (TutorialButton tutorialButton in tutorialButtons)
 				{
-					item.Active = true;
+					tutorialButton.Active = true;
 				}
 			}
 			if (_buttonStates != null)
 			{
 				// ToList copies the keys, because setting values while looping over Keys would
 				// break the enumeration.
-				foreach (Selectable item2 in _buttonStates.Keys.ToList())
+				foreach (Selectable selectable in _buttonStates.Keys.ToList())
 				{
-					_buttonStates[item2] = true;
+					_buttonStates[selectable] = true;
 				}
 			}
 			if (_behaviourStates != null)
 			{
-				foreach (Behaviour item3 in _behaviourStates.Keys.ToList())
+				foreach (Behaviour behaviour in _behaviourStates.Keys.ToList())
 				{
-					_behaviourStates[item3] = true;
+					_behaviourStates[behaviour] = true;
 				}
 			}
 			// Each ExcludeFromTutorial is reactivated once, and the list is then dropped.
 			if (_excluder != null)
 			{
-				foreach (ExcludeFromTutorial item4 in _excluder)
+				foreach (ExcludeFromTutorial exclude in _excluder)
 				{
-					if (item4 != null)
+					if (exclude != null)
 					{
-						item4.ActivateComponents();
+						exclude.ActivateComponents();
 					}
 				}
 				_excluder = null;
@@ -371,66 +371,66 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
 
 		private void DisableAll(TutorialButton button)
 		{
-			IEnumerable<Selectable> componentsInChildren = button.GetComponentsInChildren<Selectable>(true);
-			foreach (Selectable item in componentsInChildren)
+			IEnumerable<Selectable> selectables = button.GetComponentsInChildren<Selectable>(true);
+			foreach (Selectable selectable in selectables)
 			{
-				_buttonStates[item] = false;
+				_buttonStates[selectable] = false;
 			}
-			IEnumerable<Behaviour> componentsInChildren2 = button.gameObject.GetComponentsInChildren<DragObject>(true);
-			foreach (Behaviour item2 in componentsInChildren2)
+			IEnumerable<Behaviour> dragObjects = button.gameObject.GetComponentsInChildren<DragObject>(true);
+			foreach (Behaviour dragObject in dragObjects)
 			{
-				_behaviourStates[item2] = false;
+				_behaviourStates[dragObject] = false;
 			}
-			IEnumerable<Behaviour> componentsInChildren3 = button.gameObject.GetComponentsInChildren<WrappedScrollView>(true);
-			foreach (Behaviour item3 in componentsInChildren3)
+			IEnumerable<Behaviour> scrollViews = button.gameObject.GetComponentsInChildren<WrappedScrollView>(true);
+			foreach (Behaviour scrollView in scrollViews)
 			{
-				_behaviourStates[item3] = false;
+				_behaviourStates[scrollView] = false;
 			}
 		}
 
 		private void DisableAll()
 		{
-			IEnumerable<Selectable> enumerable = GetComponentsInChildren<Selectable>(true);
-			enumerable = enumerable.Concat(WorldSpaceUI.GetComponentsInChildren<Selectable>(true));
-			foreach (Selectable item in enumerable)
+			IEnumerable<Selectable> selectables = GetComponentsInChildren<Selectable>(true);
+			selectables = selectables.Concat(WorldSpaceUI.GetComponentsInChildren<Selectable>(true));
+			foreach (Selectable selectable in selectables)
 			{
-				TutorialAlwaysActiveButton component = item.gameObject.GetComponent<TutorialAlwaysActiveButton>();
+				TutorialAlwaysActiveButton alwaysActive = selectable.gameObject.GetComponent<TutorialAlwaysActiveButton>();
 				// A control stays usable only if it has a TutorialAlwaysActiveButton whose Id the
 				// current step does not list as inactive.
-				bool flag = component != null && !_tutorial.CurrentStep.InactiveTutorialButtons.Contains(component.Id);
-				_buttonStates[item] = flag;
-				if (component != null)
+				bool active = alwaysActive != null && !_tutorial.CurrentStep.InactiveTutorialButtons.Contains(alwaysActive.Id);
+				_buttonStates[selectable] = active;
+				if (alwaysActive != null)
 				{
-					component.Active = flag;
+					alwaysActive.Active = active;
 				}
 			}
-			IEnumerable<Behaviour> componentsInChildren = GetComponentsInChildren<DragObject>(true);
-			foreach (Behaviour item2 in componentsInChildren)
+			IEnumerable<Behaviour> dragObjects = GetComponentsInChildren<DragObject>(true);
+			foreach (Behaviour dragObject in dragObjects)
 			{
-				TutorialAlwaysActiveButton component2 = item2.gameObject.GetComponent<TutorialAlwaysActiveButton>();
+				TutorialAlwaysActiveButton dragObjectAlwaysActive = dragObject.gameObject.GetComponent<TutorialAlwaysActiveButton>();
 				// Uses the Active value just set in the Selectable loop above, so that loop must
 				// run first.
-				if (component2 == null || !component2.Active)
+				if (dragObjectAlwaysActive == null || !dragObjectAlwaysActive.Active)
 				{
-					_behaviourStates[item2] = false;
+					_behaviourStates[dragObject] = false;
 				}
 			}
-			IEnumerable<Behaviour> componentsInChildren2 = GetComponentsInChildren<WrappedScrollView>(true);
-			foreach (Behaviour item3 in componentsInChildren2)
+			IEnumerable<Behaviour> scrollViews = GetComponentsInChildren<WrappedScrollView>(true);
+			foreach (Behaviour scrollView in scrollViews)
 			{
-				TutorialAlwaysActiveButton component3 = item3.gameObject.GetComponent<TutorialAlwaysActiveButton>();
-				if (component3 == null || !component3.Active)
+				TutorialAlwaysActiveButton scrollViewAlwaysActive = scrollView.gameObject.GetComponent<TutorialAlwaysActiveButton>();
+				if (scrollViewAlwaysActive == null || !scrollViewAlwaysActive.Active)
 				{
-					_behaviourStates[item3] = false;
+					_behaviourStates[scrollView] = false;
 				}
 			}
 		}
 
 		private void PointTo(TutorialButton button, TutorialActiveButton config)
 		{
-			Toggle component = button.GetComponent<Toggle>();
+			Toggle toggle = button.GetComponent<Toggle>();
 			// A Toggle that is already on gets no pointer.
-			if (component != null && component.isOn)
+			if (toggle != null && toggle.isOn)
 			{
 				return;
 			}
@@ -513,8 +513,8 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
 
 		private void OnChangeNameSubmit(INotification notification)
 		{
-			UserManager obj = ServiceLocator.Instance.GetService<IUserManager>() as UserManager;
-			obj.ChangeUserName(((ChangeUserNameNotification)notification).Input.text.Trim());
+			UserManager userManager = ServiceLocator.Instance.GetService<IUserManager>() as UserManager;
+			userManager.ChangeUserName(((ChangeUserNameNotification)notification).Input.text.Trim());
 		}
 
 		private void OnChangeUserNotificationClosed(INotification notification)
