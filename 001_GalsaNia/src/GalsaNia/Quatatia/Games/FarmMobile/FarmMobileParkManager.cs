@@ -254,14 +254,14 @@ namespace GalsaNia.Quatatia.Games.FarmMobile
 
 		private GameEntity CreateWallPart(int x, int y, string wallPart)
 		{
-		    GameEntity duck = CreateDeco(wallPart,x,y);
+		    GameEntity wall = CreateDeco(wallPart,x,y);
             GameObjectDefinition def = new GameObjectDefinition() ;
             def.Components = new List<GameObjectComponentRef>();
             def.Components.Add(new GameObjectComponentRef(){id="entrance_wall",compref="wall",resourcePack="galsania.resources.images.park.statics.entrance",skin=wallPart,type="object"});
-		    duck.AddModule(def);
-			duck.Spatial.Reset(x, y, new CellSet(0, 0, 1, 1));
+		    wall.AddModule(def);
+			wall.Spatial.Reset(x, y, new CellSet(0, 0, 1, 1));
             
-            return duck; 
+            return wall; 
 		}
 		
 
@@ -283,14 +283,14 @@ namespace GalsaNia.Quatatia.Games.FarmMobile
             {
 	            wallPart = "roadwall01c";
 	        }
-		    GameEntity duck = CreateDeco(wallPart,x,y);
+		    GameEntity fence = CreateDeco(wallPart,x,y);
             GameObjectDefinition def = new GameObjectDefinition() ;
             def.Components = new List<GameObjectComponentRef>();
             def.Components.Add(new GameObjectComponentRef(){id="entrance_fence",compref="fence",resourcePack="galsania.resources.images.park.statics.entrance",skin=wallPart,type="object"});
-            duck.AddModule(def);
-			duck.Spatial.Reset(x, y, new CellSet(0, 0,2, 1));
+            fence.AddModule(def);
+			fence.Spatial.Reset(x, y, new CellSet(0, 0,2, 1));
             
-            return duck;
+            return fence;
         }
 
         protected override void OverrideTemplates(GetGamePrototypesResponse prototypesResponse)
