@@ -294,32 +294,32 @@ namespace GalsaNia.Quatatia.Modules.Settings.Scripts
 		/// </summary>
 		private void OnSaveSettings(INotification not)
 		{
-			GameSettingsNotification slg = not as GameSettingsNotification;
+			GameSettingsNotification gameSettings = not as GameSettingsNotification;
 
-			if (slg.VisitorsNone.isOn && _settings.VisitorCapLevel != VisitorCap.None)
+			if (gameSettings.VisitorsNone.isOn && _settings.VisitorCapLevel != VisitorCap.None)
 			{
 				_settings.VisitorCapLevel = VisitorCap.None;
 			}
 
-			if (slg.VisitorsMedium.isOn && _settings.VisitorCapLevel != VisitorCap.CustomersOnly)
+			if (gameSettings.VisitorsMedium.isOn && _settings.VisitorCapLevel != VisitorCap.CustomersOnly)
 			{
 				_settings.VisitorCapLevel = VisitorCap.CustomersOnly;
 			}
 
-			if (slg.VisitorsHigh.isOn && _settings.VisitorCapLevel != VisitorCap.All)
+			if (gameSettings.VisitorsHigh.isOn && _settings.VisitorCapLevel != VisitorCap.All)
 			{
 				_settings.VisitorCapLevel = VisitorCap.All;
 			}
 
 			// Always turned back on here, because the popup has no control for it.
 			_settings.AnimationsDisabled = false;
-			_settings.PopupNotificationFilterLevel = slg.BlockMiniquests.isOn ? NotificationFilter.Miniquests : NotificationFilter.None;
-			_settings.AllowFriendRequests = !slg.BlockInvites.isOn;
-			_settings.AutoDeleteAcre = slg.AutoDeleteAcre.isOn;
+			_settings.PopupNotificationFilterLevel = gameSettings.BlockMiniquests.isOn ? NotificationFilter.Miniquests : NotificationFilter.None;
+			_settings.AllowFriendRequests = !gameSettings.BlockInvites.isOn;
+			_settings.AutoDeleteAcre = gameSettings.AutoDeleteAcre.isOn;
 			// Inverted to match the inverted display in GameSettingsNotification.
-			_settings.NoAutoAcre = !slg.NoAutoAcre.isOn;
-			_settings.SoundEnabled = slg.Sound.isOn;
-			_settings.HideSpecialNPCPublic = slg.HideSpecialNPCPublic.isOn;
+			_settings.NoAutoAcre = !gameSettings.NoAutoAcre.isOn;
+			_settings.SoundEnabled = gameSettings.Sound.isOn;
+			_settings.HideSpecialNPCPublic = gameSettings.HideSpecialNPCPublic.isOn;
 
 			// Saves the whole settings object, including fields that did not change.
 			_settingsManager.SaveSettings(_settings);
@@ -347,11 +347,11 @@ namespace GalsaNia.Quatatia.Modules.Settings.Scripts
 
 		private void OnDeleteAccountClosed(INotification not)
 		{
-			DeleteAccountNotification chg = not as DeleteAccountNotification;
+			DeleteAccountNotification deleteAccount = not as DeleteAccountNotification;
 
 			// Sends whatever is in the field. ProcessData has emptied it, so it holds only what
 			// the user typed.
-			_settingsManager.DeleteAccount(chg.Password.text);
+			_settingsManager.DeleteAccount(deleteAccount.Password.text);
 		}
 	}
 }
