@@ -8,7 +8,7 @@ namespace Galsania.Quatatia.Modules.Upgrades.Scripts {
         bool _flipped;
         private Vector3 offsets = new Vector3( 1, 0, -5.3f );
         private Vector3 offsetsFlipped = new Vector3( 5.3f, 0, -1 );
-        private int _cus;
+        private int _upgradeStage;
         BuildingUpgradeModule _buildingUpgradeModule;
 
         /// <summary>
@@ -16,12 +16,12 @@ namespace Galsania.Quatatia.Modules.Upgrades.Scripts {
         /// </summary>
         int _currentUpgradeStage
         {
-            get { return _cus; }
+            get { return _upgradeStage; }
             set
             {
-                if ( _cus != value )
+                if ( _upgradeStage != value )
                 {
-                    _cus = value;
+                    _upgradeStage = value;
                     UpdateVisual();
                 }
             }
