@@ -97,11 +97,11 @@ namespace GalsaNia.Quatatia.Park.Simulation
 		/// </summary>
 		public float CalcHappynessLevel()
 		{
-			var hvc = HappyCount + NeutralCount + SadCount + VeryHappyCount;
+			var countedVisitors = HappyCount + NeutralCount + SadCount + VeryHappyCount;
 
 			// With no counted visitors the result is 1, which is above anything the formula can
 			// reach.
-			if (hvc == 0) return 1;
+			if (countedVisitors == 0) return 1;
 
 			float level = 0;
 			level += VeryHappyCount * 1.0f;
@@ -109,7 +109,7 @@ namespace GalsaNia.Quatatia.Park.Simulation
 			level += NeutralCount * 0.5f;
 			level += SadCount * 0.25f;
 			
-			level = level / hvc;
+			level = level / countedVisitors;
 			level -= 0.25f;
 			return level;
 		}
