@@ -308,16 +308,16 @@ namespace Assets.Scripts.ViewModels
             }
             _oldTerrainValues.Clear();
             var cells = GetTerrainCellSet();
-            foreach (var cell2 in cells)
+            foreach (var terrainCell in cells)
             {
-                var terrainId = _pathManager.GetTerrainId(cell2);
+                var terrainId = _pathManager.GetTerrainId(terrainCell);
                 // Only cells with terrain id 1 are recorded. Their original id is kept so that
                 // cancel can restore it and commit can detect a change.
                 if (terrainId != 1)
                 {
                     continue;
                 }
-                _oldTerrainValues.Add(cell2, terrainId);
+                _oldTerrainValues.Add(terrainCell, terrainId);
             }
             // Cells are only previewed as id 0 when the AutoDeleteAcre setting is on. Otherwise
             // commit finds no difference and sends nothing.
@@ -337,10 +337,10 @@ namespace Assets.Scripts.ViewModels
                 // Duplicates are dropped.
                 var x = cell.X - MathUtil.PositiveModulo(cell.X, 2);
                 var y = cell.Y - MathUtil.PositiveModulo(cell.Y, 2);
-                var cell2 = Cell.GetCell(x, y);
-                if (!returnCells.Contains(cell2))
+                var evenCell = Cell.GetCell(x, y);
+                if (!returnCells.Contains(evenCell))
                 {
-                    returnCells.Add(cell2);
+                    returnCells.Add(evenCell);
                 }
             }
             return returnCells;
@@ -357,11 +357,11 @@ namespace Assets.Scripts.ViewModels
             var minY = _parkManager.ParkData.cell_y;
             var maxX = _parkManager.ParkData.cell_width + minX;
             var maxY = _parkManager.ParkData.cell_height + minY;
-            var num = cell.X + 4 <= maxX ? cell.X : maxX - 4;
-            var num2 = cell.Y + 4 <= maxY ? cell.Y : maxY - 4;
-            num = ((num < minX) ? minX : num);
-            num2 = ((num2 < minY) ? minY : num2);
-            return Cell.GetCell(num, num2);
+            var x = cell.X + 4 <= maxX ? cell.X : maxX - 4;
+            var y = cell.Y + 4 <= maxY ? cell.Y : maxY - 4;
+            x = ((x < minX) ? minX : x);
+            y = ((y < minY) ? minY : y);
+            return Cell.GetCell(x, y);
         }
 
         private void RemovePreview()
@@ -405,9 +405,9 @@ namespace Assets.Scripts.ViewModels
             {
                 cellSet.Add(cell.X, cell.Y, 1, 1);
             }
-            foreach (var cell2 in _cellsAttached)
+            foreach (var attachedCell in _cellsAttached)
             {
-                cellSet.Add(cell2.X, cell2.Y, 1, 1);
+                cellSet.Add(attachedCell.X, attachedCell.Y, 1, 1);
             }
             attaching.CurrentState = GameEntityState.Preview;
             attaching.Spatial.Reset(attaching.Spatial.Cell.X, attaching.Spatial.Cell.Y, cellSet);
@@ -417,14 +417,14 @@ namespace Assets.Scripts.ViewModels
         {
             // The block is expressed in the enclosure's local coordinates. Example: origin (8,12)
             // and preview (12,12) give local cells x 4..7, y 0..3.
-            var num = previewCell.X - originCell.X;
-            var num2 = previewCell.Y - originCell.Y;
+            var dx = previewCell.X - originCell.X;
+            var dy = previewCell.Y - originCell.Y;
             var cellArray = new Cell[16];
             for (var index = 0; index < 4; ++index)
             {
                 for (var index2 = 0; index2 < 4; ++index2)
                 {
-                    cellArray[index + index2 * 4] = Cell.GetCell(index + num, index2 + num2);
+                    cellArray[index + index2 * 4] = Cell.GetCell(index + dx, index2 + dy);
                 }
             }
             return cellArray;
@@ -442,39 +442,39 @@ namespace Assets.Scripts.ViewModels
                 EntityManager.AddEntity(_previewEntity);
             }
             _previewEntity.Spatial.MoveTo(newCell);
-            IEnumerable<NotPlacableReason> enumerable;
-            var invalidCells = _previewEntity.GetModule<IPlacableModule>().GetInvalidCells(out enumerable).ToArray();
+            IEnumerable<NotPlacableReason> reasons;
+            var invalidCells = _previewEntity.GetModule<IPlacableModule>().GetInvalidCells(out reasons).ToArray();
         }
 
         private GameEntity GetAttachingEntity(Cell newCell)
         {
             var coreCells = GetCoreCells(newCell);
-            var enumerable = new List<Cell>();
+            var neighbourCells = new List<Cell>();
             // Collects the 16 cells directly outside the block's four sides, excluding the
             // diagonal corners. Cells at coordinate -1 are skipped when the block sits at 0.
             for (var index = 0; index <= 3; ++index)
             {
                 if (newCell.Y > 0)
                 {
-                    enumerable.Add(Cell.GetCell(newCell.X + index, newCell.Y - 1));
+                    neighbourCells.Add(Cell.GetCell(newCell.X + index, newCell.Y - 1));
                 }
-                enumerable.Add(Cell.GetCell(newCell.X + index, newCell.Y + 4));
+                neighbourCells.Add(Cell.GetCell(newCell.X + index, newCell.Y + 4));
             }
             for (var index2 = 0; index2 <= 3; ++index2)
             {
                 if (newCell.X > 0)
                 {
-                    enumerable.Add(Cell.GetCell(newCell.X - 1, newCell.Y + index2));
+                    neighbourCells.Add(Cell.GetCell(newCell.X - 1, newCell.Y + index2));
                 }
-                enumerable.Add(Cell.GetCell(newCell.X + 4, newCell.Y + index2));
+                neighbourCells.Add(Cell.GetCell(newCell.X + 4, newCell.Y + index2));
             }
             // Candidates are enclosure containers touching the block, with the loose preview
             // entity excluded.
-            var enumerable2 = enumerable.SelectMany((Func<Cell, IEnumerable<GameEntity>>)(each => EntityManager.GetNonGroundEntitiesAt(each, false))).Except(Enumerable.Repeat(_previewEntity, 1)).ToArray().Distinct().Where((Func<GameEntity, bool>)(each => each.HasModule<EnclosureContainerModule>())).ToArray();
+            var candidates = neighbourCells.SelectMany((Func<Cell, IEnumerable<GameEntity>>)(each => EntityManager.GetNonGroundEntitiesAt(each, false))).Except(Enumerable.Repeat(_previewEntity, 1)).ToArray().Distinct().Where((Func<GameEntity, bool>)(each => each.HasModule<EnclosureContainerModule>())).ToArray();
             // The last attached enclosure is kept while it is still adjacent, even if its type
             // flags differ. Otherwise the first candidate whose EnclosureTypes equals _typeFlags
             // exactly is used.
-            var gameEntity = (_lastEntityAttachedTo == null || !enumerable2.Contains(_lastEntityAttachedTo)) ? enumerable2.Where((Func<GameEntity, bool>)(each => each.GetModule<EnclosureDataProvider>().EnclosureTypes == _typeFlags)).FirstOrDefault() : _lastEntityAttachedTo;
+            var gameEntity = (_lastEntityAttachedTo == null || !candidates.Contains(_lastEntityAttachedTo)) ? candidates.Where((Func<GameEntity, bool>)(each => each.GetModule<EnclosureDataProvider>().EnclosureTypes == _typeFlags)).FirstOrDefault() : _lastEntityAttachedTo;
             if (gameEntity == null)
             {
                 return null;
@@ -563,13 +563,13 @@ namespace Assets.Scripts.ViewModels
         protected virtual void RenewInvalidCells()
         {
             var enclosurePlacableModule = (_entityAttachedTo != null) ? _entityAttachedTo.GetModule<EnclosurePlacableModule>() : null;
-            var flag = true;
+            var invalid = true;
             if (enclosurePlacableModule != null)
             {
-                IEnumerable<NotPlacableReason> enumerable;
-                var invalidCells = enclosurePlacableModule.GetInvalidCells(out enumerable);
-                flag = invalidCells.Any();
-                if (flag)
+                IEnumerable<NotPlacableReason> reasons;
+                var invalidCells = enclosurePlacableModule.GetInvalidCells(out reasons);
+                invalid = invalidCells.Any();
+                if (invalid)
                 {
                     _bus.Publish(new ShowInvalidCellsMessage(this, invalidCells));
                     _bus.Publish(new ShowValidCellsMessage(this, enclosurePlacableModule.GetOccupiedCells().Except(invalidCells)));
@@ -593,10 +593,10 @@ namespace Assets.Scripts.ViewModels
                 // the outline as invalid.
                 var cell = rimCells.OrderBy(each => each.X).ThenBy(each => each.Y).First();
                 rimCells = SubtractAllOuterRimcells(rimCells, Cell.GetCell(cell.X + 1, cell.Y), -1, 0);
-                // flag means invalid. Either blocked cells or a leftover rim disables Confirm.
-                flag = flag || (rimCells.Count > 0);
+                // Either blocked cells or a leftover rim disables Confirm.
+                invalid = invalid || (rimCells.Count > 0);
             }
-            ShowPlacementButtons(flag);
+            ShowPlacementButtons(invalid);
         }
 
         protected virtual void ShowPlacementButtons(bool invalid)
@@ -679,9 +679,9 @@ namespace Assets.Scripts.ViewModels
                 return rimCells;
             }
             rimCells.Remove(cell);
-            foreach (var cell2 in cellArray)
+            foreach (var rimCell in cellArray)
             {
-                rimCells.Remove(cell2);
+                rimCells.Remove(rimCell);
             }
             return SubtractAllOuterRimcells(rimCells, Cell.GetCell((cell.X + (2 * dx)) + (3 * GetRightRotatedDx(dx, dy)), (cell.Y + (2 * dy)) + (3 * GetRightRotatedDy(dx, dy))), GetRightRotatedDx(dx, dy), GetRightRotatedDy(dx, dy));
         }
@@ -704,9 +704,9 @@ namespace Assets.Scripts.ViewModels
                 return rimCells;
             }
             rimCells.Remove(cell);
-            foreach (var cell2 in cellArray)
+            foreach (var rimCell in cellArray)
             {
-                rimCells.Remove(cell2);
+                rimCells.Remove(rimCell);
             }
             return SubtractAllOuterRimcells(rimCells, Cell.GetCell((cell.X + dx) + (2 * GetLeftRotatedDx(dx, dy)), (cell.Y + dy) + (2 * GetLeftRotatedDy(dx, dy))), GetLeftRotatedDx(dx, dy), GetLeftRotatedDy(dx, dy));
         }
