@@ -66,26 +66,26 @@ public class LevelChallengePopup : AbstractNotification<StandardNotificationData
 		this.TargetLevelLabel.text = this.manager.CurrentLevelChallenge.TargetLevel.ToString();
 		// Only the floored, exchange-adjusted value below is shown; this unrounded ratio is not
 		// used.
-		float num = (float)Const.Get("time_challenge_value") / 250f;
-		int num2 = Mathf.FloorToInt((float)Const.Get("time_challenge_value") / 250f * PaymentController.Instance.GetBaseExchangeFactor());
-		this.EyecatcherText.text = Loca.Get("popup_levelchallenge_eyecatcher").Replace("[value]", num2.ToString()).Replace("[currency]", PaymentController.Instance.GetCurrency());
+		float ratio = (float)Const.Get("time_challenge_value") / 250f;
+		int eyecatcherValue = Mathf.FloorToInt((float)Const.Get("time_challenge_value") / 250f * PaymentController.Instance.GetBaseExchangeFactor());
+		this.EyecatcherText.text = Loca.Get("popup_levelchallenge_eyecatcher").Replace("[value]", eyecatcherValue.ToString()).Replace("[currency]", PaymentController.Instance.GetCurrency());
 		// One mark per level strictly between start and target, e.g. start 5 and target 9 gives 3
 		// marks (levels 6, 7, 8); target equal to start + 1 gives none.
-		int num3 = this.manager.CurrentLevelChallenge.TargetLevel - this.manager.CurrentLevelChallenge.StartLevel - 1;
+		int markCount = this.manager.CurrentLevelChallenge.TargetLevel - this.manager.CurrentLevelChallenge.StartLevel - 1;
 		int level = ServiceLocator.Instance.GetService<IUserManager>().Level.Level;
-		for (int j = 0; j < num3; j++)
+		for (int j = 0; j < markCount; j++)
 		{
 			Transform transform = UnityEngine.Object.Instantiate<Transform>(this.LevelMarkPrefab);
-			int num4 = this.manager.CurrentLevelChallenge.StartLevel + j + 1;
+			int markLevel = this.manager.CurrentLevelChallenge.StartLevel + j + 1;
 			// Levels already reached show a check mark instead of their number.
-			transform.GetComponent<LevelChallengeProgressMark>().SetLevel(num4, num4 <= level);
+			transform.GetComponent<LevelChallengeProgressMark>().SetLevel(markLevel, markLevel <= level);
 			this.levelMarks.Add(transform);
 			transform.SetParent(this.ProgressBar.transform);
 			transform.localScale = new Vector3(1f, 1f, 1f);
 			// Marks are spread evenly over the background width minus a 100 unit inset on each
 			// side; with width 800 and 3 marks the step is 600/4 = 150, giving x = -150, 0, 150.
-			int num5 = (int)(-(this.ProgressBarBackground.rectTransform.rect.width / 2f - 100f) + (this.ProgressBarBackground.rectTransform.rect.width - 200f) / (float)(num3 + 1) * (float)(j + 1));
-			(transform.transform as RectTransform).anchoredPosition3D = new Vector3((float)num5, 0f, 0f);
+			int markX = (int)(-(this.ProgressBarBackground.rectTransform.rect.width / 2f - 100f) + (this.ProgressBarBackground.rectTransform.rect.width - 200f) / (float)(markCount + 1) * (float)(j + 1));
+			(transform.transform as RectTransform).anchoredPosition3D = new Vector3((float)markX, 0f, 0f);
 		}
 		string url = Bootstrap.CDNUrl + "images/levelchallenge/" + this.manager.CurrentLevelChallenge.Id + ".png";
 		ServiceLocator.Instance.GetService<ImageLoader>().LoadImage(url, new System.Action<Texture2D>(this.LoadRewardImageCallback));
@@ -118,15 +118,15 @@ public class LevelChallengePopup : AbstractNotification<StandardNotificationData
 	/// </summary>
 	private void SetXp()
 	{
-		int num = this.manager.CurrentLevelChallenge.TargetLevel - this.manager.CurrentLevelChallenge.StartLevel - 1;
-		float num2 = 1f / (float)(num + 1);
+		int markCount = this.manager.CurrentLevelChallenge.TargetLevel - this.manager.CurrentLevelChallenge.StartLevel - 1;
+		float segment = 1f / (float)(markCount + 1);
 		// Fraction of the current level done; divides by zero if NextLevelXp equals
 		// CurrentLevelXp.
-		float num3 = (float)(this.userManager.Level.Xp - this.userManager.Level.CurrentLevelXp) / (float)(this.userManager.Level.NextLevelXp - this.userManager.Level.CurrentLevelXp);
-		int num4 = this.userManager.Level.Level - this.manager.CurrentLevelChallenge.StartLevel;
+		float levelFraction = (float)(this.userManager.Level.Xp - this.userManager.Level.CurrentLevelXp) / (float)(this.userManager.Level.NextLevelXp - this.userManager.Level.CurrentLevelXp);
+		int levelsGained = this.userManager.Level.Level - this.manager.CurrentLevelChallenge.StartLevel;
 		// E.g. start 5, target 9 gives segments of 0.25; at level 6 and half way through it, fill
 		// = 0.25 + 0.125 = 0.375. Clamped because the level can exceed the target.
-		this.ProgressBar.Foreground.fillAmount = Mathf.Clamp01((float)num4 * num2 + num2 * num3);
+		this.ProgressBar.Foreground.fillAmount = Mathf.Clamp01((float)levelsGained * segment + segment * levelFraction);
 	}
 
 	private void Update()
