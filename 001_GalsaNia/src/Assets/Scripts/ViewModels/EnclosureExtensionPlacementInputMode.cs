@@ -313,7 +313,7 @@ namespace Assets.Scripts.ViewModels
                 var terrainId = _pathManager.GetTerrainId(terrainCell);
                 // Only cells with terrain id 1 are recorded. Their original id is kept so that
                 // cancel can restore it and commit can detect a change.
-                if (terrainId != 1)
+                if (terrainId != PathManager.TERRAIN_TYPE_CROPLAND)
                 {
                     continue;
                 }

@@ -666,8 +666,8 @@ namespace GalsaNia.Quatatia.Input
                 switch (terrainId)
                 {
                     case 0:
-                    case 99:
-                    case 1:
+                    case PathManager.TERRAIN_TYPE_NONE:
+                    case PathManager.TERRAIN_TYPE_CROPLAND:
                         this._oldTerrainValues.Add(cell, terrainId);
                         break;
                 }
@@ -683,12 +683,12 @@ namespace GalsaNia.Quatatia.Input
             {
                 if (!this._settingsManager.Settings.NoAutoAcre)
                 {
-                    this._pathManager.SetTerrainPreview(this._oldTerrainValues.Keys, 1);
+                    this._pathManager.SetTerrainPreview(this._oldTerrainValues.Keys, PathManager.TERRAIN_TYPE_CROPLAND);
                 }
             }
             else if (this.Entity.HasModule<EnclosureDataProvider>() && this._settingsManager.Settings.AutoDeleteAcre)
             {
-                this._pathManager.SetTerrainPreview(this._oldTerrainValues.Keys, 99);
+                this._pathManager.SetTerrainPreview(this._oldTerrainValues.Keys, PathManager.TERRAIN_TYPE_NONE);
             }
         }
 

@@ -200,7 +200,7 @@ namespace GalsaNia.Quatatia.Park.Plants
 
 				if (this._settingsManager.Settings.NoAutoAcre == false)
 				{
-					this._pathManager.SetTerrainPreview(new [] { c }, 1);
+					this._pathManager.SetTerrainPreview(new [] { c }, PathManager.TERRAIN_TYPE_CROPLAND);
 				}
 			}
 
@@ -286,8 +286,8 @@ namespace GalsaNia.Quatatia.Park.Plants
 						// as it is.
 						switch (terrain) {
 						case 0:
-						case 99:
-						case 1:
+						case PathManager.TERRAIN_TYPE_NONE:
+						case PathManager.TERRAIN_TYPE_CROPLAND:
 							_oldTerrainValues.Add(c, terrain);
 							break;
 						default:
@@ -295,7 +295,7 @@ namespace GalsaNia.Quatatia.Park.Plants
 						}
 					}
 
-					_pathManager.SetTerrainPreview(_oldTerrainValues.Keys, 1);
+					_pathManager.SetTerrainPreview(_oldTerrainValues.Keys, PathManager.TERRAIN_TYPE_CROPLAND);
 				}
 
 			} else {
@@ -324,7 +324,7 @@ namespace GalsaNia.Quatatia.Park.Plants
 							_oldTerrainValues.Add(c, terrain);
 						}
 
-						this._pathManager.SetTerrainPreview(new [] { c }, 1);
+						this._pathManager.SetTerrainPreview(new [] { c }, PathManager.TERRAIN_TYPE_CROPLAND);
 					}
 				}
 			}
