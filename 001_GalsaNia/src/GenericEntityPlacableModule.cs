@@ -50,7 +50,7 @@ internal class GenericEntityPlacableModule : ISpatialStateListener, IPlacableMod
 
     protected virtual IEnumerable<Cell> FindInvalidCells()
     {
-        return GetInvalidCells((Cell)null);
+        return GetInvalidCells(null);
     }
 
     public bool AnyInvalidCellsAt(Cell cell)
@@ -65,7 +65,7 @@ internal class GenericEntityPlacableModule : ISpatialStateListener, IPlacableMod
     /// </summary>
     private IEnumerable<Cell> GetInvalidCells(Cell pos = null)
     {
-        if ((object)pos == null) pos = _entity.Spatial.Cell;
+        if (pos == null) pos = _entity.Spatial.Cell;
         int offsetX = pos.X - _entity.Spatial.Cell.X;
         int offsetY = pos.Y - _entity.Spatial.Cell.Y;
         // The entity itself stands on its own cells and must not count as an obstacle.

@@ -109,7 +109,7 @@ public class LandmarkDataProvider : ParkObjectDataProvider<VOLandmarkTemplate, V
 			// Fractional seconds round up, so 12.2 becomes 13 and the timer never ends early.
 			var deltaTime = (int) Mathf.Ceil(float.Parse((string) result.data["reward_delta_time"], System.Globalization.CultureInfo.InvariantCulture));
 			var charges = (string) result.data["charges_left"];
-			int? chargesResult = string.IsNullOrEmpty(charges) ? null : (int?)int.Parse(charges);
+			int? chargesResult = string.IsNullOrEmpty(charges) ? null : int.Parse(charges);
 
 			data.RewardDeltaTime = deltaTime;
 			data.Charges = chargesResult;
@@ -418,7 +418,7 @@ public class LandmarkDataProvider : ParkObjectDataProvider<VOLandmarkTemplate, V
 		}
 
 		string charges = (string) response["data"]["charges_left"];
-		data.Charges = string.IsNullOrEmpty(charges) ? null : (int?)int.Parse(charges);
+		data.Charges = string.IsNullOrEmpty(charges) ? null : int.Parse(charges);
 
 		ServiceLocator.Instance.GetService<IBalanceProvider>().RefreshBalance();
 		SetupState();

@@ -84,8 +84,8 @@ public class LevelChallengePopup : AbstractNotification<StandardNotificationData
 			transform.localScale = new Vector3(1f, 1f, 1f);
 			// Marks are spread evenly over the background width minus a 100 unit inset on each
 			// side; with width 800 and 3 marks the step is 600/4 = 150, giving x = -150, 0, 150.
-			int markX = (int)(-(this.ProgressBarBackground.rectTransform.rect.width / 2f - 100f) + (this.ProgressBarBackground.rectTransform.rect.width - 200f) / (float)(markCount + 1) * (float)(j + 1));
-			(transform.transform as RectTransform).anchoredPosition3D = new Vector3((float)markX, 0f, 0f);
+			int markX = (int)(-(this.ProgressBarBackground.rectTransform.rect.width / 2f - 100f) + (this.ProgressBarBackground.rectTransform.rect.width - 200f) / (markCount + 1) * (float)(j + 1));
+			(transform.transform as RectTransform).anchoredPosition3D = new Vector3(markX, 0f, 0f);
 		}
 		string url = Bootstrap.CDNUrl + "images/levelchallenge/" + this.manager.CurrentLevelChallenge.Id + ".png";
 		ServiceLocator.Instance.GetService<ImageLoader>().LoadImage(url, new System.Action<Texture2D>(this.LoadRewardImageCallback));
@@ -119,14 +119,14 @@ public class LevelChallengePopup : AbstractNotification<StandardNotificationData
 	private void SetXp()
 	{
 		int markCount = this.manager.CurrentLevelChallenge.TargetLevel - this.manager.CurrentLevelChallenge.StartLevel - 1;
-		float segment = 1f / (float)(markCount + 1);
+		float segment = 1f / (markCount + 1);
 		// Fraction of the current level done; divides by zero if NextLevelXp equals
 		// CurrentLevelXp.
-		float levelFraction = (float)(this.userManager.Level.Xp - this.userManager.Level.CurrentLevelXp) / (float)(this.userManager.Level.NextLevelXp - this.userManager.Level.CurrentLevelXp);
+		float levelFraction = (this.userManager.Level.Xp - this.userManager.Level.CurrentLevelXp) / (float)(this.userManager.Level.NextLevelXp - this.userManager.Level.CurrentLevelXp);
 		int levelsGained = this.userManager.Level.Level - this.manager.CurrentLevelChallenge.StartLevel;
 		// E.g. start 5, target 9 gives segments of 0.25; at level 6 and half way through it, fill
 		// = 0.25 + 0.125 = 0.375. Clamped because the level can exceed the target.
-		this.ProgressBar.Foreground.fillAmount = Mathf.Clamp01((float)levelsGained * segment + segment * levelFraction);
+		this.ProgressBar.Foreground.fillAmount = Mathf.Clamp01(levelsGained * segment + segment * levelFraction);
 	}
 
 	private void Update()

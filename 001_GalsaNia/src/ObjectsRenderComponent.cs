@@ -738,7 +738,7 @@ public class ObjectsRenderComponent : MonoBehaviour, IEnclosureVisualSource
 
                 // on screen bounds
                 _elementScreenBounds.X = (int)topLeftWorld.x - widthWorld / 2;
-                _elementScreenBounds.Y = (int)mainCamera.pixelHeight - (int)botRightWorld.y - heightWorld / 2;
+                _elementScreenBounds.Y = mainCamera.pixelHeight - (int)botRightWorld.y - heightWorld / 2;
                 _elementScreenBounds.Width = widthWorld;
                 _elementScreenBounds.Height = heightWorld;
 

@@ -106,7 +106,7 @@ public class ParkInputComponent : MonoBehaviour, IInputMode, IWorldPositionProvi
 				// length.
 				Vector3 item = _dragsTimeNormalized.Dequeue();
 				_ts.Dequeue();
-				_floatNowTimeNormalized += item / (float)count;
+				_floatNowTimeNormalized += item / count;
 			}
 		}
 
@@ -139,7 +139,7 @@ public class ParkInputComponent : MonoBehaviour, IInputMode, IWorldPositionProvi
 		{
 			// Keeps only the last 0.25 s of the drag, so the speed just before release decides the
 			// fling.
-			while (_ts.Count > 0 && _ts.Peek() < _tAbsulute - (double)_dtMax)
+			while (_ts.Count > 0 && _ts.Peek() < _tAbsulute - _dtMax)
 			{
 				_ts.Dequeue();
 				_dragsTimeNormalized.Dequeue();
@@ -392,7 +392,7 @@ public class ParkInputComponent : MonoBehaviour, IInputMode, IWorldPositionProvi
 		Cell currentViewedCell = GetCurrentViewedCell();
 		// Cell Y grows toward -z, so the z term is reversed. Moving from cell (10,5) to (12,8)
 		// changes x by +2 and z by -3.
-		MainCamera.transform.position = new Vector3(MainCamera.transform.position.x + (float)obj.Cell.X - (float)currentViewedCell.X, MainCamera.transform.position.y, MainCamera.transform.position.z + (float)currentViewedCell.Y - (float)obj.Cell.Y);
+		MainCamera.transform.position = new Vector3(MainCamera.transform.position.x + obj.Cell.X - (float)currentViewedCell.X, MainCamera.transform.position.y, MainCamera.transform.position.z + (float)currentViewedCell.Y - (float)obj.Cell.Y);
 		_inertiaScrolling.Reset();
 	}
 
@@ -400,7 +400,7 @@ public class ParkInputComponent : MonoBehaviour, IInputMode, IWorldPositionProvi
 	{
 		Cell currentViewedCell = GetCurrentViewedCell();
 		Debug.Log("[move] from " + currentViewedCell.X + "|" + currentViewedCell.Y + "   to: " + obj.Cell.X + "|" + obj.Cell.Y);
-		targetCameraPosition = new Vector3(MainCamera.transform.position.x + (float)obj.Cell.X - (float)currentViewedCell.X, MainCamera.transform.position.y, MainCamera.transform.position.z + (float)currentViewedCell.Y - (float)obj.Cell.Y);
+		targetCameraPosition = new Vector3(MainCamera.transform.position.x + obj.Cell.X - (float)currentViewedCell.X, MainCamera.transform.position.y, MainCamera.transform.position.z + (float)currentViewedCell.Y - (float)obj.Cell.Y);
 		_smoothMoveCamera = true;
 		StartCoroutine(Transition());
 	}
@@ -441,7 +441,7 @@ public class ParkInputComponent : MonoBehaviour, IInputMode, IWorldPositionProvi
 				}
 				_inputManager.InjectEntitySelected(componentInParent2.Entity);
 				Cell currentViewedCell = GetCurrentViewedCell();
-				targetCameraPosition = new Vector3(MainCamera.transform.position.x + (float)componentInParent2.Entity.Spatial.Cell.X - (float)currentViewedCell.X, MainCamera.transform.position.y, MainCamera.transform.position.z + (float)currentViewedCell.Y - (float)componentInParent2.Entity.Spatial.Cell.Y);
+				targetCameraPosition = new Vector3(MainCamera.transform.position.x + componentInParent2.Entity.Spatial.Cell.X - (float)currentViewedCell.X, MainCamera.transform.position.y, MainCamera.transform.position.z + (float)currentViewedCell.Y - (float)componentInParent2.Entity.Spatial.Cell.Y);
 				StartCoroutine(Transition());
 			}
 			else
@@ -627,8 +627,8 @@ public class ParkInputComponent : MonoBehaviour, IInputMode, IWorldPositionProvi
 		// Linear ramp from 0 at 0.4 of the viewport from the centre to 30 at the edge: -120 + 0.5
 		// * 300 = 30. Update subtracts the result, so the camera heads toward the edge the pointer
 		// is near.
-		double x = (0f - (float)Math.Sign(vector.x)) * Math.Max(0f, -120.000015f + Math.Abs(vector.x) * 300.00003f);
-		double num = (float)Math.Sign(vector.y) * Math.Max(0f, -120.000015f + Math.Abs(vector.y) * 300.00003f);
+		double x = (0f - Math.Sign(vector.x)) * Math.Max(0f, -120.000015f + Math.Abs(vector.x) * 300.00003f);
+		double num = Math.Sign(vector.y) * Math.Max(0f, -120.000015f + Math.Abs(vector.y) * 300.00003f);
 		double x2 = x;
 		double z = 0.0 - num;
 		return new Vector3((float)x2, 0f, (float)z);

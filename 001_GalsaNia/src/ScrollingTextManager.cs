@@ -97,7 +97,7 @@ public class ScrollingTextManager : MonoBehaviour
 
     private void SpawnMessage(ShowScrollingMessageMessage obj)
     {
-        var textObj = (GameObject)Instantiate(TextPrefab);
+        var textObj = Instantiate(TextPrefab);
 
         textObj.transform.SetParent(transform, false);
         textObj.GetComponent<ScrollingTextBehavior>().Init(obj);

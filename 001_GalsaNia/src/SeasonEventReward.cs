@@ -39,7 +39,7 @@ public class SeasonEventReward : MonoBehaviour
 			var card = ServiceLocator.Instance.GetService<ICardManager>().GetCard(reward.Value);
 			if (card.type == CardType.Part)
 			{
-				Progressbar.CurrentAmount = Mathf.Clamp01((float)card.Count / (float)card.parts.Value);
+				Progressbar.CurrentAmount = Mathf.Clamp01(card.Count / (float)card.parts.Value);
 				ProgressLabel.text = card.Count + " / " + card.parts;
 			}
 			else

@@ -97,8 +97,8 @@ public class ShopWindow : BaseWindow<ShopWindowAction>, IFilteredCardList {
             _tmpDisableBuy = value;
             // The overlay is toggled only when its active state differs from the flag, so repeated
             // assignments cause no extra SetActive calls.
-            if(WaitingForResponse != null && ((Component)WaitingForResponse).gameObject.activeSelf != _tmpDisableBuy) {
-                ((Component)WaitingForResponse).gameObject.SetActive(_tmpDisableBuy);
+            if(WaitingForResponse != null && WaitingForResponse.gameObject.activeSelf != _tmpDisableBuy) {
+                WaitingForResponse.gameObject.SetActive(_tmpDisableBuy);
             }
         }
     }

@@ -18,11 +18,11 @@ public class VOLevelChallenge
 		{
 			// Can go negative once the deadline has passed; callers treat values of zero or less
 			// as expired.
-			return Mathf.RoundToInt((float)this.remainingTime - Time.realtimeSinceStartup);
+			return Mathf.RoundToInt(this.remainingTime - Time.realtimeSinceStartup);
 		}
 		set
 		{
-			this.remainingTime = Mathf.RoundToInt((float)value + Time.realtimeSinceStartup);
+			this.remainingTime = Mathf.RoundToInt(value + Time.realtimeSinceStartup);
 		}
 	}
 

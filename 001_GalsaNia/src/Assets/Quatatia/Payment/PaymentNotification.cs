@@ -39,7 +39,7 @@ namespace Assets.Quatatia.Payment
 
 				foreach (VOReward reward in data.Rewards) {
 
-					GameObject prefabInstance = (GameObject)GameObject.Instantiate (RewardPrefab);
+					GameObject prefabInstance = GameObject.Instantiate (RewardPrefab);
 					RewardViewModel rewardViewModel = prefabInstance.GetComponent<RewardViewModel> ();
 					rewardViewModel.Reward = reward;
 

@@ -470,11 +470,11 @@ namespace Assets.Scripts.ViewModels
             }
             // Candidates are enclosure containers touching the block, with the loose preview
             // entity excluded.
-            var candidates = neighbourCells.SelectMany((Func<Cell, IEnumerable<GameEntity>>)(each => EntityManager.GetNonGroundEntitiesAt(each, false))).Except(Enumerable.Repeat(_previewEntity, 1)).ToArray().Distinct().Where((Func<GameEntity, bool>)(each => each.HasModule<EnclosureContainerModule>())).ToArray();
+            var candidates = neighbourCells.SelectMany(each => EntityManager.GetNonGroundEntitiesAt(each, false)).Except(Enumerable.Repeat(_previewEntity, 1)).ToArray().Distinct().Where((Func<GameEntity, bool>)(each => each.HasModule<EnclosureContainerModule>())).ToArray();
             // The last attached enclosure is kept while it is still adjacent, even if its type
             // flags differ. Otherwise the first candidate whose EnclosureTypes equals _typeFlags
             // exactly is used.
-            var gameEntity = (_lastEntityAttachedTo == null || !candidates.Contains(_lastEntityAttachedTo)) ? candidates.Where((Func<GameEntity, bool>)(each => each.GetModule<EnclosureDataProvider>().EnclosureTypes == _typeFlags)).FirstOrDefault() : _lastEntityAttachedTo;
+            var gameEntity = (_lastEntityAttachedTo == null || !candidates.Contains(_lastEntityAttachedTo)) ? candidates.Where(each => each.GetModule<EnclosureDataProvider>().EnclosureTypes == _typeFlags).FirstOrDefault() : _lastEntityAttachedTo;
             if (gameEntity == null)
             {
                 return null;

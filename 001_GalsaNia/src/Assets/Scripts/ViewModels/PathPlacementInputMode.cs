@@ -314,7 +314,7 @@ namespace Assets.Scripts.ViewModels {
         private int RoundToEven(int i) {
             // Floor keeps negatives correct, e.g. -3 becomes -4, not -2.
             int j = (int)Math.Floor(i / 2.0);
-            return (int)(j * 2);
+            return j * 2;
         }
 
 		/// <summary>

@@ -48,7 +48,7 @@ namespace GalsaNia.Quatatia.Helper
             {
                 if (i == _components.Count)
                 {
-                    var go = (GameObject)UnityEngine.Object.Instantiate(Config.ItemPrefab);
+                    var go = UnityEngine.Object.Instantiate(Config.ItemPrefab);
                     go.transform.SetParent(Config.Content != null ? Config.Content : Config.transform, false);
                     var added = go.GetComponent<TComponent>();
                     _components.Add(added);

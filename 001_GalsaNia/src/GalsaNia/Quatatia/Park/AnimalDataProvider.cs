@@ -223,7 +223,7 @@ namespace GalsaNia.Quatatia.Park
             base.AddCreationData(list);
             list.Add("gender", this.Gender.TypeString);
             // enclosure_id is sent as null when the animal sits in no enclosure.
-            list.Add("enclosure_id", this._enclosureEntity == null ? null : (object)this._enclosureEntity.GetModule<EnclosureDataProvider>().Id);
+            list.Add("enclosure_id", this._enclosureEntity == null ? null : this._enclosureEntity.GetModule<EnclosureDataProvider>().Id);
         }
 
         /// <summary>
@@ -237,7 +237,7 @@ namespace GalsaNia.Quatatia.Park
             // The default inits
             base.AddUpdateData(list);
 
-            list.Add("enclosure_id", this._enclosureEntity == null ? null : (object)this._enclosureEntity.GetModule<EnclosureDataProvider>().Id);
+            list.Add("enclosure_id", this._enclosureEntity == null ? null : this._enclosureEntity.GetModule<EnclosureDataProvider>().Id);
         }
 
         #endregion Constructor, Destructor
@@ -1087,7 +1087,7 @@ namespace GalsaNia.Quatatia.Park
 
                 // enclosure_instance_id is kept in step with the reference, so update data and the
                 // stored id agree.
-                this.data.enclosure_instance_id = value == null ? (int?)null : this._enclosureEntity.GetModule<EnclosureDataProvider>().Id;
+                this.data.enclosure_instance_id = value == null ? null : this._enclosureEntity.GetModule<EnclosureDataProvider>().Id;
 
                 if (this._enclosureEntity != null)
                 {

@@ -566,7 +566,7 @@ namespace GalsaNia.Quatatia.Park
 						if (slot.ProductConversion != null)
 						{
 							// A conversion with no completion time counts as finished.
-							int remaining = slot.CompletionTime != null ? (int) slot.CompletionTime.GetRemainingSeconds() : 0;
+							int remaining = slot.CompletionTime != null ? slot.CompletionTime.GetRemainingSeconds() : 0;
 							slotContentString = remaining <= 0 ? Loca.Get("scrolling_text_production_finished") : Loca.Get("tt_finished_in", "production", slot.ProductConversion.ProductResult.Product.Translation, "finished", DateUtils.timeSpanString(remaining));
 						}
 						parts.Add("Slot " + slotCountString + ": " + slotContentString);

@@ -333,7 +333,7 @@ namespace GalsaNia.Quatatia.Park
 
                     _bus.Publish(
                         new ShowPopupMessage(
-                        (object)this,
+                        this,
                         new NotificationConfig(
                         typeof(StandardNotification),
                         new[]

@@ -136,7 +136,7 @@ namespace GalsaNia.Quatatia.Park
             if (componentRef.id == "constructionsite") {
                 componentRef.state = componentRefNode.GetAttribute("state", "under_construction");
             } else {
-                componentRef.state = componentRefNode.GetAttribute("state", (string)null);
+                componentRef.state = componentRefNode.GetAttribute("state", null);
             }
 
             componentRef.type = componentRefNode.GetAttribute("type", String.Empty);

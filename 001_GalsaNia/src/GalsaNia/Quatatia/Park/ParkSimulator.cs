@@ -411,7 +411,7 @@ namespace GalsaNia.Quatatia.Park
 
 
                         //set state
-                        plant.Data.next_acc_delta_time.Add((int)plant.Data.water_interval * 60);
+                        plant.Data.next_acc_delta_time.Add(plant.Data.water_interval * 60);
 
                         //Don't let it go back further than the absence
                         if (plant.Data.UntilNextAcceleration < absentMinutes * 60 * -1)
@@ -421,7 +421,7 @@ namespace GalsaNia.Quatatia.Park
 
                         // Each watering moves completion earlier by water_speedup minutes, given
                         // in seconds.
-                        plant.Data.completion_delta_time.Substract((int)plant.Data.water_speedup * 60);
+                        plant.Data.completion_delta_time.Substract(plant.Data.water_speedup * 60);
 
                         plant.Owner.GetModule<PinModule>().HidePin("water_plants");
 

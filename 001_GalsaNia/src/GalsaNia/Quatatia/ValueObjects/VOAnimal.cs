@@ -56,7 +56,7 @@ namespace GalsaNia.Quatatia.ValueObjects
         {
             get
             {
-                return product_completion_delta != null ? product_completion_delta.GetRemainingSeconds() : (int?)null;
+                return product_completion_delta != null ? product_completion_delta.GetRemainingSeconds() : null;
             }
         }
     }

@@ -66,7 +66,7 @@ namespace GalsaNia.Quatatia.ValueObjects
                             case "charged_animal_id":
                                 // Only a JSON null leaves ChargedAnimalId empty. A value of "0"
                                 // becomes 0, not null.
-                                voeo.ChargedAnimalId = reader.Value != null ? int.Parse(reader.Value.ToString()) : (int?)null;
+                                voeo.ChargedAnimalId = reader.Value != null ? int.Parse(reader.Value.ToString()) : null;
                                 break;
                             case "current_bonus":
                                 voeo.CurrentBonus = int.Parse(reader.Value.ToString());
@@ -103,7 +103,7 @@ namespace GalsaNia.Quatatia.ValueObjects
                                 voeo.ChargedPremium = int.Parse(reader.Value.ToString());
                                 break;
                             case "charged_animal_id":
-                                voeo.ChargedAnimalId = reader.Value != null ? int.Parse(reader.Value.ToString()) : (int?)null;
+                                voeo.ChargedAnimalId = reader.Value != null ? int.Parse(reader.Value.ToString()) : null;
                                 break;
                             case "current_bonus":
                                 voeo.CurrentBonus = int.Parse(reader.Value.ToString());

@@ -188,7 +188,7 @@ namespace Galsania.Quatatia.Input.Scripts
 					var action = new ShopWindowAction
 					{
 						Filter = new CardFilter(_card.type, _card.category),
-						CardId = ((ITradable)_card).Id
+						CardId = _card.Id
 					};
 
 					_bus.Publish(new Navigate(this, typeof (ShopWindow), NavigateAction.Show, WindowMode.RessourcesUsable, action, true));

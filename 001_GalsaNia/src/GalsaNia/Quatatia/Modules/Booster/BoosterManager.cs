@@ -261,7 +261,7 @@ namespace GalsaNia.Quatatia.Modules.Booster
                 _prices = response.BoosterPrices;
                 // With no open pack the reply carries the purchasable packs and their prices
                 // instead.
-                _bus.Publish(new BoostersReceivedMessage(this, (IEnumerable<VOBooster>)response.Boosters, _prices));
+                _bus.Publish(new BoostersReceivedMessage(this, response.Boosters, _prices));
             }
         }
 

@@ -19,7 +19,7 @@ namespace GalsaNia.Quatatia.Modules.Booster
 
         public VOFriendGiftCard(ICard card)
         {
-            this.Id = ((ITradable)card).Id;
+            this.Id = card.Id;
             this.category = card.category;
             this.name = card.name;
             this.rarity = card.rarity;

@@ -117,7 +117,7 @@ namespace Galsania.Quatatia.Modules.Border
 
 		private void CreateBorderPart(int x, int y, List<GameObject> list)
 		{
-			GameObject go = (GameObject)Instantiate(BorderPrefab);
+			GameObject go = Instantiate(BorderPrefab);
 			// All positions are shifted one unit along x, so x -1 puts the left side at 0.
 			go.transform.position = new Vector3(x + 1, 0, y);
 			// worldPositionStays is false, so the position set above becomes the local position

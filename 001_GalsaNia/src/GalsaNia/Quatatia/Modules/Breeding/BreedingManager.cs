@@ -165,7 +165,7 @@ namespace GalsaNia.Quatatia.Modules.Breeding
             var minLevel = Math.Min(maleData.Data.current_level, femaleData.Data.current_level);
             float chance = (maxLevel - minLevel) * 5 + maleData.Template.breeding_prob;
             var addChance = breedingProcess.BonusFodder ? BREEDING_BONUS_FODDER : 0;
-			float barnBonus = (float)barnData.Data.Stage * (float)_gameConstants.GetNumber("breeding_enclosure_object_bonus_per_stage");
+			float barnBonus = barnData.Data.Stage * (float)_gameConstants.GetNumber("breeding_enclosure_object_bonus_per_stage");
             // 100% auf den besten Case
             if (maxLevel + minLevel == MAX_BREEDING_LEVEL * 2)
             {

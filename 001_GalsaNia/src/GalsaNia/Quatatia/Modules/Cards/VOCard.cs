@@ -248,7 +248,7 @@ namespace GalsaNia.Quatatia.Modules.Cards {
             info.AddValue( "normalized", normalized );
             info.AddValue( "last_action", last_action );
             info.AddValue( "manually_unlocked", ManuallyUnlocked );
-            info.AddValue( "cardInfos", (List<ICardInfo>)_cardInfos );
+            info.AddValue( "cardInfos", _cardInfos );
             info.AddValue( "max_stock_amount", max_stock_amount );
             info.AddValue( "max_build_amount", max_build_amount );
             info.AddValue( "parts", parts );

@@ -40,7 +40,7 @@ namespace GalsaNia.Quatatia.Modules.Debug
             // Counts frames in each half-second window. Example: 31 frames in 0.5 s gives 62 fps.
             // The window overshoots by up to one frame, so this is approximate.
             if (currentTick >= FPS_TICK) {
-                fpsAverage = ((float) frameCount / FPS_TICK) + " fps (" + FPS_TICK + "s average)";
+                fpsAverage = (frameCount / FPS_TICK) + " fps (" + FPS_TICK + "s average)";
                 frameCount = 0;
                 currentTick = 0f;
             }

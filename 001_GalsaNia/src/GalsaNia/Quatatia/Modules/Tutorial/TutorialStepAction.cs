@@ -113,11 +113,11 @@ namespace GalsaNia.Quatatia.Modules.Tutorial{
                     {
                         // First() throws when no entity matches, so the referenced object must
                         // already exist in the park.
-                        e = manager.Own.EntityManager.GetEntitiesOfType((GameEntityType)type).First();
+                        e = manager.Own.EntityManager.GetEntitiesOfType(type).First();
                     }
                     else
                     {
-                        e = manager.Own.EntityManager.GetEntitiesOfType((GameEntityType)type).Where((each) => { return each.GetModule<ParkObjectDataProvider>().Template.game_object_type == gameObjectName; }).First();
+                        e = manager.Own.EntityManager.GetEntitiesOfType(type).Where((each) => { return each.GetModule<ParkObjectDataProvider>().Template.game_object_type == gameObjectName; }).First();
                     }
 
 
@@ -147,7 +147,7 @@ namespace GalsaNia.Quatatia.Modules.Tutorial{
                     }
 
                     manager = ServiceLocator.Instance.GetService<IInstanceManager>();
-                    IEnumerable<GameEntity> entities = manager.Own.EntityManager.GetEntitiesOfType((GameEntityType)type);
+                    IEnumerable<GameEntity> entities = manager.Own.EntityManager.GetEntitiesOfType(type);
                     List<GameEntity> entitiesList = new List<GameEntity>();
                     foreach (GameEntity entity in entities)
                     {

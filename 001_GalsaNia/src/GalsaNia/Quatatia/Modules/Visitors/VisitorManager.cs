@@ -130,7 +130,7 @@ namespace GalsaNia.Quatatia.Modules.Visitors
             var numGivenUp = _needProviders.Count;
             // Ratio of need providers to visitor entities; with no visitors it is 0 so every count
             // below becomes 0.
-            var ratio = (_visitorEntities.Count > 0) ? ((float)numGivenUp / (float)_visitorEntities.Count) : 0.0f;
+            var ratio = (_visitorEntities.Count > 0) ? (numGivenUp / (float)_visitorEntities.Count) : 0.0f;
             // Rounds up, so any nonzero share yields at least one, e.g. 3 sad at ratio 0.25 gives
             // 0.75, which becomes 1.
             var numSad = (int)Math.Ceiling(_currentState.SadCount * ratio);

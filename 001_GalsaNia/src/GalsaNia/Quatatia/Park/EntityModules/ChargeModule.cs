@@ -50,7 +50,7 @@ namespace GalsaNia.Quatatia.Park.EntityModules
         {
             // The card is used by its trade id and its count drops by one; nothing here checks
             // that the count is above zero first.
-            _chargeable.ChargeByCard(((ITradable)card).Id);
+            _chargeable.ChargeByCard(card.Id);
             card.Count -= 1;
         }
 

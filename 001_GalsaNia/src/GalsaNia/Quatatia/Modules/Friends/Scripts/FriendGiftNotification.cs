@@ -53,8 +53,7 @@ namespace Galsania.Quatatia.Modules.Friends.Scripts
             if (SelectedCard != null)
             {
                 var parameters = new System.Collections.Generic.Dictionary<string, object>();
-                // The selected card has to be an ITradable, otherwise the cast throws.
-                parameters.Add("card", ((ITradable)SelectedCard).Id);
+                parameters.Add("card", SelectedCard.Id);
                 _manager.SetNotificationFetched(Id, parameters);
             }
         }

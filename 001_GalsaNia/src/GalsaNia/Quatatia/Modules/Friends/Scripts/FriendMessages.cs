@@ -527,7 +527,7 @@ namespace GalsaNia.Quatatia.Modules.Friends.Scripts
 		{
 			_currentMessagesPage = (int)Math.Floor((double)(offset / MESSAGES_PER_PAGE)) + 1;
 
-			int lastPage = (int)Math.Max(0,Math.Floor((double)(total - 1) / (double)MESSAGES_PER_PAGE)) + 1;
+			int lastPage = (int)Math.Max(0,Math.Floor((total - 1) / (double)MESSAGES_PER_PAGE)) + 1;
 
 			_pageContentProvider.UpdateData(messages, false);
 

@@ -256,7 +256,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Production
 
             foreach (var entry in conversion.ProductSources)
             {
-                int possibleForEntry = (int)Math.Floor((float)_productManager.GetProductCount(entry.Product.Id) / (float)entry.Quantity);
+                int possibleForEntry = (int)Math.Floor(_productManager.GetProductCount(entry.Product.Id) / (float)entry.Quantity);
                 if (maxAmount == -1)
                 {
                     maxAmount = possibleForEntry;

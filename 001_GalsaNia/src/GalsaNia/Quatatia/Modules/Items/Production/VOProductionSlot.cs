@@ -73,7 +73,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Production
         {
             // Uses the remaining time while production runs, otherwise the full recipe duration;
             // ProductConversion must then be set.
-            double time = CompletionTime != null ? (double)CompletionTime.GetRemainingSeconds() : ProductConversion.Duration;
+            double time = CompletionTime != null ? CompletionTime.GetRemainingSeconds() : ProductConversion.Duration;
             // Rounded up to whole hours: 3601 seconds counts as 2 hours.
             var hours = (int)Math.Ceiling(time / 60d / 60d);
 

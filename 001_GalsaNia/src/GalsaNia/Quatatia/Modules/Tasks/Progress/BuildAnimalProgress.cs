@@ -38,7 +38,7 @@ namespace GalsaNia.Quatatia.Modules.Tasks.Progress
 					progress++;
 				}
 			}
-			return (float)progress;
+			return progress;
 		}
 	}
 }

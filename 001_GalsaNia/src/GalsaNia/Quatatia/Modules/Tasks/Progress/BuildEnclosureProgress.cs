@@ -35,7 +35,7 @@ namespace GalsaNia.Quatatia.Modules.Tasks.Progress
 				}
 			}
 			
-			return (float)progress;
+			return progress;
 		}
 	}
 }

@@ -28,7 +28,7 @@ namespace GalsaNia.Quatatia.Modules.Tasks.Progress
 		{
 			//General HQ null check
 			if(_entityManager == null)
-				return (float)0;
+				return 0;
 				
 			var animals = _entityManager.GetEntitiesOfType(GameEntityTypeZoo.ANIMALS);
 		   
@@ -36,7 +36,7 @@ namespace GalsaNia.Quatatia.Modules.Tasks.Progress
 
 			//Pond/HQ null check
 			if (animals == null)
-				return (float)0;
+				return 0;
 
 			//runing through each animal
 			//excluding animal entity refrefences which causes crashes with "Object reference not set to an instance of an object"

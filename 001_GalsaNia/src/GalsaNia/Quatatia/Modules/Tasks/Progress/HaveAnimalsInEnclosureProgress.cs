@@ -47,7 +47,7 @@ namespace GalsaNia.Quatatia.Modules.Tasks.Progress
 				}
 			}
 			
-			return (float)progress;
+			return progress;
 		}
 	}
 }

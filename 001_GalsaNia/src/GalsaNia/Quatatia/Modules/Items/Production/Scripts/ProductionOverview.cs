@@ -293,7 +293,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Production.Scripts
 						// filtered by its type and category.
 						var card = _cardManager.GetCard(_cardManager.GetCardIdByCardTypeAndName(CardType.Building, "special_admin"));
 						var template = _cardManager.GetCardTemplate(card);
-						var action = new ShopWindowAction { Filter = new CardFilter(card.type, card.category), CardId = ((ITradable)card).Id };
+						var action = new ShopWindowAction { Filter = new CardFilter(card.type, card.category), CardId = card.Id };
 						_bus.Publish(new Navigate(this, typeof(ShopWindow), NavigateAction.Show, WindowMode.RessourcesUsable, action, true));
 				}
 

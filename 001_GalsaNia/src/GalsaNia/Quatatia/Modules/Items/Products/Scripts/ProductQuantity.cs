@@ -158,7 +158,7 @@ namespace GalsaNia.Quatatia.Modules.Items.Products.Scripts
                 {
                     return;
                 }
-                card = _cardManager.GetCard((int)template.card_id);
+                card = _cardManager.GetCard(template.card_id);
                 if (card != null)
                 {
                     ShopWindowAction action = new ShopWindowAction
