@@ -28,7 +28,7 @@ namespace GameServer
                 };
             });
             d.On("friends", "getFriendSuggestions", a => new JObject { ["data"] = new JArray(s.List("suggestions")) });
-            d.On("friends", "getStars", a => (float)Friends(s).Sum(each => (int)each["jobs_done"]) / 10f);
+            d.On("friends", "getStars", a => Friends(s).Sum(each => (int)each["jobs_done"]) / 10f);
             d.On("friends", "validateInvite", a =>
             {
                 string name = (string)a[0];

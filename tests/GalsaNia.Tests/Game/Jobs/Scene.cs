@@ -21,7 +21,7 @@ namespace GalsaNia.Tests.Game.Jobs {
         if (field.FieldType == typeof(GameObject) || field.FieldType == typeof(Transform)) {
           var child = new GameObject(field.Name);
           child.transform.SetParent(go.transform, false);
-          field.SetValue(component, field.FieldType == typeof(Transform) ? (object)child.transform : child);
+          field.SetValue(component, field.FieldType == typeof(Transform) ? child.transform : child);
         } else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly == typeof(GameObject).Assembly && !field.FieldType.IsAbstract) {
           field.SetValue(component, Build(field.FieldType, go.transform));
         }
