@@ -104,9 +104,9 @@ public class ParkInputComponent : MonoBehaviour, IInputMode, IWorldPositionProvi
 			{
 				// Both queues are always enqueued and dequeued together, so they stay the same
 				// length.
-				Vector3 item = _dragsTimeNormalized.Dequeue();
+				Vector3 dragTimeNormalized = _dragsTimeNormalized.Dequeue();
 				_ts.Dequeue();
-				_floatNowTimeNormalized += item / count;
+				_floatNowTimeNormalized += dragTimeNormalized / count;
 			}
 		}
 
@@ -276,16 +276,16 @@ public class ParkInputComponent : MonoBehaviour, IInputMode, IWorldPositionProvi
 	/// </summary>
 	void IInputMode.OnEntitySelected(GameEntity entity)
 	{
-		bool flag = false;
+		bool handled = false;
 		if (entity == null)
 		{
 			return;
 		}
 		foreach (IEntityClickedModule module in entity.GetModules<IEntityClickedModule>())
 		{
-			flag |= module.EntityClicked(_instanceManager.Current == _instanceManager.Own);
+			handled |= module.EntityClicked(_instanceManager.Current == _instanceManager.Own);
 		}
-		if (_canScroll && !flag)
+		if (_canScroll && !handled)
 		{
 			_inputManager.StartInputMode(new EntitySelectedInputMode(entity));
 		}
@@ -424,24 +424,24 @@ public class ParkInputComponent : MonoBehaviour, IInputMode, IWorldPositionProvi
 		if (!(eventData.pointerEnter == null) && !eventData.dragging)
 		{
 			// Pins take precedence over the entity or cell beneath them.
-			VisualEntityPinComponent componentInParent = eventData.pointerEnter.GetComponentInParent<VisualEntityPinComponent>();
-			if (componentInParent != null)
+			VisualEntityPinComponent pin = eventData.pointerEnter.GetComponentInParent<VisualEntityPinComponent>();
+			if (pin != null)
 			{
-				componentInParent.OnPointerClick();
+				pin.OnPointerClick();
 				return;
 			}
 			Cell currentCell = GetCurrentCell();
 			GameObject gameObject = eventData.pointerEnter;
-			VisualGameEntityBinding componentInParent2 = gameObject.GetComponentInParent<VisualGameEntityBinding>();
-			if (componentInParent2 != null)
+			VisualGameEntityBinding entityBinding = gameObject.GetComponentInParent<VisualGameEntityBinding>();
+			if (entityBinding != null)
 			{
-				if (!MayInteractWithEntity(componentInParent2.Entity))
+				if (!MayInteractWithEntity(entityBinding.Entity))
 				{
 					return;
 				}
-				_inputManager.InjectEntitySelected(componentInParent2.Entity);
+				_inputManager.InjectEntitySelected(entityBinding.Entity);
 				Cell currentViewedCell = GetCurrentViewedCell();
-				targetCameraPosition = new Vector3(MainCamera.transform.position.x + componentInParent2.Entity.Spatial.Cell.X - (float)currentViewedCell.X, MainCamera.transform.position.y, MainCamera.transform.position.z + (float)currentViewedCell.Y - (float)componentInParent2.Entity.Spatial.Cell.Y);
+				targetCameraPosition = new Vector3(MainCamera.transform.position.x + entityBinding.Entity.Spatial.Cell.X - (float)currentViewedCell.X, MainCamera.transform.position.y, MainCamera.transform.position.z + (float)currentViewedCell.Y - (float)entityBinding.Entity.Spatial.Cell.Y);
 				StartCoroutine(Transition());
 			}
 			else
@@ -475,10 +475,10 @@ public class ParkInputComponent : MonoBehaviour, IInputMode, IWorldPositionProvi
 		if (!(eventData.pointerEnter == null) && !eventData.dragging)
 		{
 			GameObject gameObject = eventData.pointerEnter;
-			VisualGameEntityBinding componentInParent = gameObject.GetComponentInParent<VisualGameEntityBinding>();
-			if (!(componentInParent == null))
+			VisualGameEntityBinding entityBinding = gameObject.GetComponentInParent<VisualGameEntityBinding>();
+			if (!(entityBinding == null))
 			{
-				GameEntity entity = componentInParent.Entity;
+				GameEntity entity = entityBinding.Entity;
 				// The hold timer starts only when the press lands on the plant being placed,
 				// placement is possible, and drag placement has not already started.
 				if (_inputManager.GetCurrentInputMode() is PlantPlacementInputMode && (_inputManager.GetCurrentInputMode() as PlantPlacementInputMode).DragPlacementStart == null && (_inputManager.GetCurrentInputMode() as PlantPlacementInputMode).Entity == entity && (_inputManager.GetCurrentInputMode() as PlantPlacementInputMode).CanPlace)
@@ -543,10 +543,10 @@ public class ParkInputComponent : MonoBehaviour, IInputMode, IWorldPositionProvi
 			return;
 		}
 		Cell currentCell = GetCurrentCell();
-		bool flag = _inputManager.Handles(currentCell);
+		bool handles = _inputManager.Handles(currentCell);
 		// The active input mode gets the drag first. Scrolling then happens only if this default
 		// mode is the one running.
-		if (flag)
+		if (handles)
 		{
 			_inputManager.InjectDown(currentCell);
 			_inputManager.InjectCurrentCell(currentCell);
@@ -627,11 +627,10 @@ public class ParkInputComponent : MonoBehaviour, IInputMode, IWorldPositionProvi
 		// Linear ramp from 0 at 0.4 of the viewport from the centre to 30 at the edge: -120 + 0.5
 		// * 300 = 30. Update subtracts the result, so the camera heads toward the edge the pointer
 		// is near.
-		double x = (0f - Math.Sign(vector.x)) * Math.Max(0f, -120.000015f + Math.Abs(vector.x) * 300.00003f);
-		double num = Math.Sign(vector.y) * Math.Max(0f, -120.000015f + Math.Abs(vector.y) * 300.00003f);
-		double x2 = x;
-		double z = 0.0 - num;
-		return new Vector3((float)x2, 0f, (float)z);
+		double x = (0f - Math.Sign(vector.x)) * Math.Max(0f, CBorderScroll + Math.Abs(vector.x) * MBorderScroll);
+		double y = Math.Sign(vector.y) * Math.Max(0f, CBorderScroll + Math.Abs(vector.y) * MBorderScroll);
+		double z = 0.0 - y;
+		return new Vector3((float)x, 0f, (float)z);
 	}
 
 	public void ForceCurrentCellUpdate()
@@ -733,8 +732,8 @@ public class ParkInputComponent : MonoBehaviour, IInputMode, IWorldPositionProvi
 			return;
 		}
 		Vector3 currentWorldViewPosition = GetCurrentWorldViewPosition();
-		float x = currentWorldViewPosition.x;
-		float num = 0f - currentWorldViewPosition.z;
+		float viewX = currentWorldViewPosition.x;
+		float viewY = 0f - currentWorldViewPosition.z;
 		VOPark parkData = _instanceManager.Current.ParkManager.ParkData;
 		if (parkData == null)
 		{
@@ -742,22 +741,22 @@ public class ParkInputComponent : MonoBehaviour, IInputMode, IWorldPositionProvi
 		}
 		// The view centre may go 6 cells past either x edge and 6 cells before cell_y. It must
 		// stay 1 cell inside the far y edge.
-		float num2 = Mathf.Min(0f, x - -6f - parkData.cell_x);
-		if (Math.Abs(num2) <= float.Epsilon)
+		float overshootX = Mathf.Min(0f, viewX - BorderScrollLimitMod - parkData.cell_x);
+		if (Math.Abs(overshootX) <= float.Epsilon)
 		{
-			num2 = Mathf.Max(0f, x + -6f - (parkData.cell_x + parkData.cell_width));
+			overshootX = Mathf.Max(0f, viewX + BorderScrollLimitMod - (parkData.cell_x + parkData.cell_width));
 		}
-		float num3 = Mathf.Min(0f, num - -6f - parkData.cell_y);
-		if (Math.Abs(num3) <= float.Epsilon)
+		float overshootY = Mathf.Min(0f, viewY - BorderScrollLimitMod - parkData.cell_y);
+		if (Math.Abs(overshootY) <= float.Epsilon)
 		{
-			num3 = Mathf.Max(0f, num + 1f - (parkData.cell_y + parkData.cell_height));
+			overshootY = Mathf.Max(0f, viewY + EntranceScrollLimitMod - (parkData.cell_y + parkData.cell_height));
 		}
-		if (!(Math.Abs(num2) <= float.Epsilon) || !(Math.Abs(num3) <= float.Epsilon))
+		if (!(Math.Abs(overshootX) <= float.Epsilon) || !(Math.Abs(overshootY) <= float.Epsilon))
 		{
-			Vector3 vector = new Vector3(num2, 0f, 0f - num3);
+			Vector3 vector = new Vector3(overshootX, 0f, 0f - overshootY);
 			// The speed is the overshoot times 7 per second. A 2-cell overshoot starts at 14
 			// units/s and slows as the view returns.
-			MainCamera.transform.position += -vector * Time.deltaTime * 7f;
+			MainCamera.transform.position += -vector * Time.deltaTime * ScrollLimitMod;
 		}
 	}
 }
