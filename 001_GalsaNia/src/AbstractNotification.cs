@@ -240,20 +240,20 @@ public abstract class AbstractNotification<T> : ViewModelBehavior, INotification
     {
         if (ButtonPrefab != null && ButtonGroup != null)
         {
-            var obj = Instantiate(ButtonPrefab);
+            var buttonObject = Instantiate(ButtonPrefab);
 
-            var button = obj.GetComponent<Button>();
+            var button = buttonObject.GetComponent<Button>();
             if (button)
             {
                 buttonInfo.Register(button);
                 buttonInfo.Notification = this;
             }
 
-            obj.transform.SetParent(ButtonGroup.transform, false);
+            buttonObject.transform.SetParent(ButtonGroup.transform, false);
             
             // The newest button takes the UI selection, so with several buttons the last one added
             // ends up selected.
-            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(obj);
+            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(buttonObject);
         }
     }
 
