@@ -305,9 +305,9 @@ public class CardBar : ViewModelBehavior
 			return;
 		}
 
-		var componentsInChildren = CardScrollViewConfig.GetComponentsInChildren<CardViewModel>();
+		var cardViewModels = CardScrollViewConfig.GetComponentsInChildren<CardViewModel>();
 
-		foreach (var cardViewModel in componentsInChildren)
+		foreach (var cardViewModel in cardViewModels)
 		{
 			if (cardViewModel.Card != null && cardViewModel.Card.Id == message.ChangedCard.Id)
 			{
