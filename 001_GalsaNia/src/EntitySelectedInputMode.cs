@@ -85,14 +85,14 @@ public class EntitySelectedInputMode : IInputMode
 	public void OnEntitySelected(GameEntity entity)
 	{
 		Cancel();
-		bool flag = false;
+		bool handled = false;
 		if (entity != null)
 		{
 			foreach (IEntityClickedModule module in entity.GetModules<IEntityClickedModule>())
 			{
-				flag |= module.EntityClicked(InstanceManager.Current == InstanceManager.Own);
+				handled |= module.EntityClicked(InstanceManager.Current == InstanceManager.Own);
 			}
-			if (!flag)
+			if (!handled)
 			{
 				InputManager.StartInputMode(new EntitySelectedInputMode(entity));
 			}
