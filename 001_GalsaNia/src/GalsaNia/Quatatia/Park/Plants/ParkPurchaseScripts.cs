@@ -319,12 +319,12 @@ namespace GalsaNia.Quatatia.Park.Plants
 				// update statistics
 				IStatistics stats = ServiceLocator.Instance.GetService<IStatistics>();
 				// Counts use the server's plant list, including entries skipped as unknown above.
-				int num = response.Data.Plants.Count;
-				stats.IncrementStat("plants_harvested", num);
-				stats.IncrementStat("productions_collected", num);
+				int plantCount = response.Data.Plants.Count;
+				stats.IncrementStat("plants_harvested", plantCount);
+				stats.IncrementStat("productions_collected", plantCount);
 				// tmpl is null if no returned plant matched, in which case this line throws;
 				// produced amount is quantity times plants, e.g. 3 * 4 = 12.
-				ServiceLocator.Instance.GetService<IMessageBus>().Publish(new UpdateStatActionMessage(this, "produced", tmpl.product_id, tmpl.product_quantity * num));
+				ServiceLocator.Instance.GetService<IMessageBus>().Publish(new UpdateStatActionMessage(this, "produced", tmpl.product_id, tmpl.product_quantity * plantCount));
 			}
 		}
 	}
