@@ -102,19 +102,18 @@ public class LocalizedLabel : MonoBehaviour
 	/// </summary>
 	public void UpdateParams(string key, string value)
 	{
-		bool flag = false;
+		bool found = false;
 		foreach (LocaParameter current in this.Parameters)
 		{
 			if (current.key == key)
 			{
 				current.defaultValue = value;
-				flag = true;
+				found = true;
 			}
 		}
-		if (!flag)
+		if (!found)
 		{
-			LocaParameter item = new LocaParameter(key, value);
-			this.Parameters.Add(item);
+			this.Parameters.Add(new LocaParameter(key, value));
 		}
 		this.RefreshTranslation();
 	}
