@@ -184,13 +184,12 @@ namespace GalsaNia.Quatatia.Modules.Breeding
 
             var worseProbability = 1 - chance;
 
-            // Despite the names, betterAnimal is the lower-level parent, or the male when levels
-            // are equal.
-            AnimalDataProvider otherAnimal = maleData.Data.current_level > femaleData.Data.current_level ? maleData : femaleData;
-            AnimalDataProvider betterAnimal = (maleData == otherAnimal ? femaleData : maleData);
+            // lowerLevelAnimal is the male when the levels are equal.
+            AnimalDataProvider higherLevelAnimal = maleData.Data.current_level > femaleData.Data.current_level ? maleData : femaleData;
+            AnimalDataProvider lowerLevelAnimal = (maleData == higherLevelAnimal ? femaleData : maleData);
 
-            var increaseBonusFactorForAnimal = GetAnimalSellBonusFactorForLevel(betterAnimal.Data.current_level + 1);
-            var decreaseBonusFactorForAnimal = GetAnimalSellBonusFactorForLevel(betterAnimal.Data.current_level);
+            var increaseBonusFactorForAnimal = GetAnimalSellBonusFactorForLevel(lowerLevelAnimal.Data.current_level + 1);
+            var decreaseBonusFactorForAnimal = GetAnimalSellBonusFactorForLevel(lowerLevelAnimal.Data.current_level);
 
             // Base price plus the sell bonus of that level weighted by the failure chance and the
             // bonus of the next level weighted by the success chance.
