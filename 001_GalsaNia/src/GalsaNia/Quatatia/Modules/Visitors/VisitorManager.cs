@@ -185,10 +185,10 @@ namespace GalsaNia.Quatatia.Modules.Visitors
 
         private INeedProvider GetMostNeedyProvider(JobType need, bool ignoreBubbled)
         {
-            // Despite the names, this keeps the highest need value; starting at -1 means any value
+            // Keeps the highest need value; starting at -1 means any value
             // of 0 or more can be picked.
-            float min = -1;
-            INeedProvider minProvider = null;
+            float highestNeed = -1;
+            INeedProvider neediestProvider = null;
             foreach (var provider in _needProviders)
             {
                 if (ignoreBubbled && provider.HasTargetNeed())
@@ -196,13 +196,13 @@ namespace GalsaNia.Quatatia.Modules.Visitors
                     continue;
                 }
                 var providerNeedValue = provider.GetNeedValue(need);
-                if (providerNeedValue > min)
+                if (providerNeedValue > highestNeed)
                 {
-                    min = providerNeedValue;
-                    minProvider = provider;
+                    highestNeed = providerNeedValue;
+                    neediestProvider = provider;
                 }
             }
-            return minProvider;
+            return neediestProvider;
         }
 
         private int CountBubbledVisitors(JobType need)
