@@ -355,7 +355,7 @@ namespace GalsaNia.Quatatia.Park {
                     definition.Components.Add(componentRef);
                 }
             }
-            ServiceLocator.Instance.GetService<IInitializableFactoryManager>().ConditionallyAddGameObjectDefinition(gameObjectType, gameObjectId, definition);
+            ServiceLocator.Instance.GetService<IInitializableFactoryManager>().SetGameObjectDefinition(gameObjectType, gameObjectId, definition);
         }
 
         /// <summary>

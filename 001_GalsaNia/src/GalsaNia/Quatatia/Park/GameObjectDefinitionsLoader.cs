@@ -98,7 +98,7 @@ namespace GalsaNia.Quatatia.Park
 
             // Registration is conditional, so a definition may be dropped depending on the factory
             // manager's rules.
-            ServiceLocator.Instance.GetService<IInitializableFactoryManager>().ConditionallyAddGameObjectDefinition(typeGO, idGO, tmpDef);
+            ServiceLocator.Instance.GetService<IInitializableFactoryManager>().SetGameObjectDefinition(typeGO, idGO, tmpDef);
         }
 
         private static CellSet LoadCellSet(IGraphSerializer cellSetNode) {

@@ -14,6 +14,6 @@ public interface IInitializableFactoryManager {
 	/// <summary>
 	/// Keyed by type and id, while the repository variant takes only an id.
 	/// </summary>
-	void ConditionallyAddGameObjectDefinition(string type, string id, GameObjectDefinition def);
+	void SetGameObjectDefinition(string type, string id, GameObjectDefinition def);
 }
 }

@@ -226,11 +226,11 @@ namespace GalsaNia.Quatatia.Games.FarmMobile
 		/// An unknown definition type is logged as an error and skipped instead of stopping the
 		/// caller.
 		/// </summary>
-		public void ConditionallyAddGameObjectDefinition(string type, string id, GameObjectDefinition def)
+		public void SetGameObjectDefinition(string type, string id, GameObjectDefinition def)
 		{
 			try
 			{
-				_factoriesByGameObjectDefinitionType[type].ConditionallyAddGameObjectDefinition(id, def);			
+				_factoriesByGameObjectDefinitionType[type].SetGameObjectDefinition(id, def);			
 			}
 			catch(KeyNotFoundException)
 			{

@@ -65,10 +65,9 @@ namespace GalsaNia.Quatatia.Park.Factories
         }
 
         /// <summary>
-        /// Despite the name, this always overwrites: a later definition for the same id replaces
-        /// the earlier one.
+        /// A later definition for the same id replaces the earlier one.
         /// </summary>
-        public void ConditionallyAddGameObjectDefinition(string id, GameObjectDefinition def)
+        public void SetGameObjectDefinition(string id, GameObjectDefinition def)
         {
            _gameObjectDefinitions[id] = def;
         }

@@ -45,9 +45,9 @@ namespace GalsaNia.Quatatia.Park.Factories
             }
         }
 
-        public void ConditionallyAddGameObjectDefinition(string id, GameObjectDefinition def)
+        public void SetGameObjectDefinition(string id, GameObjectDefinition def)
         {
-            // Despite the name, always overwrites any existing definition with the same id.
+            // Overwrites any existing definition with the same id.
             _gameObjectDefinitions[id] = def;
         }
 

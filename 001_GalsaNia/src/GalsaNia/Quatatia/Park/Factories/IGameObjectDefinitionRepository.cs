@@ -3,8 +3,8 @@ namespace GalsaNia.Quatatia.Park.Factories
     public interface IGameObjectDefinitionRepository
     {
         /// <summary>
-        /// The definition is added depending on a condition, keyed by a string id.
+        /// Sets the definition for a string id, replacing any earlier one.
         /// </summary>
-        void ConditionallyAddGameObjectDefinition(string id, GameObjectDefinition def);
+        void SetGameObjectDefinition(string id, GameObjectDefinition def);
     }
 }
