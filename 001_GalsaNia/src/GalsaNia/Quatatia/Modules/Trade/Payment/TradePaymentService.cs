@@ -29,13 +29,10 @@ namespace GalsaNia.Quatatia.Modules.Trade.Payment
 			call.Call(resultCallback, errorCallback, offerId, offeredCardId, requestedCardId, slotyType);
 		}
 
-		/// <summary>
-		/// Despite its name, the id passed here is a trade slot id.
-		/// </summary>
-		public void AccelerateTradeSlot (int offerId, Action<FinishTradeslotCooldownResponse> resultCallback, Action<WebError> errorCallback = null)
+		public void AccelerateTradeSlot (int tradeSlotId, Action<FinishTradeslotCooldownResponse> resultCallback, Action<WebError> errorCallback = null)
 		{
 			UpJsonCall<FinishTradeslotCooldownResponse> call = new UpJsonCall<FinishTradeslotCooldownResponse> (this, "accelerateTradeSlot");
-			call.Call(resultCallback, errorCallback, offerId);
+			call.Call(resultCallback, errorCallback, tradeSlotId);
 		}
 	}
 }
