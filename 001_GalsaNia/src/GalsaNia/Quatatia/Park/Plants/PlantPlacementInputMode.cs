@@ -457,12 +457,11 @@ namespace GalsaNia.Quatatia.Park.Plants
 				this._excludeEntities = new [] { this._entity, this._startEntity };
 			}
 
-			// Despite its name this holds the blocked cells; an empty result means the footprint
-			// is free.
-			var drawValid = pivotOccupiedCells.Where (each => this._entity.EntityManager.GetNonGroundEntitiesAt (each, false)
+			// An empty result means the footprint is free.
+			var blockedCells = pivotOccupiedCells.Where (each => this._entity.EntityManager.GetNonGroundEntitiesAt (each, false)
                 .Except (this._excludeEntities).Any() || ServiceLocator.Instance.GetService <IInstanceManager>().Own.PathManager.IsBlocked (each));
 
-			if (!drawValid.Any ()) {
+			if (!blockedCells.Any ()) {
 				this._allValidCells.AddRange (pivotOccupiedCells);
 	            _placementCells.AddRange(pivotOccupiedCells);
 				// Pushes a clone so later moves of the entity leave the saved cell set unchanged.
