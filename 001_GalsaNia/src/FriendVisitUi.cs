@@ -86,8 +86,8 @@ internal class FriendVisitUi : ViewModelBehavior
         Progress.text = _loca.GetString("friend_job_notification_tasks", new string[2] { "count", (this._subject.TotalJobs - this._subject.JobsDone).ToString() });
 
         // Both buttons turn off from 10 done jobs, the same count the star log uses.
-        CompleteJobs.interactable = this._subject.JobsDone < 10;
-        JobsLeft.interactable = this._subject.JobsDone < 10;
+        CompleteJobs.interactable = this._subject.JobsDone < FriendsConstants.JOBS_PER_STAR;
+        JobsLeft.interactable = this._subject.JobsDone < FriendsConstants.JOBS_PER_STAR;
 
         FriendsZooLabel.text = _loca.GetString("zoo_default_name", new string[] { "username", Subject.Friend.Name });
     }

@@ -210,7 +210,7 @@ namespace GalsaNia.Quatatia.Modules.Friends
 		/// </summary>
 		private float GetStarValue()
 		{
-			bool showIcon = (_friend.JobsOpen > 0 && _friend.JobsDone < 10);
+			bool showIcon = (_friend.JobsOpen > 0 && _friend.JobsDone < FriendsConstants.JOBS_PER_STAR);
 
 			if (!showIcon && _friend.friend_collected_star)
 			{

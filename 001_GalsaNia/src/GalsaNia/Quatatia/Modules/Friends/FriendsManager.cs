@@ -1372,7 +1372,7 @@ namespace GalsaNia.Quatatia.Modules.Friends
             // Sends as soon as the visit reaches 10 jobs while the stored friend count is still
             // below 10. Once the server reply updates Friend.JobsDone to 10 or more, this no
             // longer fires, so the request goes out once per crossing.
-            if (subject.JobsDone >= 10 && subject.Friend.JobsDone < 10)
+            if (subject.JobsDone >= FriendsConstants.JOBS_PER_STAR && subject.Friend.JobsDone < FriendsConstants.JOBS_PER_STAR)
             {
                 // The delta is taken against the server count, so with 2 stored and 10 reached, 8
                 // is sent.

@@ -66,7 +66,7 @@ namespace GalsaNia.Quatatia.Modules.Friends
 			get
 			{
 				// True when the friend still has open jobs and has done fewer than 10.
-				bool showIcon = (JobsOpen > 0 && JobsDone < 10);
+				bool showIcon = (JobsOpen > 0 && JobsDone < FriendsConstants.JOBS_PER_STAR);
 
 				if (!showIcon && friend_collected_star)
 				{

@@ -61,12 +61,12 @@ namespace GalsaNia.Quatatia.Modules.Friends.Visit
 
             // The order matters: player help together with 10 or more jobs gives 1, 10 or more
             // jobs alone gives 2, player help alone gives 3.
-            if (_logEntry.jobs_done_player && _logEntry.jobs_done >= 10)
+            if (_logEntry.jobs_done_player && _logEntry.jobs_done >= FriendsConstants.JOBS_PER_STAR)
             {
                 VMStar.StarValue = 1;
 
             }
-            else if (_logEntry.jobs_done >= 10)
+            else if (_logEntry.jobs_done >= FriendsConstants.JOBS_PER_STAR)
             {
                 VMStar.StarValue = 2;
             }
