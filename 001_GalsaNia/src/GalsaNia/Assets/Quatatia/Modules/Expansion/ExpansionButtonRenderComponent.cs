@@ -150,19 +150,19 @@ namespace GalsaNia.Assets.Quatatia.Modules.Expansion
 
 			// Width 20 gives 2 buttons, width 28 gives 3; one button per 8 cells beyond 20, plus
 			// 2.
-			var southWestCount = ((_parkData.cell_width - 20) / 8) + 2;
-			var southEastCount = ((_parkData.cell_height - 20) / 8) + 2;
+			var southWestCount = ((_parkData.cell_width - VOPark.PARK_BASE_WIDTH) / VOPark.PARK_EXPANSION_SIZE) + 2;
+			var southEastCount = ((_parkData.cell_height - VOPark.PARK_BASE_HEIGHT) / VOPark.PARK_EXPANSION_SIZE) + 2;
 
 			for (int i = 0; i < southWestCount; i++) 
 			{
 				// Buttons start 4 cells in and sit every 8 cells, centred on each 8-cell strip,
 				// along the far south-west edge.
-				AddExpansionbutton (4 + (i * 8), -_parkData.cell_height, _southWest);
+				AddExpansionbutton (4 + (i * VOPark.PARK_EXPANSION_SIZE), -_parkData.cell_height, _southWest);
 			}
 
 			for (int i = 0; i < southEastCount; i++) 
 			{
-				AddExpansionbutton (_parkData.cell_width, -(4 + (i * 8)), _southEast);
+				AddExpansionbutton (_parkData.cell_width, -(4 + (i * VOPark.PARK_EXPANSION_SIZE)), _southEast);
 			}
 		}
 
@@ -207,8 +207,8 @@ namespace GalsaNia.Assets.Quatatia.Modules.Expansion
 			{
 				// The south-east check reads cell_width and the south-west check reads
 				// cell_height.
-				if(direction == _southEast) return (_parkData.cell_width - 20)/8 < 12;
-				if(direction == _southWest) return (_parkData.cell_height - 20)/8 < 13;
+				if(direction == _southEast) return (_parkData.cell_width - VOPark.PARK_BASE_WIDTH)/VOPark.PARK_EXPANSION_SIZE < VOPark.MAX_EXPANSION_COUNT_SE;
+				if(direction == _southWest) return (_parkData.cell_height - VOPark.PARK_BASE_HEIGHT)/VOPark.PARK_EXPANSION_SIZE < VOPark.MAX_EXPANSION_COUNT_SW;
 			}
 
 			// Any direction other than SW or SE is refused.
