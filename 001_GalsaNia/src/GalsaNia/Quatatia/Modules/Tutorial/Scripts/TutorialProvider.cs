@@ -262,9 +262,9 @@ namespace GalsaNia.Quatatia.Modules.Tutorial.Scripts
 			}
 			// Includes inactive objects, so buttons that are hidden now still get the right state
 			// when shown.
-			IEnumerable<TutorialButton> enumerable = GetComponentsInChildren<TutorialButton>(true);
-			enumerable = enumerable.Concat(WorldSpaceUI.GetComponentsInChildren<TutorialButton>(true));
-			foreach (TutorialButton button in enumerable)
+			IEnumerable<TutorialButton> tutorialButtons = GetComponentsInChildren<TutorialButton>(true);
+			tutorialButtons = tutorialButtons.Concat(WorldSpaceUI.GetComponentsInChildren<TutorialButton>(true));
+			foreach (TutorialButton button in tutorialButtons)
 			{
 				string buttonSubId = (button.SubId == null) ? string.Empty : ((string)button.SubId.Get());
 				// An empty SubId in the step config matches any SubId on the button; otherwise
