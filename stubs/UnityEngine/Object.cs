@@ -73,7 +73,7 @@ namespace UnityEngine {
       return Clone(original, parent, true, position, rotation);
     }
     public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-    public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate(original, parent); }
+    public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
     public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object {
       return (T)Instantiate((Object)original, parent, worldPositionStays);
     }
