@@ -169,24 +169,13 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.True(game.RunUntil(() => !mode.WaitingForServerConfirmation));
         var bakery = mode.Entity.GetModule<BuildingDataProvider>();
 
-        // The bakery builds for 60 s; one acceleration takes its 60 s bonus off.
+        // The bakery builds for 60 s; one acceleration takes its 60 s bonus off, shown at once,
+        // before the server answers.
         ClickPin(game, mode.Entity, "accelerate");
+        Assert.InRange(bakery.Data.CompletionTime.GetRemainingSeconds(), -5, 0);
 
         Assert.True(game.RunUntil(() => !bakery.Data.MayAccelerate));
         Assert.True(game.RunUntil(() => ServerPark(game).building.Single(each => each.id == bakery.Id).CompletionTime.GetRemainingSeconds() <= 0));
-        Assert.InRange(bakery.Data.CompletionTime.GetRemainingSeconds(), -5, 0);
-      }
-    }
-
-    [Fact]
-    public void AcceleratingABuildingTakesItsBonusOffTheCountdownAtOnce() {
-      using (var game = StartPark()) {
-        var mode = Place(game, game.Service<ICardManager>().GetCard(101), Cell.GetCell(64, 56));
-        Assert.True(game.RunUntil(() => !mode.WaitingForServerConfirmation));
-        var bakery = mode.Entity.GetModule<BuildingDataProvider>();
-
-        // Before the server answers, the countdown shown is the 60 s build less the 60 s bonus.
-        ClickPin(game, mode.Entity, "accelerate");
         Assert.InRange(bakery.Data.CompletionTime.GetRemainingSeconds(), -5, 0);
       }
     }
