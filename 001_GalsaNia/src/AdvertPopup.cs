@@ -149,7 +149,7 @@ public class AdvertPopup : AbstractNotification<NewsNotificationData>
 	private void LoadBackgroundCallback(Texture2D callbackTexture) {
 
 		if (callbackTexture != null) {
-			BackgroundTexture.sprite = Sprite.Create(callbackTexture, new Rect (0, 0, callbackTexture.width, (float)callbackTexture.height), new Vector2 (0.5f, 0.5f));
+			BackgroundTexture.sprite = Sprite.Create(callbackTexture, new Rect (0, 0, (float)callbackTexture.width, (float)callbackTexture.height), new Vector2 (0.5f, 0.5f));
 			// The background only becomes visible once its texture has arrived.
 			Background.SetActive(true);
 		} else {
@@ -169,7 +169,7 @@ public class AdvertPopup : AbstractNotification<NewsNotificationData>
 	
 	private void LoadButtonCallback(Texture2D callbackTexture) {
 		if (callbackTexture != null) {
-			ButtonTexture.sprite = Sprite.Create(callbackTexture, new Rect (0, 0, callbackTexture.width, (float)callbackTexture.height), new Vector2 (0.5f, 0.5f));
+			ButtonTexture.sprite = Sprite.Create(callbackTexture, new Rect (0, 0, (float)callbackTexture.width, (float)callbackTexture.height), new Vector2 (0.5f, 0.5f));
 		} else {
 			CloseInstant();
 		}

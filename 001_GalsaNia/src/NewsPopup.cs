@@ -106,7 +106,7 @@ public class NewsPopup : AbstractNotification<NewsNotificationData>
 		else
 		{
 			// With no URL the default artwork is shown, so a news message never stays hidden.
-			BackgroundTexture.sprite = Sprite.Create(DefaultBackground, new Rect (0, 0, DefaultBackground.width, (float)DefaultBackground.height), new Vector2 (0.5f, 0.5f));
+			BackgroundTexture.sprite = Sprite.Create(DefaultBackground, new Rect (0, 0, (float)DefaultBackground.width, (float)DefaultBackground.height), new Vector2 (0.5f, 0.5f));
 			Background.SetActive(true);
 		}
 		
@@ -176,9 +176,9 @@ public class NewsPopup : AbstractNotification<NewsNotificationData>
 	private void LoadBackgroundCallback(Texture2D callbackTexture) {
 
 		if (callbackTexture != null) {
-			BackgroundTexture.sprite = Sprite.Create(callbackTexture, new Rect (0, 0, callbackTexture.width, (float)callbackTexture.height), new Vector2 (0.5f, 0.5f));
+			BackgroundTexture.sprite = Sprite.Create(callbackTexture, new Rect (0, 0, (float)callbackTexture.width, (float)callbackTexture.height), new Vector2 (0.5f, 0.5f));
 		} else {
-			BackgroundTexture.sprite = Sprite.Create(DefaultBackground, new Rect (0, 0, DefaultBackground.width, (float)DefaultBackground.height), new Vector2 (0.5f, 0.5f));
+			BackgroundTexture.sprite = Sprite.Create(DefaultBackground, new Rect (0, 0, (float)DefaultBackground.width, (float)DefaultBackground.height), new Vector2 (0.5f, 0.5f));
 		}
 
 		Background.SetActive(true);

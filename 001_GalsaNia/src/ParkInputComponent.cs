@@ -392,7 +392,7 @@ public class ParkInputComponent : MonoBehaviour, IInputMode, IWorldPositionProvi
 		Cell currentViewedCell = GetCurrentViewedCell();
 		// Cell Y grows toward -z, so the z term is reversed. Moving from cell (10,5) to (12,8)
 		// changes x by +2 and z by -3.
-		MainCamera.transform.position = new Vector3(MainCamera.transform.position.x + obj.Cell.X - (float)currentViewedCell.X, MainCamera.transform.position.y, MainCamera.transform.position.z + (float)currentViewedCell.Y - (float)obj.Cell.Y);
+		MainCamera.transform.position = new Vector3(MainCamera.transform.position.x + (float)obj.Cell.X - (float)currentViewedCell.X, MainCamera.transform.position.y, MainCamera.transform.position.z + (float)currentViewedCell.Y - (float)obj.Cell.Y);
 		_inertiaScrolling.Reset();
 	}
 
@@ -400,7 +400,7 @@ public class ParkInputComponent : MonoBehaviour, IInputMode, IWorldPositionProvi
 	{
 		Cell currentViewedCell = GetCurrentViewedCell();
 		Debug.Log("[move] from " + currentViewedCell.X + "|" + currentViewedCell.Y + "   to: " + obj.Cell.X + "|" + obj.Cell.Y);
-		targetCameraPosition = new Vector3(MainCamera.transform.position.x + obj.Cell.X - (float)currentViewedCell.X, MainCamera.transform.position.y, MainCamera.transform.position.z + (float)currentViewedCell.Y - (float)obj.Cell.Y);
+		targetCameraPosition = new Vector3(MainCamera.transform.position.x + (float)obj.Cell.X - (float)currentViewedCell.X, MainCamera.transform.position.y, MainCamera.transform.position.z + (float)currentViewedCell.Y - (float)obj.Cell.Y);
 		_smoothMoveCamera = true;
 		StartCoroutine(Transition());
 	}
@@ -441,7 +441,7 @@ public class ParkInputComponent : MonoBehaviour, IInputMode, IWorldPositionProvi
 				}
 				_inputManager.InjectEntitySelected(entityBinding.Entity);
 				Cell currentViewedCell = GetCurrentViewedCell();
-				targetCameraPosition = new Vector3(MainCamera.transform.position.x + entityBinding.Entity.Spatial.Cell.X - (float)currentViewedCell.X, MainCamera.transform.position.y, MainCamera.transform.position.z + (float)currentViewedCell.Y - (float)entityBinding.Entity.Spatial.Cell.Y);
+				targetCameraPosition = new Vector3(MainCamera.transform.position.x + (float)entityBinding.Entity.Spatial.Cell.X - (float)currentViewedCell.X, MainCamera.transform.position.y, MainCamera.transform.position.z + (float)currentViewedCell.Y - (float)entityBinding.Entity.Spatial.Cell.Y);
 				StartCoroutine(Transition());
 			}
 			else

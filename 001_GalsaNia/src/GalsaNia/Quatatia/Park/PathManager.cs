@@ -282,7 +282,7 @@ namespace GalsaNia.Quatatia.Park
 
 					groundEntity.Renderer.Layer = "Ground";
 
-					groundEntity.Spatial.Init (x, (float)y, new CellSet (0, 0, 2, 2));
+					groundEntity.Spatial.Init ((float)x, (float)y, new CellSet (0, 0, 2, 2));
 					// Path modules are only added when createPathModules is set, so a preview
 					// leaves the path network untouched.
 					if (createPathModules && (unblockCost == -100 || (prototype_id > 0 && prototype_id != PATH_TYPE_NONE))) {

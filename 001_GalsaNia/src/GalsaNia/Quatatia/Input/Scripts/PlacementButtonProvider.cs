@@ -200,7 +200,7 @@ namespace GalsaNia.Quatatia.Input.Scripts
                 var center = new Vector3();
                 foreach (var cell in _placementInputMode.OccupiedCells)
                     center +=
-                        new Vector3(cell.X, 0.0f, (float) -cell.Y);
+                        new Vector3((float) cell.X, 0.0f, (float) -cell.Y);
                 // With no occupied cells the centre stays at the world origin; the count check
                 // only avoids dividing by zero.
                 if (_placementInputMode.OccupiedCells.Count() > 0)
@@ -212,7 +212,7 @@ namespace GalsaNia.Quatatia.Input.Scripts
                 var plantCenter = new Vector3();
                 foreach (var cell in _plantPlacementInputMode.OccupiedCells)
                     plantCenter +=
-                        new Vector3(cell.X, 0.0f, (float) -cell.Y);
+                        new Vector3((float) cell.X, 0.0f, (float) -cell.Y);
                 if (_plantPlacementInputMode.OccupiedCells.Count() > 0)
                     plantCenter /= _plantPlacementInputMode.OccupiedCells.Count();
                 transform.position = plantCenter;
