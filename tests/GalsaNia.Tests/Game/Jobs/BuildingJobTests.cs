@@ -293,5 +293,38 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.Equal(2, ServerPark(game).terrain[32][32].prototype_id);
       }
     }
+
+    [Fact]
+    public void ADragLaysTerrainOnEachBlockItCrossesAndADragFromAPendingBlockTakesOneOff() {
+      using (var game = StartPark()) {
+        var cards = game.Service<ICardManager>();
+        var input = game.Service<IInputManager>();
+        var paths = game.Service<IInstanceManager>().Own.PathManager;
+        var mode = new TerrainPlacementInputMode(cards.GetCard(116));
+        input.StartInputMode(mode);
+        game.RunUntil(() => false, 0.1);
+        // The first drag crosses the blocks at 64 and 66: both are pending.
+        input.InjectDown(Cell.GetCell(64, 64));
+        input.InjectCurrentCell(Cell.GetCell(64, 64));
+        input.InjectCurrentCell(Cell.GetCell(66, 64));
+        input.InjectUp(Cell.GetCell(66, 64));
+        Assert.Equal(2, paths.GetTerrainId(Cell.GetCell(65, 65)));
+        Assert.Equal(2, paths.GetTerrainId(Cell.GetCell(67, 65)));
+        // A drag that starts on a pending block takes off the block it moves onto.
+        input.InjectDown(Cell.GetCell(66, 64));
+        input.InjectCurrentCell(Cell.GetCell(66, 64));
+        input.InjectCurrentCell(Cell.GetCell(64, 64));
+        input.InjectUp(Cell.GetCell(64, 64));
+        Assert.NotEqual(2, paths.GetTerrainId(Cell.GetCell(65, 65)));
+        input.StopInputMode(InputModeStop.Confirm);
+
+        Assert.True(game.RunUntil(() => !mode.WaitingForServerConfirmation));
+        Assert.Equal(2, paths.GetTerrainId(Cell.GetCell(67, 65)));
+        Assert.NotEqual(2, paths.GetTerrainId(Cell.GetCell(65, 65)));
+        Assert.Equal(1, cards.GetCard(116).Count);
+        Assert.Equal(2, ServerPark(game).terrain[33][32].prototype_id);
+        Assert.False(ServerPark(game).terrain.ContainsKey(32));
+      }
+    }
   }
 }

@@ -268,12 +268,14 @@ namespace Assets.Scripts.ViewModels {
 				return;
 			}
 
-			// The old block is dropped before the new one is previewed, so a hover shows one
-			// pending block at a time.
-			ConditionallyRemoveSet(_lastCellSet);
-			_lastCellSet.Clear();
-			_lastCellSet.AddRange(cellSet);
-			ConditionallyAddSet(_lastCellSet);
+			// Until the first press the old block is dropped before the new one is previewed, so a
+			// hover shows one pending block at a time.
+			if (_drag) {
+				ConditionallyRemoveSet(_lastCellSet);
+				_lastCellSet.Clear();
+				_lastCellSet.AddRange(cellSet);
+				ConditionallyAddSet(_lastCellSet);
+			}
 
 			_lastCellSet.Clear();
 			_lastCellSet.AddRange(GetCellSet(cell));
@@ -282,6 +284,9 @@ namespace Assets.Scripts.ViewModels {
 			// new one is added or removed.
 			if (_place) {
 				ConditionallyAddSet(_lastCellSet);
+			}
+			else if (!_drag) {
+				ConditionallyRemoveSet(_lastCellSet);
 			}
 
 			IEnumerable<Cell> invalidcells = RenewInvalidCells();
