@@ -268,9 +268,10 @@ public class CardViewModel : ViewModelBehavior {
         if( Lock != null ) {
             Lock.Locked = Locked;
             Lock.MayUnlock = MayUnlock;
-            // Card.Price is not checked here, so a card with no price throws when a Lock is
-            // assigned.
-            Lock.MinLevel = Card.Price.MinLevel;
+            // A card with no price is locked above, and has no level to show.
+            if( Card.Price != null ) {
+                Lock.MinLevel = Card.Price.MinLevel;
+            }
         }
 
         // Takes the first CardImage among the children, inactive ones included.
@@ -301,8 +302,11 @@ public class CardViewModel : ViewModelBehavior {
                 cardImage.gameObject.SetActive(false);
                 this.PlantPreviewController.gameObject.SetActive(false);
                 this.PlantBackground.SetActive(false);
-                this.SetAnimatorUIBaby.gameObject.SetActive(true);
-                SetAnimatorUIBaby.Card = _card;
+                if (this.SetAnimatorUIBaby != null)
+                {
+                    this.SetAnimatorUIBaby.gameObject.SetActive(true);
+                    SetAnimatorUIBaby.Card = _card;
+                }
 
                 this.SetAnimatorUI.Card = _card;
             }
@@ -311,7 +315,10 @@ public class CardViewModel : ViewModelBehavior {
                 || (_card.name == "strawberry" || _card.name == "grape"))
             {
                 this.SetAnimatorUI.gameObject.SetActive(false);
-                this.SetAnimatorUIBaby.gameObject.SetActive(false);
+                if (this.SetAnimatorUIBaby != null)
+                {
+                    this.SetAnimatorUIBaby.gameObject.SetActive(false);
+                }
                 cardImage.gameObject.SetActive(false);
                 this.PlantPreviewController.gameObject.SetActive(true);
                 this.PlantBackground.SetActive(true);
@@ -320,7 +327,10 @@ public class CardViewModel : ViewModelBehavior {
             else
             {
                 this.SetAnimatorUI.gameObject.SetActive(false);
-                this.SetAnimatorUIBaby.gameObject.SetActive(false);
+                if (this.SetAnimatorUIBaby != null)
+                {
+                    this.SetAnimatorUIBaby.gameObject.SetActive(false);
+                }
                 cardImage.gameObject.SetActive(true);
                 this.PlantPreviewController.gameObject.SetActive(false);
                 this.PlantBackground.SetActive(false);

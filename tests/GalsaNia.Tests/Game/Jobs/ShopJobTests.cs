@@ -3,6 +3,7 @@ using System.Linq;
 using GalsaNia.Quatatia.Modules.Cards;
 using GalsaNia.Quatatia.Modules.Cards.Messages;
 using GalsaNia.Quatatia.Modules.Cards.Payment;
+using GalsaNia.Quatatia.Modules.Cards.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Park.Messages;
@@ -113,6 +114,28 @@ namespace GalsaNia.Tests.Game.Jobs {
         Assert.Equal(1, cards.GetCard(Pig).Count);
         Assert.Equal(100 - price.Price, wallet.Balance.GetBalance(Currency.Premium));
         Assert.Equal(5000 - 350, wallet.Balance.GetBalance(Currency.Default));
+      }
+    }
+
+    /// <summary>
+    /// A card tile skips the parts its scene doesn't hold: here the baby animator beside the
+    /// animator and plant preview.
+    /// </summary>
+    [Fact]
+    public void ACardTileWithoutABabyAnimatorShowsItsCard() {
+      using (var game = Started()) {
+        var tile = Scene.Build<CardViewModel>();
+        tile.SetAnimatorUI = Scene.Build<SetAnimatorUI>(tile.transform);
+        tile.PlantPreviewController = Scene.Build<PlantPreviewController>(tile.transform);
+        tile.Lock = Scene.Build<LockComponent>(tile.transform);
+        var image = Scene.Build<CardImage>(tile.transform);
+        tile.gameObject.SetActive(true);
+
+        tile.Card = game.Service<ICardManager>().GetCard(Statue);
+        Assert.True(image.gameObject.activeSelf);
+        Assert.False(tile.PlantBackground.activeSelf);
+
+        Assert.False(tile.Lock.Locked);
       }
     }
   }
