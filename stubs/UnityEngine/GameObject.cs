@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: not the engine, only what the game's files call.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -147,7 +148,8 @@ namespace UnityEngine {
         if (method == null) continue;
         received = true;
         var ps = method.GetParameters();
-        MonoBehaviour.CallSafely(mb, method, ps.Length == 0 ? null : new[] { value });
+        // As in Unity, a handler that returns an enumerator runs as a coroutine.
+        if (MonoBehaviour.CallSafely(mb, method, ps.Length == 0 ? null : new[] { value }) is IEnumerator routine) mb.StartCoroutine(routine);
       }
       return received;
     }

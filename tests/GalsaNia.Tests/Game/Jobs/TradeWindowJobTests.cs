@@ -85,6 +85,66 @@ namespace GalsaNia.Tests.Game.Jobs {
       }
     }
 
+    /// <summary>
+    /// The trade selection as the window's prefab holds it: the player's parts in the left list,
+    /// the parts to ask for in the right one.
+    /// </summary>
+    private static TradeSelection ShowSelection(TradeWindow window) {
+      var selection = window.TradeSelection;
+      var prefabs = new GameObject("prefabs");
+      prefabs.SetActive(false);
+      var own = Scene.Build<CardPartDetailViewModel>(prefabs.transform);
+      own.ProgressBar = Scene.Build<ProgressBar>(own.transform);
+      own.CardImage = Scene.Build<CardImage>(own.transform);
+      selection.SwipeListConfigLeft = List(selection, own);
+      var asked = Scene.Build<CardPartSelectionViewModel>(prefabs.transform);
+      asked.CardImage = Scene.Build<CardImage>(asked.transform);
+      selection.SwipeListConfigRight = List(selection, asked);
+      selection.transform.SetParent(window.transform, false);
+      // Loaded with the scene (its lists start on the first frame) and shown when the player picks a slot.
+      window.ShowTradeSelection();
+      PlayerLoop.Frame(1f);
+      selection.Hide();
+      window.ShowTradeSelection();
+      return selection;
+    }
+
+    private static SwipeListConfig List(Component owner, Component item) {
+      var list = Scene.Build<SwipeListConfig>(owner.transform);
+      list.ContentWrapper = BoosterWindowJobTests.Part<UpdatableWrapContent>(list);
+      list.ItemPrefab = item.gameObject;
+      list.ItemsPerPage = 20;
+      return list;
+    }
+
+    [Fact]
+    public void ThePartsToGiveAndToAskForAreChosenByAClickAndOffered() {
+      using (var game = GameRun.Started(new GameRun())) {
+        var popups = new List<ShowPopupMessage>();
+        var inserted = false;
+        game.Bus.Subscribe<ShowPopupMessage>(popups.Add);
+        game.Bus.Subscribe<TradeOfferInserted>(m => inserted = true);
+        var window = OpenTradeWindow(game);
+        window.SlotSelection.SelectedTradeSlot = Slots(game).First(each => each.Offer == null);
+        var selection = ShowSelection(window);
+        CardPartDetailViewModel cow = null;
+        CardPartSelectionViewModel pig = null;
+        Assert.True(game.RunUntil(() => (cow = selection.GetComponentsInChildren<CardPartDetailViewModel>().FirstOrDefault(each => each.Card != null && each.Card.Id == 109)) != null
+                                        && (pig = selection.GetComponentsInChildren<CardPartSelectionViewModel>().FirstOrDefault(each => each.Card != null && each.Card.Id == 121)) != null));
+
+        cow.Selected();
+        pig.Select();
+
+        Assert.True(game.RunUntil(() => selection.ContinueButton.interactable));
+        Assert.True(cow.SelectedState.activeSelf);
+        Assert.True(pig.Selected);
+        window.Trade();
+        Popup.Click(popups.Last(), 0);
+        Assert.True(game.RunUntil(() => inserted));
+        Assert.Equal(1, game.Service<ICardManager>().GetCard(109).Count);
+      }
+    }
+
     [Fact]
     public void AnOfferIntoATakenSlotIsRefusedAndKeepsTheCard() {
       using (var game = GameRun.Started(new GameRun())) {
