@@ -1,7 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using GalsaNia.Core.Messages;
+using GalsaNia.Core.Resources;
 using GalsaNia.Quatatia.Helper;
+using GalsaNia.Quatatia.Input.Messages;
 using GalsaNia.Quatatia.Modules.Tips.Scripts;
 using GalsaNia.Quatatia.Modules.Tutorial;
 using GalsaNia.Quatatia.Modules.Tutorial.Messages;
@@ -39,6 +42,26 @@ namespace GalsaNia.Tests.Game.Jobs {
         var server = ServerTutorial(game, "tutorial_001");
         Assert.True(server.Fulfilled);
         Assert.Equal(new[] { "first_harvest", "first_collect" }, server.Progress.Select(step => step.StepId));
+      }
+    }
+
+    [Fact]
+    public void AStepWhoseConditionAlreadyHoldsEndsWithItsActionUndone() {
+      using (var game = GameRun.Started(new GameRun())) {
+        // The step limits the taps to the bakery until the main tutorial is done, which it is.
+        var factory = new TutorialFactory(game.Bus);
+        factory.Load(new XmlGraphSerializer(XElement.Parse(
+          "<tutorials><tutorial type=\"after_main\"><tutorialstep keepButtonsEnabled=\"true\"><stepID>bakery_only</stepID><text>1</text>"
+          + "<action name=\"SetInteractableEntities\"><param name=\"id\" value=\"bakery\"/></action>"
+          + "<condition><id>3</id><type>TutorialFinished</type><param name=\"tutorial\" value=\"main\"/></condition></tutorialstep></tutorial></tutorials>")));
+        var tutorial = factory.CreateTutorials(null, game.Service<ITutorialManager>()).Single();
+        var interactable = new List<MessageBase>();
+        game.Bus.Subscribe<SetInteractableEntitiesMessage>(interactable.Add);
+        game.Bus.Subscribe<ClearInteractableEntitiesMessage>(interactable.Add);
+
+        tutorial.Activate();
+
+        Assert.IsType<ClearInteractableEntitiesMessage>(interactable.Last());
       }
     }
 

@@ -156,17 +156,17 @@ namespace GalsaNia.Quatatia.Modules.Tutorial
 		//activate tutorial Step
 		public virtual void Activate()
 		{
-			// The condition is activated before the actions run, so a condition that fulfils
-			// itself at once reverts the actions before they have executed.
-			if(Condition != null)
-				Condition.Activate();
-
 			MonoBehaviour.print ("[Tutorial] activate step: "+StepID);
 			// Actions and Rewards must be set before activation; a null list throws here.
 			foreach (var action in Actions) 
 			{
 				action.execute();
 			}
+
+			// The condition is activated after the actions run, so a condition that fulfils
+			// itself at once reverts them after they have executed.
+			if(Condition != null)
+				Condition.Activate();
 
 			foreach (var reward in Rewards) 
 			{
