@@ -218,7 +218,7 @@ public abstract class AbstractNotification<T> : ViewModelBehavior, INotification
         return _notificationData;
     }
     
-    private void OnCloseMessage(CloseCurrentPopupMessage msg)
+    protected virtual void OnCloseMessage(CloseCurrentPopupMessage msg)
     {
         foreach (var b in _buttons)
         {

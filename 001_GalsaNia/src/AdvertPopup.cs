@@ -76,7 +76,7 @@ public class AdvertPopup : AbstractNotification<NewsNotificationData>
 		//just to override the default behaviour when adding the button
 	}
 
-	protected void OnCloseMessage(CloseCurrentPopupMessage msg)
+	protected override void OnCloseMessage(CloseCurrentPopupMessage msg)
 	{
 		Manager.CloseCurrentPopup();
 		Background.SetActive(false);

@@ -56,6 +56,25 @@ namespace GalsaNia.Tests.Game.Jobs {
     }
 
     [Fact]
+    public void AnAdvertClosedByTheCloseMessageHidesItsBackground() {
+      using (var game = new GameRun(data => data.Replace("\"notifications\": [", "\"notifications\": [" + Advert))) {
+        game.Start();
+        // The popup layer as the scene holds it, with the advert popup the manager shows.
+        var manager = new GameObject("PopupManager").AddComponent<PopupManager>();
+        manager.ModalOverlay = Part<Image>(manager);
+        var advert = Scene.Build<AdvertPopup>(manager.transform);
+        advert.gameObject.SetActive(false);
+        advert.Background.SetActive(false);
+        Assert.True(game.RunUntil(() => advert.Background.activeSelf));
+
+        game.Bus.Publish(new CloseCurrentPopupMessage(this));
+
+        Assert.False(advert.Background.activeSelf);
+        Assert.False(advert.gameObject.activeSelf);
+      }
+    }
+
+    [Fact]
     public void TheAdvertsShopLinkAndTheWellsButtonOpenTheirWindowsWithTheirActions() {
       // The park's decoration 51 a wishing well (prototype 3), and an advert for the decorations.
       using (var game = new GameRun(data => Regex.Replace(data, "(\"id\": 51,\\s*\"decoration_id\": )1", "${1}3").Replace("\"notifications\": [", "\"notifications\": [" + Advert))) {
