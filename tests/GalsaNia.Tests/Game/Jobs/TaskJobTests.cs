@@ -64,6 +64,13 @@ namespace GalsaNia.Tests.Game.Jobs {
     }
 
     [Fact]
+    public void ATaskToBuildADecorationOfARarityLeavesTheOtherTasksStanding() {
+      using (var game = GameRun.Started(new GameRun(data => data.Replace("\"collectmoney:100\"", "\"build:decoration:rare:1\"")))) {
+        Assert.Contains(2, game.Service<IMiniTaskManager>().GetUserTasks().Select(each => each.TaskTemplate.Id));
+      }
+    }
+
+    [Fact]
     public void ATaskTheServerDoesntFindDoneStaysWithoutXp() {
       // One collection fulfils the task in the game, but ten minutes of income fall short of the
       // server's condition of 100 money collected.

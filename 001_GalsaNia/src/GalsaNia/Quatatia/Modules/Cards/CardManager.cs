@@ -627,9 +627,10 @@ namespace GalsaNia.Quatatia.Modules.Cards
 			
 			if (taskType == "build" || taskType == "buildonfarm")
 			{
-				// The id is parsed up front for every build type, so a param[2] that is not
-				// numeric throws even in the decoration branch, which tries TryParse.
-				int id = Int32.Parse(param[2]);
+				// The id is parsed up front for every build type; a param[2] that is not numeric,
+				// such as a rarity name, leaves it 0, and the decoration branch then makes no task.
+				int id;
+				Int32.TryParse(param[2], out id);
 				var cardType = CardUtils.ConvertToCardType(param[1]);
 				
 				if (cardType == CardType.Animal)
