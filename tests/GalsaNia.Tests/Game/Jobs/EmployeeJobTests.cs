@@ -3,7 +3,9 @@ using GalsaNia.Core.Game.Entities;
 using GalsaNia.Quatatia.Modules.Employees;
 using GalsaNia.Quatatia.Modules.Employees.Assignment;
 using GalsaNia.Quatatia.Modules.Employees.Payment;
+using GalsaNia.Quatatia.Helper;
 using GalsaNia.Quatatia.Modules.Items.Production;
+using GalsaNia.Quatatia.Modules.Items.Production.Scripts;
 using GalsaNia.Quatatia.Modules.Notifications.Messages;
 using GalsaNia.Quatatia.Modules.Statistics;
 using GalsaNia.Quatatia.Park;
@@ -57,6 +59,32 @@ namespace GalsaNia.Tests.Game.Jobs {
 
         Assign(game, game.Service<IInstanceManager>().Own.EntityManager.GetEntitiesOfType(GameEntityTypeZoo.ENCLOSURES).Single());
         Assert.Equal(GameEntityTypeZoo.ENCLOSURES, Employee(game, each => true).WorkingEntityType);
+      }
+    }
+
+    [Fact]
+    public void TheBakerysOverviewShowsItsWorkerInASlotWithoutABonusText() {
+      using (var game = GameRun.Started(new GameRun())) {
+        StaffJobTests.HireApprentice(game);
+        var bakery = UpgradeJobTests.Bakery(game);
+        bakery.Owner.GetModule<ProductionEntityModule>().MaxWorkers = 1;
+        Assign(game, bakery.Owner);
+        // The production window's overview as the scene holds it; its worker slots have no bonus text.
+        var overview = Scene.Build<ProductionOverview>();
+        overview.ConversionList = Scene.Build<SwipeListConfig>(overview.transform);
+        overview.ConversionList.ContentWrapper = BoosterWindowJobTests.Part<UpdatableWrapContent>(overview.ConversionList);
+        overview.ConversionList.ItemPrefab = Scene.Build<ProductConversionViewModel>().gameObject;
+        overview.EmployeeSlots = Scene.Build<ListConfig>(overview.transform);
+        var slot = Scene.Build<ProductionEmployeeViewModel>();
+        slot.Benefit = null;
+        overview.EmployeeSlots.ItemPrefab = slot.gameObject;
+        overview.gameObject.SetActive(true);
+
+        overview.SetData(bakery, game.Service<IProductionManager>().GetProductConversionsForBuilding(bakery.Template.id));
+
+        var worker = overview.GetComponentsInChildren<ProductionEmployeeViewModel>().First();
+        Assert.NotNull(worker.Slot.AssignedEmployee);
+        Assert.True(worker.Image.gameObject.activeSelf);
       }
     }
 

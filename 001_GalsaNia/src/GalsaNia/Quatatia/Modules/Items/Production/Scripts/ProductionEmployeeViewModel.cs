@@ -79,9 +79,9 @@ namespace GalsaNia.Quatatia.Modules.Items.Production.Scripts
                     if (Benefit != null)
                     {
                         Benefit.gameObject.SetActive(true);
+                        // BonusFactor 0.25 reads "+25%".
+                        Benefit.text = "+" + (Slot.BonusFactor * 100f) + "%";
                     }
-                    // BonusFactor 0.25 reads "+25%"; this line requires Benefit to be assigned.
-                    Benefit.text = "+" + (Slot.BonusFactor * 100f) + "%";
                     if (Image != null)
                     {
                         Image.sprite = Slot.AssignedEmployee.GetSprite();
