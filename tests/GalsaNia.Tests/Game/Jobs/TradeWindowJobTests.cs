@@ -13,6 +13,7 @@ using GalsaNia.Quatatia.Modules.Trade.Scripts;
 using GalsaNia.Quatatia.Park;
 using GalsaNia.Quatatia.Payment;
 using GalsaNia.Quatatia.Payment.Messages;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -170,11 +171,12 @@ namespace GalsaNia.Tests.Game.Jobs {
     /// <summary>
     /// The trade window's slot overview, its list of slots as the window's prefab holds it.
     /// </summary>
-    private static TradeSlotSelection ShowSlots(TradeWindow window) {
+    private static TradeSlotSelection ShowSlots(TradeWindow window, int slotsPerPage = 3) {
       var list = window.SlotSelection;
       list.TradeWindow = window;
       list.PagedListConfig = Scene.Build<PagedListConfig>(list.transform);
-      list.PagedListConfig.ItemsPerPage = 3;
+      list.PagedListConfig.ItemsPerPage = slotsPerPage;
+      list.PagedListConfig.Pager = Scene.Build<PagerViewModel>(list.transform);
       var slot = Scene.Build<TradeSlotViewModel>();
       slot.OfferCardImage = Scene.Build<CardImage>(slot.transform);
       slot.RequestCardImage = Scene.Build<CardImage>(slot.transform);
@@ -182,6 +184,27 @@ namespace GalsaNia.Tests.Game.Jobs {
       list.transform.SetParent(window.transform, false);
       window.ShowTradeSlotsOverview();
       return list;
+    }
+
+    [Fact]
+    public void TheNextPageShowsTheThirdSlotAlone() {
+      using (var game = GameRun.Started(new GameRun(data => {
+        var json = JObject.Parse(data);
+        var third = (JObject)json["trade"]["slots"][1].DeepClone();
+        third["Id"] = 3;
+        third["Identifier"] = "trade_slot_3";
+        ((JArray)json["trade"]["slots"]).Add(third);
+        return json.ToString();
+      }))) {
+        var window = OpenTradeWindow(game);
+        var list = ShowSlots(window, 2);
+        Assert.True(game.RunUntil(() => list.GetComponentsInChildren<TradeSlotViewModel>().Count(each => each.TradeSlot != null) == 2));
+
+        list.PagedListConfig.Pager.OnNextPage();
+        game.RunUntil(() => false, 2);
+
+        Assert.Equal(3, list.GetComponentsInChildren<TradeSlotViewModel>().Single().TradeSlot.Id);
+      }
     }
 
     [Fact]

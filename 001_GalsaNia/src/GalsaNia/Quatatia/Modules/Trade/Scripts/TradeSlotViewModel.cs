@@ -56,9 +56,8 @@ namespace GalsaNia.Quatatia.Modules.Trade.Scripts
 		
 		private void UpdateRemainingTime()
 		{
-			// An empty slot has no countdown, so ticks change nothing; TradeSlot itself must
-			// already be set before the first tick.
-			if (TradeSlot.Offer == null) {
+			// A reset row or an empty slot has no countdown, so ticks change nothing.
+			if (TradeSlot == null || TradeSlot.Offer == null) {
 				return;
 			}
 			switch(TradeSlot.Offer.State)
@@ -119,6 +118,10 @@ namespace GalsaNia.Quatatia.Modules.Trade.Scripts
 		
 		private void Refresh()
 		{
+			// A row the list resets holds no slot and is hidden by the list.
+			if (TradeSlot == null) {
+				return;
+			}
 			if (TradeSlot.Offer != null) {
 				Empty.SetActive(false);
 				PriceDescription.SetActive(false);
