@@ -148,8 +148,9 @@ namespace UnityEngine {
         if (method == null) continue;
         received = true;
         var ps = method.GetParameters();
+        var result = MonoBehaviour.CallSafely(mb, method, ps.Length == 0 ? null : new[] { value });
         // As in Unity, a handler that returns an enumerator runs as a coroutine.
-        if (MonoBehaviour.CallSafely(mb, method, ps.Length == 0 ? null : new[] { value }) is IEnumerator routine) mb.StartCoroutine(routine);
+        if (result is IEnumerator routine) mb.StartCoroutine(routine);
       }
       return received;
     }

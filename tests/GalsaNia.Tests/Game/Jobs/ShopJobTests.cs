@@ -134,7 +134,6 @@ namespace GalsaNia.Tests.Game.Jobs {
         tile.Card = game.Service<ICardManager>().GetCard(Statue);
         Assert.True(image.gameObject.activeSelf);
         Assert.False(tile.PlantBackground.activeSelf);
-
         Assert.False(tile.Lock.Locked);
       }
     }
